@@ -1,0 +1,542 @@
+using GestGareC_Controller;
+using System;
+using System.Data;
+using System.Linq;
+using System.Net.Mail;
+using Microsoft.Win32;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
+using System.ServiceProcess;
+using System.Net.Http.Headers;
+using System.Net.Http;
+using GestGareC_Model;
+using System.Data.OleDb;
+using Utility;
+using System.Windows.Media.Effects;
+using System.Windows.Threading;
+using System.Drawing.Drawing2D;
+using System.Drawing;
+using MailKit.Net.Smtp;
+using MailKit;
+using MimeKit;
+using MimeKit.Cryptography;
+
+
+using Image = System.Windows.Controls.Image;
+
+namespace GestGareC_View
+{
+    /// <summary>
+    /// Interaction logic for Programma.xaml
+    /// </summary>
+    public partial class Programma : Page, GestGareC_Controller.Interface1
+    {
+
+        #region ========================================== MANAGEMENT PREMI RISERVATI NUOVI ========================================================
+
+
+
+
+        // Riservato = S | A | N 
+        // cbEscludiPremiAssegnatiNew
+        private bool _01_ScriviPremiRiservatiNew (string Riservato)
+        {
+            string szQuery = "";
+            int iGruppo = 0;
+            int iGruppoR = 1;
+
+            if (!int.TryParse(tNumeroPremiRiservatiNew.Text, out int iNumeroPremiRiservato))
+            {
+                MessageBox.Show("Valore Numero Premi Errato");
+                return false;
+            }
+            decimal dAliquota = Convert.ToDecimal(tAliquotaRiservatiNew.Text);
+
+
+            // Se il campo del gruppo del premio riservato è pieno, devo aggiungere i premi a un premio riservato già esistente
+            // Prima, però, devo cancellare i premi precedenti
+            if (tGruppoPremioRiservatoNew.Text != "") // sto modificando un riservato già assegnato
+            {
+                szQuery = "delete from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and GruppoPremioRiservato = " + tGruppoPremioRiservatoNew.Text;
+                MainWindow._controller.EseguiQueryGenerica(szQuery);
+            }
+
+            // Per ogni riga di combinazioni catqua nella tabella sottostante
+
+            for (int i = 0; i < dtPremiRiservati.Rows.Count; i++)
+            {
+
+                int iGruppoR2 = Convert.ToInt32(dtPremiRiservati.Rows[i][3].ToString().Trim());
+                int iNumeroPremiRiservato2 = Convert.ToInt32(tNumeroPremiRiservatiNew.Text);
+
+                szQuery = "";
+                // Calcolo il numero progressivo in premi, gruppo a massimo, e il numero di premio in premiriservati, gruppo a 1
+
+                // Se il gruppo del premio riservato è vuoto
+
+                if (tGruppoPremioRiservatoNew.Text == "")
+                {
+
+                    szQuery = "Select GruppoPremioRiservato, Gruppo from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " order by GruppoPremioRiservato desc limit 0,1";
+                    DataTable dtgg = MainWindow._controller.EseguiQuery(szQuery);
+                    if (dtgg.Rows.Count > 0)
+                    {
+                        iGruppoR = Convert.ToInt32(dtgg.Rows[0][0].ToString().Trim() == "" ? "0" : dtgg.Rows[0][0].ToString().Trim()) + 1;
+                    }
+                    szQuery = "Select  Gruppo from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " order by Gruppo desc limit 0,1";
+                    DataTable dtgp = MainWindow._controller.EseguiQuery(szQuery);
+                    if (dtgp.Rows.Count > 0)
+                    {
+                        iGruppo = Convert.ToInt32(dtgp.Rows[0][0].ToString().Trim()) + 1;
+                    }
+                }
+                else
+                {
+                    if (i != 0) iGruppo = Convert.ToInt32(tGruppoPremioRNew.Text) + 1;
+                    if (i == 0) iGruppo = Convert.ToInt32(tGruppoPremioRNew.Text);
+
+                    // Controllo se ci sono premi già assegnati in ricevutepremi, in tal caso non permetto la variazione
+                    szQuery = "SELECT * FROM gestgaredb.ricevutepremi where AnnoGara = " + MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + " and Gruppo = " + tGruppoPremioRNew.Text;
+                    DataTable dtPremiAssegnati = MainWindow._controller.EseguiQuery(szQuery);
+                    if (dtPremiAssegnati.Rows.Count > 0)
+                    {
+                        MessageBox.Show("Sono state già generate le ricevute premi per questo premio. Impossibile continuare");
+                        return false;
+                    }
+
+                    // Problemi utilizzando numero massimo del gruppo premi a causa della cancellazione dei premi riservati. Devo utilizzare il valore dei premi
+
+                    szQuery = "Select  GruppoPremioRiservato from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and GruppoPremioRiservato = " + tGruppoPremioRiservatoNew.Text + " order by Gruppo  desc";
+                    DataTable dtgpp = MainWindow._controller.EseguiQuery(szQuery);
+                    if (dtgpp.Rows.Count > 0)
+                    {
+                        iGruppoR = Convert.ToInt32(dtgpp.Rows[0][0].ToString().Trim());
+                    }
+                    else
+                    {
+                        iGruppoR = Convert.ToInt32(tGruppoPremioRiservatoNew.Text);
+                    }
+                }
+
+                // Creo il record per la tabella premi
+
+
+                string szCatQua = dtPremiRiservati.Rows[i]["Selezioni"].ToString().Trim();
+
+
+                DataTable dtPremi = new DataTable();
+                dtPremi.Columns.Add("IDGara", typeof(int));
+                dtPremi.Columns.Add("Anno", typeof(int));
+                dtPremi.Columns.Add("Gara", typeof(int));
+                dtPremi.Columns.Add("Gruppo", typeof(int));
+                dtPremi.Columns.Add("Numero_Premi", typeof(int));
+                dtPremi.Columns.Add("Descrizione", typeof(string));
+                dtPremi.Columns.Add("Importo_Lordo", typeof(decimal));
+                dtPremi.Columns.Add("Ritenuta_Acconto", typeof(decimal));
+                dtPremi.Columns.Add("Reintegro", typeof(decimal));
+                dtPremi.Columns.Add("Ripartizione_Percentuale", typeof(string));
+                dtPremi.Columns.Add("ContaReiscritti", typeof(string));
+                dtPremi.Columns.Add("Consolazione", typeof(int));
+                dtPremi.Columns.Add("TipoFinale", typeof(string));
+                dtPremi.Columns.Add("ClaSpe", typeof(string));
+                dtPremi.Columns.Add("Tipo", typeof(string));
+                dtPremi.Columns.Add("Riservato", typeof(string));
+                dtPremi.Columns.Add("GruppoPremioRiservato", typeof(int));
+                dtPremi.Columns.Add("NumeroPremiRiservato", typeof(int));
+
+                dtPremi.Columns.Add("Importo_Lordo_Riservati", typeof(decimal));
+
+                DataRow drPremio = dtPremi.NewRow();
+
+                drPremio[0] = MainWindow.glo.idgara;
+                drPremio[1] = MainWindow.glo.anno;
+                drPremio[2] = MainWindow.glo.gara;
+                drPremio[3] = iGruppo;
+                drPremio[4] = iGruppoR2;
+                drPremio[5] = _Ricava_Descrizione_Premi_Riservati(szCatQua);
+
+                // Calcolo l'importo totale che somma a premi l'importo premi passato come parametro
+                drPremio[6] = (iGruppoR2 * Convert.ToDecimal(tImportoPremiRiservatiNew.Text)).ToString();
+
+                drPremio[7] = dAliquota;
+                drPremio[8] = 0;
+                drPremio[9] = "N";
+                drPremio[10] = Riservato == "N"? "N" : (cbEscludiPremiAssegnatiNew.IsChecked.Value? "S" : "N");
+                drPremio[11] = "0";
+                drPremio[12] = "";
+                drPremio[13] = "";
+                drPremio[14] = "";
+                drPremio[15] = Riservato;
+
+                drPremio[16] = iGruppoR;
+                drPremio[17] = iNumeroPremiRiservato2;
+                drPremio[18] = Convert.ToDecimal(tImportoPremiRiservatiNew.Text) ;
+
+
+                dtPremi.Rows.Add(drPremio);
+
+                // Scrivo il premio
+                if (!MainWindow._controller._01C_ScriviPremi(dtPremi))
+                {
+                    System.Windows.MessageBox.Show("Errore nella memorizzazione dei premi");
+                    return false;
+                }
+
+                // Scrivo la tabella premi_catqua
+
+
+                tGruppoPremioRiservatoNew.Text = iGruppoR.ToString();
+                tGruppoPremioRNew.Text = iGruppo.ToString();
+
+
+                DataTable dtPremiCategorieQualifiche = new DataTable();
+                dtPremiCategorieQualifiche.Columns.Add("IDPremi");
+                dtPremiCategorieQualifiche.Columns.Add("Selezioni");
+
+                DataRow dr = dtPremiCategorieQualifiche.NewRow();
+
+                // Devo risalire all'IDpremi appena scritto
+                szQuery = "select ID from gestgaredb.premi where Anno = " + MainWindow.glo.anno.ToString() +
+                    " and Gara = " + MainWindow.glo.gara.ToString() +
+                    " and Gruppo = " + iGruppo.ToString();
+                DataTable dtIDpremi = MainWindow._controller.EseguiQuery(szQuery);
+                dr[0] = dtIDpremi.Rows[0][0].ToString();
+                dr[1] = szCatQua;
+                dtPremiCategorieQualifiche.Rows.Add(dr);
+
+                if (!MainWindow._controller._01C_ScriviCatQuaPremio(dtPremiCategorieQualifiche))
+                {
+                    MessageBox.Show("Errore nel salvataggio delle categorie e qualifiche");
+                    return false;
+                }
+
+                // Scrivo la tabella premi_importi
+                DataTable dtPremiImporti = new DataTable();
+                dtPremiImporti.Columns.Add("IDPremi");
+                dtPremiImporti.Columns.Add("Premi");
+
+                DataRow dr2 = dtPremiImporti.NewRow();
+
+                dr2[0] = dtIDpremi.Rows[0][0].ToString();
+                dr2[1] = iGruppoR2 + "|" + tImportoPremiRiservatiNew.Text.Replace(',','.') + "|" + dtPremiRiservati.Rows[i][3].ToString().Trim() + "|";
+                dtPremiImporti.Rows.Add(dr2);
+
+                // Scrivo il tutto
+                if (!MainWindow._controller._01C_ScriviImportiPremio(dtPremiImporti))
+                {
+                    MessageBox.Show("Errore nel salvataggio degli importi");
+                    return false;
+                }
+
+
+            }
+
+            // Dopo aver fatto tutto questo, devo controllare che il gruppo del premio riservato che cambia, non abbia già assegnato premi mettendo la x su escludi premi assegnati.
+            // Devo fare un ricalcolo manuale: escludendo dal calcolo delle classifiche i nuovi premi riservati e ( a seconda della x ) anche gli atleti che li hanno già vinti
+
+            dtPremiRiservati = MainWindow._controller._01_CalcolaPremiRiservati(Convert.ToInt32(tNumeroPremiRiservatiNew.Text), iGruppoR.ToString(), MainWindow.glo.anno, MainWindow.glo.gara);
+
+            for (int i = 0; i < dtPremiRiservati.Rows.Count; i++)
+            {
+                // Aggiorno la tabella premi
+
+                szQuery = "update gestgaredb.premi set Numero_Premi = " + dtPremiRiservati.Rows[i]["NumeroPremi"].ToString().Trim() +
+                    "," +
+                    "Importo_Lordo = " + dtPremiRiservati.Rows[i]["NumeroPremi"].ToString().Trim() + " * " + tImportoPremiRiservatiNew.Text.Trim().Replace(",", ".") +
+                    ", Importo_Lordo_Riservati = " + tImportoPremiRiservatiNew.Text.Trim().Replace(",", ".") +
+                    " where id = " + dtPremiRiservati.Rows[i][0].ToString().Trim();
+
+                MainWindow._controller.EseguiQuery(szQuery);
+
+
+                szQuery = "update gestgaredb.premi_importi set NumeroPremi = " + dtPremiRiservati.Rows[i]["NumeroPremi"].ToString().Trim() +
+                    " where IdPremi = " + dtPremiRiservati.Rows[i][0].ToString().Trim();
+                MainWindow._controller.EseguiQuery(szQuery);
+
+            }
+
+
+            // -------- pulisco per un'altra scrittura
+
+            // prima di pulire, prendo la lista dei premi per trovare il permio riservato appena inserito e visualizzarlo..
+            // Le altre colonne sono inutili, in aggiunta le elimino quando trovo il premio
+
+            for (int i = dtPremiRiservati.Columns.Count - 6; i >= 0; i--)
+            {
+                dtPremiRiservati.Columns.RemoveAt(i);
+            }
+
+            pulisci_premio_riservato();
+            _01_ElencoPremi();
+
+            dgPremiRiservatiNew.ItemsSource = dtPremiRiservati.DefaultView;
+
+            return true;
+
+        }
+
+        private void dgPerCategoriaQualifica_LoadingRow(object sender, DataGridRowEventArgs e)
+        {
+            DataGrid objdgenti = (DataGrid)sender;
+
+            int rowCount = objdgenti.Items.Count - 1; //
+            if (e.Row.GetIndex() == rowCount)
+            {
+                e.Row.Background = System.Windows.Media.Brushes.GreenYellow;
+                e.Row.Foreground = System.Windows.Media.Brushes.Blue;
+                e.Row.FontWeight = FontWeights.Bold;
+            }
+        }
+        private void percategoriaqualifica()
+        {
+            string szQuery = "";
+            szQuery = "select distinct Categoria from gestgaredb.iscrizioni where Categoria <> '' and  Anno = " + MainWindow.glo.anno.ToString().Trim() +
+                " and Gara = " + MainWindow.glo.gara.ToString() + " order by Categoria";
+
+            DataTable dtCategorie = MainWindow._controller.EseguiQuery(szQuery);
+
+            if (dtCategorie == null) return;
+
+            if (dtCategorie.Rows.Count > 0)
+            {
+                szQuery = "SELECT \r\n                    COALESCE(Qualifica, 'Tot') AS Qua,\r\n                    SUM(CASE WHEN Categoria = '1' THEN Conteggio ELSE 0 END) AS `Cat 1`,\r\n                    SUM(CASE WHEN Categoria = '2' THEN Conteggio ELSE 0 END) AS `Cat 2`,\r\n                    SUM(CASE WHEN Categoria = '3' THEN Conteggio ELSE 0 END) AS `Cat 3`,\r\n                    SUM(CASE WHEN Categoria = 'E' THEN Conteggio ELSE 0 END) AS `Cat E`,\r\n                    SUM(Conteggio) AS Tot\r\n                FROM (\r\n                    SELECT \r\n                        IFNULL(Qualifica, '') AS Qualifica, \r\n                        Categoria, \r\n                        COUNT(*) AS Conteggio\r\n                    FROM gestgaredb.iscrizioni\r\n                    WHERE Anno = " + MainWindow.glo.anno.ToString().Trim() + " and Gara = " + MainWindow.glo.gara.ToString() + "\r\n                    GROUP BY Categoria, Qualifica\r\n                ) AS sottoquery\r\n                GROUP BY Qualifica WITH ROLLUP\r\n                ORDER BY\r\n                    -- 1) prima le qualifiche vuote (''), poi le altre\r\n                    CASE \r\n                        WHEN Qualifica = '' THEN 0\r\n                        WHEN Qualifica IS NULL THEN 2   -- la riga del Totale alla fine\r\n                        ELSE 1\r\n                    END,\r\n                    Qualifica;\r\n                "
+                ;
+
+                DataTable dt = MainWindow._controller.EseguiQuery(szQuery);
+                if (dt == null) return;
+
+                dgPerCategoriaQualifica.ItemsSource = dt.DefaultView;
+                dgPerCategoriaQualificaNew.ItemsSource = dt.DefaultView;
+
+
+            }
+        }
+        private void dgPerCategoriaQualifica_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
+        {
+
+            if (e.Column is DataGridTextColumn textColumn)
+            {
+
+                var style = new Style(typeof(System.Windows.Controls.TextBlock));
+
+                style.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
+                style.Setters.Add(new Setter(System.Windows.Controls.TextBlock.VerticalAlignmentProperty, VerticalAlignment.Center));
+                style.Setters.Add(new Setter(System.Windows.Controls.TextBlock.HorizontalAlignmentProperty, HorizontalAlignment.Center));
+
+                DataGrid objdgenti = (DataGrid)sender;
+                int icolonne = objdgenti.Columns.Count;
+                if (icolonne == 0)
+                {
+                    style.Setters.Add(new Setter(System.Windows.Controls.TextBlock.ForegroundProperty, System.Windows.Media.Brushes.Blue));
+                }
+
+                textColumn.ElementStyle = style;
+
+            }
+        }
+
+        #endregion
+
+        #region ================================= SCRITTURA GRUPPI PREFISSATO =============================================================================
+
+        /// <summary>
+        /// Scrive il criterio e il gruppo delle squadre prefissate e poi pulisce i campi del gruppo
+        /// </summary>
+        private bool _01_ScriviGruppoSquadraPrefissate ( string Anno, string Gara)
+        {
+            if (tDescrizioneGruppoCriterioPrefissate.Text.Trim() == "")
+            {
+                System.Windows.MessageBox.Show("Descrizione obbligatoria!");
+                return false;
+            }
+
+            if (tGruppoCriterioPrefissate.Text == "") // Aggiungendo il gruppo    
+            {
+                if (int.TryParse(tNumeroComponentiPrefissate.Text, out int iNumComponenti))
+                {
+                    string szIDCriterioPrefissato = "";
+                    string szQuery = "";
+                    // scrivo il record nella tabella dei criteri squadre prefissate
+                    if (tIdCriterioPrefissate.Text != "")
+                    {
+                        szIDCriterioPrefissato = tIdCriterioPrefissate.Text;
+                        szQuery = "update gestgaredb.criterisquadreprefissate set N_Componenti = " + tNumeroComponentiPrefissate.Text + ", AccettaCategorieInferiori = " +
+                            (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", Descrizione = '" +
+                            MainWindow._controller.Safe(tDescrizioneGruppoCriterioPrefissate.Text) + "' where Anno = " + Anno +
+                            " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text;
+
+                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+                        szQuery = "select ID from gestgaredb.criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara +
+                             " and IDCriterio = " + tIdCriterioPrefissate.Text;
+                        szIDCriterioPrefissato = MainWindow._controller.EseguiQuery(szQuery).Rows[0]["ID"].ToString().Trim();
+
+                    }
+                    else
+                    {
+                        szIDCriterioPrefissato = "0";
+                        szQuery = "Select IDCriterio from criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara + " order by IDCriterio desc limit 0,1";
+                        DataTable dtn = MainWindow._controller.EseguiQuery(szQuery);
+                        if (dtn.Rows.Count > 0)
+                        {
+                            szIDCriterioPrefissato = (Convert.ToInt32(dtn.Rows[0][0].ToString().Trim()) + 1).ToString().Trim();
+                        }
+
+                        szQuery = "insert into gestgaredb.criterisquadreprefissate (Anno, Gara, IDCriterio,N_Componenti, AccettaCategorieInferiori, Descrizione) values (" +
+                            Anno + " , " + Gara + " , " + szIDCriterioPrefissato + ", " + tNumeroComponentiPrefissate.Text +
+                            ", " + (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", '" + MainWindow._controller.Safe(tDescrizioneGruppoCriterioPrefissate.Text) + "' )";
+                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+                        DataTable dtgetidcriterio = MainWindow._controller.EseguiQuery("select id from gestgaredb.criterisquadreprefissate order by id desc limit 0,1;");
+                        tIdCriterioPrefissate.Text = szIDCriterioPrefissato;
+
+                    }
+
+                    // Scrive la testata per testata in criterisquadreprefissate_testata
+                    if (tDescrizioneCriterioSquadraPrefissate.Text.Trim() != "")
+                    {
+                        szQuery = "select * from gestgaredb.criterisquadreprefissate_testata where IdCriterio = (Select ID from gestgaredb.criterisquadreprefissate " +
+                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
+                            ") order by IDTestata DESC limit 0,1";
+
+                        DataTable dtTestata = MainWindow._controller.EseguiQuery(szQuery);
+
+                        string IdTestata = "0";
+
+                        if (dtTestata.Rows.Count != 0)
+                        {
+                            IdTestata = (Convert.ToInt32(dtTestata.Rows[0]["IDTestata"].ToString().Trim()) + 1).ToString().Trim();
+                        }
+
+                        szQuery = "insert into gestgaredb.criterisquadreprefissate_testata values ( (Select ID from gestgaredb.criterisquadreprefissate " +
+                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text + ")  , " + IdTestata +
+                             " ,  '" + MainWindow._controller.Safe(tDescrizioneCriterioSquadraPrefissate.Text) + "')";
+                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+                        // Scrive le righe dei gruppi e dei gruppi categorie qualifiche con IDTestata = idtestata
+                        for (int i = 0; i < dtgruppicriteriprefissate.Rows.Count; i++)
+                        {
+                            szQuery = "insert into gestgaredb.criterisquadreprefissate_gruppi values " +
+                            "((Select ID from gestgaredb.criterisquadreprefissate  where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
+                            ") , " + IdTestata + " ," + dtgruppicriteriprefissate.Rows[i][0].ToString() + ", " + (dtgruppicriteriprefissate.Rows[i][2].ToString() =="" ? "0" : dtgruppicriteriprefissate.Rows[i][2].ToString()) + 
+                            ", " + (dtgruppicriteriprefissate.Rows[i][3].ToString() == "" ? tNumeroComponentiPrefissate.Text : dtgruppicriteriprefissate.Rows[i][3].ToString()) + ")";
+                                MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+
+                            string[] arrcq = dtgruppicriteriprefissate.Rows[i][1].ToString().Split('|');
+
+                            for (int k = 0; k < arrcq.Length - 1; k++)
+                            {
+                                string[] arrcq2 = arrcq[k].Split(';');
+                                szQuery = "insert into gestgaredb.criterisquadreprefissate_catqua values " +
+                                "((Select ID from gestgaredb.criterisquadreprefissate  where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
+                                    ") , " + IdTestata + ", " + dtgruppicriteriprefissate.Rows[i][0].ToString() + " , '" + MainWindow._controller.Safe(arrcq2[0]) + "', '" + MainWindow._controller.Safe(arrcq2[1]) + "')";
+                                MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+                            }
+                        }
+
+                    }
+                }
+            }
+            else // Eliminare e reinserire
+            {
+
+                string idIDCriterioPrefissato = "";
+                string szQuery = "";
+
+                    // scrivo il record nella tabella dei criteri squadre prefissate
+                    if (tIdCriterioPrefissate.Text != "")
+                    {
+                        idIDCriterioPrefissato = tIdCriterioPrefissate.Text;
+                        szQuery = "update gestgaredb.criterisquadreprefissate set N_Componenti = " + tNumeroComponentiPrefissate.Text + "  , AccettaCategorieInferiori = " +
+                            (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", Descrizione = '" +
+                            MainWindow._controller.Safe(tDescrizioneGruppoCriterioPrefissate.Text) + "'  where Anno = " + Anno +
+                            " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text;
+
+                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+                        szQuery = "select ID from gestgaredb.criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara +
+                             " and IDCriterio = " + tIdCriterioPrefissate.Text;
+                        idIDCriterioPrefissato = MainWindow._controller.EseguiQuery(szQuery).Rows[0]["ID"].ToString().Trim();
+
+                    }
+                    else
+                    {
+
+                        szQuery = "insert into gestgaredb.criterisquadreprefissate (Anno, Gara, IDCriterio,N_Componenti, AccettaCategorieInferiori) values (" +
+                            Anno + " , " + Gara + " , " + idIDCriterioPrefissato + ", " + tNumeroComponentiPrefissate.Text +
+                            ", " + (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + " )";
+                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+                        // Ritorno l'idcriterio appena inserito
+                        DataTable dtgetidcriterio = MainWindow._controller.EseguiQuery("select id from gestgaredb.criterisquadreprefissate order by id desc limit 0,1;");
+                        idIDCriterioPrefissato = dtgetidcriterio.Rows[0][0].ToString().Trim();
+
+                        tIdCriterioPrefissate.Text = idIDCriterioPrefissato;
+
+                    }
+                    // Scrive la testata per testata in criterisquadreprefissate_testata
+                    if (tGruppoCriterioPrefissate.Text != "") // devo modificare
+                    {
+                        szQuery = "update gestgaredb.criterisquadreprefissate_testata set   Descrizione = '" +
+                            MainWindow._controller.Safe(tDescrizioneCriterioSquadraPrefissate.Text) +
+                            "' where IDCriterio = (Select ID from gestgaredb.criterisquadreprefissate " +
+                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
+                            ") and IDTestata = " + tGruppoCriterioPrefissate.Text;
+                            
+                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+
+                        szQuery = "delete from gestgaredb.criterisquadreprefissate_gruppi where IdCriterio =(Select ID from gestgaredb.criterisquadreprefissate " +
+                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
+                            ") and IDTestata =  " + tGruppoCriterioPrefissate.Text;
+
+                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+
+                        szQuery = "delete from gestgaredb.criterisquadreprefissate_catqua where IdCriterio = (Select ID from gestgaredb.criterisquadreprefissate " +
+                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
+                            ") and IDTestata =  " + tGruppoCriterioPrefissate.Text;
+
+                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+
+                        // Scrive le righe dei gruppi e dei gruppi categorie qualifiche con IDTestata = idtestata
+                        for (int i = 0; i < dtgruppicriteriprefissate.Rows.Count; i++)
+                        {
+                            szQuery = "insert into gestgaredb.criterisquadreprefissate_gruppi values " +
+                            "(" + idIDCriterioPrefissato + " , " + tGruppoCriterioPrefissate.Text +
+                            " ," + dtgruppicriteriprefissate.Rows[i][0].ToString() + 
+                            ", " + (dtgruppicriteriprefissate.Rows[i][2].ToString() == "" ? "0" : dtgruppicriteriprefissate.Rows[i][2].ToString()) +
+                            ", " + (dtgruppicriteriprefissate.Rows[i][3].ToString() == "" ? tNumeroComponentiPrefissate.Text : dtgruppicriteriprefissate.Rows[i][3].ToString()) + ")";
+                            MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+
+                            string[] arrcq = dtgruppicriteriprefissate.Rows[i][1].ToString().Split('|');
+
+                            for (int k = 0; k < arrcq.Length - 1; k++)
+                            {
+                                string[] arrcq2 = arrcq[k].Split(';');
+                                szQuery = "insert into gestgaredb.criterisquadreprefissate_catqua values " +
+                                 "(" + idIDCriterioPrefissato + " , " + tGruppoCriterioPrefissate.Text + 
+                                 ", " + dtgruppicriteriprefissate.Rows[i][0].ToString() + " , '" + MainWindow._controller.Safe(arrcq2[0]) + "', '" + MainWindow._controller.Safe(arrcq2[1]) + "')";
+                                MainWindow._controller.EseguiQueryGenerica(szQuery);
+
+                            }
+                        }
+
+
+
+                    }
+            }
+
+            _01_PulisciGruppoCriteri();
+            return true;
+        }
+
+        #endregion
+    }
+}
