@@ -1,0 +1,94 @@
+using System;
+using System.Data;
+using System.IO;
+using GestGareC_Controller;
+using Xunit;
+
+namespace GestGare.Tests
+{
+    // Controller base (issue 2) against the local database; data of Anno 2090.
+    public class ControllerBaseTests
+    {
+        readonly UserController c = new UserController();
+
+        void Sql(string sql) => Assert.True(c.EseguiQueryGenerica(sql), sql);
+
+        int NuovaGara(int gara)
+        {
+            Sql("delete from programma where Anno = 2090 and Gara = " + gara);
+            Sql("insert into programma (Anno, Gara, Specialita, Data_Inizio, Data_Fine) values (2090, " + gara + ", 'FO', '2090-05-01', '2090-05-02')");
+            return Convert.ToInt32(c.EseguiQuery("select Id from programma where Anno = 2090 and Gara = " + gara).Rows[0][0]);
+        }
+
+        [Fact]
+        public void LeggiGara_legge_giorni_e_gruppi()
+        {
+            int id = NuovaGara(1);
+            Sql("insert into programma_giorni (IdProgramma, Giorno, Numero_Serie) values (" + id + ", 2, 3), (" + id + ", 1, 5)");
+            Sql("insert into gruppi (IdGara, Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (" + id + ", 2090, 1, 1, 'ASSOLUTA', 'N', 'S')");
+            Sql("insert into gruppi_catqua values (LAST_INSERT_ID(), 'EC', 'M')");
+            DataTable g = null, gi = null, ca = null, qu = null, cs = null, gr = null;
+
+            Assert.True(c.LeggiGara(2090, 1, ref g, ref gi, ref ca, ref qu, ref cs, ref gr));
+            Assert.Equal("FO", g.Rows[0]["Specialita"]);
+            Assert.Equal(new[] { "1:5", "2:3" }, new[] { gi.Rows[0][1] + ":" + gi.Rows[0][2], gi.Rows[1][1] + ":" + gi.Rows[1][2] });
+            Assert.Equal("1", gr.Rows[0]["Codice Gruppo"].ToString());
+            Assert.Equal("EC;M|", gr.Rows[0]["Scelte"]);
+            Assert.False(c.LeggiGara(2090, 999, ref g, ref gi, ref ca, ref qu, ref cs, ref gr));
+        }
+
+        [Fact]
+        public void Ini_scritto_si_rilegge()
+        {
+            string file = "test_base_" + Guid.NewGuid().ToString("N") + ".ini";
+            c.scrivi_ini_File(file, "Generale", "Path", @"C:\GestGare25\GestGareC_Stampe.exe");
+            c.scrivi_ini_File(file, "Generale", "Logo", "logo.png");
+            Assert.Equal(@"C:\GestGare25\GestGareC_Stampe.exe", c.leggi_ini_File(file, "Generale", "Path"));
+            Assert.Equal("", c.leggi_ini_File(file, "Generale", "Manca"));
+            Assert.NotEqual("logo.png", c.leggi_ini_File_no_cry(file, "Generale", "Logo"));
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
+        }
+
+        [Fact]
+        public void Errore_registrato_in_errori()
+        {
+            int id = NuovaGara(2);
+            string des = "errore " + Guid.NewGuid().ToString("N");
+            c._99_ScriviErrore(id, "Test", "Errore_registrato", des);
+            Assert.True(c.statoErrore);
+            DataTable dt = c.EseguiQuery("select Anno, Gara, Modulo from errori where Descrizione = '" + des + "'");
+            Assert.Equal("2090/2/Test", dt.Rows[0][0] + "/" + dt.Rows[0][1] + "/" + dt.Rows[0][2]);
+        }
+
+        [Fact]
+        public void Pivot_conta_iscritti_per_squadra_e_categoria()
+        {
+            Sql("delete from iscrizioni where Anno = 2090 and Gara = 3");
+            Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Squadra, Categoria) values " +
+                "(2090, 3, 1, '0', 'A', 'EC'), (2090, 3, 2, '0', 'A', 'EC'), (2090, 3, 3, '0', 'A', 'PR'), (2090, 3, 4, '0', 'B', 'PR')");
+            DataTable dt = c.EseguiQueryPivot(2090, 3);
+            Assert.Equal("A", dt.Rows[0][0]);
+            Assert.Equal(2L, Convert.ToInt64(dt.Rows[0]["EC"]));
+            Assert.Equal(1L, Convert.ToInt64(dt.Rows[1]["PR"]));
+            Assert.Equal(0L, Convert.ToInt64(dt.Rows[1]["EC"]));
+        }
+
+        [Fact]
+        public void Insert_update_delete_generici()
+        {
+            Sql("delete from tabcategorie where Codice = 'Z90'");
+            DataTable riga = new DataTable();
+            riga.Columns.Add("Codice"); riga.Columns.Add("Descrizione"); riga.Columns.Add("Sequenza", typeof(int));
+            riga.Rows.Add("Z90", "PROVA", 7);
+            DataTable chiave = new DataTable();
+            chiave.Columns.Add("Codice"); chiave.Rows.Add("Z90");
+
+            Assert.True(c.EseguiUpdateGenerico("tabcategorie", riga));
+            riga.Rows[0]["Descrizione"] = "MODIFICATA";
+            Assert.True(c.EseguiUPGenerico("tabcategorie", riga, chiave));
+            Assert.Equal("MODIFICATA/7", c.EseguiQuery("select concat(Descrizione, '/', Sequenza) from tabcategorie where Codice = 'Z90'").Rows[0][0]);
+            Assert.True(c.EseguiDeleteGenerico("tabcategorie", chiave));
+            Assert.Equal(0, c.EseguiQuery("select * from tabcategorie where Codice = 'Z90'").Rows.Count);
+        }
+    }
+}
