@@ -20,7 +20,7 @@ namespace GestGareC_Controller
         // chiave dei valori cifrati nei file ini (GestGareCMySQL.ini e ini del programma)
         const string chiaveIni = "AES_KEY_PLACEHOLDER";
         // cartella base dei file del programma
-        const string cartellaBase = @"C:\GestGare25\";
+        const string cartellaBase = "C:/GestGare25/";
 
         string connessioneRemota = "";
 
@@ -365,7 +365,7 @@ namespace GestGareC_Controller
             try
             {
                 Directory.CreateDirectory(cartellaBase + "Json");
-                File.WriteAllText(cartellaBase + "Json\\" + anno + "-" + gara + ".json", json);
+                File.WriteAllText(cartellaBase + "Json/" + anno + "-" + gara + ".json", json);
             }
             catch
             {
