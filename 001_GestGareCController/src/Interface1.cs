@@ -12,3 +12,12 @@ namespace GestGareC_Controller
     {
     }
 }
+
+namespace GestGareC_Controller
+{
+    // destinazioni di "using static" nei file delle viste e delle stampe
+    public static class Models { }
+    public static class DataController { }
+    public static class Functions { }
+    public static class Form1 { }
+}
