@@ -432,7 +432,7 @@ namespace GestGareC_Controller
         {
             decimal d;
             if (!decimal.TryParse(numero, NumberStyles.Any, CultureInfo.CurrentCulture, out d)) return numero;
-            return d.ToString("N2", CultureInfo.CurrentCulture);
+            return d.ToString("0.00", CultureInfo.CurrentCulture);
         }
 
         public bool controllo_integer(string valore)
