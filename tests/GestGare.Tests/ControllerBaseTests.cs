@@ -90,5 +90,16 @@ namespace GestGare.Tests
             Assert.True(c.EseguiDeleteGenerico("tabcategorie", chiave));
             Assert.Equal(0, c.EseguiQuery("select * from tabcategorie where Codice = 'Z90'").Rows.Count);
         }
+
+        [Fact]
+        public void Ora_digitata_normalizzata_e_campo_fuori_gara_zero()
+        {
+            Assert.Equal(new[] { "09:30", "09:30", "14:05", "" }, new[] { c.CheckOra("930"), c.CheckOra("9.30"), c.CheckOra("14:5"), c.CheckOra("25:00") });
+            int id = NuovaGara(4);
+            Sql("delete from programma_campi where idprogramma = " + id);
+            Sql("insert into programma_campi (idprogramma, Sequenza, Campo) values (" + id + ", 1, 3)");
+            Assert.Equal(new[] { 3, 0 }, new[] { c.campoInt(id, "3"), c.campoInt(id, "5") });
+            Assert.Equal("3", c.campoStri(id, 3));
+        }
     }
 }
