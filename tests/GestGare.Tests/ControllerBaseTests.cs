@@ -26,7 +26,7 @@ namespace GestGare.Tests
             int id = NuovaGara(1);
             Sql("insert into programma_giorni (IdProgramma, Giorno, Numero_Serie) values (" + id + ", 2, 3), (" + id + ", 1, 5)");
             Sql("insert into gruppi (IdGara, Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (" + id + ", 2090, 1, 1, 'ASSOLUTA', 'N', 'S')");
-            Sql("insert into gruppi_catqua values (LAST_INSERT_ID(), 'EC', 'M')");
+            Sql("insert into gruppi_catqua select max(id), 'EC', 'M' from gruppi where IdGara = " + id);
             DataTable g = null, gi = null, ca = null, qu = null, cs = null, gr = null;
 
             Assert.True(c.LeggiGara(2090, 1, ref g, ref gi, ref ca, ref qu, ref cs, ref gr));
