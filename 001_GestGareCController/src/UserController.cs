@@ -210,12 +210,11 @@ namespace GestGareC_Controller
             new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)).Write(chiave, AES_Encrypt(valore, chiaveIni), sezione);
         }
 
-        // GestGareCMySQL.ini per un client che si collega a questo server (ip), in <path>\GestGareCMySQL.ini
+        // file GestGareCMySQL.ini (path) per un client che si collega a questo server (ip)
         public void scrivi_conf(string ip, string path)
         {
             IniFile origine = new IniFile(PercorsoFile("GestGareCMySQL.ini"));
-            Directory.CreateDirectory(path);
-            IniFile ini = new IniFile(Path.Combine(path, "GestGareCMySQL.ini"));
+            IniFile ini = new IniFile(path);
             ini.Write("IP", AES_Encrypt(ip, chiaveIni), "Generale");
             foreach (string chiave in new[] { "Utente", "Password", "Porta", "SSLMode" })
                 ini.Write(chiave, origine.Read(chiave, "Generale"), "Generale");

@@ -50,6 +50,23 @@ namespace GestGare.Tests
         }
 
         [Fact]
+        public void Copia_gara_cifrata_e_configurazione_client_si_rileggono()
+        {
+            string f = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            File.WriteAllText(f + ".xml", "<Gara Anno=\"2090\">àè</Gara>");
+            c.CriptaFile(f + ".xml", f + ".gg25", "K1");
+            Assert.DoesNotContain("Gara", File.ReadAllText(f + ".gg25"));
+            c.DecriptaFile(f + ".gg25", f + ".out", "K1");
+            Assert.Equal("2090", System.Xml.Linq.XDocument.Load(f + ".out").Root.Attribute("Anno").Value);
+            Assert.Equal("p'wd", c.decripta(c.cripta("p'wd", "K2"), "K2"));
+
+            c.scrivi_conf("10.0.0.5", f + ".ini");
+            var ini = new GestGareC_Model.IniFile(f + ".ini");
+            Assert.Equal("10.0.0.5/gestgare", UserController.AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER") + "/" + UserController.AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER"));
+            foreach (string x in Directory.GetFiles(Path.GetTempPath(), Path.GetFileName(f) + ".*")) File.Delete(x);
+        }
+
+        [Fact]
         public void Errore_registrato_in_errori()
         {
             int id = NuovaGara(2);
