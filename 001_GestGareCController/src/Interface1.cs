@@ -15,9 +15,7 @@ namespace GestGareC_Controller
 
 namespace GestGareC_Controller
 {
-    // destinazioni di "using static" nei file delle viste e delle stampe
+    // destinazioni di "using static" nei file delle viste
     public static class Models { }
     public static class DataController { }
-    public static class Functions { }
-    public static class Form1 { }
 }
