@@ -71,7 +71,7 @@ CREATE TABLE batterie (
   consuntivata int DEFAULT 0,
   AcqBox int DEFAULT 0,
   MaxComponenti int DEFAULT 0,
-  Gara varchar(50) DEFAULT NULL,
+  Gara int DEFAULT NULL,
   Statino varchar(50) DEFAULT NULL,
   Serie varchar(20) DEFAULT NULL,
   Tipo_Serie varchar(20) DEFAULT NULL,
@@ -392,13 +392,14 @@ CREATE TABLE criterisquadreprefissate_testata (
 );
 
 CREATE TABLE errori (
-  DataOra date DEFAULT NULL,
-  Procedura varchar(50) DEFAULT NULL,
-  Modulo varchar(50) DEFAULT NULL,
-  Descrizione varchar(100) DEFAULT NULL,
+  idErrori int NOT NULL AUTO_INCREMENT,
+  DataOra datetime DEFAULT NULL,
+  Modulo varchar(100) DEFAULT NULL,
+  Procedura varchar(100) DEFAULT NULL,
+  Descrizione text DEFAULT NULL,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
-  idErrori int DEFAULT NULL
+  PRIMARY KEY (idErrori)
 );
 
 CREATE TABLE eventi (
@@ -553,7 +554,7 @@ CREATE TABLE iscrizioni (
   Pettorale_Pre int DEFAULT NULL,
   Progressivo int DEFAULT 0,
   Reiscrizione int DEFAULT 0,
-  Importo_Iscrizione int DEFAULT 0,
+  Importo_Iscrizione decimal(10,2) DEFAULT 0,
   GIORNOISC int DEFAULT 0,
   EscludeReintegro int DEFAULT 0,
   ImpegnoManuale int DEFAULT 0,
@@ -561,7 +562,6 @@ CREATE TABLE iscrizioni (
   SCONTO_SOCI int DEFAULT 0,
   Cognome_Nome varchar(100) DEFAULT NULL,
   IndirizzoEmail varchar(100) DEFAULT NULL,
-  RagioneSociale varchar(100) DEFAULT NULL,
   Tessera varchar(20) DEFAULT NULL,
   Categoria varchar(20) DEFAULT NULL,
   Qualifica varchar(20) DEFAULT NULL,
@@ -574,15 +574,13 @@ CREATE TABLE iscrizioni (
   Data_Nascita date DEFAULT NULL,
   Importo_Rif_Reintegro decimal(10,2) DEFAULT NULL,
   Importo_Servizio_Campo decimal(10,2) DEFAULT NULL,
-  Fucile decimal(10,2) DEFAULT NULL,
-  Societa decimal(10,2) DEFAULT NULL,
+  Fucile varchar(20) DEFAULT NULL,
+  Societa varchar(20) DEFAULT NULL,
   Cartucce varchar(50) DEFAULT NULL,
   Squadra varchar(50) DEFAULT NULL,
-  Regione varchar(50) DEFAULT NULL,
   Status varchar(50) DEFAULT NULL,
   MatPom char(1) DEFAULT NULL,
   GruppoSorteggio char(1) DEFAULT NULL,
-  DataNascita date DEFAULT NULL,
   PRIMARY KEY (id)
 );
 
