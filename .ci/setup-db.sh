@@ -32,5 +32,7 @@ GRANT ALL PRIVILEGES ON *.* TO 'gestgare'@'localhost' WITH GRANT OPTION;
 GRANT ALL PRIVILEGES ON *.* TO 'gestgare'@'127.0.0.1' WITH GRANT OPTION;
 GRANT ALL PRIVILEGES ON *.* TO 'gestgare'@'%' WITH GRANT OPTION;
 FLUSH PRIVILEGES;"
-for f in "$here"/database/*.sql; do [ -f "$f" ] && mysql < "$f"; done
-true
+for f in "$here"/database/*.sql; do
+  [ -f "$f" ] || continue
+  mysql < "$f"
+done
