@@ -10,9 +10,8 @@ CREATE TABLE abilitazionecampi (
   SOSPENSIONE int DEFAULT 0
 );
 
--- pos insert n=1 @AllineaQuariza.xaml.cs:401 (+1): '<formattedDate>'
 CREATE TABLE aggiornamentoanates (
-  Col1 varchar(100) DEFAULT NULL
+  DataAggiornamento varchar(50) DEFAULT NULL
 );
 
 -- pos insert n=?(loop-built) @Tabelle.xaml.cs:668: insert ignore into anagrafica <interno>
@@ -146,11 +145,18 @@ CREATE TABLE batterieonline (
   BattChiusa varchar(50) DEFAULT NULL
 );
 
--- pos insert n=3 @PiuGare.xaml.cs:573: <dd>|'<Safe>'|<xxx>
+-- values: id of classificheconfigurazione, the first 8 columns of the ranking, its last column (PiuGare.xaml.cs)
 CREATE TABLE classificaconfigurazionerisultati (
-  Col1 varchar(100) DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL
+  IdConfigurazione int DEFAULT NULL,
+  C1 varchar(100) DEFAULT NULL,
+  C2 varchar(100) DEFAULT NULL,
+  C3 varchar(100) DEFAULT NULL,
+  C4 varchar(100) DEFAULT NULL,
+  C5 varchar(100) DEFAULT NULL,
+  C6 varchar(100) DEFAULT NULL,
+  C7 varchar(100) DEFAULT NULL,
+  C8 varchar(100) DEFAULT NULL,
+  Totale decimal(10,2) DEFAULT NULL
 );
 
 CREATE TABLE classifiche_importate_riga (
@@ -226,90 +232,93 @@ CREATE TABLE classificheconfigurazione (
   PRIMARY KEY (id)
 );
 
--- pos insert n=3 @PiuGare.xaml.cs:563: <dd>|<g>|<g>
 CREATE TABLE classificheconfigurazionegare (
-  Col1 varchar(100) DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL
+  IdConfigurazione int DEFAULT NULL,
+  Anno int DEFAULT NULL,
+  Gara int DEFAULT NULL
 );
 
--- pos insert n=11 @MainWindow.xaml.cs:242 (+1): <tProgramma_id>|<tGruppo_Gruppo>|<x>|<t1_Progressivo>|<
+-- positional inserts in MainWindow.xaml.cs (static rankings)
 CREATE TABLE classifichestatiche (
   idgara int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL,
-  Col5 varchar(100) DEFAULT NULL,
-  Col6 varchar(100) DEFAULT NULL,
-  Col7 varchar(100) DEFAULT NULL,
-  Col8 varchar(100) DEFAULT NULL,
-  Col9 varchar(100) DEFAULT NULL,
-  Col10 varchar(100) DEFAULT NULL,
-  Col11 varchar(100) DEFAULT NULL
+  Gruppo int DEFAULT NULL,
+  Posizione int DEFAULT NULL,
+  Progressivo int DEFAULT NULL,
+  Reiscrizione int DEFAULT NULL,
+  TotaleQualifica int DEFAULT NULL,
+  SerieA varchar(255) DEFAULT NULL,
+  Step1 int DEFAULT NULL,
+  Step2 int DEFAULT NULL,
+  Step3 int DEFAULT NULL,
+  Step4 int DEFAULT NULL,
+  Step5 int DEFAULT NULL,
+  TotaleFinale int DEFAULT NULL,
+  SerieB varchar(255) DEFAULT NULL,
+  Flag tinyint(1) DEFAULT NULL
 );
 
--- pos insert n=6 @MainWindow.xaml.cs:266 (+1): <tProgramma_id>|<tGruppo_Gruppo>|<x>|<f>|<t1>|true
 CREATE TABLE classifichestatichedettaglio (
   idgara int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL,
-  Col5 varchar(100) DEFAULT NULL,
-  Col6 varchar(100) DEFAULT NULL
+  Gruppo int DEFAULT NULL,
+  Posizione int DEFAULT NULL,
+  Serie int DEFAULT NULL,
+  Valore int DEFAULT NULL,
+  Flag tinyint(1) DEFAULT NULL
 );
 
--- pos insert n=10 @MainWindow.xaml.cs:360 (+1): <tProgramma_id>|'<Safe>'|'<Safe>'|<t1_Posizione>|<t1_To
 CREATE TABLE classifichestatichesquadra (
   idgara int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL,
-  Col5 varchar(100) DEFAULT NULL,
-  Col6 varchar(100) DEFAULT NULL,
-  Col7 varchar(100) DEFAULT NULL,
-  Col8 varchar(100) DEFAULT NULL,
-  Col9 varchar(100) DEFAULT NULL,
-  Col10 varchar(100) DEFAULT NULL
+  Categoria varchar(50) DEFAULT NULL,
+  Squadra varchar(100) DEFAULT NULL,
+  Posizione int DEFAULT NULL,
+  Totale int DEFAULT NULL,
+  ShootIn int DEFAULT NULL,
+  Step1 int DEFAULT NULL,
+  Step2 int DEFAULT NULL,
+  Step3 int DEFAULT NULL,
+  TotaleFinale int DEFAULT NULL,
+  ShootOff int DEFAULT NULL,
+  Flag tinyint(1) DEFAULT NULL
 );
 
--- pos insert n=13 @MainWindow.xaml.cs:382 (+1): <tProgramma_id>|'<Safe>'|'<Safe>'|<t1_Posizione>|<x>|<t
 CREATE TABLE classifichestatichesquadratiratori (
   idgara int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL,
-  Col5 varchar(100) DEFAULT NULL,
-  Col6 varchar(100) DEFAULT NULL,
-  Col7 varchar(100) DEFAULT NULL,
-  Col8 varchar(100) DEFAULT NULL,
-  Col9 varchar(100) DEFAULT NULL,
-  Col10 varchar(100) DEFAULT NULL,
-  Col11 varchar(100) DEFAULT NULL,
-  Col12 varchar(100) DEFAULT NULL,
-  Col13 varchar(100) DEFAULT NULL
+  Categoria varchar(50) DEFAULT NULL,
+  Squadra varchar(100) DEFAULT NULL,
+  Posizione int DEFAULT NULL,
+  PosizioneInSquadra int DEFAULT NULL,
+  Progressivo int DEFAULT NULL,
+  Reiscrizione int DEFAULT NULL,
+  Totale int DEFAULT NULL,
+  ShootIn int DEFAULT NULL,
+  Step1 int DEFAULT NULL,
+  Step2 int DEFAULT NULL,
+  Step3 int DEFAULT NULL,
+  TotaleFinale int DEFAULT NULL,
+  ShootOff int DEFAULT NULL,
+  Flag tinyint(1) DEFAULT NULL
 );
 
--- pos insert n=10 @MainWindow.xaml.cs:404 (+1): <tProgramma_id>|'<Safe>'|'<Safe>'|<t1_Posizione>|<x>|<t
 CREATE TABLE classifichestatichesquadratiratoridettaglio (
   idgara int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL,
-  Col5 varchar(100) DEFAULT NULL,
-  Col6 varchar(100) DEFAULT NULL,
-  Col7 varchar(100) DEFAULT NULL,
-  Col8 varchar(100) DEFAULT NULL,
-  Col9 varchar(100) DEFAULT NULL,
-  Col10 varchar(100) DEFAULT NULL
+  Categoria varchar(50) DEFAULT NULL,
+  Squadra varchar(100) DEFAULT NULL,
+  Posizione int DEFAULT NULL,
+  PosizioneInSquadra int DEFAULT NULL,
+  Progressivo int DEFAULT NULL,
+  Reiscrizione int DEFAULT NULL,
+  Serie varchar(20) DEFAULT NULL,
+  Valore int DEFAULT NULL,
+  Flag tinyint(1) DEFAULT NULL
 );
 
--- pos insert n=5 @AllineaQuariza.xaml.cs:358 (+1): '<x>'|'<x>'|'<x>'|'<x>'|<valoreCorporate>
 CREATE TABLE competitiontype (
-  id int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL,
-  Col5 varchar(100) DEFAULT NULL
+  id varchar(20) NOT NULL,
+  descrizione varchar(100) DEFAULT NULL,
+  tipo varchar(50) DEFAULT NULL,
+  stato varchar(50) DEFAULT NULL,
+  corporate varchar(10) DEFAULT NULL,
+  PRIMARY KEY (id)
 );
 
 -- pos insert n=5 @ImportaIscrittiDaGestGare.xaml.cs:634 (+5): <dt>|0|<j>|<NumeroSql>|<NumeroSql>
@@ -330,14 +339,12 @@ CREATE TABLE criteri_catqua_righe (
   IDGruppo int DEFAULT NULL
 );
 
--- pos insert n=5 @ImportaIscrittiDaGestGare.xaml.cs:626 (+2): <dt>|0|0|6|'IMPORTATODAGG'
 CREATE TABLE criteri_catqua_testata (
   IdCriterio int DEFAULT NULL,
-  IdCriterioTestata int NOT NULL AUTO_INCREMENT,
+  IdCriterioTestata int DEFAULT NULL,
   Minimo int DEFAULT NULL,
   Massimo int DEFAULT NULL,
-  Descrizione varchar(100) DEFAULT NULL,
-  PRIMARY KEY (IdCriterioTestata)
+  Descrizione varchar(100) DEFAULT NULL
 );
 
 CREATE TABLE criterisquadre (
@@ -438,19 +445,18 @@ CREATE TABLE gruppi (
   PRIMARY KEY (id)
 );
 
--- pos insert n=3 @ImportaIscrittiDaGestGare.xaml.cs:324 (+4): <dtUlt>|'<TestoSql>'|'<x>'
 CREATE TABLE gruppi_catqua (
   idgruppi int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL
+  Categoria varchar(20) DEFAULT NULL,
+  Qualifica varchar(20) DEFAULT NULL
 );
 
--- pos insert n=4 @Utilita.3.xaml.cs:401: '<sp>'|'<datada>'|<gara>|<x>
+-- id = group id of the federation (Utilita.3.xaml.cs)
 CREATE TABLE gruppi_id_fitav (
+  id varchar(50) DEFAULT NULL,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
-  Gruppo int DEFAULT NULL,
-  id int DEFAULT NULL
+  Gruppo int DEFAULT NULL
 );
 
 CREATE TABLE gruppisquadre (
@@ -467,34 +473,30 @@ CREATE TABLE gruppisquadre (
   PRIMARY KEY (id)
 );
 
--- pos insert n=3 @ImportaIscrittiDaGestGare.xaml.cs:463 (+1): <dt>|'<TestoSql>'|'<x>'
 CREATE TABLE gruppisquadre_catqua (
   idgruppisquadre int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL
+  Categoria varchar(20) DEFAULT NULL,
+  Qualifica varchar(20) DEFAULT NULL
 );
 
--- pos insert n=3 @ImportaIscrittiDaGestGare.xaml.cs:469 (+1): <dt>|<j>|<NumeroSql>
 CREATE TABLE gruppisquadre_dett (
   IDGRUPPISQUADRE int DEFAULT NULL,
   N_Componenti int DEFAULT 0,
   N_SQUADRE int DEFAULT 0
 );
 
--- pos insert n=3 @ImportaIscrittiDaGestGare.xaml.cs:480 (+1): <dt>|<NumeroSql>|<NumeroSql>
 CREATE TABLE gruppisquadre_giorni (
   idgruppisquadre int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL
+  Giorno int DEFAULT NULL,
+  Numero_Serie int DEFAULT NULL
 );
 
--- pos insert n=6 @Programma.5.xaml.cs:443 (+1): <Anno>|<Gara>|'<dtCategorie>'|''|<dtCategorie>|<x>
 CREATE TABLE importiiscrizioni (
   Anno int DEFAULT NULL,
-  Categoria varchar(20) DEFAULT NULL,
   Gara int DEFAULT NULL,
-  Importo_Iscrizione decimal(10,2) DEFAULT NULL,
+  Categoria varchar(20) DEFAULT NULL,
   Qualifica varchar(20) DEFAULT NULL,
+  Importo_Iscrizione decimal(10,2) DEFAULT NULL,
   Reintegro decimal(10,2) DEFAULT NULL
 );
 
@@ -535,12 +537,11 @@ CREATE TABLE impostazioni_interfacce (
   ELFIPAFREQUENZA int DEFAULT NULL
 );
 
--- pos insert n=4 @GestioneCentraline.xaml.cs:1296: <n2>|<n>|<x>|'N'
 CREATE TABLE inviobatteriaelfipa (
+  idgara int DEFAULT NULL,
   batteria int DEFAULT NULL,
   Campo int DEFAULT NULL,
-  idgara int DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL
+  Inviata char(1) DEFAULT NULL
 );
 
 CREATE TABLE iscrizioni (
@@ -584,17 +585,15 @@ CREATE TABLE iscrizioni (
   PRIMARY KEY (id)
 );
 
--- pos insert n=2 @ImportaIscrittiDaGestGare.xaml.cs:424 (+2): <dtLastIscrizioni>|'<TestoSql>'
 CREATE TABLE iscrizioni_classifichespeciali (
-  classifica_speciale varchar(50) DEFAULT NULL,
-  idIscrizioni int DEFAULT NULL
+  idIscrizioni int DEFAULT NULL,
+  classifica_speciale varchar(50) DEFAULT NULL
 );
 
--- pos insert n=3 @iscrizioni.7.xaml.cs:97 (+1): <tabellaId>|'<Safe>'|'<Safe>'
 CREATE TABLE iscrizioni_cognome_nome (
-  Col1 varchar(100) DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL
+  idIscrizioni int DEFAULT NULL,
+  Cognome varchar(100) DEFAULT NULL,
+  Nome varchar(100) DEFAULT NULL
 );
 
 CREATE TABLE iscrizioni_giorni (
@@ -607,9 +606,8 @@ CREATE TABLE iscrizioni_giorni (
   Specifica char(1) DEFAULT NULL
 );
 
--- pos insert n=1 @IOL.xaml.cs:51 (+1): '<MainWindow>'
 CREATE TABLE licenzaiol (
-  Col1 varchar(100) DEFAULT NULL
+  Licenza varchar(255) DEFAULT NULL
 );
 
 CREATE TABLE log_consuntivazione (
@@ -638,11 +636,10 @@ CREATE TABLE nomi (
   Sesso varchar(20) DEFAULT NULL
 );
 
--- pos insert n=3 @ComposizioneSquadre.6.xaml.cs:727 (+1): <anno>|<gara>|'<Safe>'
 CREATE TABLE odt_json (
   anno int DEFAULT NULL,
   gara int DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL
+  json longtext DEFAULT NULL
 );
 
 CREATE TABLE ordinetiro (
@@ -685,32 +682,28 @@ CREATE TABLE premi (
   PRIMARY KEY (id)
 );
 
--- pos insert n=3 @ImportazioneMassiva.GestGare.xaml.cs:378: <dtid>|'<Tables>'|'<x>'
 CREATE TABLE premi_catqua (
-  Categoria varchar(20) DEFAULT NULL,
   IdPremi int DEFAULT NULL,
+  Categoria varchar(20) DEFAULT NULL,
   Qualifica varchar(20) DEFAULT NULL
 );
 
--- pos insert n=3 @FinePremi.xaml.cs:82 (+3): (selectidfromgestgaredb|NOW()|'C'
 CREATE TABLE premi_consuntivati (
-  DataOra datetime DEFAULT NULL,
   idpremio int DEFAULT NULL,
+  DataOra datetime DEFAULT NULL,
   Operazione char(1) DEFAULT NULL
 );
 
--- pos insert n=4 @ImportazioneMassiva.GestGare.xaml.cs:362: <dtid>|<p>|<Tables>|<Tables>
 CREATE TABLE premi_importi (
   IdPremi int DEFAULT NULL,
-  ImportoPremio decimal(10,2) DEFAULT NULL,
+  Progressivo int DEFAULT NULL,
   NumeroPremi int DEFAULT 0,
-  Progressivo int DEFAULT NULL
+  ImportoPremio decimal(10,2) DEFAULT NULL
 );
 
--- pos insert n=2 @Programma.4.xaml.cs:245: <dt>|'<x>'
 CREATE TABLE premi_serie (
   IdPremio int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL
+  Serie varchar(50) DEFAULT NULL
 );
 
 CREATE TABLE priorita_campi (
@@ -854,35 +847,31 @@ CREATE TABLE programma2 (
   OraFineIscrizioni varchar(8) DEFAULT NULL
 );
 
--- pos insert n=4 @ImportaIscrittiDaGestGare.xaml.cs:267 (+1): <dtId>|<i>|<NumeroSql>|NULL
 CREATE TABLE programma_campi (
+  idprogramma int DEFAULT NULL,
+  Sequenza int DEFAULT NULL,
   Campo int DEFAULT 0,
-  idprogramma int DEFAULT NULL,
-  Priorita int DEFAULT NULL,
-  Sequenza int DEFAULT NULL
+  Priorita int DEFAULT NULL
 );
 
--- pos insert n=7 @ProgrammaOrariCampi.xaml.cs:189: <idgara>|'<cGiorno>'|<sequenzaCampo>|'<cbOrarioInizio>'
 CREATE TABLE programma_campi_orari (
-  Durata varchar(50) DEFAULT NULL,
-  DurataPrimaBatteria varchar(50) DEFAULT NULL,
-  DurataTraSerie varchar(50) DEFAULT NULL,
-  Giorno date DEFAULT NULL,
   idprogramma int DEFAULT NULL,
+  Giorno date DEFAULT NULL,
+  SequenzaCampo int DEFAULT NULL,
   OrarioInizio varchar(8) DEFAULT NULL,
-  SequenzaCampo int DEFAULT NULL
+  Durata decimal(10,2) DEFAULT NULL,
+  DurataPrimaBatteria decimal(10,2) DEFAULT NULL,
+  DurataTraSerie decimal(10,2) DEFAULT NULL
 );
 
--- pos insert n=2 @ImportaIscrittiDaGestGare.xaml.cs:277 (+2): <dtId>|'<TestoSql>'
 CREATE TABLE programma_categorie (
   idProgramma int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL
+  Categoria varchar(20) DEFAULT NULL
 );
 
--- pos insert n=2 @adeguaclassifichespeciali.xaml.cs:48: (selectidfromgestgaredb|'<EscapeSql>'
 CREATE TABLE programma_claspeciali (
-  claspeciale varchar(50) DEFAULT NULL,
-  idprogramma int DEFAULT NULL
+  idprogramma int DEFAULT NULL,
+  claspeciale varchar(50) DEFAULT NULL
 );
 
 CREATE TABLE programma_finegara (
@@ -894,19 +883,17 @@ CREATE TABLE programma_finegara (
   COORDINATORE varchar(50) DEFAULT NULL
 );
 
--- pos insert n=5 @ImportaIscrittiDaGestGare.xaml.cs:297 (+1): <dtId>|<i>|'<TestoSql>'|NULL|NULL
 CREATE TABLE programma_giorni (
-  Giorno int DEFAULT NULL,
   IdProgramma int DEFAULT NULL,
+  Giorno int DEFAULT NULL,
   Numero_Serie int DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL,
-  Col5 varchar(100) DEFAULT NULL
+  Data date DEFAULT NULL,
+  Orario varchar(8) DEFAULT NULL
 );
 
--- pos insert n=2 @ImportaIscrittiDaGestGare.xaml.cs:287 (+2): <dtId>|'<TestoSql>'
 CREATE TABLE programma_qualifiche (
   idprogramma int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL
+  Qualifica varchar(20) DEFAULT NULL
 );
 
 CREATE TABLE progressivi (
@@ -919,56 +906,57 @@ CREATE TABLE ricevuteiscrizioni (
   Progressivo int DEFAULT NULL
 );
 
--- pos insert n=48 @Premi.xaml.cs:380: YEAR(NOW())|<id>|'S'|NOW()|<anno>|<gara>|(SelectCodice_
+-- column order: Premi.xaml.cs positional insert and the import of Tabelle.xaml.cs
 CREATE TABLE ricevutepremi (
-  Anno int DEFAULT NULL,
+  Anno int NOT NULL,
+  Progressivo int NOT NULL,
+  Tipo char(1) NOT NULL,
+  Data datetime DEFAULT NULL,
   AnnoGara int DEFAULT NULL,
-  CodiceFiscale varchar(20) DEFAULT NULL,
-  Cognome varchar(100) DEFAULT NULL,
-  ComuneNascita varchar(100) DEFAULT NULL,
-  ComuneResidenza varchar(100) DEFAULT NULL,
-  DataGara date DEFAULT NULL,
-  DataNascita date DEFAULT NULL,
-  DenominazioneGara varchar(100) DEFAULT NULL,
-  DescrizioneGruppo varchar(100) DEFAULT NULL,
-  EMail varchar(100) DEFAULT NULL,
   Gara int DEFAULT NULL,
-  Gruppo int DEFAULT NULL,
-  IBAN varchar(50) DEFAULT NULL,
-  Imponibile decimal(10,2) DEFAULT NULL,
-  ImportoPremio decimal(10,2) DEFAULT NULL,
-  Imposta decimal(10,2) DEFAULT NULL,
-  IndirizzoResidenza varchar(100) DEFAULT NULL,
+  CodSocieta varchar(20) DEFAULT NULL,
+  Societa varchar(100) DEFAULT NULL,
+  Indirizzo varchar(100) DEFAULT NULL,
+  CAP varchar(20) DEFAULT NULL,
+  Localita varchar(100) DEFAULT NULL,
+  Provincia varchar(20) DEFAULT NULL,
+  Nazione varchar(50) DEFAULT NULL,
+  CFSocieta varchar(20) DEFAULT NULL,
+  Cognome varchar(100) DEFAULT NULL,
   Nome varchar(100) DEFAULT NULL,
-  Progressivo int DEFAULT NULL,
-  ProgressivoIscrizione varchar(50) DEFAULT NULL,
-  ProvinciaNascita varchar(20) DEFAULT NULL,
-  ProvinciaResidenza varchar(20) DEFAULT NULL,
-  Reintegro decimal(10,2) DEFAULT NULL,
-  ReiscrizioneIscrizione varchar(50) DEFAULT NULL,
-  Specialita varchar(20) DEFAULT NULL,
-  Telefono varchar(50) DEFAULT NULL,
   Tessera varchar(20) DEFAULT NULL,
-  Tipo char(1) DEFAULT NULL,
-  Col30 varchar(100) DEFAULT NULL,
-  Col31 varchar(100) DEFAULT NULL,
-  Col32 varchar(100) DEFAULT NULL,
-  Col33 varchar(100) DEFAULT NULL,
-  Col34 varchar(100) DEFAULT NULL,
-  Col35 varchar(100) DEFAULT NULL,
-  Col36 varchar(100) DEFAULT NULL,
-  Col37 varchar(100) DEFAULT NULL,
-  Col38 varchar(100) DEFAULT NULL,
-  Col39 varchar(100) DEFAULT NULL,
-  Col40 varchar(100) DEFAULT NULL,
-  Col41 varchar(100) DEFAULT NULL,
-  Col42 varchar(100) DEFAULT NULL,
-  Col43 varchar(100) DEFAULT NULL,
-  Col44 varchar(100) DEFAULT NULL,
-  Col45 varchar(100) DEFAULT NULL,
-  Col46 varchar(100) DEFAULT NULL,
-  Col47 varchar(100) DEFAULT NULL,
-  Col48 varchar(100) DEFAULT NULL
+  TipoTessera varchar(20) DEFAULT NULL,
+  DataNascita date DEFAULT NULL,
+  ComuneNascita varchar(100) DEFAULT NULL,
+  ProvinciaNascita varchar(20) DEFAULT NULL,
+  ComuneResidenza varchar(100) DEFAULT NULL,
+  IndirizzoResidenza varchar(100) DEFAULT NULL,
+  Presso varchar(100) DEFAULT NULL,
+  ProvinciaResidenza varchar(20) DEFAULT NULL,
+  Nazionalita varchar(50) DEFAULT NULL,
+  CAPResidenza varchar(20) DEFAULT NULL,
+  CodiceFiscale varchar(20) DEFAULT NULL,
+  EMail varchar(100) DEFAULT NULL,
+  Telefono varchar(50) DEFAULT NULL,
+  Cellulare varchar(50) DEFAULT NULL,
+  IBAN varchar(50) DEFAULT NULL,
+  Specialita varchar(20) DEFAULT NULL,
+  DataGara date DEFAULT NULL,
+  DenominazioneGara varchar(100) DEFAULT NULL,
+  Codice int DEFAULT NULL,
+  Reiscrizione int DEFAULT NULL,
+  SpecificaPremio varchar(100) DEFAULT NULL,
+  Logo varchar(255) DEFAULT NULL,
+  ImportoPremio decimal(10,2) DEFAULT NULL,
+  Imponibile decimal(10,2) DEFAULT NULL,
+  Imposta decimal(10,2) DEFAULT NULL,
+  Iscrizione decimal(10,2) DEFAULT NULL,
+  Reintegro decimal(10,2) DEFAULT NULL,
+  Gruppo int DEFAULT NULL,
+  DescrizioneGruppo varchar(100) DEFAULT NULL,
+  ProgressivoIscrizione int DEFAULT NULL,
+  ReiscrizioneIscrizione int DEFAULT NULL,
+  PRIMARY KEY (Anno, Tipo, Progressivo)
 );
 
 CREATE TABLE risultati (
@@ -1004,10 +992,9 @@ CREATE TABLE seqimpostata (
   PRIMARY KEY (id)
 );
 
--- pos insert n=4 @ImportazioneMassiva.GestGare.xaml.cs:430: <dtid>|<nu>|<n_seq>|(selectSequenzafromgestg
 CREATE TABLE seqimpostata_sequenza (
-  Grupposequenza varchar(50) DEFAULT NULL,
   Id_SeqImpostata int DEFAULT NULL,
+  Grupposequenza int DEFAULT NULL,
   Progressivo int DEFAULT NULL,
   sequenza int DEFAULT NULL
 );
@@ -1023,11 +1010,10 @@ CREATE TABLE sequenzacampi (
   PRIMARY KEY (id)
 );
 
--- pos insert n=3 @ImportaIscrittiDaGestGare.xaml.cs:359 (+1): <dtId2>|<j>|<NumeroSql>
 CREATE TABLE sequenzacampi_dett (
   id_sequenzacampi int DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL
+  Progressivo int DEFAULT NULL,
+  Campo int DEFAULT NULL
 );
 
 -- pos insert n=3 @Classifiche.xaml.cs:748 (+59): <Idstampa>|<i>|'<Safe>'
@@ -1044,9 +1030,8 @@ CREATE TABLE stampetestata (
   PRIMARY KEY (id)
 );
 
--- pos insert n=1 @GestioneCentraline.xaml.cs:603: <n>
 CREATE TABLE svuotacampo (
-  Col1 varchar(100) DEFAULT NULL
+  Campo int DEFAULT NULL
 );
 
 -- pos insert n=2 @Tabelle.xaml.cs:614: '<EscapeSql>'|'<EscapeSql>'
@@ -1146,14 +1131,13 @@ CREATE TABLE tracking (
   Programma int DEFAULT 0
 );
 
--- pos insert n=6 @Stampe.6.xaml.cs:819 (+3): <anno>|<gara>|'<EscapeSqlText>'|1|'<EscapeSqlText>'|'<E
 CREATE TABLE ufficialigara (
   Anno int DEFAULT NULL,
-  campo int DEFAULT NULL,
   Gara int DEFAULT NULL,
-  Giorno int DEFAULT NULL,
-  Nome varchar(100) DEFAULT NULL,
-  Progre varchar(50) DEFAULT NULL
+  Giorno varchar(20) DEFAULT NULL,
+  Progre int DEFAULT NULL,
+  campo varchar(20) DEFAULT NULL,
+  Nome varchar(100) DEFAULT NULL
 );
 
 CREATE TABLE versioningstampe (
@@ -1167,10 +1151,9 @@ CREATE TABLE versioningstampe (
   PRIMARY KEY (ID)
 );
 
--- pos insert n=3 @Classifiche.xaml.cs:733 (+5): <Idversioning>|<i>|'<Safe>'
 CREATE TABLE versioningstamperiga (
-  ID int DEFAULT 0,
-  Progressivo int DEFAULT 0,
+  ID int DEFAULT NULL,
+  Progressivo int DEFAULT NULL,
   Testo text DEFAULT NULL
 );
 -- Entries of one competition by team (Squadra, first column) and category (one column per category of the
