@@ -500,28 +500,47 @@ CREATE TABLE importiiscrizioni (
   Reintegro decimal(10,2) DEFAULT NULL
 );
 
+-- one settings row (Rec = 1), written from the columns of Impostazioni.xaml.cs bMemorizza_Click
 CREATE TABLE impostazioni (
-  AbilStaRicevute varchar(50) DEFAULT NULL,
-  IscrStatino varchar(50) DEFAULT NULL,
-  Logo varchar(50) DEFAULT NULL,
-  Cap varchar(20) DEFAULT NULL,
+  Rec int NOT NULL,
   Codice_Societa varchar(20) DEFAULT NULL,
-  CodiceFiscale varchar(20) DEFAULT NULL,
-  Nazionalita varchar(20) DEFAULT NULL,
-  Provincia varchar(20) DEFAULT NULL,
-  Specialita varchar(20) DEFAULT NULL,
-  TipoStaRicevute varchar(20) DEFAULT NULL,
-  Data_Fine date DEFAULT NULL,
-  Data_Inizio date DEFAULT NULL,
-  Denominazione1 varchar(100) DEFAULT NULL,
-  Indirizzo varchar(100) DEFAULT NULL,
-  Indirizzo_Email varchar(100) DEFAULT NULL,
-  Localita varchar(100) DEFAULT NULL,
   Nome1 varchar(100) DEFAULT NULL,
+  Nome2 varchar(100) DEFAULT NULL,
+  Indirizzo varchar(100) DEFAULT NULL,
+  CAP varchar(20) DEFAULT NULL,
+  Localita varchar(100) DEFAULT NULL,
+  Provincia varchar(20) DEFAULT NULL,
+  CodiceFiscale varchar(20) DEFAULT NULL,
+  PartitaIVA varchar(20) DEFAULT NULL,
+  Nazionalita varchar(20) DEFAULT NULL,
+  Logo varchar(255) DEFAULT NULL,
+  Statino_Prefincato char(1) DEFAULT NULL,
+  LogoStatino char(1) DEFAULT NULL,
+  Statini_Pagina int DEFAULT NULL,
+  IscrStatino int DEFAULT NULL,
+  IscrCopieStatino int DEFAULT NULL,
+  AggiornareClassificaMinuti int DEFAULT NULL,
+  StampeOris char(1) DEFAULT NULL,
+  ElfipaTxt_Csv char(1) DEFAULT NULL,
+  AbilIdShooting char(1) DEFAULT NULL,
+  MinutiCalcoloPremiRiservati int DEFAULT NULL,
+  ModoEstrazioneClassifica char(1) DEFAULT NULL,
+  AbilStampaStatino char(1) DEFAULT NULL,
+  FormatoData varchar(20) DEFAULT NULL,
+  Indirizzo_Email varchar(100) DEFAULT NULL,
+  Telefono varchar(50) DEFAULT NULL,
+  AbilStaRicevute int DEFAULT NULL,
+  TipoStaRicevute char(1) DEFAULT NULL,
+  Lingua int DEFAULT NULL,
   Nome_Societa varchar(100) DEFAULT NULL,
+  Denominazione1 varchar(100) DEFAULT NULL,
+  Specialita varchar(20) DEFAULT NULL,
+  Data_Inizio date DEFAULT NULL,
+  Data_Fine date DEFAULT NULL,
   Individuale char(1) DEFAULT NULL,
   Squadre_Prefissate char(1) DEFAULT NULL,
-  StampeGiochi int DEFAULT 0
+  StampeGiochi int DEFAULT 0,
+  PRIMARY KEY (Rec)
 );
 
 CREATE TABLE impostazioni_interfacce (
@@ -597,13 +616,14 @@ CREATE TABLE iscrizioni_cognome_nome (
 );
 
 CREATE TABLE iscrizioni_giorni (
+  Id int NOT NULL AUTO_INCREMENT,
   idIscrizioni int DEFAULT NULL,
-  Id int DEFAULT NULL,
   Giorno int DEFAULT 0,
   N_Squadra int DEFAULT 0,
   N_Posizione int DEFAULT 0,
   Pettorale int DEFAULT 0,
-  Specifica char(1) DEFAULT NULL
+  Specifica char(1) DEFAULT NULL,
+  PRIMARY KEY (Id)
 );
 
 CREATE TABLE licenzaiol (
@@ -1079,12 +1099,12 @@ CREATE TABLE tabqualifiche (
 );
 
 CREATE TABLE tabschemi (
-  Altezza varchar(50) DEFAULT NULL,
-  Gradi_Destra varchar(50) DEFAULT NULL,
-  Gradi_Sinistra varchar(50) DEFAULT NULL,
-  Macchina varchar(50) DEFAULT NULL,
+  Specialita varchar(20) DEFAULT NULL,
   Schema int DEFAULT NULL,
-  Specialita varchar(20) DEFAULT NULL
+  Macchina int DEFAULT NULL,
+  Gradi_Destra int DEFAULT NULL,
+  Gradi_Sinistra int DEFAULT NULL,
+  Altezza decimal(10,2) DEFAULT NULL
 );
 
 CREATE TABLE tabspecialita (
