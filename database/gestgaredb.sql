@@ -19,7 +19,7 @@ CREATE TABLE anagrafica (
   tipotessera varchar(20) DEFAULT NULL,
   cognome varchar(100) DEFAULT NULL,
   nome varchar(100) DEFAULT NULL,
-  Tessera varchar(20) DEFAULT NULL,
+  Tessera varchar(20) NOT NULL,
   sesso varchar(20) DEFAULT NULL,
   datanascita date DEFAULT NULL,
   comunenascita varchar(100) DEFAULT NULL,
@@ -34,7 +34,8 @@ CREATE TABLE anagrafica (
   cellulare varchar(50) DEFAULT NULL,
   email varchar(100) DEFAULT NULL,
   iban varchar(50) DEFAULT NULL,
-  ProvinciaNascita varchar(20) DEFAULT NULL
+  ProvinciaNascita varchar(20) DEFAULT NULL,
+  PRIMARY KEY (Tessera)
 );
 
 CREATE TABLE appobilancio (
@@ -116,13 +117,14 @@ CREATE TABLE batterie_posizione_log (
   Serie varchar(5) DEFAULT NULL
 );
 
+-- select * is read by position: 3 = orario, 4 = text (Stampe.4.xaml.cs)
 CREATE TABLE batteriecommento (
   anno int DEFAULT NULL,
   gara int DEFAULT NULL,
   Giorno int DEFAULT NULL,
-  IDGARA int DEFAULT NULL,
   orario varchar(8) DEFAULT NULL,
-  Riga varchar(50) DEFAULT NULL
+  Riga varchar(255) DEFAULT NULL,
+  IDGARA int DEFAULT NULL
 );
 
 CREATE TABLE batterieonline (
@@ -347,17 +349,18 @@ CREATE TABLE criteri_catqua_testata (
   Descrizione varchar(100) DEFAULT NULL
 );
 
+-- the flags are written as TRUE/FALSE and read back with Convert.ToBoolean (Programma.5/6.xaml.cs)
 CREATE TABLE criterisquadre (
   id int NOT NULL AUTO_INCREMENT,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
   N_Componenti int DEFAULT NULL,
-  TotMinimoQua int DEFAULT NULL,
-  AccettaNumeroInferiore int DEFAULT NULL,
-  SoloQualifiche int DEFAULT NULL,
-  Flag_Inferiore char(1) DEFAULT NULL,
+  Flag_Inferiore tinyint(1) DEFAULT 0,
   SoloCategorie char(1) DEFAULT NULL,
+  TotMinimoQua int DEFAULT NULL,
   N_Jolly int DEFAULT 0,
+  AccettaNumeroInferiore tinyint(1) DEFAULT 0,
+  SoloQualifiche tinyint(1) DEFAULT 0,
   Descrizione varchar(100) DEFAULT NULL,
   PRIMARY KEY (id)
 );
@@ -431,16 +434,17 @@ CREATE TABLE finalifasi (
   FASE varchar(50) DEFAULT NULL
 );
 
+-- select * is read by position: 5 = Gruppo, 6 = Descrizione (Classifiche.xaml.cs)
 CREATE TABLE gruppi (
   id int NOT NULL AUTO_INCREMENT,
   IdGara int DEFAULT NULL,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
   Tipo char(1) DEFAULT NULL,
-  TipoFinale char(1) DEFAULT NULL,
-  Online char(1) DEFAULT NULL,
   Gruppo int DEFAULT 0,
   Descrizione varchar(100) DEFAULT NULL,
+  TipoFinale char(1) DEFAULT NULL,
+  Online char(1) DEFAULT NULL,
   DATA date DEFAULT NULL,
   PRIMARY KEY (id)
 );
