@@ -1,51 +1,52 @@
--- Database gestpremi: tables read and written by the code (plainest working form).
+-- Database gestpremi: payment of prizes (receipts, signatures, withholding tax), written by gp.xaml.cs.
 DROP DATABASE IF EXISTS gestpremi;
 CREATE DATABASE gestpremi;
 USE gestpremi;
 
--- pos insert n=4 @gp.xaml.cs:893: <anno>|<importo>|'<datainizio>'|'<datafine>'
+-- insert ... values (anno, ritenuta, datainizio, datafine)
 CREATE TABLE annofiscale (
   anno int DEFAULT NULL,
-  DataFine date DEFAULT NULL,
+  Ritenuta decimal(10,2) DEFAULT NULL,
   DataInizio date DEFAULT NULL,
-  Ritenuta decimal(10,2) DEFAULT NULL
+  DataFine date DEFAULT NULL
 );
 
--- pos insert n=4 @gp.xaml.cs:532: <x>|'<Safe>'|<x>|<x>
+-- one row, read by position: 0 = compute the tax (1/0), 1 = tax code, 2 = rate, 3 = single click (1/0)
 CREATE TABLE impostazioni (
-  Col1 varchar(100) DEFAULT NULL,
-  Col2 varchar(100) DEFAULT NULL,
-  Col3 varchar(100) DEFAULT NULL,
-  Col4 varchar(100) DEFAULT NULL
+  CalcolaRitenuta int DEFAULT NULL,
+  CodiceTributo varchar(50) DEFAULT NULL,
+  Ritenuta decimal(10,2) DEFAULT NULL,
+  ClickSingolo int DEFAULT NULL
 );
 
--- pos insert n=1 @gp.xaml.cs:222 (+1): '<MainWindow>'
 CREATE TABLE licenza (
-  Col1 varchar(100) DEFAULT NULL
+  Licenza varchar(255) DEFAULT NULL
 );
 
--- pos insert n=8 @gp.xaml.cs:337 (+1): <anno>|<Progressivo>|'<Safe>'|<netto>|'N'|<imponibile>|
+-- insert ... values (anno, Progressivo, Tipo, netto, 'N', imponibile, ritenuta, reintegro)
 CREATE TABLE movimenti (
   Anno int DEFAULT NULL,
+  Progressivo int DEFAULT NULL,
+  Tipo char(1) DEFAULT NULL,
+  Importo decimal(10,2) DEFAULT NULL,
   Annullato char(1) DEFAULT NULL,
   Imponibile decimal(10,2) DEFAULT NULL,
-  Importo int DEFAULT 0,
-  Imposta int DEFAULT 0,
-  Progressivo int DEFAULT NULL,
-  Reintegro decimal(10,2) DEFAULT NULL,
-  Tipo int DEFAULT NULL
+  Imposta decimal(10,2) DEFAULT NULL,
+  Reintegro decimal(10,2) DEFAULT NULL
 );
 
--- pos insert n=10 @gp.xaml.cs:335 (+1): <anno>|<Progressivo>|now()|'<Safe>'|'N'|'N'|'N'|'<Safe>
+-- insert ... values (anno, Progressivo, now(), signature file, 'N', 'N', 'N', modalita, Tipo, DATE(now()))
+-- on duplicate key update DataPagamento
 CREATE TABLE premi (
-  Anno int DEFAULT NULL,
-  datapagamento date DEFAULT NULL,
+  Anno int NOT NULL,
+  Progressivo int NOT NULL,
+  DataOra datetime DEFAULT NULL,
+  Firma varchar(255) DEFAULT NULL,
+  Flag1 char(1) DEFAULT NULL,
+  Flag2 char(1) DEFAULT NULL,
+  Flag3 char(1) DEFAULT NULL,
   pagamento varchar(50) DEFAULT NULL,
-  Progressivo int DEFAULT NULL,
-  Tipo int DEFAULT NULL,
-  Col6 varchar(100) DEFAULT NULL,
-  Col7 varchar(100) DEFAULT NULL,
-  Col8 varchar(100) DEFAULT NULL,
-  Col9 varchar(100) DEFAULT NULL,
-  Col10 varchar(100) DEFAULT NULL
+  Tipo char(1) NOT NULL,
+  datapagamento date DEFAULT NULL,
+  PRIMARY KEY (Anno, Progressivo, Tipo)
 );
