@@ -1,4 +1,5 @@
--- Database gestgaredb: tables read and written by the code (plainest working form).
+-- Database gestgaredb: the competitions (programme, entries, squads, scores, rankings, prizes, prints).
+-- Written from the code's SQL: positional inserts fix column count and order.
 DROP DATABASE IF EXISTS gestgaredb;
 CREATE DATABASE gestgaredb;
 USE gestgaredb;
@@ -14,7 +15,7 @@ CREATE TABLE aggiornamentoanates (
   DataAggiornamento varchar(50) DEFAULT NULL
 );
 
--- pos insert n=?(loop-built) @Tabelle.xaml.cs:668: insert ignore into anagrafica <interno>
+-- insert ignore with the columns of the imported table (Tabelle.xaml.cs:668)
 CREATE TABLE anagrafica (
   tipotessera varchar(20) DEFAULT NULL,
   cognome varchar(100) DEFAULT NULL,
@@ -323,7 +324,7 @@ CREATE TABLE competitiontype (
   PRIMARY KEY (id)
 );
 
--- pos insert n=5 @ImportaIscrittiDaGestGare.xaml.cs:634 (+5): <dt>|0|<j>|<NumeroSql>|<NumeroSql>
+-- positional insert of 5 values (ImportaIscrittiDaGestGare.xaml.cs)
 CREATE TABLE criteri_catqua_gruppi (
   IdCriterio int DEFAULT NULL,
   IDCriterioTestata int DEFAULT NULL,
@@ -332,7 +333,7 @@ CREATE TABLE criteri_catqua_gruppi (
   Massimo int DEFAULT 0
 );
 
--- pos insert n=5 @ImportaIscrittiDaGestGare.xaml.cs:641 (+13): <dt>|0|'<TestoSql>'|''|<j>
+-- positional insert of 5 values (ImportaIscrittiDaGestGare.xaml.cs)
 CREATE TABLE criteri_catqua_righe (
   IdCriterio int DEFAULT 0,
   IDCriterioTestata int DEFAULT NULL,
@@ -376,7 +377,7 @@ CREATE TABLE criterisquadreprefissate (
   PRIMARY KEY (id)
 );
 
--- pos insert n=5 @Programma.cs:433 (+1): (SelectIDfromgestgaredb|<IdTestata>|<dtgruppicriteripre
+-- positional insert of 5 values (Programma.cs)
 CREATE TABLE criterisquadreprefissate_catqua (
   IDCriterio int DEFAULT 0,
   IDTestata int DEFAULT NULL,
@@ -385,7 +386,7 @@ CREATE TABLE criterisquadreprefissate_catqua (
   Qualifica varchar(10) DEFAULT NULL
 );
 
--- pos insert n=5 @Programma.cs:421 (+1): (SelectIDfromgestgaredb|<IdTestata>|<dtgruppicriteripre
+-- positional insert of 5 values (Programma.cs)
 CREATE TABLE criterisquadreprefissate_gruppi (
   IDCriterio int DEFAULT NULL,
   IDTestata int DEFAULT NULL,
@@ -394,7 +395,7 @@ CREATE TABLE criterisquadreprefissate_gruppi (
   Massimo int DEFAULT 0
 );
 
--- pos insert n=3 @Programma.cs:413: (SelectIDfromgestgaredb|<IdTestata>|'<Safe>'
+-- positional insert of 3 values (Programma.cs)
 CREATE TABLE criterisquadreprefissate_testata (
   IDCriterio int DEFAULT NULL,
   IDTestata int DEFAULT 0,
@@ -1040,7 +1041,7 @@ CREATE TABLE sequenzacampi_dett (
   Campo int DEFAULT NULL
 );
 
--- pos insert n=3 @Classifiche.xaml.cs:748 (+59): <Idstampa>|<i>|'<Safe>'
+-- positional insert of 3 values (Classifiche.xaml.cs)
 CREATE TABLE stamperiga (
   Id int DEFAULT 0,
   Progressivo int DEFAULT NULL,
@@ -1058,44 +1059,44 @@ CREATE TABLE svuotacampo (
   Campo int DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:614: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabcartucce (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=3 @Tabelle.xaml.cs:596 (+1): '<EscapeSql>'|'<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 3 values (Tabelle.xaml.cs)
 CREATE TABLE tabcategorie (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL,
   Sequenza int DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:620: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabcatsquadre (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:605: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabclaspeciali (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:611: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabfucili (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:617: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabnazioni (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=3 @Tabelle.xaml.cs:602 (+1): '<EscapeSql>'|'<EscapeSql>'|'<i>'
+-- positional insert of 3 values (Tabelle.xaml.cs)
 CREATE TABLE tabqualifiche (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL,

@@ -1,4 +1,4 @@
--- Database visgare: tables read and written by the code (plainest working form).
+-- Database visgare: monitors of the display program (004): what each monitor shows and how.
 DROP DATABASE IF EXISTS visgare;
 CREATE DATABASE visgare;
 USE visgare;
