@@ -1831,7 +1831,7 @@ namespace GestGare25Live
         private void InitializeComponent()
         {
             components = new Container();
-            this.ServiceName = "Service1";
+            this.ServiceName = "GestGare25Live";
         }
     }
 }
