@@ -1,0 +1,294 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Ports;
+using System.Text;
+using System.Threading;
+using System.Windows.Threading;
+using GestGareC_Controller;
+using Xunit;
+
+namespace GestGare.Tests
+{
+    // Competition of today (current year, Gara 9501+) with squads and shooters, for the live service and the drivers.
+    static class GaraDiOggi
+    {
+        public static readonly int Anno = DateTime.Now.Year;
+        public static readonly string Oggi = DateTime.Now.ToString("yyyy-MM-dd");
+
+        public static void Sql(string sql) => Assert.True(UserController.EseguiQueryGenerica_VS(sql), sql);
+        public static DataTable Query(string sql) => UserController.EseguiQuery_VS(sql);
+        public static string Valore(string sql) => Query(sql).Rows[0][0].ToString();
+
+        // programma + two shooters (Progressivo 1, 2; squad "SQ<gara>", category EC) + squads on field campo:
+        // one per series, Batteria = batteria + series - 1, the first with flag_stato 1. Returns the programma id.
+        public static int Crea(int gara, int campo, int batteria, int serie, string codiceSocieta = "")
+        {
+            string g = Anno + " and Gara = " + gara;
+            Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = " + g + ")");
+            foreach (var t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" })
+                Sql("delete from " + t + " where Anno = " + g);
+            Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Codice_Societa, Data_Inizio, Data_Fine, Annullata, Gara_Scorrere, Tipo_Competizione, Piattelli_Ind, PiattelliSerie, N_Campi, SequenzaCampiClass, OrariOnLine) values ("
+                + Anno + ", " + gara + ", 'GARA " + gara + "', 'FO', '" + codiceSocieta + "', '" + Oggi + "', '" + Oggi + "', 0, 'N', 'N', 50, 25, 1, 0, 1)");
+            int id = Convert.ToInt32(Valore("select id from programma where Anno = " + g));
+            for (int p = 1; p <= 2; p++)
+                Sql("insert into iscrizioni (IdGara, Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione, BibNumber) values ("
+                    + id + ", " + Anno + ", " + gara + ", " + p + ", 0, 'TIRATORE " + p + "', 'T" + p + "', 'EC', 'M', 'SQ" + gara + "', 'A', 'ITA', " + p + ")");
+            for (int s = 1; s <= serie; s++)
+            {
+                Sql("insert into batterie (idgara, Anno, Gara, giorno, Campo, CampoFisico, Batteria, Squadra, Serie, orario, data, matpom, flag_stato, consuntivata, Stato) values ("
+                    + id + ", " + Anno + ", " + gara + ", 1, " + campo + ", " + campo + ", " + (batteria + s - 1) + ", 1, '" + s + "', '09:00', '" + Oggi + "', 'M', " + (s == 1 ? 1 : 0) + ", 0, 1)");
+                string idb = Valore("select max(ID) from batterie where Anno = " + g);
+                for (int p = 1; p <= 2; p++)
+                    Sql("insert into batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, Piattelli1, Piattelli2, buoni, zeri) values ("
+                        + idb + ", " + p + ", " + p + ", 0, " + p + ", '', '', 0, 0)");
+            }
+            return id;
+        }
+
+        public static DataRow Posizione(int gara, int batteria, int posizione) =>
+            Query("select p.* from batterie_posizione p join batterie b on b.ID = p.idBatteria where b.Anno = " + Anno + " and b.Gara = " + gara
+                + " and b.Batteria = " + batteria + " and p.Posizione = " + posizione).Rows[0];
+
+        public static DataRow Batteria(int gara, int batteria) =>
+            Query("select * from batterie where Anno = " + Anno + " and Gara = " + gara + " and Batteria = " + batteria).Rows[0];
+
+        public static void Attendi(Func<bool> condizione, int secondi, string cosa)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condizione())
+            {
+                Assert.True(sw.Elapsed.TotalSeconds < secondi, "non avvenuto in " + secondi + " s: " + cosa);
+                Thread.Sleep(200);
+            }
+        }
+
+        // The drivers run their DispatcherTimers on a thread with a dispatcher loop, as in the main program
+        // (one loop per process: Mono's Dispatcher.Run runs one frame at a time).
+        static readonly Lazy<Dispatcher> dispatcher = new Lazy<Dispatcher>(() =>
+        {
+            Dispatcher d = null;
+            var pronto = new ManualResetEvent(false);
+            new Thread(() => { d = Dispatcher.CurrentDispatcher; pronto.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
+            pronto.WaitOne();
+            return d;
+        });
+
+        public static void SuDispatcher(Action azione)
+        {
+            var fatto = new ManualResetEvent(false);
+            dispatcher.Value.BeginInvoke(DispatcherPriority.Normal, new Action(() => { try { azione(); } finally { fatto.Set(); } }));
+            Assert.True(fatto.WaitOne(10000), "dispatcher");
+        }
+
+        public static void Impostazioni(string colonne)
+        {
+            if (Valore("select count(*) from impostazioni_interfacce") == "0")
+                Sql("insert into impostazioni_interfacce (TOTALECAMPI) values (0)");
+            Sql("update impostazioni_interfacce set " + colonne);
+        }
+    }
+
+    // Scoring-unit drivers of the controller against their stand-ins (issue 9); Gara 9511+ of the current year.
+    public class CentralineTests
+    {
+        const int Campo = 14, CampoEP = 13;
+
+        // --- Elfipa: serial line on a pty pair (socat), the test plays the unit on the other end ---
+
+        static string L66(int campo, int riga, string piattelli) =>
+            ((char)campo).ToString() + (char)('0' + riga) + new string(' ', 32) + piattelli.PadRight(32);
+
+        sealed class Unita : IDisposable
+        {
+            readonly Process socat;
+            public readonly string Porta;
+            public readonly SerialPort Dev;
+            public readonly StringBuilder Ricevuto = new StringBuilder();
+
+            public Unita()
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "elfipa" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(dir);
+                Porta = Path.Combine(dir, "ctl");
+                socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Porta + " pty,raw,echo=0,link=" + dir + "/dev") { UseShellExecute = false });
+                GaraDiOggi.Attendi(() => File.Exists(dir + "/dev") && File.Exists(Porta), 10, "socat");
+                Dev = new SerialPort(dir + "/dev", 19200, Parity.None, 8, StopBits.One) { Encoding = Encoding.GetEncoding("ISO-8859-1") };
+                Dev.Open();
+            }
+
+            public void Scrivi(string riga)
+            {
+                Dev.Write(riga);
+                Thread.Sleep(400);
+            }
+
+            public bool Contiene(string testo)
+            {
+                Ricevuto.Append(Dev.ReadExisting());
+                return Ricevuto.ToString().Contains(testo);
+            }
+
+            public void Dispose()
+            {
+                Dev.Close();
+                socat.Kill();
+            }
+        }
+
+        static void AvviaElfipa(Unita u, CentralinaElfipa el)
+        {
+            Directory.CreateDirectory("C:/Gestgare25/DigRecDati");
+            GaraDiOggi.Impostazioni("ELFIPAPORTASERIALE = '" + u.Porta + "', ELFIPAFREQUENZA = 100, ELFIPABATTERIE = 1");
+            string errore = "x";
+            GaraDiOggi.SuDispatcher(() => el.startElfipa(ref errore));
+            Assert.Equal("", errore);
+        }
+
+        static void FermaElfipa(CentralinaElfipa el)
+        {
+            bool attiva = true;
+            GaraDiOggi.SuDispatcher(() => el.stopElfipa(ref attiva));
+        }
+
+        [Fact]
+        public void Elfipa_invia_la_squadra_e_registra_le_righe_valide()
+        {
+            GaraDiOggi.Crea(9511, Campo, 901, 2);
+            using (var u = new Unita())
+            {
+                var el = new CentralinaElfipa();
+                AvviaElfipa(u, el);
+                try
+                {
+                    GaraDiOggi.Attendi(() => u.Contiene("\u000e2      1 TIRATORE 1"), 10, "squadra inviata");
+                    Assert.Contains("\u000e1BAT. 901 SQ.   1   S. 1", u.Ricevuto.ToString());
+
+                    u.Scrivi(L66(Campo, 2, "\u009f\u00a0\u009c"));
+                    u.Scrivi(L66(Campo, 3, "\u009fA"));
+                    GaraDiOggi.Attendi(() => GaraDiOggi.Posizione(9511, 901, 1)["buoni"].ToString() == "3", 5, "riga 2 registrata");
+                    var p1 = GaraDiOggi.Posizione(9511, 901, 1);
+                    Assert.Equal(("101", "  1", 1), (p1["Piattelli1"].ToString().TrimEnd(), p1["Piattelli2"].ToString().TrimEnd(), Convert.ToInt32(p1["zeri"])));
+                    Thread.Sleep(500);
+                    Assert.Equal("0", GaraDiOggi.Posizione(9511, 901, 2)["buoni"].ToString());
+                }
+                finally { FermaElfipa(el); }
+            }
+        }
+
+        [Fact]
+        public void Elfipa_chiude_la_squadra_solo_su_G_poi_F_e_invia_la_successiva()
+        {
+            GaraDiOggi.Crea(9512, Campo, 911, 2);
+            using (var u = new Unita())
+            {
+                var el = new CentralinaElfipa();
+                AvviaElfipa(u, el);
+                try
+                {
+                    u.Scrivi(L66(Campo, 2, "\u009f\u009f"));
+                    u.Scrivi(((char)Campo) + "8FFFFFFFF".PadRight(65));
+                    Thread.Sleep(500);
+                    Assert.Equal("1", GaraDiOggi.Batteria(9512, 911)["flag_stato"].ToString());
+
+                    u.Scrivi(((char)Campo) + "8FFFFFFFG".PadRight(65));
+                    u.Scrivi(((char)Campo) + "8FFFFFFFF".PadRight(65));
+                    GaraDiOggi.Attendi(() => GaraDiOggi.Batteria(9512, 911)["flag_stato"].ToString() == "2", 5, "squadra chiusa");
+                    Assert.Equal("1", GaraDiOggi.Batteria(9512, 911)["consuntivata"].ToString());
+                    Assert.Equal("11" + new string('0', 23), GaraDiOggi.Posizione(9512, 911, 1)["Piattelli1"].ToString());
+                    Assert.Equal("1", GaraDiOggi.Batteria(9512, 912)["flag_stato"].ToString());
+                    GaraDiOggi.Attendi(() => u.Contiene("\u000e1BAT. 912"), 5, "squadra successiva inviata");
+                }
+                finally { FermaElfipa(el); }
+            }
+        }
+
+        [Fact]
+        public void Elfipa_controllo_riga_rifiuta_righe_malformate()
+        {
+            var el = new CentralinaElfipa();
+            Assert.Equal(0, el.ControlloRiga66Async(2, L66(Campo, 2, "\u009f\u00a0\u009c\u00a1\u00a2\u00a3")).Result);
+            Assert.Equal(0, el.ControlloRiga66Async(2, L66(Campo, 2, " \u009f")).Result);
+            Assert.Equal(1, el.ControlloRiga66Async(2, L66(Campo, 2, "\u009fX")).Result);
+            Assert.Equal(1, el.ControlloRiga66Async(2, L66(Campo, 2, "  \u009f")).Result);
+            Assert.Equal(1, el.ControlloRiga66Async(3, L66(Campo, 3, "").Substring(0, 20)).Result);
+            Assert.Equal(0, el.ControlloRiga66Async(8, ((char)Campo) + "8FFFFFFFG".PadRight(65)).Result);
+            Assert.Equal(1, el.ControlloRiga66Async(8, ((char)Campo) + "8FFFFFFFX".PadRight(65)).Result);
+        }
+
+        // --- Multipull: the EP unit's database ep0001 on this server (ServerEP), the test plays the unit ---
+
+        static void AvviaEP(Multipull mp)
+        {
+            GaraDiOggi.Impostazioni("SERVEREP = '127.0.0.1', MULTIPULLFREQUENZA = 200");
+            GaraDiOggi.Sql("delete from ep0001.NOMI where N_CAMPO = " + CampoEP);
+            GaraDiOggi.Sql("delete from ep0001.RISULTATI where N_CAMPO = " + CampoEP);
+            string errore = "";
+            GaraDiOggi.SuDispatcher(() => mp.startMultipull(ref errore));
+            Assert.Equal("", errore);
+        }
+
+        static void FermaEP(Multipull mp)
+        {
+            bool attiva = true;
+            GaraDiOggi.SuDispatcher(() => mp.stopMultipull(ref attiva));
+        }
+
+        static void Risultato(int gara, int batteria, int posizione, string piattelli) =>
+            GaraDiOggi.Sql("replace into ep0001.RISULTATI (N_CAMPO, BATTERIA, POSIZIONE, GARA, GIORNO, SERIE, Pettorale, Piattelli, FLAG) values ("
+                + CampoEP + ", " + batteria + ", " + posizione + ", " + gara + ", 1, '1', " + posizione + ", '" + piattelli + "', '1')");
+
+        [Fact]
+        public void Multipull_invia_squadre_e_progressivi_a_NOMI()
+        {
+            int id = GaraDiOggi.Crea(9513, CampoEP, 801, 2);
+            GaraDiOggi.Sql("update batterie_posizione p join batterie b on b.ID = p.idBatteria set p.buoni = 20 + p.Posizione + b.Batteria - 801 where b.Anno = " + GaraDiOggi.Anno + " and b.Gara = 9513");
+            var mp = new Multipull();
+            AvviaEP(mp);
+            try
+            {
+                string msg = "";
+                Assert.True(mp.inviaBatterieMultipull(id, CampoEP, 0, ref msg));
+                Assert.Equal("", msg);
+                var n = GaraDiOggi.Query("select * from ep0001.NOMI where N_CAMPO = " + CampoEP + " order by BATTERIA");
+                Assert.Equal(2, n.Rows.Count);
+                Assert.Equal(("TIRATORE 1", "2", "EC", "1", "25", "2"), (n.Rows[0]["NOME1"].ToString(), n.Rows[0]["PETTORALE2"].ToString(), n.Rows[0]["NAZ1"].ToString(), n.Rows[0]["FLAG"].ToString(), n.Rows[0]["N_PIATTELLI"].ToString(), n.Rows[1]["SERIE"].ToString()));
+
+                Assert.True(mp.inviaRisultatoMultipull(id, 9513, 1, 1, "2", ref msg));
+                var q = GaraDiOggi.Query("select QUA1, QUA2 from ep0001.NOMI where N_CAMPO = " + CampoEP + " and BATTERIA = 802").Rows[0];
+                Assert.Equal(("43", "45"), (q[0].ToString(), q[1].ToString()));
+            }
+            finally { FermaEP(mp); }
+        }
+
+        [Fact]
+        public void Multipull_legge_RISULTATI_e_chiude_la_squadra_completa()
+        {
+            GaraDiOggi.Crea(9514, CampoEP, 811, 2);
+            var mp = new Multipull();
+            AvviaEP(mp);
+            try
+            {
+                Risultato(9514, 811, 1, "1101" + new string('2', 21));
+                Risultato(9514, 811, 2, "0" + new string('2', 24));
+                GaraDiOggi.Attendi(() => GaraDiOggi.Posizione(9514, 811, 1)["buoni"].ToString() == "3", 5, "risultato letto");
+                var p = GaraDiOggi.Posizione(9514, 811, 1);
+                Assert.Equal(("1101" + new string(' ', 21), "1"), (p["Piattelli1"].ToString(), p["zeri"].ToString()));
+
+                // one position still shooting: the squad stays open past the closing wait
+                Risultato(9514, 811, 1, new string('1', 24) + "0");
+                Thread.Sleep(9000);
+                Assert.Equal("1", GaraDiOggi.Batteria(9514, 811)["flag_stato"].ToString());
+
+                Risultato(9514, 811, 2, new string('0', 25));
+                GaraDiOggi.Attendi(() => GaraDiOggi.Batteria(9514, 811)["flag_stato"].ToString() == "2", 20, "squadra chiusa");
+                Assert.Equal("1", GaraDiOggi.Batteria(9514, 811)["consuntivata"].ToString());
+                Assert.Equal("1", GaraDiOggi.Batteria(9514, 812)["flag_stato"].ToString());
+                Assert.Equal("2", GaraDiOggi.Valore("select count(*) from ep0001.RISULTATI where N_CAMPO = " + CampoEP + " and FLAG = '0'"));
+                Assert.Equal("24", GaraDiOggi.Posizione(9514, 811, 1)["buoni"].ToString());
+            }
+            finally { FermaEP(mp); }
+        }
+    }
+}
