@@ -93,7 +93,7 @@ namespace GestGare.Tests
     // Scoring-unit drivers of the controller against their stand-ins (issue 9); Gara 9511+ of the current year.
     public class CentralineTests
     {
-        const int Campo = 14, CampoEP = 13;
+        const int Campo = 14, Campo2 = 15, CampoEP = 13;
 
         // --- Elfipa: serial line on a pty pair (socat), the test plays the unit on the other end ---
 
@@ -137,13 +137,16 @@ namespace GestGare.Tests
             }
         }
 
-        static void AvviaElfipa(Unita u, CentralinaElfipa el)
+        // the driver's timers belong to the thread that makes it: made on the dispatcher thread, as on the UI thread
+        static CentralinaElfipa AvviaElfipa(Unita u)
         {
+            CentralinaElfipa el = null;
             Directory.CreateDirectory("C:/Gestgare25/DigRecDati");
             GaraDiOggi.Impostazioni("ELFIPAPORTASERIALE = '" + u.Porta + "', ELFIPAFREQUENZA = 100, ELFIPABATTERIE = 1");
             string errore = "x";
-            GaraDiOggi.SuDispatcher(() => el.startElfipa(ref errore));
+            GaraDiOggi.SuDispatcher(() => { el = new CentralinaElfipa(); el.startElfipa(ref errore); });
             Assert.Equal("", errore);
+            return el;
         }
 
         static void FermaElfipa(CentralinaElfipa el)
@@ -158,12 +161,11 @@ namespace GestGare.Tests
             GaraDiOggi.Crea(9511, Campo, 901, 2);
             using (var u = new Unita())
             {
-                var el = new CentralinaElfipa();
-                AvviaElfipa(u, el);
+                var el = AvviaElfipa(u);
                 try
                 {
-                    GaraDiOggi.Attendi(() => u.Contiene("\u000e2      1 TIRATORE 1"), 10, "squadra inviata");
-                    Assert.Contains("\u000e1BAT. 901 SQ.   1   S. 1", u.Ricevuto.ToString());
+                    GaraDiOggi.Attendi(() => u.Contiene("\u000e1BAT. 901 SQ.   1   S. 1"), 10, "squadra inviata");
+                    GaraDiOggi.Attendi(() => u.Contiene("\u000e2      1 TIRATORE 1"), 5, "tiratori inviati");
 
                     u.Scrivi(L66(Campo, 2, "\u009f\u00a0\u009c"));
                     u.Scrivi(L66(Campo, 3, "\u009fA"));
@@ -180,25 +182,24 @@ namespace GestGare.Tests
         [Fact]
         public void Elfipa_chiude_la_squadra_solo_su_G_poi_F_e_invia_la_successiva()
         {
-            GaraDiOggi.Crea(9512, Campo, 911, 2);
+            GaraDiOggi.Crea(9512, Campo2, 911, 2);
             using (var u = new Unita())
             {
-                var el = new CentralinaElfipa();
-                AvviaElfipa(u, el);
+                var el = AvviaElfipa(u);
                 try
                 {
-                    u.Scrivi(L66(Campo, 2, "\u009f\u009f"));
-                    u.Scrivi(((char)Campo) + "8FFFFFFFF".PadRight(65));
+                    u.Scrivi(L66(Campo2, 2, "\u009f\u009f"));
+                    u.Scrivi(((char)Campo2) + "8FFFFFFFF".PadRight(65));
                     Thread.Sleep(500);
                     Assert.Equal("1", GaraDiOggi.Batteria(9512, 911)["flag_stato"].ToString());
 
-                    u.Scrivi(((char)Campo) + "8FFFFFFFG".PadRight(65));
-                    u.Scrivi(((char)Campo) + "8FFFFFFFF".PadRight(65));
+                    u.Scrivi(((char)Campo2) + "8FFFFFFFG".PadRight(65));
+                    u.Scrivi(((char)Campo2) + "8FFFFFFFF".PadRight(65));
                     GaraDiOggi.Attendi(() => GaraDiOggi.Batteria(9512, 911)["flag_stato"].ToString() == "2", 5, "squadra chiusa");
                     Assert.Equal("1", GaraDiOggi.Batteria(9512, 911)["consuntivata"].ToString());
                     Assert.Equal("11" + new string('0', 23), GaraDiOggi.Posizione(9512, 911, 1)["Piattelli1"].ToString());
                     Assert.Equal("1", GaraDiOggi.Batteria(9512, 912)["flag_stato"].ToString());
-                    GaraDiOggi.Attendi(() => u.Contiene("\u000e1BAT. 912"), 5, "squadra successiva inviata");
+                    GaraDiOggi.Attendi(() => u.Contiene("\u000f1BAT. 912"), 5, "squadra successiva inviata");
                 }
                 finally { FermaElfipa(el); }
             }
