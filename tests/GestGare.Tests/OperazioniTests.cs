@@ -1,0 +1,242 @@
+using System;
+using System.Data;
+using System.Linq;
+using GestGareC_Controller;
+using Xunit;
+
+namespace GestGare.Tests
+{
+    // Gestione gara (issue 4) sul database locale; dati di Anno 2092.
+    public class OperazioniTests
+    {
+        readonly UserController c = new UserController();
+
+        static DataTable Riga(params object[] nv)
+        {
+            DataTable t = new DataTable();
+            t.Rows.Add();
+            for (int i = 0; i < nv.Length; i += 2)
+            {
+                t.Columns.Add((string)nv[i], nv[i + 1].GetType());
+                t.Rows[0][(string)nv[i]] = nv[i + 1];
+            }
+            return t;
+        }
+
+        DataTable Q(string sql) => c.EseguiQuery(sql);
+
+        // programma scritto come la pagina Programma: modalità 1 scorrere / 2 sorteggio, serie per giorno, campi
+        int Gara(int gara, string modalita, int[] serie, int campi = 1)
+        {
+            foreach (string t in new[] { "batterie_posizione where idBatteria in (select ID from batterie where Anno=2092 and Gara=" + gara + ")",
+                "batterie where Anno=2092 and Gara=" + gara, "iscrizioni_giorni where idIscrizioni in (select id from iscrizioni where Anno=2092 and Gara=" + gara + ")",
+                "iscrizioni where Anno=2092 and Gara=" + gara, "gruppisquadre where anno=2092 and gara=" + gara })
+                c.EseguiQueryGenerica("delete from " + t);
+            DataTable dg = Riga("Anno", 2092, "Gara", gara, "Specialita", "FO", "Data_Inizio", "2092-06-01", "Data_Fine", "2092-06-0" + serie.Length,
+                "PiattelliSerie", 25, "Modalita", modalita, "ModoGara", "I", "Opzioni5", "S", "NGiorni", serie.Length, "Categorie", "EC|SE|", "Qualifiche", "M|",
+                "NumeroClassifiche", 1, "Gruppo0", 1, "DesGruppo0", "ASSOLUTA", "TipoFinale0", "N", "Scelte0", "EC;M|", "Pubblica0", "S", "1-v-1", "1", "2-v-1", "2");
+            for (int g = 0; g < serie.Length; g++) { dg.Columns.Add("Serie" + (g + 1), typeof(int)); dg.Rows[0]["Serie" + (g + 1)] = serie[g]; }
+            for (int k = 1; k <= campi; k++) { dg.Columns.Add("Campi " + k); dg.Rows[0]["Campi " + k] = (10 + k).ToString(); }
+            Assert.True(c._01C_ScriviGara(dg));
+            return Convert.ToInt32(Q("select id from programma where Anno=2092 and Gara=" + gara).Rows[0][0]);
+        }
+
+        void Iscrivi(int id, int gara, int progr, string cat = "EC", string squadra = "", string sesso = "M")
+        {
+            Assert.True(c._02C_ScriviIscrizioni(Riga("IdGara", id, "Anno", 2092, "Gara", gara, "Progressivo", progr, "Reiscrizione", "0",
+                "Cognome_Nome", "TIRATORE " + progr, "Categoria", cat, "Qualifica", "M", "Squadra", squadra, "Sesso", sesso, "Importo_Iscrizione", 50m, "IndirizzoEMail", "")));
+        }
+
+        [Fact]
+        public void Programma_scritto_si_rilegge_con_LeggiGara()
+        {
+            Gara(1, "1", new[] { 3, 2 }, 2);
+            Gara(1, "1", new[] { 3, 2 }, 2);
+            DataTable g = null, gi = null, ca = null, qu = null, cs = null, gr = null, rot = null, campi = null, gc = null;
+            Assert.True(c.LeggiGara(2092, 1, ref g, ref gi, ref ca, ref qu, ref cs, ref gr));
+            Assert.Equal("S|N|S|S", g.Rows[0]["Gara_Scorrere"] + "|" + g.Rows[0]["Sorteggio"] + "|" + g.Rows[0]["MatPom"] + "|" + g.Rows[0]["Individuale"]);
+            Assert.Equal("3,2", string.Join(",", gi.Rows.Cast<DataRow>().Select(r => r["Numero_Serie"])));
+            Assert.Equal(2, ca.Rows.Count);
+            Assert.Equal("EC;M|", gr.Rows[0]["Scelte"]);
+            Assert.True(c.LeggiGaraDettagli("2092", "1", ref rot, ref campi, ref gc));
+            Assert.Equal("11,12", string.Join(",", campi.Rows.Cast<DataRow>().Select(r => r["Campo"])));
+            Assert.Equal("1|2", rot.Rows[0]["Campi"]);
+        }
+
+        [Fact]
+        public void Iscrizione_in_squadra_a_scorrere_con_ricevuta()
+        {
+            int id = Gara(2, "1", new[] { 2 });
+            Iscrivi(id, 2, 1);
+            Iscrivi(id, 2, 1);
+            Iscrivi(id, 2, 2);
+            Assert.Equal("2", Q("select count(*) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=" + id).Rows[0][0].ToString());
+            int sq = 0, pos = 0;
+            string msg = "";
+            Func<int, int, int, bool> metti = (p, s, po) => c._02C01_AggiornaBatteriaScorrere(Riga("IdGara", id, "Anno", 2092, "Gara", 2, "Giorno", 1,
+                "Progressivo", p, "Reiscrizione", "0", "Squadra", s, "Posizione", po, "massimoCompBatteria", 6), ref msg);
+            Assert.True(c._02C_TrovaPosizioneLibera(Riga("IdGara", id), ref sq, ref pos));
+            Assert.Equal("1/1", sq + "/" + pos);
+            Assert.True(metti(1, sq, pos));
+            Assert.Equal("2", Q("select count(*) from batterie b join batterie_posizione bp on bp.idBatteria=b.ID where b.idgara=" + id + " and b.Squadra=1 and bp.Progressivo=1").Rows[0][0].ToString());
+            Assert.False(metti(2, 1, 1));          // posto occupato
+            Assert.NotEqual("", msg);
+            Assert.True(c._02C_TrovaPosizioneLibera(Riga("IdGara", id), ref sq, ref pos));
+            Assert.Equal("1/2", sq + "/" + pos);
+            Assert.True(c._02C02_ChiudiSquadra(Riga("IdGara", id, "Giorno", 1, "Squadra", 1, "Specialita", "FO")));
+            Assert.False(metti(2, 1, 2));          // squadra chiusa
+            Assert.True(c._02C_TrovaPosizioneLibera(Riga("IdGara", id), ref sq, ref pos));
+            Assert.Equal("2/1", sq + "/" + pos);
+            Assert.False(c._02C01_AggiornaBatteriaScorrere(Riga("IdGara", -1, "Squadra", 1, "Posizione", 1), ref msg));   // gara mancante
+
+            int anno = 0, numero = 0;
+            c._02C1_ScriviRicevutaIscrizioni(id, 1, "0", ref anno, ref numero);
+            Assert.Equal("TIRATORE 1", Q("select Cognome_Nome from ricevuteiscrizioni where Anno=" + anno + " and Progressivo=" + numero).Rows[0][0]);
+        }
+
+        [Fact]
+        public void Sorteggio_e_ordine_di_tiro_per_due_giorni_con_rotazione_dei_campi()
+        {
+            int id = Gara(3, "2", new[] { 1, 1 }, 2);
+            for (int p = 1; p <= 10; p++) Iscrivi(id, 3, p);
+            DataTable squadre = new DataTable();
+            squadre.Columns.Add("Comp", typeof(int)); squadre.Columns.Add("Numero", typeof(int));
+            squadre.Rows.Add(6, 1); squadre.Rows.Add(4, 1);
+            DataTable cat = new DataTable();
+            cat.Columns.Add("Cat"); cat.Columns.Add("Qua"); cat.Rows.Add("EC", "M");
+            DataTable serie = new DataTable();
+            serie.Columns.Add("Giorno 1"); serie.Columns.Add("Giorno 2"); serie.Rows.Add("1", "1");
+            Assert.True(c._03C24_ScriviGruppoSquadre(Riga("IdGara", id, "Anno", 2092, "Gara", 3, "Gruppo", 1, "Descrizione", "G1", "Squadra_Iniziale", 1,
+                "Pettorale_Iniziale", 1, "Isc2Giorno", 0, "MatPom", ""), squadre, cat, serie));
+            int ret = 9, n = 0;
+            DataTable a = null, b = null, d = null, e = null;
+            Assert.True(c._03C01_LeggiGruppoSquadre(Riga("IdGara", id, "Gruppo", 1, "Modo", 0), ref a, ref b, ref d, ref e, ref n));
+            Assert.Equal(10, n);
+
+            DataTable p1 = Riga("IdGara", id, "Gruppo", 1, "Tot", 10, "TipoSorteggio", 1, "GaraIsc2g", false, "GaraMatPom", false, "GiornoSorteggio", 1, "Isc2G", -1, "ComponentiBatteria", 6, "MatPom", "");
+            Assert.True(c._03C31_SorteggioCasuale(p1, ref ret));
+            Assert.Equal(0, ret);
+            Func<int, DataTable> posti = g => Q("select g.N_Squadra, count(*) n, count(distinct g.N_Posizione) np from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni " +
+                "where i.IdGara=" + id + " and g.Giorno=" + g + " and g.N_Squadra>0 group by g.N_Squadra order by g.N_Squadra");
+            Assert.Equal("1:6:6|2:4:4", string.Join("|", posti(1).Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1] + ":" + r[2])));
+            Assert.True(c._03C33_SorteggioModificaSequenza(Riga("IdGara", id, "GiornoSorteggio", 2), new[] { 6, 5, 4, 3, 2, 1 }, ref ret));
+            Assert.Equal("1:6:6|2:4:4", string.Join("|", posti(2).Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1] + ":" + r[2])));
+            Assert.Equal(2, c._03C71_LeggiSorteggio(id, 1, false, false).Rows.Count);
+
+            DataTable g1 = null, g2 = null, ordine = null;
+            int idOti = 0;
+            string msg = "";
+            string[] righe = new string[100];
+            Func<int, DataTable> par = g => Riga("IdGara", id, "Anno", 2092, "Gara", 3, "Giorno", g, "N_Campi", 2, "Durata", 30, "DurataPrima", 40,
+                "OraInizio", "09:00", "SquadraPartenza", 1, "MP", "N", "Isc2G", "N", "PrimaPerSerie", "N");
+            Assert.False(c._03C23_InvCampo(par(1), ref g1, ref idOti, ref msg));   // nessun ordine del giorno precedente
+            Assert.NotEqual("", msg);
+            Assert.True(c._03C22_SequenzaAutomatica(par(1), ref g1, ref idOti));
+            Assert.Equal("09:00|1|2", string.Join("|", g1.Rows[0].ItemArray));
+            Assert.True(c._03C23_InvCampo(par(2), ref g2, ref idOti, ref msg));
+            Assert.Equal("09:00|2|1", string.Join("|", g2.Rows[0].ItemArray));
+            for (int g = 1; g <= 2; g++)
+            {
+                Assert.True(c._03C41_PreparaOrdTir(par(g), g == 1 ? g1 : g2, ref righe, ref ordine));
+                Assert.True(c._03C45_ScriviOrdTir(par(g), ordine));
+            }
+            DataTable bt = Q("select b.giorno, b.Serie, b.Campo, b.CampoFisico, count(bp.ID) from batterie b join batterie_posizione bp on bp.idBatteria=b.ID " +
+                "where b.idgara=" + id + " and b.Squadra=1 group by b.ID order by b.giorno");
+            Assert.Equal("1/1/1/11/6|2/2/2/12/6", string.Join("|", bt.Rows.Cast<DataRow>().Select(r => string.Join("/", r.ItemArray))));
+        }
+
+        [Fact]
+        public void Sorteggio_prefissate_e_mixed_team_tengono_insieme_i_compagni()
+        {
+            int id = Gara(4, "2", new[] { 1 });
+            for (int p = 1; p <= 8; p++) Iscrivi(id, 4, p, "EC", p <= 3 ? "A" : p <= 6 ? "B" : "", p % 2 == 0 ? "F" : "M");
+            DataTable squadre = new DataTable();
+            squadre.Columns.Add("Comp", typeof(int)); squadre.Columns.Add("Numero", typeof(int));
+            squadre.Rows.Add(4, 2);
+            DataTable cat = new DataTable();
+            cat.Columns.Add("Cat"); cat.Columns.Add("Qua"); cat.Rows.Add("EC", "M");
+            Assert.True(c._03C24_ScriviGruppoSquadre(Riga("IdGara", id, "Anno", 2092, "Gara", 4, "Gruppo", 1, "Descrizione", "G1", "Squadra_Iniziale", 1,
+                "Pettorale_Iniziale", 1, "Isc2Giorno", 0, "MatPom", ""), squadre, cat, new DataTable()));
+            DataTable p = Riga("IdGara", id, "Gruppo", 1, "GiornoSorteggio", 1, "ComponentiBatteria", 4, "GaraIsc2g", false, "GaraMatPom", false);
+            int ret = 0;
+            Func<string> squadreDi = () => string.Join("|", Q("select i.Squadra, count(distinct g.N_Squadra), max(g.N_Posizione)-min(g.N_Posizione) from iscrizioni i " +
+                "join iscrizioni_giorni g on g.idIscrizioni=i.id where i.IdGara=" + id + " and g.N_Squadra>0 and i.Squadra<>'' group by i.Squadra").Rows.Cast<DataRow>().Select(r => string.Join(":", r.ItemArray)));
+            Assert.True(c._03C34_SorteggioSquadrePrefissate(p, ref ret));
+            Assert.Equal("A:1:2|B:1:2", squadreDi());
+            c.EseguiQueryGenerica("update iscrizioni set Squadra=case when Progressivo<=2 then 'A' when Progressivo<=4 then 'B' when Progressivo<=6 then 'C' else 'D' end where IdGara=" + id);
+            Assert.True(c._03C35_SorteggioMixedTeam(p, ref ret));
+            Assert.Equal("A:1:1|B:1:1|C:1:1|D:1:1", squadreDi());
+            Assert.Equal("M", Q("select i.Sesso from iscrizioni i join iscrizioni_giorni g on g.idIscrizioni=i.id where i.IdGara=" + id + " and g.N_Posizione=1 limit 1").Rows[0][0]);
+            Iscrivi(id, 4, 9);
+            Assert.False(c._03C31_SorteggioCasuale(p, ref ret));   // squadre piene
+            Assert.Equal(1, ret);
+        }
+
+        [Fact]
+        public void Squadra_risultati_statini_ed_elenco()
+        {
+            int id = Gara(5, "2", new[] { 1 });
+            Iscrivi(id, 5, 1);
+            Iscrivi(id, 5, 2, "SE");
+            DataTable r = Riga("IdGara", id, "Anno", 2092, "Gara", 5, "Gruppo", 0, "Campo", 1, "Giorno", 1, "Squadra", 0, "Serie", "1", "Orario", "10:00",
+                "Descrizione", "", "DataBatteria", "2092-06-01", "NComponenti", 2, "NFasi", 1, "Progressivo", 1, "Reiscrizione", "0");
+            r.Rows.Add(); r.Rows[1]["Progressivo"] = 2; r.Rows[1]["Reiscrizione"] = "0";
+            int sq = 0, batt = 0;
+            Assert.True(c._06C011_CreaSquadra(r, ref sq, ref batt));
+            Assert.Equal("1/1", sq + "/" + batt);
+            DataTable ris = Riga("IdGara", id, "Anno", 2092, "Gara", 5, "Campo", 1, "Giorno", 1, "Squadra", sq, "Serie", "1", "Progressivo", 1, "Reiscrizione", "0",
+                "Posizione", 1, "Pettorale", 1, "Buoni", 3, "Zeri", 2, "Piattelli", "11010", "Piattelli2", "");
+            Assert.True(c._06C012_ScriviRisultati(ris));
+            DataTable t = null;
+            Assert.True(c._06C031_LeggiRisultatiTiratore(Riga("IdGara", id, "Progressivo", 1, "Reiscrizione", "0", "PiattelliSerie", 25), ref t));
+            Assert.Equal("1|Serie 1|11010|3", t.Rows[0]["Serie"] + "|" + t.Rows[0]["Estesa"] + "|" + t.Rows[0]["Piattelli1"] + "|" + t.Rows[0]["Buoni"]);
+
+            DataTable st = c._07_StatinoPerSquadra(2092, 5, sq, sq, "TUTTE");
+            Assert.Equal(2, st.Rows.Count);
+            Assert.Equal("2092-06-01|11010|2|3", st.Rows[0][0] + "|" + st.Rows[0][8] + "|" + st.Rows[0][9] + "|" + st.Rows[0][10]);
+            Assert.Equal(2, c._07_StatinoPerCampo(2092, 5, "11|", "").Rows.Count);
+            Assert.Equal("TIRATORE 2", c._07_ElencoIscritti(2092, 5, "SE", "", "", "", "", "", "", "", "Cognome_Nome").Rows[0]["Cognome_Nome"]);
+        }
+
+        [Fact]
+        public void Finale_ISSF_avanza_passo_per_passo_con_le_eliminazioni()
+        {
+            int id = Gara(6, "2", new[] { 1 });
+            c.EseguiQueryGenerica("delete from finali where CODICE='T92'");
+            c.EseguiQueryGenerica("delete from finalifasi where CODICEFINALE='T92'");
+            c.EseguiQueryGenerica("insert into finali (CODICE, DESCRIZIONE, IDENTIFICATIVO, NSTEP, NTIRATORI, SPECIALITA) values ('T92','TEST','Q','3','6','FO')");
+            c.EseguiQueryGenerica("insert into finalifasi (CODICEFINALE, FASE, Piattelli, TiratoridaEscludere) values ('T92','1',25,2), ('T92','2',10,2), ('T92','3',10,0)");
+            DataTable r = Riga("IdGara", id, "Anno", 2092, "Gara", 6, "Gruppo", 1, "Campo", 1, "Giorno", 1, "Squadra", 0, "Serie", "Q1", "Orario", "15:00",
+                "Descrizione", "FINALE", "DataBatteria", "2092-06-01", "NComponenti", 6, "NFasi", 3, "Progressivo", 1, "Reiscrizione", "0");
+            for (int p = 1; p <= 6; p++) { Iscrivi(id, 6, p); if (p > 1) r.Rows.Add(); r.Rows[p - 1]["Progressivo"] = p; r.Rows[p - 1]["Reiscrizione"] = "0"; }
+            int sq = 0, batt = 0, n = 0;
+            Assert.True(c._06C011_CreaSquadra(r, ref sq, ref batt));
+            Func<string, int[], bool> passo = (serie, buoni) =>
+            {
+                DataTable d = Riga("IdGara", id, "Anno", 2092, "Gara", 6, "Campo", 1, "Giorno", 1, "Squadra", sq, "Serie", serie, "Progressivo", 0, "Reiscrizione", "0", "Posizione", 0, "Buoni", 0);
+                for (int k = 0; k < buoni.Length; k++)
+                {
+                    if (k > 0) d.Rows.Add();
+                    if (buoni[k] < 0) continue;
+                    d.Rows[k]["Progressivo"] = k + 1; d.Rows[k]["Reiscrizione"] = "0"; d.Rows[k]["Posizione"] = k + 1; d.Rows[k]["Buoni"] = buoni[k];
+                }
+                return c._06C012_ScriviRisultati(d) && c._06C041_AvanzamentoISSF_NEW(d);
+            };
+            Func<string, string> tiratori = serie =>
+            {
+                DataTable b = null;
+                c._06C044_LeggiBatteriaISSF(id, sq, serie, ref b);
+                return string.Join(",", b.Rows.Cast<DataRow>().Select(x => x["Progressivo"]));
+            };
+            Assert.True(passo("Q1", new[] { 20, 15, 22, 18, 23, 21 }));
+            Assert.Equal("1,3,5,6", tiratori("Q2"));
+            Assert.True(passo("Q2", new[] { 5, -1, 9, -1, 6, 8 }));
+            Assert.Equal("3,6", tiratori("Q3"));
+            DataTable t = null;
+            string err = "";
+            Assert.True(c._06C042_LeggiISSFEsistente(id, 1, "Q", ref sq, ref batt, ref n, ref err, ref t));
+            Assert.Equal(6, n);
+            Assert.False(c._06C042_LeggiISSFEsistente(id, 1, "Z", ref sq, ref batt, ref n, ref err, ref t));
+        }
+    }
+}
