@@ -40,7 +40,15 @@ CREATE TABLE anagrafica (
 );
 
 CREATE TABLE appobilancio (
-  ID int DEFAULT NULL
+  ID int DEFAULT NULL,
+  Anno int DEFAULT NULL,
+  Gara int DEFAULT NULL,
+  Progressivo int DEFAULT NULL,
+  VoceBilancio varchar(100) DEFAULT NULL,
+  Numero decimal(10,2) DEFAULT 0,
+  Entrate decimal(10,2) DEFAULT 0,
+  Uscite decimal(10,2) DEFAULT 0,
+  Differenza decimal(10,2) DEFAULT 0
 );
 
 CREATE TABLE apposorteggio (
@@ -50,7 +58,8 @@ CREATE TABLE apposorteggio (
   POS varchar(50) DEFAULT NULL,
   TIRATORE varchar(50) DEFAULT NULL,
   CAT varchar(50) DEFAULT NULL,
-  TESSERA varchar(20) DEFAULT NULL
+  TESSERA varchar(20) DEFAULT NULL,
+  QUA varchar(20) DEFAULT NULL
 );
 
 CREATE TABLE batterie (
@@ -432,7 +441,9 @@ CREATE TABLE finali (
 
 CREATE TABLE finalifasi (
   CODICEFINALE varchar(20) DEFAULT NULL,
-  FASE varchar(50) DEFAULT NULL
+  FASE varchar(50) DEFAULT NULL,
+  Piattelli int DEFAULT 0,
+  TiratoridaEscludere int DEFAULT 0
 );
 
 -- select * is read by position: 5 = Gruppo, 6 = Descrizione (Classifiche.xaml.cs)
@@ -817,7 +828,7 @@ CREATE TABLE programma (
   Isc_2Giorno char(1) DEFAULT NULL,
   MatPom char(1) DEFAULT NULL,
   PartGio char(1) DEFAULT NULL,
-  Reintegro decimal(10,2) DEFAULT NULL,
+  Reintegro char(1) DEFAULT NULL,
   Importo_Iscrizione decimal(10,2) DEFAULT NULL,
   Importo_Abbonamento decimal(10,2) DEFAULT NULL,
   Importo_Cauzione decimal(10,2) DEFAULT NULL,
@@ -826,7 +837,8 @@ CREATE TABLE programma (
   Importo_Reiscrizione decimal(10,2) DEFAULT NULL,
   Importo_Servizio_Campo decimal(10,2) DEFAULT NULL,
   Importo_Iscriz_Abb decimal(10,2) DEFAULT NULL,
-  Reiscrizione int DEFAULT NULL,
+  QuotaPremio decimal(10,2) DEFAULT NULL,
+  Reiscrizione char(1) DEFAULT NULL,
   Piattelli_Squ int DEFAULT NULL,
   N_Campi int DEFAULT NULL,
   Numero_Giurie int DEFAULT NULL,
@@ -847,6 +859,7 @@ CREATE TABLE programma (
   FlagZeriElica char(1) DEFAULT NULL,
   FlagFineGara char(1) DEFAULT NULL,
   FlagReiClass char(1) DEFAULT NULL,
+  MakeaBreak int DEFAULT 0,
   Data_Ultimo_Agg date DEFAULT NULL,
   Ora_Ultimo_Agg varchar(8) DEFAULT NULL,
   PRIMARY KEY (id)
@@ -928,7 +941,21 @@ CREATE TABLE progressivi (
 
 CREATE TABLE ricevuteiscrizioni (
   Anno int DEFAULT NULL,
-  Progressivo int DEFAULT NULL
+  Progressivo int DEFAULT NULL,
+  Societa varchar(100) DEFAULT NULL,
+  Indirizzo varchar(100) DEFAULT NULL,
+  CAP varchar(20) DEFAULT NULL,
+  Localita varchar(100) DEFAULT NULL,
+  Provincia varchar(20) DEFAULT NULL,
+  CFSocieta varchar(20) DEFAULT NULL,
+  Data date DEFAULT NULL,
+  Cognome_Nome varchar(100) DEFAULT NULL,
+  Tessera varchar(20) DEFAULT NULL,
+  CF varchar(20) DEFAULT NULL,
+  Iscrizione decimal(10,2) DEFAULT 0,
+  DataGara date DEFAULT NULL,
+  Totale decimal(10,2) DEFAULT 0,
+  ServizioCampo decimal(10,2) DEFAULT 0
 );
 
 -- column order: Premi.xaml.cs positional insert and the import of Tabelle.xaml.cs

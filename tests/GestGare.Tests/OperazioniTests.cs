@@ -149,7 +149,7 @@ namespace GestGare.Tests
         public void Sorteggio_prefissate_e_mixed_team_tengono_insieme_i_compagni()
         {
             int id = Gara(4, "2", new[] { 1 });
-            for (int p = 1; p <= 8; p++) Iscrivi(id, 4, p, "EC", p <= 3 ? "A" : p <= 6 ? "B" : "", p % 2 == 0 ? "F" : "M");
+            for (int k = 1; k <= 8; k++) Iscrivi(id, 4, k, "EC", k <= 3 ? "A" : k <= 6 ? "B" : "", k % 2 == 0 ? "F" : "M");
             DataTable squadre = new DataTable();
             squadre.Columns.Add("Comp", typeof(int)); squadre.Columns.Add("Numero", typeof(int));
             squadre.Rows.Add(4, 2);
