@@ -176,10 +176,22 @@ namespace GestGareC_Controller
                 _opX("delete from programma_campi where idprogramma=@p0", id);
                 _opX("delete from sequenzacampi_dett where id_sequenzacampi in (select id from sequenzacampi where idGara=@p0)", id);
                 _opX("delete from sequenzacampi where idGara=@p0", id);
+                // gruppi di campi ("Gruppo n" e "Gruppo n-v" = sequenze "a|b|")
+                _opX("delete from seqimpostata_sequenza where Id_SeqImpostata in (select id from seqimpostata where IdGara=@p0)", id);
+                _opX("delete from seqimpostata where IdGara=@p0", id);
+                int idSeq = _opI(dg, "N_GruppiCampi") > 0 ? _opX("insert into seqimpostata (IdGara, Anno, Gara, SequenzaCampiClass, GruppiCampi) values (@p0,@p1,@p2,0,@p3)",
+                    id, anno, gara, _opI(dg, "N_GruppiCampi")) : 0;
                 var serieRot = new Dictionary<int, int>();
                 foreach (DataColumn c in dg.Columns)
                 {
                     string n = c.ColumnName;
+                    if (idSeq > 0 && n.EndsWith("-v") && !n.Contains("-v-"))
+                    {
+                        string[] v = _opS(dg, n).Split('|').Where(x => x.Trim() != "").ToArray();
+                        for (int k = 0; k < v.Length; k++)
+                            _opX("insert into seqimpostata_sequenza (Id_SeqImpostata, Grupposequenza, Progressivo, sequenza) values (@p0,@p1,@p2,@p3)",
+                                idSeq, _opI(dg, n.Substring(0, n.Length - 2)), k + 1, _opI(v[k]));
+                    }
                     if (n.StartsWith("Campi "))
                         _opX("insert into programma_campi (idprogramma, Sequenza, Campo) values (@p0,@p1,@p2)", id, _opI(n.Substring(6)), _opI(dg, n));
                     string[] r = n.Split(new[] { "-v-" }, StringSplitOptions.None);

@@ -34,7 +34,8 @@ namespace GestGare.Tests
                 c.EseguiQueryGenerica("delete from " + t);
             DataTable dg = Riga("Anno", 2092, "Gara", gara, "Specialita", "FO", "Data_Inizio", "2092-06-01", "Data_Fine", "2092-06-0" + serie.Length,
                 "PiattelliSerie", 25, "Modalita", modalita, "ModoGara", "I", "Opzioni5", "S", "NGiorni", serie.Length, "Categorie", "EC|SE|", "Qualifiche", "M|",
-                "NumeroClassifiche", 1, "Gruppo0", 1, "DesGruppo0", "ASSOLUTA", "TipoFinale0", "N", "Scelte0", "EC;M|", "Pubblica0", "S", "1-v-1", "1", "2-v-1", "2");
+                "NumeroClassifiche", 1, "Gruppo0", 1, "DesGruppo0", "ASSOLUTA", "TipoFinale0", "N", "Scelte0", "EC;M|", "Pubblica0", "S", "1-v-1", "1", "2-v-1", "2",
+                "N_GruppiCampi", "1", "Gruppo 1", "1", "Gruppo 1-v", "1|2|");
             for (int g = 0; g < serie.Length; g++) { dg.Columns.Add("Serie" + (g + 1), typeof(int)); dg.Rows[0]["Serie" + (g + 1)] = serie[g]; }
             for (int k = 1; k <= campi; k++) { dg.Columns.Add("Campi " + k); dg.Rows[0]["Campi " + k] = (10 + k).ToString(); }
             Assert.True(c._01C_ScriviGara(dg));
@@ -61,6 +62,7 @@ namespace GestGare.Tests
             Assert.True(c.LeggiGaraDettagli("2092", "1", ref rot, ref campi, ref gc));
             Assert.Equal("11,12", string.Join(",", campi.Rows.Cast<DataRow>().Select(r => r["Campo"])));
             Assert.Equal("1|2", rot.Rows[0]["Campi"]);
+            Assert.Equal("1|2", gc.Rows[0]["Prog"]);
         }
 
         [Fact]
