@@ -215,16 +215,17 @@ namespace GestGareC_Controller
         {
             try
             {
+                // passi "identificativo + numero" (Q1, Q2...) o, dalla centralina, le lettere I, J, K, L, M
                 string serie = _opS(dt, "Serie");
                 Match m = Regex.Match(serie, "^(.*?)([0-9]+)$");
-                string ident = m.Success ? m.Groups[1].Value : serie;
-                int passo = m.Success ? int.Parse(m.Groups[2].Value) : 1;
-                int idgara = _opI(dt, "IdGara");
+                bool lettere = !m.Success && Regex.IsMatch(serie, "^[I-M]$");
+                string ident = m.Success ? m.Groups[1].Value : lettere ? "I" : serie;
+                int passo = m.Success ? int.Parse(m.Groups[2].Value) : lettere ? serie[0] - 'I' + 1 : 1;
                 DataTable f = _opQ("select f.NSTEP, ff.* from finali f join finalifasi ff on ff.CODICEFINALE=f.CODICE join programma p on p.Specialita=f.SPECIALITA " +
-                    "where p.id=@p0 and f.IDENTIFICATIVO=@p1 order by ff.FASE", idgara, ident);
+                    "where p.id=@p0 and f.IDENTIFICATIVO=@p1 order by ff.FASE", _opI(dt, "IdGara"), ident);
                 if (f.Rows.Count == 0) return false;
                 int escludere = passo <= f.Rows.Count ? _opI(f.Rows[passo - 1]["TiratoridaEscludere"]) : 0;
-                return _opAvanzaISSF(dt, ident, passo, _opI(f.Rows[0]["NSTEP"]), escludere, 1);
+                return _opAvanzaISSF(dt, k => lettere ? ((char)('I' + k - 1)).ToString() : ident + k, passo, _opI(f.Rows[0]["NSTEP"]), escludere, 1);
             }
             catch (Exception ex)
             {
@@ -239,7 +240,8 @@ namespace GestGareC_Controller
             try
             {
                 Match m = Regex.Match(_opS(dt, "Serie"), "^(.*?)([0-9]+)$");
-                return _opAvanzaISSF(dt, m.Success ? m.Groups[1].Value : "X", m.Success ? int.Parse(m.Groups[2].Value) : 1, 3, 2, 2);
+                string ident = m.Success ? m.Groups[1].Value : "X";
+                return _opAvanzaISSF(dt, k => ident + k, m.Success ? int.Parse(m.Groups[2].Value) : 1, 3, 2, 2);
             }
             catch (Exception ex)
             {
@@ -248,24 +250,25 @@ namespace GestGareC_Controller
             }
         }
 
-        private bool _opAvanzaISSF(DataTable dt, string ident, int passo, int passi, int escludere, int perGruppo)
+        private bool _opAvanzaISSF(DataTable dt, Func<int, string> nome, int passo, int passi, int escludere, int perGruppo)
         {
             if (passo >= passi) return true;
             int idgara = _opI(dt, "IdGara"), sq = _opI(dt, "Squadra");
-            DataTable b = _opQ("select * from batterie where idgara=@p0 and Squadra=@p1 and Serie=@p2", idgara, sq, ident + passo);
+            DataTable b = _opQ("select * from batterie where idgara=@p0 and Squadra=@p1 and Serie=@p2", idgara, sq, nome(passo));
             if (b.Rows.Count == 0) return false;
-            // totale dei passi fatti finora per posizione
+            // totale dei passi fatti finora (e del passo appena tirato) per posizione
+            var v = new List<object> { idgara, b.Rows[0]["ID"], nome(passo), sq };
+            v.AddRange(Enumerable.Range(1, passo).Select(nome));
             DataTable t = _opQ("select bp.Posizione, bp.Progressivo, bp.reiscrizione, bp.pettorale, sum(bp2.buoni) Totale, " +
                 "sum(case when b2.Serie=@p2 then bp2.buoni else 0 end) Ultimo from batterie_posizione bp " +
                 "join batterie_posizione bp2 on bp2.Progressivo=bp.Progressivo and bp2.reiscrizione=bp.reiscrizione " +
-                "join batterie b2 on b2.ID=bp2.idBatteria and b2.idgara=@p0 and b2.Squadra=@p3 and b2.Serie regexp concat('^',@p4,'[0-9]+$') and cast(substring(b2.Serie,@p5) as unsigned)<=@p6 " +
-                "where bp.idBatteria=@p1 and bp.Progressivo>0 group by bp.Posizione, bp.Progressivo, bp.reiscrizione, bp.pettorale",
-                idgara, b.Rows[0]["ID"], ident + passo, sq, Regex.Escape(ident), ident.Length + 1, passo);
+                "join batterie b2 on b2.ID=bp2.idBatteria and b2.idgara=@p0 and b2.Squadra=@p3 and b2.Serie in (" + string.Join(",", Enumerable.Range(4, passo).Select(k => "@p" + k)) + ") " +
+                "where bp.idBatteria=@p1 and bp.Progressivo>0 group by bp.Posizione, bp.Progressivo, bp.reiscrizione, bp.pettorale", v.ToArray());
             var gruppi = t.Rows.Cast<DataRow>().GroupBy(r => (_opI(r["Posizione"]) - 1) / perGruppo)
                 .OrderBy(g => g.Sum(r => Convert.ToInt32(r["Totale"]))).ThenBy(g => g.Sum(r => Convert.ToInt32(r["Ultimo"]))).ThenByDescending(g => g.Key).ToList();
             var rimasti = gruppi.Skip(Math.Min(escludere, gruppi.Count)).SelectMany(g => g).OrderBy(r => _opI(r["Posizione"])).ToList();
 
-            string prossima = ident + (passo + 1);
+            string prossima = nome(passo + 1);
             DataRow b0 = b.Rows[0];
             foreach (DataRow r in _opQ("select ID from batterie where idgara=@p0 and Squadra=@p1 and Serie=@p2", idgara, sq, prossima).Rows)
             {
