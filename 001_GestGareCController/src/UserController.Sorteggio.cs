@@ -550,14 +550,15 @@ namespace GestGareC_Controller
             }
         }
 
-        /// <summary>Elimina l'ordine di tiro del giorno: batterie (con posizioni) e sequenza; n = batterie eliminate.</summary>
+        /// <summary>Elimina l'ordine di tiro del giorno: batterie delle serie (con posizioni) e sequenza; n = batterie eliminate.</summary>
         public bool _03C_EliminaOrdineDiTiro(DataTable p, ref int n)
         {
             try
             {
                 int idgara = _opI(p, "IdGara"), giorno = _opI(p, "Giorno");
-                _opX("delete bp from batterie_posizione bp join batterie b on b.ID=bp.idBatteria where b.idgara=@p0 and b.giorno=@p1", idgara, giorno);
-                n = _opX("delete from batterie where idgara=@p0 and giorno=@p1", idgara, giorno);
+                // solo le serie di qualificazione: finali e spareggi del giorno restano
+                _opX("delete bp from batterie_posizione bp join batterie b on b.ID=bp.idBatteria where b.idgara=@p0 and b.giorno=@p1 and b.Serie regexp '^[0-9]+$'", idgara, giorno);
+                n = _opX("delete from batterie where idgara=@p0 and giorno=@p1 and Serie regexp '^[0-9]+$'", idgara, giorno);
                 foreach (DataRow r in _opQ("select ID from ordinetiro where IdGara=@p0 and Giorno=@p1", idgara, giorno).Rows)
                     _opX("delete from ordinetiro_squadre where IDORDINETIRO=@p0", r[0]);
                 _opX("delete from ordinetiro where IdGara=@p0 and Giorno=@p1", idgara, giorno);

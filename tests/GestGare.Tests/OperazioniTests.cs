@@ -145,6 +145,10 @@ namespace GestGare.Tests
             DataTable bt = Q("select b.giorno, b.Serie, b.Campo, b.CampoFisico, count(bp.ID) from batterie b join batterie_posizione bp on bp.idBatteria=b.ID " +
                 "where b.idgara=" + id + " and b.Squadra=1 group by b.ID order by b.giorno");
             Assert.Equal("1/1/1/11/6|2/2/2/12/6", string.Join("|", bt.Rows.Cast<DataRow>().Select(r => string.Join("/", r.ItemArray))));
+            Assert.True(c._03C_EliminaOrdineDiTiro(Riga("IdGara", id, "Giorno", 2), ref n));
+            Assert.Equal(2, n);
+            Assert.True(c._03C36_EliminaSorteggio(Riga("IdGara", id, "GiornoSorteggio", 2), ref n));
+            Assert.Equal(0, posti(2).Rows.Count);
         }
 
         [Fact]
