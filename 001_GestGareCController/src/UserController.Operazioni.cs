@@ -313,16 +313,17 @@ namespace GestGareC_Controller
         /// <summary>Mette il tiratore nella squadra/posizione indicate per tutte le serie della gara a scorrere; false e messaggio se il posto non è valido.</summary>
         public bool _02C01_AggiornaBatteriaScorrere(DataTable dati, ref string messaggio)
         {
-            return _opBatteriaScorrere(dati, ref messaggio, null);
+            return _opBatteriaScorrere(dati, ref messaggio, null, 0);
         }
 
-        /// <summary>Come _02C01_AggiornaBatteriaScorrere per le iscrizioni on line: scrive anche l'orario della squadra.</summary>
+        /// <summary>Come _02C01_AggiornaBatteriaScorrere per le iscrizioni on line: la squadra tira nel giorno e all'orario prenotati.</summary>
         public bool _02C01_AggiornaBatteriaScorrereIOL(DataTable dati, ref string messaggio, string orario, string giorno)
         {
-            return _opBatteriaScorrere(dati, ref messaggio, orario);
+            int gg;
+            return _opBatteriaScorrere(dati, ref messaggio, orario, int.TryParse(giorno, out gg) ? gg : 0);
         }
 
-        private bool _opBatteriaScorrere(DataTable dati, ref string messaggio, string orario)
+        private bool _opBatteriaScorrere(DataTable dati, ref string messaggio, string orario, int giornoTiro)
         {
             messaggio = "";
             try
@@ -351,7 +352,7 @@ namespace GestGareC_Controller
                     for (int s = 0; s < _opI(g["Numero_Serie"]); s++)
                     {
                         serie++;
-                        int gg = _opI(g["Giorno"]);
+                        int gg = giornoTiro > 0 ? giornoTiro : _opI(g["Giorno"]);
                         DataTable b = _opQ("select ID from batterie where idgara=@p0 and Squadra=@p1 and Serie=@p2", idgara, sq, serie.ToString());
                         int idb = b.Rows.Count > 0 ? Convert.ToInt32(b.Rows[0][0]) :
                             _opX("insert into batterie (idgara, Anno, Gara, giorno, Campo, Batteria, Squadra, Serie, data, MaxComponenti, npiattelli, orario, Stato, flag_stato) " +
