@@ -115,6 +115,13 @@ namespace GestGare.Tests
             Assert.True(c._03C01_LeggiGruppoSquadre(Riga("IdGara", id, "Gruppo", 1, "Modo", 0), ref a, ref b, ref d, ref e, ref n));
             Assert.Equal(10, n);
 
+            DataTable imp = new DataTable();
+            imp.Columns.Add("Progressivo", typeof(int)); imp.Columns.Add("Reiscrizione"); imp.Columns.Add("Posizione", typeof(int)); imp.Columns.Add("Pettorale", typeof(int));
+            imp.Rows.Add(1, "0", 4, 10);
+            Assert.True(c._03C_ScriviImpegno(Riga("IdGara", id, "Giorno", 1, "Specifica", "Q", "Squadra", 2), imp));
+            int gruppo = 0;
+            c._92_CalcolaGruppoTiratore(id, 1, "0", 1, ref gruppo, "N", "N", ref ret);
+            Assert.Equal("1/0", gruppo + "/" + ret);
             DataTable p1 = Riga("IdGara", id, "Gruppo", 1, "Tot", 10, "TipoSorteggio", 1, "GaraIsc2g", false, "GaraMatPom", false, "GiornoSorteggio", 1, "Isc2G", -1, "ComponentiBatteria", 6, "MatPom", "");
             Assert.True(c._03C31_SorteggioCasuale(p1, ref ret));
             Assert.Equal(0, ret);
@@ -123,7 +130,11 @@ namespace GestGare.Tests
             Assert.Equal("1:6:6|2:4:4", string.Join("|", posti(1).Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1] + ":" + r[2])));
             Assert.True(c._03C33_SorteggioModificaSequenza(Riga("IdGara", id, "GiornoSorteggio", 2), new[] { 6, 5, 4, 3, 2, 1 }, ref ret));
             Assert.Equal("1:6:6|2:4:4", string.Join("|", posti(2).Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1] + ":" + r[2])));
-            Assert.Equal(2, c._03C71_LeggiSorteggio(id, 1, false, false).Rows.Count);
+            Assert.Equal("2/4", Q("select concat(g.N_Squadra,'/',g.N_Posizione) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=" + id + " and i.Progressivo=1 and g.Giorno=1").Rows[0][0]);
+            DataTable vis = c._03C71_LeggiSorteggio(id, 1, false, false);
+            Assert.Equal(2, vis.Rows.Count);
+            c._03C72_StampaSorteggio(2092, 3, 1, false, vis);
+            Assert.Equal("12", Q("select count(*) from apposorteggio where ANNO=2092 and GARA=3").Rows[0][0].ToString());
 
             DataTable g1 = null, g2 = null, ordine = null;
             int idOti = 0;
@@ -148,7 +159,9 @@ namespace GestGare.Tests
             Assert.True(c._03C_EliminaOrdineDiTiro(Riga("IdGara", id, "Giorno", 2), ref n));
             Assert.Equal(2, n);
             Assert.True(c._03C36_EliminaSorteggio(Riga("IdGara", id, "GiornoSorteggio", 2), ref n));
-            Assert.Equal(0, posti(2).Rows.Count);
+            Assert.Equal("1", Q("select count(*) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=" + id + " and g.Giorno=2 and g.N_Squadra>0").Rows[0][0].ToString());
+            Assert.True(c._02C_EliminaImpegni(Riga("IdGara", id), ref n));
+            Assert.Equal(2, n);
         }
 
         [Fact]
@@ -197,11 +210,19 @@ namespace GestGare.Tests
             Assert.True(c._06C031_LeggiRisultatiTiratore(Riga("IdGara", id, "Progressivo", 1, "Reiscrizione", "0", "PiattelliSerie", 25), ref t));
             Assert.Equal("1|Serie 1|11010|3", t.Rows[0]["Serie"] + "|" + t.Rows[0]["Estesa"] + "|" + t.Rows[0]["Piattelli1"] + "|" + t.Rows[0]["Buoni"]);
 
+            Assert.True(c._06C032_ScriviRisultatiTiratore(Riga("IdGara", id, "Progressivo", 1, "Reiscrizione", "0", "Serie", "1", "Piattelli1", "11011", "Piattelli2", "", "Buoni", 4, "Zeri", 1)));
             DataTable st = c._07_StatinoPerSquadra(2092, 5, sq, sq, "TUTTE");
             Assert.Equal(2, st.Rows.Count);
-            Assert.Equal("2092-06-01|11010|2|3", st.Rows[0][0] + "|" + st.Rows[0][8] + "|" + st.Rows[0][9] + "|" + st.Rows[0][10]);
+            Assert.Equal("2092-06-01|11011|1|4", st.Rows[0][0] + "|" + st.Rows[0][8] + "|" + st.Rows[0][9] + "|" + st.Rows[0][10]);
             Assert.Equal(2, c._07_StatinoPerCampo(2092, 5, "11|", "").Rows.Count);
             Assert.Equal("TIRATORE 2", c._07_ElencoIscritti(2092, 5, "SE", "", "", "", "", "", "", "", "Cognome_Nome").Rows[0]["Cognome_Nome"]);
+            Assert.True(c._06C013_EliminaRisultati(Riga("IdGara", id, "Giorno", 1, "Squadra", sq, "Serie", "1")));
+            Assert.Equal(0, c._07_StatinoPerSquadra(2092, 5, sq, sq, "TUTTE").Rows.Count);
+            DataTable bil = new DataTable();
+            foreach (string k in new[] { "VOCI BILANCIO", "NUMERO", "ENTRATE", "USCITE", "DIFFERENZA" }) bil.Columns.Add(k);
+            bil.Rows.Add("ISCRIZIONI", "2", "100.00", "", "100.00");
+            c._074_StampaBilancioGara(2092, 5, bil);
+            Assert.Equal("ISCRIZIONI|100.00", string.Join("|", Q("select VoceBilancio, Entrate from appobilancio where Anno=2092 and Gara=5").Rows[0].ItemArray));
         }
 
         [Fact]
