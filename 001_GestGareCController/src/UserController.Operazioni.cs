@@ -113,7 +113,7 @@ namespace GestGareC_Controller
                     "QuotaPremio", "Sconto_Soci", "FitascPosiz", "Numero_Zeri", "Massimo_Class_Speciali", "NGruppoSorteggio", "N_Campi" };
                 foreach (string c in dirette)
                 {
-                    dp.Columns.Add(c);
+                    dp.Columns.Add(c, dg.Columns.Contains(c) ? dg.Columns[c].DataType : typeof(string));
                     dp.Rows[0][c] = _opV(dg, c) ?? DBNull.Value;
                 }
                 Action<string, object> metti = (c, v) => { if (!dp.Columns.Contains(c)) dp.Columns.Add(c); dp.Rows[0][c] = v; };
