@@ -39,16 +39,8 @@ CREATE TABLE anagrafica (
   PRIMARY KEY (Tessera)
 );
 
--- budget lines read by the print viewer (003 Form1.22.cs)
 CREATE TABLE appobilancio (
-  Anno int DEFAULT NULL,
-  Gara int DEFAULT NULL,
-  Progressivo int DEFAULT NULL,
-  VoceBilancio varchar(100) DEFAULT NULL,
-  Numero int DEFAULT NULL,
-  Entrate decimal(10,2) DEFAULT NULL,
-  Uscite decimal(10,2) DEFAULT NULL,
-  Differenza decimal(10,2) DEFAULT NULL
+  ID int DEFAULT NULL
 );
 
 CREATE TABLE apposorteggio (
