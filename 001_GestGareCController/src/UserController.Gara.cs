@@ -12,7 +12,8 @@ namespace GestGareC_Controller
         {
             try
             {
-                dtGara = Seleziona("select * from programma where Anno = @p0 and Gara = @p1", anno, gara);
+                dtGara = Seleziona("select p.*, if(p.Sorteggio = 'S', 'Sorteggio', 'Scorrere') Modalita, datediff(p.Data_Fine, p.Data_Inizio) + 1 Totale_Giorni " +
+                    "from programma p where Anno = @p0 and Gara = @p1", anno, gara);
                 if (dtGara == null || dtGara.Rows.Count == 0) return false;
                 int id = Convert.ToInt32(dtGara.Rows[0]["Id"]);
                 dtGiorni = Seleziona("select * from programma_giorni where IdProgramma = @p0 order by Giorno", id);
@@ -31,7 +32,8 @@ namespace GestGareC_Controller
             }
         }
 
-        // Rotazione dei campi per serie (colonna 3 = campi "c1|c2|..."), campi della gara, gruppi di campi (Prog = "c1|c2|...")
+        // Rotazione dei campi per serie (colonna 3 = campi "c1|c2|..."), campi della gara,
+        // gruppi di campi (colonna 5 = gruppo, Campo = campi "c1|c2|...", colonna 8 Prog = sequenze "s1|s2|...")
         public bool LeggiGaraDettagli(string anno, string gara, ref DataTable dtRotazione, ref DataTable dtCampi, ref DataTable dtGruppiCampi)
         {
             try
@@ -43,8 +45,10 @@ namespace GestGareC_Controller
                     "(select group_concat(Campo order by Progressivo separator '|') from sequenzacampi_dett d where d.id_sequenzacampi = s.id) 'Campi' " +
                     "from sequenzacampi s where idGara = @p0 order by N_Serie", id);
                 dtCampi = Seleziona("select Sequenza, Campo, Priorita from programma_campi where idprogramma = @p0 order by Sequenza", id);
-                dtGruppiCampi = Seleziona("select Grupposequenza, group_concat(sequenza order by Progressivo separator '|') 'Prog' from seqimpostata_sequenza " +
-                    "where Id_SeqImpostata = (select max(id) from seqimpostata where IdGara = @p0) group by Grupposequenza order by Grupposequenza", id);
+                dtGruppiCampi = Seleziona("select s.id, s.IdGara, s.Anno, s.Gara, s.SequenzaCampiClass, q.Grupposequenza, s.GruppiCampi, " +
+                    "group_concat(c.Campo order by q.Progressivo separator '|') 'Campo', group_concat(q.sequenza order by q.Progressivo separator '|') 'Prog' " +
+                    "from seqimpostata s join seqimpostata_sequenza q on q.Id_SeqImpostata = s.id left join programma_campi c on c.idprogramma = s.IdGara and c.Sequenza = q.sequenza " +
+                    "where s.id = (select max(id) from seqimpostata where IdGara = @p0) group by q.Grupposequenza order by q.Grupposequenza", id);
                 return dtRotazione != null && dtCampi != null && dtGruppiCampi != null;
             }
             catch (Exception ex)
