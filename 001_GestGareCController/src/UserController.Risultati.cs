@@ -335,11 +335,12 @@ namespace GestGareC_Controller
 
         // ---------------------------------------------------------------- statini ed elenchi
 
+        // colonne lette a posizione dalle pagine: 0-7 intestazione, 8 piattelli, 9 zeri, 10 buoni, 13 pettorale
         private static DataTable _opStatino(string filtro, string ordine, params object[] v)
         {
             DataTable t = _opQ("select date_format(ifnull(b.data, p.Data_Inizio),'%Y-%m-%d') Data, b.CampoFisico Campo, b.Batteria, b.Squadra, b.Serie, bp.Posizione, " +
-                "ifnull(i.Cognome_Nome,'') Tiratore, ifnull(i.Categoria,'') Categoria, ifnull(bp.Piattelli1,'') Piattelli, bp.zeri Zeri, bp.buoni Buoni, bp.pettorale Pettorale, " +
-                "ifnull(i.Qualifica,'') Qualifica, b.ID from batterie b join programma p on p.id=b.idgara join batterie_posizione bp on bp.idBatteria=b.ID " +
+                "ifnull(i.Cognome_Nome,'') Tiratore, ifnull(i.Categoria,'') Categoria, ifnull(bp.Piattelli1,'') Piattelli, bp.zeri Zeri, bp.buoni Buoni, ifnull(i.Qualifica,'') Qualifica, " +
+                "b.ID, bp.pettorale Pettorale from batterie b join programma p on p.id=b.idgara join batterie_posizione bp on bp.idBatteria=b.ID " +
                 "left join iscrizioni i on i.IdGara=b.idgara and i.Progressivo=bp.Progressivo and i.Reiscrizione=bp.reiscrizione and bp.Progressivo>0 " +
                 "where p.Anno=@p0 and p.Gara=@p1 and " + filtro + " order by " + ordine, v);
             return t;
@@ -382,7 +383,7 @@ namespace GestGareC_Controller
             try
             {
                 string sql = "select i.Progressivo, i.Reiscrizione, i.Cognome_Nome, i.Tessera, i.Categoria, i.Qualifica, i.Nazione, i.Squadra, i.Cat_Squadra, i.Societa, " +
-                    "i.Fucile, i.Cartucce, i.GruppoSorteggio, i.MatPom, i.GiornoIsc from iscrizioni i where i.Anno=@p0 and i.Gara=@p1";
+                    "i.Fucile, i.Cartucce, i.GruppoSorteggio, i.MatPom, i.GiornoIsc, (select max(g.Pettorale) from iscrizioni_giorni g where g.idIscrizioni=i.id) Pettorale from iscrizioni i where i.Anno=@p0 and i.Gara=@p1";
                 string[] campi = { "Categoria", "Qualifica", "Squadra", "Nazione", "Fucile", "Cartucce", null, "Societa" };
                 object[] v = { anno, gara, cat, qua, squadra, nazione, fucile, cartucce, claSpe, societa };
                 for (int k = 0; k < campi.Length; k++)
