@@ -21,14 +21,16 @@ namespace GestGareC_Controller
         {
             try
             {
-                int idgara = _opI(r, "IdGara"), giorno = _opI(r, "Giorno", 1), campo = _opI(r, "Campo");
+                // Campo = campo fisico (campoInt); in batterie.Campo va la sua sequenza tra i campi della gara
+                int idgara = _opI(r, "IdGara"), giorno = _opI(r, "Giorno", 1), fisico = _opI(r, "Campo");
                 DataTable pr = _opQ("select * from programma where id=@p0", idgara);
                 if (pr.Rows.Count == 0) return false;
                 squadra = _opI(r, "Squadra");
                 if (squadra == 0)
                     squadra = 1 + Math.Max(_opI(_opQ("select max(Squadra) from batterie where idgara=@p0", idgara).Rows[0][0]),
                         _opI(_opQ("select max(g.N_Squadra) from iscrizioni i join iscrizioni_giorni g on g.idIscrizioni=i.id where i.IdGara=@p0", idgara).Rows[0][0]));
-                int fisico = campo > 0 ? _opCampi(idgara, campo)[campo - 1] : 0;
+                DataTable seq = _opQ("select Sequenza from programma_campi where idprogramma=@p0 and Campo=@p1", idgara, fisico);
+                int campo = seq.Rows.Count > 0 ? _opI(seq.Rows[0][0]) : fisico;
                 batteria = 1 + _opI(_opQ("select max(Batteria) from batterie where idgara=@p0 and giorno=@p1 and CampoFisico=@p2", idgara, giorno, fisico).Rows[0][0]);
                 DateTime data;
                 if (!DateTime.TryParse(_opS(r, "DataBatteria"), out data)) data = DateTime.Today;

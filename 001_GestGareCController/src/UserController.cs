@@ -455,10 +455,11 @@ namespace GestGareC_Controller
             return dt != null && dt.Rows.Count > 0 ? n : 0;
         }
 
+        // campo della gara alla sequenza indicata (batterie.Campo), "" se non c'è
         public string campoStri(int idgara, int campo)
         {
-            DataTable dt = Seleziona("select Campo from programma_campi where idprogramma = @p0 and Campo = @p1", idgara, campo);
-            return dt != null && dt.Rows.Count > 0 ? campo.ToString() : "";
+            DataTable dt = Seleziona("select Campo from programma_campi where idprogramma = @p0 and Sequenza = @p1", idgara, campo);
+            return dt != null && dt.Rows.Count > 0 ? dt.Rows[0][0].ToString() : "";
         }
 
         // descrizione della specialità

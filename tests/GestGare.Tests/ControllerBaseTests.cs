@@ -116,7 +116,7 @@ namespace GestGare.Tests
             Sql("delete from programma_campi where idprogramma = " + id);
             Sql("insert into programma_campi (idprogramma, Sequenza, Campo) values (" + id + ", 1, 3)");
             Assert.Equal(new[] { 3, 0 }, new[] { c.campoInt(id, "3"), c.campoInt(id, "5") });
-            Assert.Equal("3", c.campoStri(id, 3));
+            Assert.Equal("3", c.campoStri(id, 1));
         }
     }
 }

@@ -197,7 +197,7 @@ namespace GestGare.Tests
             int id = Gara(5, "2", new[] { 1 });
             Iscrivi(id, 5, 1);
             Iscrivi(id, 5, 2, "SE");
-            DataTable r = Riga("IdGara", id, "Anno", 2092, "Gara", 5, "Gruppo", 0, "Campo", 1, "Giorno", 1, "Squadra", 0, "Serie", "1", "Orario", "10:00",
+            DataTable r = Riga("IdGara", id, "Anno", 2092, "Gara", 5, "Gruppo", 0, "Campo", 11, "Giorno", 1, "Squadra", 0, "Serie", "1", "Orario", "10:00",
                 "Descrizione", "", "DataBatteria", "2092-06-01", "NComponenti", 2, "NFasi", 1, "Progressivo", 1, "Reiscrizione", "0");
             r.Rows.Add(); r.Rows[1]["Progressivo"] = 2; r.Rows[1]["Reiscrizione"] = "0";
             int sq = 0, batt = 0;
