@@ -421,10 +421,11 @@ namespace GestGareC_Controller
 
         // ---------------------------------------------------------------- centraline
 
-        /// <summary>Invia alla centralina Elfipa la batteria del campo (formato e porta della classe CentralinaElfipa).</summary>
+        /// <summary>Invia alla centralina Elfipa la batteria del campo fisico (formato e porta della classe CentralinaElfipa).</summary>
         public bool _20C00_InviaBatterieElfipa(int idgara, int gara, string specialita, int campo, int batteria, string porta, ref string messaggio)
         {
-            return new CentralinaElfipa()._old_InviaBatterieElfipa(idgara, batteria, campo, ref messaggio);
+            new CentralinaElfipa().InviaBatterieElfipaNoAsync(idgara, batteria, campo);
+            return true;
         }
 
         /// <summary>Una riga per campo dell'impianto: Campo, Gara, Abil, idGara, giorno, Batteria, Spec., Descrizione, Stato (batteria in corso oggi).</summary>
