@@ -458,6 +458,7 @@ CREATE TABLE gruppi (
   TipoFinale char(1) DEFAULT NULL,
   Online char(1) DEFAULT NULL,
   DATA date DEFAULT NULL,
+  GruppoPriorita int DEFAULT 0,
   PRIMARY KEY (id)
 );
 

@@ -22,7 +22,7 @@ namespace GestGareC_Controller
                 dtClaSpeciali = Seleziona("select * from programma_claspeciali where idprogramma = @p0", id);
                 dtGruppi = Seleziona("select Gruppo 'Codice Gruppo', Descrizione, TipoFinale 'Tipo Finale', " +
                     "(select group_concat(concat(Categoria, ';', Qualifica, '|') separator '') from gruppi_catqua c where c.idgruppi = g.id) 'Scelte', " +
-                    "Online 'Pubblica Online', NULL 'Gruppo Priorità' from gruppi g where IdGara = @p0 order by Gruppo", id);
+                    "Online 'Pubblica Online', GruppoPriorita 'Gruppo Priorità' from gruppi g where IdGara = @p0 order by Gruppo", id);
                 return dtGiorni != null && dtCategorie != null && dtQualifiche != null && dtClaSpeciali != null && dtGruppi != null;
             }
             catch (Exception ex)

@@ -163,8 +163,8 @@ namespace GestGareC_Controller
                 _opX("delete from gruppi where IdGara=@p0", id);
                 for (int i = 0; i < _opI(dg, "NumeroClassifiche"); i++)
                 {
-                    int idg = _opX("insert into gruppi (IdGara, Anno, Gara, Tipo, Gruppo, Descrizione, TipoFinale, Online) values (@p0,@p1,@p2,'C',@p3,@p4,@p5,@p6)",
-                        id, anno, gara, _opI(dg, "Gruppo" + i), _opS(dg, "DesGruppo" + i), _opS(dg, "TipoFinale" + i), _opS(dg, "Pubblica" + i, "S"));
+                    int idg = _opX("insert into gruppi (IdGara, Anno, Gara, Tipo, Gruppo, Descrizione, TipoFinale, Online, GruppoPriorita) values (@p0,@p1,@p2,'C',@p3,@p4,@p5,@p6,@p7)",
+                        id, anno, gara, _opI(dg, "Gruppo" + i), _opS(dg, "DesGruppo" + i), _opS(dg, "TipoFinale" + i), _opS(dg, "Pubblica" + i, "S"), _opI(dg, "GruppiPriorita" + i));
                     foreach (string cq in _opS(dg, "Scelte" + i).Split('|').Where(x => x.Trim() != ""))
                     {
                         string[] c = cq.Split(';');
