@@ -200,7 +200,8 @@ namespace GestGareC_Controller
                         int s = _opI(r[1]);
                         if (!serieRot.ContainsKey(s))
                             serieRot[s] = _opX("insert into sequenzacampi (Anno, Gara, N_Serie, Giorno, MatPom, idGara) values (@p0,@p1,@p2,0,'',@p3)", anno, gara, s, id);
-                        _opX("insert into sequenzacampi_dett values (@p0,@p1,@p2)", serieRot[s], _opI(r[0]), _opI(dg, n));
+                        // Progressivo = posizione della colonna nella riga della serie (le colonne di dg seguono l'ordine della griglia)
+                        _opX("insert into sequenzacampi_dett select @p0, count(*) + 1, @p1 from sequenzacampi_dett where id_sequenzacampi=@p0", serieRot[s], _opI(dg, n));
                     }
                 }
                 return true;

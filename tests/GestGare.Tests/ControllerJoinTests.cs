@@ -28,7 +28,7 @@ namespace GestGare.Tests
             c.EseguiQueryGenerica("delete from batterie where Anno=2096 and Gara=" + gara);
             Assert.True(c._01C_ScriviGara(Riga("Anno", 2096, "Gara", gara, "Specialita", "FO", "Data_Inizio", "2096-06-01", "Data_Fine", "2096-06-02",
                 "PiattelliSerie", 25, "Modalita", "2", "ModoGara", "I", "NGiorni", 2, "Serie1", 1, "Serie2", 1, "Campi 1", "11", "Campi 2", "12",
-                "N_GruppiCampi", "1", "Gruppo 1", "1", "Gruppo 1-v", "1|2|")));
+                "N_GruppiCampi", "1", "Gruppo 1", "1", "Gruppo 1-v", "1|2|", "12-v-1", "3", "11-v-1", "4")));
             return Convert.ToInt32(c.EseguiQuery("select id from programma where Anno=2096 and Gara=" + gara).Rows[0][0]);
         }
 
@@ -41,6 +41,7 @@ namespace GestGare.Tests
             Assert.Equal("Sorteggio|2", g.Rows[0]["Modalita"] + "|" + g.Rows[0]["Totale_Giorni"]);
             Assert.True(c.LeggiGaraDettagli("2096", "1", ref rot, ref campi, ref gc));
             Assert.Equal("1|1|2|11|12", gc.Rows[0][5] + "|" + gc.Rows[0][8] + "|" + gc.Rows[0]["Campo"]);
+            Assert.Equal("3|4", rot.Rows[0][3]);   // celle della rotazione nell'ordine delle colonne della pagina
         }
 
         [Fact]
