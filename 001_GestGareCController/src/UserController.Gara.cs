@@ -32,7 +32,7 @@ namespace GestGareC_Controller
             }
         }
 
-        // Rotazione dei campi per serie (colonna 3 = campi "c1|c2|..."), campi della gara,
+        // Rotazione dei campi per serie (colonna 3 = campi "c1|c2|..."), campi della gara (colonne della griglia campi della pagina Programma),
         // gruppi di campi (colonna 5 = gruppo, Campo = campi "c1|c2|...", colonna 8 Prog = sequenze "s1|s2|...")
         public bool LeggiGaraDettagli(string anno, string gara, ref DataTable dtRotazione, ref DataTable dtCampi, ref DataTable dtGruppiCampi)
         {
@@ -44,7 +44,7 @@ namespace GestGareC_Controller
                 dtRotazione = Seleziona("select N_Serie, Giorno, MatPom, " +
                     "(select group_concat(Campo order by Progressivo separator '|') from sequenzacampi_dett d where d.id_sequenzacampi = s.id) 'Campi' " +
                     "from sequenzacampi s where idGara = @p0 order by N_Serie", id);
-                dtCampi = Seleziona("select Sequenza, Campo, Priorita from programma_campi where idprogramma = @p0 order by Sequenza", id);
+                dtCampi = Seleziona("select Sequenza 'Progressivo Campo', Campo 'Valore Assegnato' from programma_campi where idprogramma = @p0 order by Sequenza", id);
                 dtGruppiCampi = Seleziona("select s.id, s.IdGara, s.Anno, s.Gara, s.SequenzaCampiClass, q.Grupposequenza, s.GruppiCampi, " +
                     "group_concat(c.Campo order by q.Progressivo separator '|') 'Campo', group_concat(q.sequenza order by q.Progressivo separator '|') 'Prog' " +
                     "from seqimpostata s join seqimpostata_sequenza q on q.Id_SeqImpostata = s.id left join programma_campi c on c.idprogramma = s.IdGara and c.Sequenza = q.sequenza " +

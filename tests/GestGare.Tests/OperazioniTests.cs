@@ -60,7 +60,7 @@ namespace GestGare.Tests
             Assert.Equal(2, ca.Rows.Count);
             Assert.Equal("EC;M|", gr.Rows[0]["Scelte"]);
             Assert.True(c.LeggiGaraDettagli("2092", "1", ref rot, ref campi, ref gc));
-            Assert.Equal("11,12", string.Join(",", campi.Rows.Cast<DataRow>().Select(r => r["Campo"])));
+            Assert.Equal("11,12", string.Join(",", campi.Rows.Cast<DataRow>().Select(r => r[1])));
             Assert.Equal("1|2", rot.Rows[0]["Campi"]);
             Assert.Equal("1|2", gc.Rows[0]["Prog"]);
         }
