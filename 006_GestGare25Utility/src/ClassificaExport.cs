@@ -15,7 +15,7 @@ using System.Data;
 
 namespace GestGare25Utility
 {
-    public class ClassificaExport
+    public class Class1
     {
         private static int EstraiTotale(string riga)
         {
