@@ -122,7 +122,7 @@ namespace GestGareC_Controller
                     if (!string.IsNullOrEmpty(squadra))
                     {
                         string sq = r["Squadra"].ToString().Trim();
-                        if (squadra.Trim() != sq && squadra.Trim() != sq + " - " + r["Cat_Squadra"].ToString().Trim() + " - " + r["Criteri_Squadra"].ToString().Trim()) continue;
+                        if (squadra.Trim() != sq && squadra.Trim() != (sq + " - " + r["Cat_Squadra"].ToString().Trim() + " - " + r["Criteri_Squadra"].ToString().Trim()).Trim()) continue;
                     }
                     RigaTiratore t = new RigaTiratore { Iscr = r, Progressivo = _05_Int(r["Progressivo"]), Reiscrizione = _05_Int(r["Reiscrizione"]) };
                     tiratori[t.Progressivo + "-" + t.Reiscrizione] = t;

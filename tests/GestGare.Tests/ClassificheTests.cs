@@ -1,0 +1,179 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using GestGareC_Controller;
+using Xunit;
+
+namespace GestGare.Tests
+{
+    // Gara 2091/1 (e 2091/2 per la classifica su più gare), scritta nel database locale una volta per la classe.
+    // Serie 1-3 da 25: P1 24,23,25=72 B:1 | P2 25,25,22=72 B:2 | P3 25,25,20=70 F:20 | P4 20,25,25=70 | P5 23,23,23=69 F:24
+    public class GaraDiProva
+    {
+        public readonly UserController c = new UserController();
+
+        public void Sql(string sql)
+        {
+            if (!UserController.EseguiQueryGenerica_VS(sql)) throw new Exception(sql);
+        }
+
+        void Risultati(int gara, string serie, string descrizione, params int[] progBuoni)
+        {
+            Sql("insert into batterie (idgara, Anno, Gara, Serie, Descrizione, Campo, giorno) values (0, 2091, '" + gara + "', '" + serie + "', '" + descrizione + "', 1, 1)");
+            for (int i = 0; i < progBuoni.Length; i += 2)
+                Sql("insert into batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, buoni) select max(ID), " + i + ", " + progBuoni[i] + ", 0, " + (100 + progBuoni[i]) + ", " + progBuoni[i + 1] + " from batterie");
+        }
+
+        public GaraDiProva()
+        {
+            if (UserController.EseguiQuery_VS("select 1") == null)
+                UserController.glo.connectionString = "server=127.0.0.1;database=gestgaredb;uid=gestgare;port=3306;Pwd=gestgare;SslMode=Required;";
+            Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = 2091)");
+            Sql("delete from iscrizioni_classifichespeciali where idIscrizioni in (select id from iscrizioni where Anno = 2091)");
+            Sql("delete from gruppi_catqua where idgruppi in (select id from gruppi where Anno = 2091)");
+            Sql("delete from premi_catqua where IdPremi in (select id from premi where Anno = 2091)");
+            Sql("delete from premi_importi where IdPremi in (select id from premi where Anno = 2091)");
+            foreach (string t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" }) Sql("delete from " + t + " where Anno = 2091");
+            Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
+            Sql("insert into programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2091, 1, 'FO', 'GARA PROVA', '2091-05-01', '2091-05-01', 25, 75, '0')");
+            string[] nomi = { "ROSSI MARIO", "BIANCHI LUCA", "VERDI ANNA", "NERI PAOLO", "GIALLI UGO" };
+            string[] cat = { "A", "A", "B", "B", "C" }, squadra = { "TEAM1", "TEAM1", "TEAM2", "TEAM2", "" };
+            for (int p = 1; p <= 5; p++)
+                Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione) values (2091, 1, " + p + ", 0, '" + nomi[p - 1] + "', 'T" + p + "', '" + cat[p - 1] + "', '', '" + squadra[p - 1] + "', '1', 'ITA')");
+            Risultati(1, "1", "", 1, 24, 2, 25, 3, 25, 4, 20, 5, 23);
+            Risultati(1, "2", "", 1, 23, 2, 25, 3, 25, 4, 25, 5, 23);
+            Risultati(1, "3", "", 1, 25, 2, 22, 3, 20, 4, 25, 5, 23);
+            Risultati(1, "B", "", 1, 1, 2, 2);
+            Risultati(1, "F", "", 3, 20, 5, 24);
+            Risultati(1, "T", "COPPA", 1, 20, 4, 22);
+            Sql("insert into gruppi (Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (2091, 1, 1, 'CAT B', 'N', 'S')");
+            Sql("insert into gruppi_catqua select max(id), 'B', '' from gruppi");
+            Sql("insert into iscrizioni_classifichespeciali (classifica_speciale, idIscrizioni) select 'VET', id from iscrizioni where Anno = 2091 and Progressivo = 5");
+            // seconda gara: P3 migliora (75), P1 peggiora (70)
+            Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 2, 1, 0, 'ROSSI MARIO', 'T1', 'A', ''), (2091, 2, 2, 0, 'VERDI ANNA', 'T3', 'B', '')");
+            Risultati(2, "1", "", 1, 70, 2, 75);
+            // premi: gruppo 1 (cat A e B, 100 e 50 lordi, ritenuta 20%), riservati 2 (A|B, esclude i premiati) e 3 (C)
+            DataTable p1 = Premio(1, 2, "N", 0);
+            p1.Rows.Add(DBNull.Value, 2091, 1, 2, 1, "RISERVATO A B", 10, 20, 0, "N", "S", 0, "", "", "", "S", 9);
+            p1.Rows.Add(DBNull.Value, 2091, 1, 3, 1, "RISERVATO C", 10, 20, 0, "N", "N", 0, "", "", "", "S", 9);
+            Assert.True(c._01C_ScriviPremi(p1));
+            DataTable cq = new DataTable(), imp = new DataTable();
+            cq.Columns.Add("IDPremi"); cq.Columns.Add("Selezioni");
+            imp.Columns.Add("IDPremi"); imp.Columns.Add("Premi");
+            string[] sel = { "A;|B;|", "A;|B;|", "C;|" };
+            for (int g = 1; g <= 3; g++)
+            {
+                string id = UserController.EseguiQuery_VS("select id from premi where Anno = 2091 and Gara = 1 and Gruppo = " + g).Rows[0][0].ToString();
+                cq.Rows.Add(id, sel[g - 1]);
+                if (g == 1) { imp.Rows.Add(id, "1|100,00"); imp.Rows.Add(id, "1|50"); }
+            }
+            Assert.True(c._01C_ScriviCatQuaPremio(cq));
+            Assert.True(c._01C_ScriviImportiPremio(imp));
+        }
+
+        static DataTable Premio(int gruppo, int numero, string riservato, int gruppoRiservato)
+        {
+            DataTable dt = new DataTable();
+            foreach (string col in new[] { "IDGara", "Anno", "Gara", "Gruppo", "Numero_Premi", "Descrizione", "Importo_Lordo", "Ritenuta_Acconto", "Reintegro",
+                "Ripartizione_Percentuale", "ContaReiscritti", "Consolazione", "TipoFinale", "ClaSpe", "Tipo", "Riservato", "GruppoPremioRiservato" }) dt.Columns.Add(col);
+            dt.Rows.Add(0, 2091, 1, gruppo, numero, "ASSOLUTO", 150, 20, 0, "N", "N", 0, "N", "", "E", riservato, gruppoRiservato);
+            return dt;
+        }
+    }
+
+    public class ClassificheTests : IClassFixture<GaraDiProva>
+    {
+        readonly GaraDiProva g;
+        public ClassificheTests(GaraDiProva g) { this.g = g; }
+
+        static string Ordine(DataTable t, string col = "Progressivo") => string.Join(",", t.Rows.Cast<DataRow>().Select(r => r[col].ToString()));
+
+        [Fact]
+        public void Individuale_ordina_per_totale_spareggio_e_finale()
+        {
+            DataTable q = g.c._05_Classifica(2091, 1, 0, "1", "3", 0, "", false, "T", false, -1);
+            Assert.Equal("2,1,4,3,5", Ordine(q));   // 72 con shoot-off 2 prima di 72 con 1; a 70 decide l'ultima serie
+            DataTable f = g.c._05_Classifica(2091, 1, 0, "1", "3");
+            Assert.Equal("5,3,2,1,4", Ordine(f));   // i finalisti per totale finale
+            Assert.Equal(new[] { "93", "24", "69" }, new[] { f.Rows[0]["TotaleFinale"], f.Rows[0]["SerieF"], f.Rows[0]["TotaleQualifica"] });
+            Assert.Equal("Progressivo,Reiscrizione,Tiratore,Categoria,Qualifica,Serie1,Serie2,Serie3,SerieA,TotaleQualifica,SerieF,TotaleFinale,ISSF Step 1",
+                string.Join(",", q.Columns.Cast<DataColumn>().Take(13).Select(c => c.ColumnName)));
+            Assert.Equal(8 + 19, q.Columns.Count);
+            Assert.Equal("2", q.Rows[0]["SerieB"]);
+            Assert.Equal(Ordine(f), Ordine(UserController._05_Classifica_VS(2091, 1, 0, "1", "3")));
+        }
+
+        [Fact]
+        public void Individuale_filtra_gruppo_serie_squadra_e_limite()
+        {
+            Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 1, "1", "3", 0, "", false, "T", false, -1)));
+            DataTable s = g.c._05_Classifica(2091, 1, 0, "1", "2", 0, "", false, "T", false, -1);
+            Assert.Equal("2,3,1,5,4", Ordine(s));
+            Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 0, "1", "3", 0, "TEAM2 - 1 -", false, "T", false, -1)));
+            Assert.Equal(2, g.c._05_Classifica(2091, 1, 0, "1", "3", 2).Rows.Count);
+        }
+
+        [Fact]
+        public void Squadre_sommano_i_componenti()
+        {
+            DataTable t = g.c._05_ClassificheSquadraNew(2091, 1, true, "1", "3", "");
+            Assert.Equal(",,1,,,2", Ordine(t, "Posizione"));
+            Assert.Equal(new object[] { "TEAM1", "144", "49" }, new[] { t.Rows[2][1], t.Rows[2]["Totale"], t.Rows[2][6] });
+            Assert.Equal("140", t.Rows[5]["Totale"]);
+            Assert.Equal(0, UserController._05_ClassificheSquadra_VS(2091, 1, false, "1", "3", "9").Rows.Count);
+            DataTable m = g.c._05_ClassificheSquadraMixedTeam(2091, 1, true, "1", "3", "", true);
+            Assert.Equal(new object[] { "1", "144", "144", "3" }, new[] { m.Rows[2]["Posizione"], m.Rows[2]["Totale"], m.Rows[2]["Totale Finale"], m.Rows[2]["Shoot OFF"] });
+        }
+
+        [Fact]
+        public void Speciale_e_trofeo_solo_i_loro_tiratori()
+        {
+            Assert.Equal("5", Ordine(g.c._05_ClassificaSpeciale(2091, 1, "VET", "1", "3", 0)));
+            DataTable t = g.c._05_Classifica_trofei(2091, 1, 0, "1", "3", 0, "", "COPPA", false);
+            Assert.Equal("4,1", Ordine(t));
+            Assert.Equal("22", t.Rows[0]["SerieT"]);
+        }
+
+        [Fact]
+        public void Premi_pagano_netto_e_riservati_escludono_i_premiati()
+        {
+            DataTable p = g.c._08_premi(2091, 1, 1);
+            Assert.Equal("2,1", Ordine(p));
+            Assert.Equal(new object[] { "100.00", "80.00", "40.00" }, new[] { p.Rows[0]["Importo Lordo"], p.Rows[0]["Importo Netto"], p.Rows[1]["Importo Netto"] });
+            Assert.Equal("4", Ordine(UserController._08_premi_VS(2091, 1, 2)));   // P1 e P2 già premiati nel gruppo 1
+            DataTable r = g.c._01_CalcolaPremiRiservati(5, "9", 2091, 1);
+            Assert.Equal("4,1", Ordine(r, "NumeroPremi"));                       // 4 iscritti A/B e 1 C su 5 premi
+            Assert.Equal("A;|B;", r.Rows[0]["Selezioni"]);
+        }
+
+        [Fact]
+        public void PiuGare_somma_i_migliori_risultati()
+        {
+            PiuGareImpostazioni s = new PiuGareImpostazioni { gare = new[] { "2091-1", "2091-2" }, numerogare = "1", serie = "3" };
+            DataTable t = g.c._10_ClassificaPiùGare(s);
+            Assert.Equal(new object[] { "T3", "75", "-70" }, new[] { t.Rows[0]["Tessera"], t.Rows[0]["Totale"], t.Rows[0]["2091-1"] });
+            s.numerogare = "2";
+            Assert.Equal("145", g.c._10_ClassificaPiùGare(s).Rows[0]["Totale"]);
+        }
+
+        [Fact]
+        public void Utility_esporta_txt_e_html()
+        {
+            string err = "", senza = "";
+            // Mono (MONO_IOMAP) mappa le "\\" nei file ma non in Directory.CreateDirectory: le cartelle si preparano qui
+            Directory.CreateDirectory("C:/Gestgare25/RisFitav");
+            Directory.CreateDirectory("C:/Gestgare25/PagineHTML");
+            string txt = GestGare25Utility.Class1.EsportaTXT(2091, 1, "1", "3", 0, "", ref err, ref senza);
+            Assert.True(err == "", err);
+            string[] righe = File.ReadAllLines(txt);
+            Assert.Equal(5 + 2, righe.Length);                                       // generale + gruppo CAT B
+            Assert.Equal("GIALLI UGO,VERDI ANNA,BIANCHI LUCA,ROSSI MARIO,NERI PAOLO", string.Join(",", righe.Take(5).Select(r => r.Split(';')[11].Trim())));
+            Assert.Equal("069", righe[0].Split(';')[23]);
+            string html = GestGare25Utility.Class1.EsportaHTML(2091, 1, "1", "3", 0, "", ref err);
+            Assert.Equal("", err);
+            string testo = File.ReadAllText(html);
+            Assert.True(testo.IndexOf("GIALLI UGO") < testo.IndexOf("NERI PAOLO") && testo.Contains("CAT B"));
+        }
+    }
+}
