@@ -1,17 +1,18 @@
--- Database visgare: tables read and written by the code (plainest working form).
+-- Database visgare: monitors of the display program (004): what each monitor shows and how.
 DROP DATABASE IF EXISTS visgare;
 CREATE DATABASE visgare;
 USE visgare;
 
+-- GRUPPO holds the first 10 characters of the group name (ImpostazioniClassifiche.xaml.cs)
 CREATE TABLE gruppi (
-  GRUPPO int DEFAULT 0,
-  ORDINE int DEFAULT 0,
-  MONITOR int DEFAULT 0,
-  SPECIALITA varchar(20) DEFAULT NULL,
+  GRUPPO varchar(50) DEFAULT NULL,
+  SPECIALITA varchar(100) DEFAULT NULL,
   GARA int DEFAULT NULL,
+  ORDINE int DEFAULT 0,
   DATA date DEFAULT NULL,
+  MONITOR int DEFAULT 0,
   Descrizione varchar(100) DEFAULT NULL,
-  ID_SETUP_CLASSIFICA varchar(50) DEFAULT NULL,
+  ID_SETUP_CLASSIFICA int DEFAULT NULL,
   SIZE_FONT varchar(50) DEFAULT NULL
 );
 
@@ -40,8 +41,8 @@ CREATE TABLE ordine_tiro (
 );
 
 CREATE TABLE setup_classifica (
+  ID int NOT NULL AUTO_INCREMENT,
   ID_TAB_CONFIGURAZIONE_CLASSIFICA int DEFAULT NULL,
-  ID int DEFAULT NULL,
   COLORE_TITOLO_T varchar(50) DEFAULT NULL,
   COLORE_TITOLO_S varchar(50) DEFAULT NULL,
   COLORE_TESTATA_T varchar(50) DEFAULT NULL,
@@ -75,17 +76,19 @@ CREATE TABLE setup_classifica (
   FREQUENZA int DEFAULT 0,
   RITARDO_SCO int DEFAULT 0,
   N_PRIMI int DEFAULT 0,
-  CARATTERE_DIMENSIONE decimal(10,2) DEFAULT NULL
+  CARATTERE_DIMENSIONE decimal(10,2) DEFAULT NULL,
+  PRIMARY KEY (ID)
 );
 
 CREATE TABLE setup_messaggistica (
-  ID int DEFAULT NULL,
-  ID_TAB_CONFIGURAZIONE_MESSAGGISTICA int DEFAULT NULL
+  ID int NOT NULL AUTO_INCREMENT,
+  ID_TAB_CONFIGURAZIONE_MESSAGGISTICA int DEFAULT NULL,
+  PRIMARY KEY (ID)
 );
 
 CREATE TABLE setup_ordine_tiro (
+  ID int NOT NULL AUTO_INCREMENT,
   ID_TAB_CONFIGURAZIONE_ORDINE_TIRO int DEFAULT NULL,
-  ID int DEFAULT NULL,
   COLORE_TITOLO_T varchar(50) DEFAULT NULL,
   COLORE_TITOLO_S varchar(50) DEFAULT NULL,
   COLORE_TESTATA_T varchar(50) DEFAULT NULL,
@@ -112,22 +115,26 @@ CREATE TABLE setup_ordine_tiro (
   FREQUENZA int DEFAULT 0,
   BATT_INI int DEFAULT 0,
   BATT_FIN int DEFAULT 0,
-  CARATTERE_DIMENSIONE decimal(10,2) DEFAULT NULL
+  CARATTERE_DIMENSIONE decimal(10,2) DEFAULT NULL,
+  PRIMARY KEY (ID)
 );
 
 CREATE TABLE tab_configurazione_classifica (
+  ID int NOT NULL AUTO_INCREMENT,
   DESCRIZIONE varchar(100) DEFAULT NULL,
-  ID int DEFAULT NULL
+  PRIMARY KEY (ID)
 );
 
 CREATE TABLE tab_configurazione_messaggistica (
+  ID int NOT NULL AUTO_INCREMENT,
   DESCRIZIONE varchar(100) DEFAULT NULL,
-  ID int DEFAULT NULL
+  PRIMARY KEY (ID)
 );
 
 CREATE TABLE tab_configurazione_ordine_tiro (
+  ID int NOT NULL AUTO_INCREMENT,
   DESCRIZIONE varchar(100) DEFAULT NULL,
-  ID int DEFAULT NULL
+  PRIMARY KEY (ID)
 );
 
 CREATE TABLE tab_setting_font (
