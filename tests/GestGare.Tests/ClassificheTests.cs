@@ -27,8 +27,6 @@ namespace GestGare.Tests
 
         public GaraDiProva()
         {
-            if (UserController.EseguiQuery_VS("select 1") == null)
-                UserController.glo.connectionString = "server=127.0.0.1;database=gestgaredb;uid=gestgare;port=3306;Pwd=gestgare;SslMode=Required;";
             Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = 2091)");
             Sql("delete from iscrizioni_classifichespeciali where idIscrizioni in (select id from iscrizioni where Anno = 2091)");
             Sql("delete from gruppi_catqua where idgruppi in (select id from gruppi where Anno = 2091)");
@@ -161,7 +159,9 @@ namespace GestGare.Tests
         public void Utility_esporta_txt_e_html()
         {
             string err = "", senza = "";
-            // Mono (MONO_IOMAP) mappa le "\\" nei file ma non in Directory.CreateDirectory: le cartelle si preparano qui
+            // Mono (MONO_IOMAP) mappa le "\\" in apertura dei file ma non in Directory.CreateDirectory/File.Exists:
+            // le cartelle si preparano (vuote) qui
+            if (Directory.Exists("C:/Gestgare25/RisFitav")) Directory.Delete("C:/Gestgare25/RisFitav", true);
             Directory.CreateDirectory("C:/Gestgare25/RisFitav");
             Directory.CreateDirectory("C:/Gestgare25/PagineHTML");
             string txt = GestGare25Utility.Class1.EsportaTXT(2091, 1, "1", "3", 0, "", ref err, ref senza);
