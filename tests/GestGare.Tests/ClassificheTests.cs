@@ -143,6 +143,9 @@ namespace GestGare.Tests
             DataTable r = g.c._01_CalcolaPremiRiservati(5, "9", 2091, 1);
             Assert.Equal("4,1", Ordine(r, "NumeroPremi"));                       // 4 iscritti A/B e 1 C su 5 premi
             Assert.Equal("A;|B;", r.Rows[0]["Selezioni"]);
+            DataTable errata = new DataTable();
+            errata.Columns.Add("Gruppo"); errata.Rows.Add(1);
+            Assert.False(g.c._01C_ScriviPremi(errata));                          // senza Anno/Gara: false, la pagina avvisa
         }
 
         [Fact]
