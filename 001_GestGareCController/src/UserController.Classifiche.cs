@@ -190,13 +190,17 @@ namespace GestGareC_Controller
                     return x.Progressivo != y.Progressivo ? x.Progressivo.CompareTo(y.Progressivo) : x.Reiscrizione.CompareTo(y.Reiscrizione);
                 };
                 elenco.Sort(confronto);
+                // "Reiscritti con più posizioni in classifica" (programma.FlagReiClass = S); altrimenti solo la migliore iscrizione
+                DataTable prog = _05_Leggi("select FlagReiClass from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
+                if (prog.Rows.Count == 0 || prog.Rows[0][0].ToString().Trim() != "S")
+                    elenco = elenco.GroupBy(t => t.Progressivo).Select(g => g.First()).ToList();
                 if (limite > 0) elenco = elenco.Take(limite).ToList();
 
                 DataTable dt = new DataTable();
                 foreach (string c in new[] { "Progressivo", "Reiscrizione", "Tiratore", "Categoria", "Qualifica" }) dt.Columns.Add(c);
                 foreach (int c in colonne) dt.Columns.Add((priorita ? "Campo" : "Serie") + c);
                 foreach (string c in new[] { "SerieA", "TotaleQualifica", "SerieF", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5",
-                    "SerieB", "Pettorale", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Societa", "Fucile", "Cartucce" }) dt.Columns.Add(c);
+                    "SerieB", "Pettorale", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" }) dt.Columns.Add(c);
                 if (!string.IsNullOrEmpty(trofeo)) { dt.Columns.Add("SerieT"); dt.Columns.Add("SerieU"); }
                 foreach (RigaTiratore t in elenco)
                 {
@@ -204,7 +208,7 @@ namespace GestGareC_Controller
                     r["Progressivo"] = t.Progressivo.ToString();
                     r["Reiscrizione"] = t.Reiscrizione.ToString();
                     r["Tiratore"] = t.Iscr["Cognome_Nome"].ToString().Trim();
-                    foreach (string c in new[] { "Categoria", "Qualifica", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Societa", "Fucile", "Cartucce" })
+                    foreach (string c in new[] { "Categoria", "Qualifica", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" })
                         r[c] = t.Iscr[c].ToString().Trim();
                     foreach (int c in colonne) r[(priorita ? "Campo" : "Serie") + c] = t.Serie.ContainsKey(c) ? t.Serie[c].ToString() : "";
                     r["SerieA"] = _05_Unisci(t.ShootIn);
@@ -403,7 +407,7 @@ namespace GestGareC_Controller
 
         #region classifica su più gare
         // Somma per tiratore (tessera) o squadra i migliori "numerogare" risultati delle gare scelte.
-        // Colonne individuali: Posizione, Tessera, Tiratore, Categoria, Qualifica, Societa, Gare, Totale, una colonna per gara
+        // Colonne individuali: Posizione, Tessera, Tiratore, Categoria, Qualifica, Nazione, Gare, Totale, una colonna per gara
         // (negativa = non conteggiata), Punti. A squadre: Posizione, Squadra, Cat_Squadra, Totale, una colonna per gara, Punti.
         public DataTable _10_ClassificaPiùGare(PiuGareImpostazioni s)
         {
@@ -440,14 +444,14 @@ namespace GestGareC_Controller
                         if (!tutti(s.fucili) && r["Fucile"].ToString() != s.fucili) continue;
                         if (!tutti(s.cartucce) && r["Cartucce"].ToString() != s.cartucce) continue;
                         string k = r["Tessera"].ToString() != "" ? r["Tessera"].ToString() : r["Tiratore"].ToString();
-                        info[k] = new[] { k, r["Tiratore"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Societa"].ToString() };
+                        info[k] = new[] { k, r["Tiratore"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Nazione"].ToString() };
                         if (!punti.ContainsKey(k)) punti[k] = new Dictionary<string, int>();
                         int v = _05_Int(r["TotaleQualifica"]);
                         if (!punti[k].ContainsKey(g) || punti[k][g] < v) punti[k][g] = v;
                     }
                 }
                 DataTable dt = new DataTable();
-                foreach (string c in squadre ? new[] { "Posizione", "Squadra", "Cat_Squadra", "Totale" } : new[] { "Posizione", "Tessera", "Tiratore", "Categoria", "Qualifica", "Societa", "Gare", "Totale" })
+                foreach (string c in squadre ? new[] { "Posizione", "Squadra", "Cat_Squadra", "Totale" } : new[] { "Posizione", "Tessera", "Tiratore", "Categoria", "Qualifica", "Nazione", "Gare", "Totale" })
                     dt.Columns.Add(c);
                 foreach (string g in s.gare) dt.Columns.Add(g);
                 dt.Columns.Add("Punti", typeof(int));

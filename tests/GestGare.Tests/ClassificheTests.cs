@@ -8,7 +8,7 @@ using Xunit;
 namespace GestGare.Tests
 {
     // Gara 2091/1 (e 2091/2 per la classifica su più gare), scritta nel database locale una volta per la classe.
-    // Serie 1-3 da 25: P1 24,23,25=72 B:1 | P2 25,25,22=72 B:2 | P3 25,25,20=70 F:20 | P4 20,25,25=70 | P5 23,23,23=69 F:24
+    // Serie 1-3 da 25 (P1 ha anche una reiscrizione da 20, fuori classifica): P1 24,23,25=72 B:1 | P2 25,25,22=72 B:2 | P3 25,25,20=70 F:20 | P4 20,25,25=70 | P5 23,23,23=69 F:24
     public class GaraDiProva
     {
         public readonly UserController c = new UserController();
@@ -39,6 +39,9 @@ namespace GestGare.Tests
             string[] cat = { "A", "A", "B", "B", "C" }, squadra = { "TEAM1", "TEAM1", "TEAM2", "TEAM2", "" };
             for (int p = 1; p <= 5; p++)
                 Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione) values (2091, 1, " + p + ", 0, '" + nomi[p - 1] + "', 'T" + p + "', '" + cat[p - 1] + "', '', '" + squadra[p - 1] + "', '1', 'ITA')");
+            Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 1, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
+            Sql("insert into batterie (idgara, Anno, Gara, Serie) values (0, 2091, '1', '1')");
+            Sql("insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) select max(ID), 1, 1, 20 from batterie");
             Risultati(1, "1", "", 1, 24, 2, 25, 3, 25, 4, 20, 5, 23);
             Risultati(1, "2", "", 1, 23, 2, 25, 3, 25, 4, 25, 5, 23);
             Risultati(1, "3", "", 1, 25, 2, 22, 3, 20, 4, 25, 5, 23);
@@ -48,9 +51,11 @@ namespace GestGare.Tests
             Sql("insert into gruppi (Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (2091, 1, 1, 'CAT B', 'N', 'S')");
             Sql("insert into gruppi_catqua select max(id), 'B', '' from gruppi");
             Sql("insert into iscrizioni_classifichespeciali (classifica_speciale, idIscrizioni) select 'VET', id from iscrizioni where Anno = 2091 and Progressivo = 5");
-            // seconda gara: P3 migliora (75), P1 peggiora (70)
-            Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 2, 1, 0, 'ROSSI MARIO', 'T1', 'A', ''), (2091, 2, 2, 0, 'VERDI ANNA', 'T3', 'B', '')");
+            // seconda gara (reiscritti in classifica): P3 migliora (75), P1 peggiora (70, reiscrizione 71)
+            Sql("insert into programma (Anno, Gara, FlagReiClass) values (2091, 2, 'S')");
+            Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 2, 1, 0, 'ROSSI MARIO', 'T1', 'A', ''), (2091, 2, 2, 0, 'VERDI ANNA', 'T3', 'B', ''), (2091, 2, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
             Risultati(2, "1", "", 1, 70, 2, 75);
+            Sql("insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) select max(ID), 1, 1, 71 from batterie");
             // premi: gruppo 1 (cat A e B, 100 e 50 lordi, ritenuta 20%), riservati 2 (A|B, esclude i premiati) e 3 (C)
             DataTable p1 = Premio(1, 2, "N", 0);
             p1.Rows.Add(DBNull.Value, 2091, 1, 2, 1, "RISERVATO A B", 10, 20, 0, "N", "S", 0, "", "", "", "S", 9);
@@ -97,7 +102,7 @@ namespace GestGare.Tests
             Assert.Equal(new[] { "93", "24", "69" }, new[] { f.Rows[0]["TotaleFinale"], f.Rows[0]["SerieF"], f.Rows[0]["TotaleQualifica"] });
             Assert.Equal("Progressivo,Reiscrizione,Tiratore,Categoria,Qualifica,Serie1,Serie2,Serie3,SerieA,TotaleQualifica,SerieF,TotaleFinale,ISSF Step 1",
                 string.Join(",", q.Columns.Cast<DataColumn>().Take(13).Select(c => c.ColumnName)));
-            Assert.Equal(8 + 19, q.Columns.Count);
+            Assert.Equal(8 + 18, q.Columns.Count);              // la stampa (003) legge le ultime 20 voci della riga per posizione
             Assert.Equal("2", q.Rows[0]["SerieB"]);
             Assert.Equal(Ordine(f), Ordine(UserController._05_Classifica_VS(2091, 1, 0, "1", "3")));
         }
@@ -110,6 +115,7 @@ namespace GestGare.Tests
             Assert.Equal("2,3,1,5,4", Ordine(s));
             Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 0, "1", "3", 0, "TEAM2 - 1 -", false, "T", false, -1)));
             Assert.Equal(2, g.c._05_Classifica(2091, 1, 0, "1", "3", 2).Rows.Count);
+            Assert.Equal("0,1,0", Ordine(g.c._05_Classifica(2091, 2, 0, "1", "1"), "Reiscrizione"));   // FlagReiClass S: il reiscritto ha una sua posizione
         }
 
         [Fact]
