@@ -247,7 +247,8 @@ namespace GestGareC_Controller
         }
         public static DataTable _05_ClassificaPriorita_VS(int anno, int gara, int gruppo, string serieDa, string serieA, int limite, string squadra, bool b8)
         {
-            return _05_CalcolaClassifica(anno, gara, gruppo, "", "", serieDa, serieA, limite, squadra, true, true);
+            // la classifica a priorità non riceve la scelta "finale": solo qualificazione, parità decise dai campi
+            return _05_CalcolaClassifica(anno, gara, gruppo, "", "", serieDa, serieA, limite, squadra, false, true);
         }
         public DataTable _05_ClassificaSpeciale(int anno, int gara, string codiceClaSpe, string serieDa, string serieA, int limite)
         {

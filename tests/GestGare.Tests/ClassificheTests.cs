@@ -18,11 +18,14 @@ namespace GestGare.Tests
             if (!UserController.EseguiQueryGenerica_VS(sql)) throw new Exception(sql);
         }
 
+        // progBuoni: coppie (reiscrizione*10 + progressivo, buoni)
         void Risultati(int gara, string serie, string descrizione, params int[] progBuoni)
         {
-            Sql("insert into batterie (idgara, Anno, Gara, Serie, Descrizione, Campo, giorno) values (0, 2091, '" + gara + "', '" + serie + "', '" + descrizione + "', 1, 1)");
+            string sql = "insert into batterie (idgara, Anno, Gara, Serie, Descrizione, Campo, giorno) values (0, 2091, '" + gara + "', '" + serie + "', '" + descrizione + "', 1, 1);" +
+                "insert into batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, buoni) values ";
             for (int i = 0; i < progBuoni.Length; i += 2)
-                Sql("insert into batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, buoni) select max(ID), " + i + ", " + progBuoni[i] + ", 0, " + (100 + progBuoni[i]) + ", " + progBuoni[i + 1] + " from batterie");
+                sql += (i > 0 ? "," : "") + "(LAST_INSERT_ID(), " + i + ", " + progBuoni[i] % 10 + ", " + progBuoni[i] / 10 + ", " + (100 + progBuoni[i]) + ", " + progBuoni[i + 1] + ")";
+            Sql(sql);
         }
 
         public GaraDiProva()
@@ -32,6 +35,7 @@ namespace GestGare.Tests
             Sql("delete from gruppi_catqua where idgruppi in (select id from gruppi where Anno = 2091)");
             Sql("delete from premi_catqua where IdPremi in (select id from premi where Anno = 2091)");
             Sql("delete from premi_importi where IdPremi in (select id from premi where Anno = 2091)");
+            Sql("delete from programma_campi where idprogramma in (select id from programma where Anno = 2091)");
             foreach (string t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" }) Sql("delete from " + t + " where Anno = 2091");
             Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
             Sql("insert into programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2091, 1, 'FO', 'GARA PROVA', '2091-05-01', '2091-05-01', 25, 75, '0')");
@@ -40,22 +44,20 @@ namespace GestGare.Tests
             for (int p = 1; p <= 5; p++)
                 Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione) values (2091, 1, " + p + ", 0, '" + nomi[p - 1] + "', 'T" + p + "', '" + cat[p - 1] + "', '', '" + squadra[p - 1] + "', '1', 'ITA')");
             Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 1, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
-            Sql("insert into batterie (idgara, Anno, Gara, Serie) values (0, 2091, '1', '1')");
-            Sql("insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) select max(ID), 1, 1, 20 from batterie");
-            Risultati(1, "1", "", 1, 24, 2, 25, 3, 25, 4, 20, 5, 23);
+            Risultati(1, "1", "", 1, 24, 2, 25, 3, 25, 4, 20, 5, 23, 11, 20);
             Risultati(1, "2", "", 1, 23, 2, 25, 3, 25, 4, 25, 5, 23);
             Risultati(1, "3", "", 1, 25, 2, 22, 3, 20, 4, 25, 5, 23);
+            Sql("update batterie set Campo = 2 where Anno = 2091 and Serie = '3'");
+            Sql("insert into programma_campi (Campo, idprogramma, Sequenza) select 1, id, 1 from programma where Anno = 2091 and Gara = 1 union all select 2, id, 2 from programma where Anno = 2091 and Gara = 1");
             Risultati(1, "B", "", 1, 1, 2, 2);
             Risultati(1, "F", "", 3, 20, 5, 24);
             Risultati(1, "T", "COPPA", 1, 20, 4, 22);
-            Sql("insert into gruppi (Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (2091, 1, 1, 'CAT B', 'N', 'S')");
-            Sql("insert into gruppi_catqua select max(id), 'B', '' from gruppi");
+            Sql("insert into gruppi (Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (2091, 1, 1, 'CAT B', 'N', 'S'); insert into gruppi_catqua values (LAST_INSERT_ID(), 'B', '')");
             Sql("insert into iscrizioni_classifichespeciali (classifica_speciale, idIscrizioni) select 'VET', id from iscrizioni where Anno = 2091 and Progressivo = 5");
             // seconda gara (reiscritti in classifica): P3 migliora (75), P1 peggiora (70, reiscrizione 71)
             Sql("insert into programma (Anno, Gara, FlagReiClass) values (2091, 2, 'S')");
             Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 2, 1, 0, 'ROSSI MARIO', 'T1', 'A', ''), (2091, 2, 2, 0, 'VERDI ANNA', 'T3', 'B', ''), (2091, 2, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
-            Risultati(2, "1", "", 1, 70, 2, 75);
-            Sql("insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) select max(ID), 1, 1, 71 from batterie");
+            Risultati(2, "1", "", 1, 70, 2, 75, 11, 71);
             // premi: gruppo 1 (cat A e B, 100 e 50 lordi, ritenuta 20%), riservati 2 (A|B, esclude i premiati) e 3 (C)
             DataTable p1 = Premio(1, 2, "N", 0);
             p1.Rows.Add(DBNull.Value, 2091, 1, 2, 1, "RISERVATO A B", 10, 20, 0, "N", "S", 0, "", "", "", "S", 9);
@@ -116,6 +118,15 @@ namespace GestGare.Tests
             Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 0, "1", "3", 0, "TEAM2 - 1 -", false, "T", false, -1)));
             Assert.Equal(2, g.c._05_Classifica(2091, 1, 0, "1", "3", 2).Rows.Count);
             Assert.Equal("0,1,0", Ordine(g.c._05_Classifica(2091, 2, 0, "1", "1"), "Reiscrizione"));   // FlagReiClass S: il reiscritto ha una sua posizione
+        }
+
+        [Fact]
+        public void Priorita_colonne_per_campo_e_parita_al_primo_campo()
+        {
+            DataTable p = UserController._05_ClassificaPriorita_VS(2091, 1, 0, "1", "3", 0, "", false);
+            Assert.Equal("Campo1,Campo2", p.Columns[5].ColumnName + "," + p.Columns[6].ColumnName);
+            Assert.Equal("2,1,3,4,5", Ordine(p));   // a 70 vince il campo 1 (sequenza 1): 50 contro 45
+            Assert.Equal("20", p.Rows[2]["Campo2"]);
         }
 
         [Fact]
