@@ -190,6 +190,9 @@ namespace GestGare.Tests
             Assert.Equal(5 + 2, righe.Length);                                       // generale + gruppo CAT B
             Assert.Equal("GIALLI UGO,VERDI ANNA,BIANCHI LUCA,ROSSI MARIO,NERI PAOLO", string.Join(",", righe.Take(5).Select(r => r.Split(';')[11].Trim())));
             Assert.Equal("069", righe[0].Split(';')[23]);
+            righe = File.ReadAllLines(GestGare25Utility.Class1.EsportaTXT_Squadre(2091, 1, true, "1", "3", "", ref err));
+            Assert.Equal(4 + 4, righe.Length);                                       // generale + categoria squadra 1
+            Assert.Equal("0001;1;TEAM1", string.Join(";", righe[0].Split(';').Skip(9).Take(3).Select(c => c.Trim())));
             string html = GestGare25Utility.Class1.EsportaHTML(2091, 1, "1", "3", 0, "", ref err);
             Assert.Equal("", err);
             string testo = File.ReadAllText(html);
