@@ -80,7 +80,7 @@ namespace GestGareC_Controller
         // gruppo > 0: solo le categorie/qualifiche del gruppo (gruppi_catqua); claSpe: solo gli iscritti a quella classifica
         // speciale; trofeo: solo chi ha tirato le batterie T/L% con quella descrizione; priorita: colonne Campo<n>.
         private static DataTable _05_CalcolaClassifica(int anno, int gara, int gruppo, string claSpe, string trofeo, string serieDa, string serieA,
-            int limite, string squadra, bool finale, bool priorita, string giorno = "T")
+            int limite, string squadra, bool finale, bool priorita, string giorno = "T", List<int> soloSerie = null)
         {
             try
             {
@@ -140,7 +140,7 @@ namespace GestGareC_Controller
                     int ns;
                     if (int.TryParse(serie, out ns))
                     {
-                        if (ns < da || ns > a) continue;
+                        if (ns < da || ns > a || (soloSerie != null && soloSerie.Count > 0 && !soloSerie.Contains(ns))) continue;
                         if (giorno != "T" && giorno != "" && r["giorno"].ToString().Trim() != giorno) continue;
                         int chiave = priorita ? _05_Int(r["Campo"]) : ns;
                         t.Serie[chiave] = (t.Serie.ContainsKey(chiave) ? t.Serie[chiave] : 0) + buoni;
@@ -503,7 +503,9 @@ namespace GestGareC_Controller
                     ? (_05_Int(prog.Rows[0]["Piattelli_Ind"]) / _05_Int(prog.Rows[0]["PiattelliSerie"])).ToString() : "8";
                 string claSpe = p["ClaSpe"].ToString().Trim();
                 bool finale = p["TipoFinale"].ToString().Trim() != "" && p["TipoFinale"].ToString().Trim() != "N";
-                DataTable cla = _05_CalcolaClassifica(anno, gara, 0, claSpe, "", "1", serieA, 0, "", finale, priorita, p["Giorno"].ToString().Trim());
+                // serie scelte per il premio (premi_serie); nessuna = tutte
+                List<int> serie = _05_Leggi("select * from gestgaredb.premi_serie where IdPremio = @p0", p["id"]).Rows.Cast<DataRow>().Select(r => _05_Int(r[1])).ToList();
+                DataTable cla = _05_CalcolaClassifica(anno, gara, 0, claSpe, "", "1", serieA, 0, "", finale, priorita, p["Giorno"].ToString().Trim(), serie);
                 List<string[]> catqua = _05_Leggi("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", p["id"]).Rows.Cast<DataRow>()
                     .Select(r => new[] { r[0].ToString().Trim(), r[1].ToString().Trim() }).ToList();
                 List<decimal> importi = new List<decimal>();

@@ -35,6 +35,7 @@ namespace GestGare.Tests
             Sql("delete from gruppi_catqua where idgruppi in (select id from gruppi where Anno = 2091)");
             Sql("delete from premi_catqua where IdPremi in (select id from premi where Anno = 2091)");
             Sql("delete from premi_importi where IdPremi in (select id from premi where Anno = 2091)");
+            Sql("delete from premi_serie where IdPremio in (select id from premi where Anno = 2091)");
             Sql("delete from programma_campi where idprogramma in (select id from programma where Anno = 2091)");
             foreach (string t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" }) Sql("delete from " + t + " where Anno = 2091");
             Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
@@ -58,20 +59,22 @@ namespace GestGare.Tests
             Sql("insert into programma (Anno, Gara, FlagReiClass) values (2091, 2, 'S')");
             Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 2, 1, 0, 'ROSSI MARIO', 'T1', 'A', ''), (2091, 2, 2, 0, 'VERDI ANNA', 'T3', 'B', ''), (2091, 2, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
             Risultati(2, "1", "", 1, 70, 2, 75, 11, 71);
-            // premi: gruppo 1 (cat A e B, 100 e 50 lordi, ritenuta 20%), riservati 2 (A|B, esclude i premiati) e 3 (C)
+            // premi: gruppo 1 (cat A e B, 100 e 50 lordi, ritenuta 20%), 4 (solo serie 3), riservati 2 (A|B, esclude i premiati) e 3 (C)
             DataTable p1 = Premio(1, 2, "N", 0);
             p1.Rows.Add(DBNull.Value, 2091, 1, 2, 1, "RISERVATO A B", 10, 20, 0, "N", "S", 0, "", "", "", "S", 9);
             p1.Rows.Add(DBNull.Value, 2091, 1, 3, 1, "RISERVATO C", 10, 20, 0, "N", "N", 0, "", "", "", "S", 9);
+            p1.Rows.Add(DBNull.Value, 2091, 1, 4, 1, "SERIE 3", 10, 20, 0, "N", "N", 0, "N", "", "E", "N", 0);
             Assert.True(c._01C_ScriviPremi(p1));
             DataTable cq = new DataTable(), imp = new DataTable();
             cq.Columns.Add("IDPremi"); cq.Columns.Add("Selezioni");
             imp.Columns.Add("IDPremi"); imp.Columns.Add("Premi");
-            string[] sel = { "A;|B;|", "A;|B;|", "C;|" };
-            for (int g = 1; g <= 3; g++)
+            string[] sel = { "A;|B;|", "A;|B;|", "C;|", "A;|B;|" };
+            for (int g = 1; g <= 4; g++)
             {
                 string id = UserController.EseguiQuery_VS("select id from premi where Anno = 2091 and Gara = 1 and Gruppo = " + g).Rows[0][0].ToString();
                 cq.Rows.Add(id, sel[g - 1]);
                 if (g == 1) { imp.Rows.Add(id, "1|100,00"); imp.Rows.Add(id, "1|50"); }
+                if (g == 4) Sql("insert into premi_serie values (" + id + ", '3')");
             }
             Assert.True(c._01C_ScriviCatQuaPremio(cq));
             Assert.True(c._01C_ScriviImportiPremio(imp));
@@ -156,7 +159,8 @@ namespace GestGare.Tests
             DataTable p = g.c._08_premi(2091, 1, 1);
             Assert.Equal("2,1", Ordine(p));
             Assert.Equal(new object[] { "100.00", "80.00", "40.00" }, new[] { p.Rows[0]["Importo Lordo"], p.Rows[0]["Importo Netto"], p.Rows[1]["Importo Netto"] });
-            Assert.Equal("4", Ordine(UserController._08_premi_VS(2091, 1, 2)));   // P1 e P2 già premiati nel gruppo 1
+            Assert.Equal("1", Ordine(g.c._08_premi(2091, 1, 4)));                 // solo la serie 3 (premi_serie): 25 con shoot-off
+            Assert.Equal("4", Ordine(UserController._08_premi_VS(2091, 1, 2)));   // P1 e P2 già premiati nei gruppi 1 e 4
             DataTable r = g.c._01_CalcolaPremiRiservati(5, "9", 2091, 1);
             Assert.Equal("4,1", Ordine(r, "NumeroPremi"));                       // 4 iscritti A/B e 1 C su 5 premi
             Assert.Equal("A;|B;", r.Rows[0]["Selezioni"]);
