@@ -486,7 +486,7 @@ namespace GestGareC_Controller
         #region premi
         // Assegna i premi del gruppo premio scorrendo la classifica (generale o speciale ClaSpe), solo agli iscritti con
         // categoria/qualifica ammesse (premi_catqua); importi da premi_importi (NumeroPremi a ImportoPremio), netto =
-        // lordo - ritenuta % + reintegro. Per i riservati con ContaReiscritti = S sono esclusi i già premiati.
+        // lordo - ritenuta % + reintegro (importi nella cultura corrente, come li rilegge la stampa). Per i riservati con ContaReiscritti = S sono esclusi i già premiati.
         private static DataTable _08_CalcolaPremi(int anno, int gara, int gruppoPremio, bool priorita)
         {
             try
@@ -536,9 +536,9 @@ namespace GestGareC_Controller
                     d["Categoria"] = cat;
                     d["Qualifica"] = qua;
                     d["Risultato"] = r["TotaleFinale"];
-                    d["Importo Lordo"] = lordo.ToString("0.00", CultureInfo.InvariantCulture);
-                    d["Reintegro"] = reintegro.ToString("0.00", CultureInfo.InvariantCulture);
-                    d["Importo Netto"] = netto.ToString("0.00", CultureInfo.InvariantCulture);
+                    d["Importo Lordo"] = lordo.ToString("0.00");
+                    d["Reintegro"] = reintegro.ToString("0.00");
+                    d["Importo Netto"] = netto.ToString("0.00");
                     d["Progressivo"] = r["Progressivo"];
                     d["Reiscrizione"] = r["Reiscrizione"];
                     d["Gruppo"] = gruppoPremio.ToString();

@@ -158,7 +158,7 @@ namespace GestGare.Tests
         {
             DataTable p = g.c._08_premi(2091, 1, 1);
             Assert.Equal("2,1", Ordine(p));
-            Assert.Equal(new object[] { "100.00", "80.00", "40.00" }, new[] { p.Rows[0]["Importo Lordo"], p.Rows[0]["Importo Netto"], p.Rows[1]["Importo Netto"] });
+            Assert.Equal(new[] { 100m, 80m, 40m }, new[] { p.Rows[0]["Importo Lordo"], p.Rows[0]["Importo Netto"], p.Rows[1]["Importo Netto"] }.Select(Convert.ToDecimal));
             Assert.Equal("1", Ordine(g.c._08_premi(2091, 1, 4)));                 // solo la serie 3 (premi_serie): 25 con shoot-off
             Assert.Equal("4", Ordine(UserController._08_premi_VS(2091, 1, 2)));   // P1 e P2 già premiati nei gruppi 1 e 4
             DataTable r = g.c._01_CalcolaPremiRiservati(5, "9", 2091, 1);
