@@ -87,7 +87,7 @@ namespace GestGareC_Controller
                 int da = _05_Int(serieDa), a = _05_Int(serieA);
                 if (da < 1) da = 1;
                 DataTable iscr = _05_Leggi("select * from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1 order by Progressivo, Reiscrizione", anno, gara);
-                DataTable ris = _05_Leggi("select b.ID, b.Serie, b.Descrizione, b.Campo, b.giorno, bp.Progressivo, bp.reiscrizione, bp.buoni, bp.pettorale " +
+                DataTable ris = _05_Leggi("select b.ID, b.Serie, b.Descrizione, b.Campo, b.giorno, ifnull(b.GRUPPO, 0) GRUPPO, bp.Progressivo, bp.reiscrizione, bp.buoni, bp.pettorale " +
                     "from gestgaredb.batterie b, gestgaredb.batterie_posizione bp where bp.idBatteria = b.ID and b.Anno = @p0 and b.Gara = @p1 " +
                     "and bp.Progressivo > 0 order by b.ID, bp.Posizione", anno, gara);
 
@@ -148,6 +148,7 @@ namespace GestGareC_Controller
                     }
                     else if (serie == "A") t.ShootIn.Add(buoni);
                     else if (serie == "B") t.ShootOff.Add(buoni);
+                    else if ((serie == "F" || ("IJKLM".Contains(serie) && serie.Length == 1)) && _05_Int(r["GRUPPO"]) != gruppo) continue;   // la finale è del suo gruppo
                     else if (serie == "F") { t.SerieF += buoni; t.HaFinale = true; }
                     else if ("IJKLM".Contains(serie) && serie.Length == 1) { t.Issf.Add((t.Issf.Count > 0 ? t.Issf[t.Issf.Count - 1] : 0) + buoni); t.HaFinale = true; }
                     else if ((serie == "T" || serie.StartsWith("L")) && trofeo != "" && r["Descrizione"].ToString().Trim() == trofeo) { t.SerieT += buoni; t.HaTrofeo = true; }

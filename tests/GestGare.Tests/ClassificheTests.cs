@@ -115,7 +115,7 @@ namespace GestGare.Tests
         [Fact]
         public void Individuale_filtra_gruppo_serie_squadra_e_limite()
         {
-            Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 1, "1", "3", 0, "", false, "T", false, -1)));
+            Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 1, "1", "3")));   // la finale di P3 è del gruppo 0
             DataTable s = g.c._05_Classifica(2091, 1, 0, "1", "2", 0, "", false, "T", false, -1);
             Assert.Equal("2,3,1,5,4", Ordine(s));
             Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 0, "1", "3", 0, "TEAM2 - 1 -", false, "T", false, -1)));
