@@ -409,13 +409,13 @@ namespace GestGareC_Controller
 
         #region classifica su più gare
         // Somma per tiratore (tessera) o squadra i migliori "numerogare" risultati delle gare scelte.
-        // Colonne individuali: Posizione, Tessera, Tiratore, Categoria, Qualifica, Nazione, Gare, Totale, una colonna per gara
+        // Colonne individuali (come le stampa PiuGare): Posizione, Tiratore, Tessera, Categoria, Qualifica, Fucile, Cartucce, Totale, una colonna per gara
         // (negativa = non conteggiata), Punti. A squadre: Posizione, Squadra, Cat_Squadra, Totale, una colonna per gara, Punti.
         public DataTable _10_ClassificaPiùGare(PiuGareImpostazioni s)
         {
             try
             {
-                bool squadre = s.tipoclassifica == 1;
+                bool squadre = s.tipoclassifica >= 1;   // 1 squadre, 2 squadre prefissate
                 int numero = Math.Max(1, _05_Int(s.numerogare));
                 Func<string, bool> tutti = v => string.IsNullOrEmpty(v) || v == "-";
                 var punti = new Dictionary<string, Dictionary<string, int>>();
@@ -446,14 +446,14 @@ namespace GestGareC_Controller
                         if (!tutti(s.fucili) && r["Fucile"].ToString() != s.fucili) continue;
                         if (!tutti(s.cartucce) && r["Cartucce"].ToString() != s.cartucce) continue;
                         string k = r["Tessera"].ToString() != "" ? r["Tessera"].ToString() : r["Tiratore"].ToString();
-                        info[k] = new[] { k, r["Tiratore"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Nazione"].ToString() };
+                        info[k] = new[] { r["Tiratore"].ToString(), r["Tessera"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Fucile"].ToString(), r["Cartucce"].ToString() };
                         if (!punti.ContainsKey(k)) punti[k] = new Dictionary<string, int>();
                         int v = _05_Int(r["TotaleQualifica"]);
                         if (!punti[k].ContainsKey(g) || punti[k][g] < v) punti[k][g] = v;
                     }
                 }
                 DataTable dt = new DataTable();
-                foreach (string c in squadre ? new[] { "Posizione", "Squadra", "Cat_Squadra", "Totale" } : new[] { "Posizione", "Tessera", "Tiratore", "Categoria", "Qualifica", "Nazione", "Gare", "Totale" })
+                foreach (string c in squadre ? new[] { "Posizione", "Squadra", "Cat_Squadra", "Totale" } : new[] { "Posizione", "Tiratore", "Tessera", "Categoria", "Qualifica", "Fucile", "Cartucce", "Totale" })
                     dt.Columns.Add(c);
                 foreach (string g in s.gare) dt.Columns.Add(g);
                 dt.Columns.Add("Punti", typeof(int));
@@ -461,15 +461,19 @@ namespace GestGareC_Controller
                 {
                     List<string> migliori = p.Value.OrderByDescending(v => v.Value).Take(numero).Select(v => v.Key).ToList();
                     return new { Chiave = p.Key, Punti = p.Value, Migliori = migliori, Totale = migliori.Sum(m => p.Value[m]) };
-                }).OrderByDescending(r => r.Totale).ThenBy(r => r.Chiave).ToList();
+                })
+                    .Where(r => s.esclusigareinferiore != true || r.Punti.Count >= numero)          // escludi chi ha meno gare del numero richiesto
+                    .OrderBy(r => s.rotturacatqua == true && !squadre ? info[r.Chiave][2] + "|" + info[r.Chiave][3] : "")  // classifica per categoria/qualifica
+                    .ThenByDescending(r => r.Totale).ThenBy(r => r.Chiave).ToList();
                 int pos = 0;
+                string gruppo = null;
                 foreach (var r in righe)
                 {
                     DataRow d = dt.NewRow();
-                    d["Posizione"] = (++pos).ToString();
                     string[] i = info[r.Chiave];
+                    if (s.rotturacatqua == true && !squadre && i[2] + "|" + i[3] != gruppo) { gruppo = i[2] + "|" + i[3]; pos = 0; }
+                    d["Posizione"] = (++pos).ToString();
                     for (int k = 0; k < i.Length; k++) d[k + 1] = i[k];
-                    if (!squadre) d["Gare"] = r.Punti.Count.ToString();
                     d["Totale"] = r.Totale.ToString();
                     foreach (var p in r.Punti) d[p.Key] = (r.Migliori.Contains(p.Key) ? p.Value : -p.Value).ToString();
                     d["Punti"] = r.Totale;

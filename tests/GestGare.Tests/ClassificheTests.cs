@@ -177,6 +177,8 @@ namespace GestGare.Tests
             Assert.Equal(new object[] { "T3", "75", "-70" }, new[] { t.Rows[0]["Tessera"], t.Rows[0]["Totale"], t.Rows[0]["2091-1"] });
             s.numerogare = "2";
             Assert.Equal("145", g.c._10_ClassificaPiùGare(s).Rows[0]["Totale"]);
+            s.esclusigareinferiore = true;                                       // solo chi ha tirato due gare
+            Assert.Equal("T3,T1", Ordine(g.c._10_ClassificaPiùGare(s), "Tessera"));
         }
 
         [Fact]
