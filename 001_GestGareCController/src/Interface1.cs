@@ -12,3 +12,10 @@ namespace GestGareC_Controller
     {
     }
 }
+
+namespace GestGareC_Controller
+{
+    // destinazioni di "using static" nei file delle viste
+    public static class Models { }
+    public static class DataController { }
+}

@@ -20,7 +20,7 @@ namespace GestGareC_Controller
         // chiave dei valori cifrati nei file ini (GestGareCMySQL.ini e ini del programma)
         const string chiaveIni = "AES_KEY_PLACEHOLDER";
         // cartella base dei file del programma
-        const string cartellaBase = @"C:\GestGare25\";
+        const string cartellaBase = "C:/GestGare25/";
 
         string connessioneRemota = "";
 
@@ -210,12 +210,11 @@ namespace GestGareC_Controller
             new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)).Write(chiave, AES_Encrypt(valore, chiaveIni), sezione);
         }
 
-        // GestGareCMySQL.ini per un client che si collega a questo server (ip), in <path>\GestGareCMySQL.ini
+        // file GestGareCMySQL.ini (path) per un client che si collega a questo server (ip)
         public void scrivi_conf(string ip, string path)
         {
             IniFile origine = new IniFile(PercorsoFile("GestGareCMySQL.ini"));
-            Directory.CreateDirectory(path);
-            IniFile ini = new IniFile(Path.Combine(path, "GestGareCMySQL.ini"));
+            IniFile ini = new IniFile(path);
             ini.Write("IP", AES_Encrypt(ip, chiaveIni), "Generale");
             foreach (string chiave in new[] { "Utente", "Password", "Porta", "SSLMode" })
                 ini.Write(chiave, origine.Read(chiave, "Generale"), "Generale");
@@ -365,7 +364,7 @@ namespace GestGareC_Controller
             try
             {
                 Directory.CreateDirectory(cartellaBase + "Json");
-                File.WriteAllText(cartellaBase + "Json\\" + anno + "-" + gara + ".json", json);
+                File.WriteAllText(cartellaBase + "Json/" + anno + "-" + gara + ".json", json);
             }
             catch
             {
@@ -432,7 +431,7 @@ namespace GestGareC_Controller
         {
             decimal d;
             if (!decimal.TryParse(numero, NumberStyles.Any, CultureInfo.CurrentCulture, out d)) return numero;
-            return d.ToString("N2", CultureInfo.CurrentCulture);
+            return d.ToString("0.00", CultureInfo.CurrentCulture);
         }
 
         public bool controllo_integer(string valore)
