@@ -594,8 +594,8 @@ namespace GestGareC_Controller
                     if (i == dt.Rows.Count - 1 && totale > 0) np = numPremiRiservati - assegnati;   // l'ultima riga chiude la somma
                     np = Math.Max(0, np);
                     assegnati += np;
-                    dt.Rows[i]["Percentuale"] = perc.ToString(CultureInfo.InvariantCulture);
-                    dt.Rows[i]["Premi"] = quota.ToString(CultureInfo.InvariantCulture);
+                    dt.Rows[i]["Percentuale"] = perc.ToString();
+                    dt.Rows[i]["Premi"] = quota.ToString();
                     dt.Rows[i]["NumeroPremi"] = np.ToString();
                 }
                 return dt;
