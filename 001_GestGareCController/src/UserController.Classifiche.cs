@@ -129,7 +129,8 @@ namespace GestGareC_Controller
                     elenco.Add(t);
                 }
 
-                // Passi ISSF (I..M) e finale a squadre miste: valori cumulati per passo
+                // Risultati per tiratore: serie numeriche (o per campo), A shoot-in, B shoot-off, F finale, I..M passi ISSF
+                // (cumulati), T/L.. e U trofeo e suo spareggio
                 foreach (DataRow r in ris.Rows)
                 {
                     RigaTiratore t;

@@ -53,6 +53,9 @@ namespace GestGare.Tests
             Risultati(1, "B", "", 1, 1, 2, 2);
             Risultati(1, "F", "", 3, 20, 5, 24);
             Risultati(1, "T", "COPPA", 1, 20, 4, 22);
+            Risultati(1, "I", "", 3, 4, 4, 10);                                   // finale ISSF del gruppo 1: P4 eliminato al primo passo
+            Risultati(1, "J", "", 3, 5);
+            Sql("update batterie set GRUPPO = 1 where Anno = 2091 and Serie in ('I', 'J')");
             Sql("insert into gruppi (Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (2091, 1, 1, 'CAT B', 'N', 'S'); insert into gruppi_catqua values (LAST_INSERT_ID(), 'B', '')");
             Sql("insert into iscrizioni_classifichespeciali (classifica_speciale, idIscrizioni) select 'VET', id from iscrizioni where Anno = 2091 and Progressivo = 5");
             // seconda gara (reiscritti in classifica): P3 migliora (75), P1 peggiora (70, reiscrizione 71)
@@ -115,7 +118,10 @@ namespace GestGare.Tests
         [Fact]
         public void Individuale_filtra_gruppo_serie_squadra_e_limite()
         {
-            Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 1, "1", "3")));   // la finale di P3 è del gruppo 0
+            DataTable f = g.c._05_Classifica(2091, 1, 1, "1", "3");             // la finale F di P3 è del gruppo 0, qui conta l'ISSF
+            Assert.Equal("3,4", Ordine(f));                                     // più passi prima: 9 in due passi davanti a 10 in uno
+            Assert.Equal(new object[] { "4", "9", "9" }, new[] { f.Rows[0]["ISSF Step 1"], f.Rows[0]["ISSF Step 2"], f.Rows[0]["TotaleFinale"] });
+            Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 1, "1", "3", 0, "", false, "T", false, -1)));
             DataTable s = g.c._05_Classifica(2091, 1, 0, "1", "2", 0, "", false, "T", false, -1);
             Assert.Equal("2,3,1,5,4", Ordine(s));
             Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 0, "1", "3", 0, "TEAM2 - 1 -", false, "T", false, -1)));
