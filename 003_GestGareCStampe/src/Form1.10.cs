@@ -16,12 +16,12 @@ namespace GestGareC_Stampe
         {
             string msg = "";
             Form1.IniFile iniFile = new Form1.IniFile("GestGareCMySQL.ini");
-            var _server = AES_Decrypt(iniFile.Read("IP", "Generale"), "<AES_KEY>");
-            var _userid = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<AES_KEY>");
-            var _password = AES_Decrypt(iniFile.Read("Password", "Generale"), "<AES_KEY>");
-            var _port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<AES_KEY>");
+            var _server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _userid = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             var idlic = "";
-            string _ssl = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string _ssl = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added only when the decrypted SSLMode value is "S" or empty. Any
             // other value leaves it out of the connection string.
             var mysqlconn = "server=" + _server + ";database=gestgaredb;uid=" + _userid + ";port=" + _port + ";UseCompression=True;Pwd=" + _password + ";" + (_ssl == "S" || _ssl == "" ? "SslMode=Required;" : "");
@@ -346,12 +346,12 @@ namespace GestGareC_Stampe
         {
             string msg = "";
             Form1.IniFile iniFile = new Form1.IniFile("GestGareCMySQL.ini");
-            var _server = AES_Decrypt(iniFile.Read("IP", "Generale"), "<AES_KEY>");
-            var _userid = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<AES_KEY>");
-            var _password = AES_Decrypt(iniFile.Read("Password", "Generale"), "<AES_KEY>");
-            var _port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<AES_KEY>");
+            var _server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _userid = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             var idlic = "";
-            string _ssl = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string _ssl = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             var mysqlconn = "server=" + _server + ";database=gestgaredb;uid=" + _userid + ";port=" + _port + ";UseCompression=True;Pwd=" + _password + ";" + (_ssl == "S" || _ssl == "" ? "SslMode=Required;" : "");
             try
             {
@@ -497,12 +497,12 @@ namespace GestGareC_Stampe
         {
             string msg = "";
             Form1.IniFile iniFile = new Form1.IniFile("GestGareCMySQL.ini");
-            var _server = AES_Decrypt(iniFile.Read("IP", "Generale"), "<AES_KEY>");
-            var _userid = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<AES_KEY>");
-            var _password = AES_Decrypt(iniFile.Read("Password", "Generale"), "<AES_KEY>");
-            var _port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<AES_KEY>");
+            var _server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _userid = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            var _port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             var idlic = "";
-            string _ssl = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string _ssl = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             var mysqlconn = "server=" + _server + ";database=gestgaredb;uid=" + _userid + ";port=" + _port + ";UseCompression=True;Pwd=" + _password + ";" + (_ssl == "S" || _ssl == "" ? "SslMode=Required;" : "");
             try
             {

@@ -30,11 +30,11 @@ namespace GestGareC_Stampe
             // All five connection values are read from the [Generale] section of
             // GestGareCMySQL.ini and decrypted with the same key before being joined into the
             // connection string.
-            string server = AES_Decrypt(Ini.Read("IP", "Generale"), "AES_KEY_16_CHARS");
-            string usernameDB = AES_Decrypt(Ini.Read("Utente", "Generale"), "AES_KEY_16_CHARS");
-            string passwordDB = AES_Decrypt(Ini.Read("Password", "Generale"), "AES_KEY_16_CHARS");
-            string portaDB = AES_Decrypt(Ini.Read("Porta", "Generale"), "AES_KEY_16_CHARS");
-            string sslmode = AES_Decrypt(Ini.Read("SSLMode", "Generale"), "AES_KEY_16_CHARS");
+            string server = AES_Decrypt(Ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string usernameDB = AES_Decrypt(Ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string passwordDB = AES_Decrypt(Ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string portaDB = AES_Decrypt(Ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string sslmode = AES_Decrypt(Ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added when the decrypted value is "S" or empty. Any other value
             // leaves SslMode out, so the connector's own default applies.
             string connectionString = "server=" + server + ";" +
@@ -335,11 +335,11 @@ namespace GestGareC_Stampe
             string query_text = "";
 
             IniFile Ini = new IniFile(@"GestGareCMySQL.ini");
-            string server = AES_Decrypt(Ini.Read("IP", "Generale"), "AES_KEY_16_CHARS");
-            string usernameDB = AES_Decrypt(Ini.Read("Utente", "Generale"), "AES_KEY_16_CHARS");
-            string passwordDB = AES_Decrypt(Ini.Read("Password", "Generale"), "AES_KEY_16_CHARS");
-            string portaDB = AES_Decrypt(Ini.Read("Porta", "Generale"), "AES_KEY_16_CHARS");
-            string sslmode = AES_Decrypt(Ini.Read("SSLMode", "Generale"), "AES_KEY_16_CHARS");
+            string server = AES_Decrypt(Ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string usernameDB = AES_Decrypt(Ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string passwordDB = AES_Decrypt(Ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string portaDB = AES_Decrypt(Ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string sslmode = AES_Decrypt(Ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionString = "server=" + server + ";" +
                                       "database=gestgaredb;" +
                                       "uid=" + usernameDB + ";" +
@@ -598,11 +598,11 @@ namespace GestGareC_Stampe
             string query_text = "";
 
             IniFile Ini = new IniFile(@"GestGareCMySQL.ini");
-            string server = AES_Decrypt(Ini.Read("IP", "Generale"), "AES_KEY_16_CHARS");
-            string usernameDB = AES_Decrypt(Ini.Read("Utente", "Generale"), "AES_KEY_16_CHARS");
-            string passwordDB = AES_Decrypt(Ini.Read("Password", "Generale"), "AES_KEY_16_CHARS");
-            string portaDB = AES_Decrypt(Ini.Read("Porta", "Generale"), "AES_KEY_16_CHARS");
-            string sslmode = AES_Decrypt(Ini.Read("SSLMode", "Generale"), "AES_KEY_16_CHARS");
+            string server = AES_Decrypt(Ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string usernameDB = AES_Decrypt(Ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string passwordDB = AES_Decrypt(Ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string portaDB = AES_Decrypt(Ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string sslmode = AES_Decrypt(Ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionString = "server=" + server + ";" +
                                       "database=gestgaredb;" +
                                       "uid=" + usernameDB + ";" +

@@ -18,11 +18,11 @@ namespace GestGareC_Stampe
         {
             string a = "";
             IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string ip = AES_Decrypt(iniFile.Read("IP", "Generale"), "<CHIAVE_AES>");
-            string user = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<CHIAVE_AES>");
-            string pass = AES_Decrypt(iniFile.Read("Password", "Generale"), "<CHIAVE_AES>");
-            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<CHIAVE_AES>");
-            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<CHIAVE_AES>");
+            string ip = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string user = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string pass = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SSL is required when the stored flag is "S" or empty, so only an explicit other
             // value turns it off.
             string connstr = $"server={ip};database=gestgaredb;uid={user};port={port};UseCompression=True;Pwd={pass};{((SSLMode == "S" || SSLMode == "") ? "SslMode=Required;" : "")}";
@@ -456,11 +456,11 @@ namespace GestGareC_Stampe
         {
             string a = "";
             IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string ip = AES_Decrypt(iniFile.Read("IP", "Generale"), "<CHIAVE_AES>");
-            string user = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<CHIAVE_AES>");
-            string pass = AES_Decrypt(iniFile.Read("Password", "Generale"), "<CHIAVE_AES>");
-            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<CHIAVE_AES>");
-            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<CHIAVE_AES>");
+            string ip = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string user = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string pass = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connstr = $"server={ip};database=gestgaredb;uid={user};port={port};UseCompression=True;Pwd={pass};{((SSLMode == "S" || SSLMode == "") ? "SslMode=Required;" : "")}";
             try
             {

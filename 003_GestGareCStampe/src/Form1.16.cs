@@ -50,11 +50,11 @@ namespace GestGareC_Stampe
             string queryString = "";
             string connect, inip, iniu, inis, inisslm, inipp;
             IniFile ini = new IniFile(@"GestGareCMySQL.ini");
-            inip = AES_Decrypt(ini.Read("IP", "Generale"), "PLACEHOLDER_KEY!");
-            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "PLACEHOLDER_KEY!");
-            inis = AES_Decrypt(ini.Read("Password", "Generale"), "PLACEHOLDER_KEY!");
-            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "PLACEHOLDER_KEY!");
-            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "PLACEHOLDER_KEY!");
+            inip = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            inis = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SSL is required when the SSLMode value is "S" and also when it is empty, so a
             // missing setting still gives an encrypted connection. Any other value adds no SslMode
             // option and leaves the connector default in place.
@@ -153,11 +153,11 @@ namespace GestGareC_Stampe
             string queryString = "";
             string connect, inip, iniu, inis, inisslm, inipp;
             IniFile ini = new IniFile(@"GestGareCMySQL.ini");
-            inip = AES_Decrypt(ini.Read("IP", "Generale"), "PLACEHOLDER_KEY!");
-            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "PLACEHOLDER_KEY!");
-            inis = AES_Decrypt(ini.Read("Password", "Generale"), "PLACEHOLDER_KEY!");
-            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "PLACEHOLDER_KEY!");
-            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "PLACEHOLDER_KEY!");
+            inip = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            inis = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             connect = "server=" + inip + ";database=gestgaredb;uid=" + iniu + ";port=" + inipp + ";UseCompression=True;Pwd=" + inis + ";" + ((inisslm == "S" || inisslm == "") ? "SslMode=Required;" : "");
             try
 
@@ -238,11 +238,11 @@ namespace GestGareC_Stampe
             string queryString = "";
             string connect, inip, iniu, inis, inisslm, inipp;
             IniFile ini = new IniFile(@"GestGareCMySQL.ini");
-            inip = AES_Decrypt(ini.Read("IP", "Generale"), "PLACEHOLDER_KEY!");
-            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "PLACEHOLDER_KEY!");
-            inis = AES_Decrypt(ini.Read("Password", "Generale"), "PLACEHOLDER_KEY!");
-            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "PLACEHOLDER_KEY!");
-            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "PLACEHOLDER_KEY!");
+            inip = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            inis = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             connect = "server=" + inip + ";database=gestgaredb;uid=" + iniu + ";port=" + inipp + ";UseCompression=True;Pwd=" + inis + ";" + ((inisslm == "S" || inisslm == "") ? "SslMode=Required;" : "");
             try
 
@@ -349,11 +349,11 @@ namespace GestGareC_Stampe
             string queryString = "";
             string connect, inip, iniu, inis, inisslm, inipp;
             IniFile ini = new IniFile(@"GestGareCMySQL.ini");
-            inip = AES_Decrypt(ini.Read("IP", "Generale"), "PLACEHOLDER_KEY!");
-            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "PLACEHOLDER_KEY!");
-            inis = AES_Decrypt(ini.Read("Password", "Generale"), "PLACEHOLDER_KEY!");
-            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "PLACEHOLDER_KEY!");
-            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "PLACEHOLDER_KEY!");
+            inip = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            inis = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             connect = "server=" + inip + ";database=gestgaredb;uid=" + iniu + ";port=" + inipp + ";UseCompression=True;Pwd=" + inis + ";" + ((inisslm == "S" || inisslm == "") ? "SslMode=Required;" : "");
 
@@ -648,11 +648,11 @@ namespace GestGareC_Stampe
             string queryString = "";
             string connect, inip, iniu, inis, inisslm, inipp;
             IniFile ini = new IniFile(@"GestGareCMySQL.ini");
-            inip = AES_Decrypt(ini.Read("IP", "Generale"), "PLACEHOLDER_KEY!");
-            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "PLACEHOLDER_KEY!");
-            inis = AES_Decrypt(ini.Read("Password", "Generale"), "PLACEHOLDER_KEY!");
-            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "PLACEHOLDER_KEY!");
-            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "PLACEHOLDER_KEY!");
+            inip = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            iniu = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            inis = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            inipp = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            inisslm = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             connect = "server=" + inip + ";database=gestgaredb;uid=" + iniu + ";port=" + inipp + ";UseCompression=True;Pwd=" + inis + ";" + ((inisslm == "S" || inisslm == "") ? "SslMode=Required;" : "");
             try
 

@@ -26,11 +26,11 @@ namespace GestGareC_Stampe
 
             // ------------------- ARRIVANO DAL INI -------------------
             IniFile MyStartupPath = new IniFile("GestGareCMySQL.ini");
-            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "__AES_KEY__");
-            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "__AES_KEY__");
-            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "__AES_KEY__");
-            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "__AES_KEY__");
-            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "__AES_KEY__");
+            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SSL is required when SSLMode is "S" or blank; any other value leaves SslMode out, so
             // the connector's own default applies.
             string sConnectionString = "server=" + DataBase + ";database=gestgaredb;uid=" + User + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" +
@@ -320,11 +320,11 @@ namespace GestGareC_Stampe
 
             // ------------------- ARRIVANO DAL INI -------------------
             IniFile MyStartupPath = new IniFile("GestGareCMySQL.ini");
-            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "__AES_KEY__");
-            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "__AES_KEY__");
-            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "__AES_KEY__");
-            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "__AES_KEY__");
-            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "__AES_KEY__");
+            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string sConnectionString = "server=" + DataBase + ";database=gestgaredb;uid=" + User + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" +
                                 ((Ssl == "S" || Ssl == "") ? "SslMode=Required;" : "");
 
@@ -399,11 +399,11 @@ namespace GestGareC_Stampe
 
             // ------------------- ARRIVANO DAL INI -------------------
             IniFile MyStartupPath = new IniFile("GestGareCMySQL.ini");
-            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "__AES_KEY__");
-            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "__AES_KEY__");
-            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "__AES_KEY__");
-            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "__AES_KEY__");
-            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "__AES_KEY__");
+            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string sConnectionString = "server=" + DataBase + ";database=gestgaredb;uid=" + User + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" +
                                 ((Ssl == "S" || Ssl == "") ? "SslMode=Required;" : "");
 
@@ -520,11 +520,11 @@ namespace GestGareC_Stampe
 
             // ------------------- ARRIVANO DAL INI -------------------
             IniFile MyStartupPath = new IniFile("GestGareCMySQL.ini");
-            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "__AES_KEY__");
-            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "__AES_KEY__");
-            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "__AES_KEY__");
-            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "__AES_KEY__");
-            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "__AES_KEY__");
+            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string sConnectionString = "server=" + DataBase + ";database=gestgaredb;uid=" + User + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" +
                                 ((Ssl == "S" || Ssl == "") ? "SslMode=Required;" : "");
 
@@ -634,12 +634,12 @@ namespace GestGareC_Stampe
 
             // ------------------- ARRIVANO DAL INI -------------------
             IniFile MyStartupPath = new IniFile("GestGareCMySQL.ini");
-            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "__AES_KEY__");
-            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "__AES_KEY__");
-            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "__AES_KEY__");
-            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "__AES_KEY__");
+            string DataBase = AES_Decrypt(MyStartupPath.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string categoria = "";
-            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "__AES_KEY__");
+            string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string sConnectionString = "server=" + DataBase + ";database=gestgaredb;uid=" + User + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" +
                                  ((Ssl == "S" || Ssl == "") ? "SslMode=Required;" : "");
 

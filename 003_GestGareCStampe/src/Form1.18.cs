@@ -49,7 +49,7 @@ namespace GestGareC_Stampe
             string Porta = Form1.AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string SSLMode = "";
             string enableSSLMode = Form1.AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            String StringaDiConnessione = "server=" + Server + ";database=gestgaredb;uid=" + Utente + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" + ((enableSSLMode == "S" || enableSSLMode == "") ? "" : "SslMode=Required;");
+            String StringaDiConnessione = "server=" + Server + ";database=gestgaredb;uid=" + Utente + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" + ((enableSSLMode == "S" || enableSSLMode == "") ? "SslMode=Required;" : "");
 
             try
             {
@@ -386,7 +386,7 @@ namespace GestGareC_Stampe
             catch (Exception ex)
             {
                 // Anno and gara are logged as "0" when they are empty.
-                Form1.scrivilog(System.Reflection.MethodBase.GetCurrentMethod().Name,
+                scrivilog(System.Reflection.MethodBase.GetCurrentMethod().Name,
                     ex.Message + " " + s,
                     (anno == "") ? "0" : anno,
                     (gara == "") ? "0" : gara);
@@ -415,7 +415,7 @@ namespace GestGareC_Stampe
                     "server=" + Server +
                     ";database=gestgaredb;uid=" + Utente +
                     ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" +
-                    ((SSLMode == "S" || SSLMode == "") ? "" : "SslMode=Required;");
+                    ((SSLMode == "S" || SSLMode == "") ? "SslMode=Required;" : "");
 
                 using (MySql.Data.MySqlClient.MySqlConnection conn = new MySql.Data.MySqlClient.MySqlConnection(StringaDiConnessione))
                 {
@@ -496,7 +496,7 @@ namespace GestGareC_Stampe
             string Porta = Form1.AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string SSLMode = "";
             string enableSSLMode = Form1.AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            String StringaDiConnessione = "server=" + Server + ";database=gestgaredb;uid=" + Utente + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" + ((enableSSLMode == "S" || enableSSLMode == "") ? "" : "SslMode=Required;");
+            String StringaDiConnessione = "server=" + Server + ";database=gestgaredb;uid=" + Utente + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" + ((enableSSLMode == "S" || enableSSLMode == "") ? "SslMode=Required;" : "");
 
             try
             {
@@ -874,7 +874,7 @@ namespace GestGareC_Stampe
             catch (Exception ex)
             {
                 // The log entry uses "0" for an empty anno or gara.
-                Form1.scrivilog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.Message + " " + s, (anno == "") ? "0" : anno, (gara == "") ? "0" : gara);
+                scrivilog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.Message + " " + s, (anno == "") ? "0" : anno, (gara == "") ? "0" : gara);
                 MessageBox.Show("Errore durante l'elaborazione della stampa");
             }
         }

@@ -24,6 +24,7 @@ namespace GestGareC_Stampe
         /// DataTable. The caller keeps ownership of the connection. With no parameters the command
         /// runs as written.
         /// </summary>
+#if DOPPIONE // stesso metodo compilato in Form1.31.cs
         private DataTable queryParametri(string sql, MySqlConnection conn, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();
@@ -37,6 +38,7 @@ namespace GestGareC_Stampe
             }
             return dt;
         }
+#endif
 
         private void FinalResultsGenerico()
         {

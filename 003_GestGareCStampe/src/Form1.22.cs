@@ -20,6 +20,7 @@ namespace GestGareC_Stampe
         /// Runs a parameterized query on an already open connection and returns all rows in a new
         /// DataTable. The caller owns the connection and keeps it open.
         /// </summary>
+#if DOPPIONE // stesso metodo compilato in Form1.31.cs
         private DataTable queryParametri(string sSql, MySqlConnection con, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();
@@ -33,6 +34,7 @@ namespace GestGareC_Stampe
             }
             return dt;
         }
+#endif
 
         /// <summary>
         /// Builds the special-classification ranking from stamperiga rows for the current id and
@@ -45,12 +47,12 @@ namespace GestGareC_Stampe
             string sSql = "";
 
             IniFile iniRemoto = new IniFile("GestGareCMySQL.ini");
-            string strippub = AES_Decrypt(iniRemoto.Read("IP", "Generale"), "CHIAVE_AES_PLACEHOLDER");
-            string struidpub = AES_Decrypt(iniRemoto.Read("Utente", "Generale"), "CHIAVE_AES_PLACEHOLDER");
-            string strpwdpub = AES_Decrypt(iniRemoto.Read("Password", "Generale"), "CHIAVE_AES_PLACEHOLDER");
-            string strportapub = AES_Decrypt(iniRemoto.Read("Porta", "Generale"), "CHIAVE_AES_PLACEHOLDER");
+            string strippub = AES_Decrypt(iniRemoto.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string struidpub = AES_Decrypt(iniRemoto.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string strpwdpub = AES_Decrypt(iniRemoto.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string strportapub = AES_Decrypt(iniRemoto.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string vSSLMode = "";
-            string SSLMODE = AES_Decrypt(iniRemoto.Read("SSLMode", "Generale"), "CHIAVE_AES_PLACEHOLDER");
+            string SSLMODE = AES_Decrypt(iniRemoto.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             if (SSLMODE == "S" || SSLMODE == "") vSSLMode = ""; else vSSLMode = "SslMode=Required;";
             // The connection settings are read from the ini file and decrypted with AES_Decrypt
             // before the string is assembled.
@@ -456,12 +458,12 @@ namespace GestGareC_Stampe
             string sSql = "";
 
             IniFile iniRemoto = new IniFile("GestGareCMySQL.ini");
-            string strippub = AES_Decrypt(iniRemoto.Read("IP", "Generale"), "CHIAVE_AES_PLACEHOLDER");
-            string struidpub = AES_Decrypt(iniRemoto.Read("Utente", "Generale"), "CHIAVE_AES_PLACEHOLDER");
-            string strpwdpub = AES_Decrypt(iniRemoto.Read("Password", "Generale"), "CHIAVE_AES_PLACEHOLDER");
-            string strportapub = AES_Decrypt(iniRemoto.Read("Porta", "Generale"), "CHIAVE_AES_PLACEHOLDER");
+            string strippub = AES_Decrypt(iniRemoto.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string struidpub = AES_Decrypt(iniRemoto.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string strpwdpub = AES_Decrypt(iniRemoto.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string strportapub = AES_Decrypt(iniRemoto.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string vSSLMode = "";
-            string SSLMODE = AES_Decrypt(iniRemoto.Read("SSLMode", "Generale"), "CHIAVE_AES_PLACEHOLDER");
+            string SSLMODE = AES_Decrypt(iniRemoto.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             if (SSLMODE == "S" || SSLMODE == "") vSSLMode = ""; else vSSLMode = "SslMode=Required;";
             string strconpub = "server=" + strippub + ";database=gestgaredb;uid=" + struidpub + ";port=" + strportapub + ";UseCompression=True;Pwd=" + strpwdpub + ";" + vSSLMode;
             try

@@ -32,11 +32,11 @@ namespace GestGareC_Stampe
 
             IniFile IniCon = new IniFile("GestGareCMySQL.ini");
 
-            string serverIP = AES_Decrypt(IniCon.Read("IP", "Generale"), "<AES_KEY>");
-            string userDB = AES_Decrypt(IniCon.Read("Utente", "Generale"), "<AES_KEY>");
-            string passwordDb = AES_Decrypt(IniCon.Read("Password", "Generale"), "<AES_KEY>");
-            string portIp = AES_Decrypt(IniCon.Read("Porta", "Generale"), "<AES_KEY>");
-            string SSlMode = AES_Decrypt(IniCon.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string serverIP = AES_Decrypt(IniCon.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string userDB = AES_Decrypt(IniCon.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string passwordDb = AES_Decrypt(IniCon.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string portIp = AES_Decrypt(IniCon.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSlMode = AES_Decrypt(IniCon.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             // SSL is required when the setting is "S" or empty. Any other value leaves SslMode out
             // of the string, so the connector's own default applies.
@@ -390,11 +390,11 @@ namespace GestGareC_Stampe
 
             IniFile IniCon = new IniFile("GestGareCMySQL.ini");
 
-            string serverIP = AES_Decrypt(IniCon.Read("IP", "Generale"), "<AES_KEY>");
-            string userDB = AES_Decrypt(IniCon.Read("Utente", "Generale"), "<AES_KEY>");
-            string passwordDb = AES_Decrypt(IniCon.Read("Password", "Generale"), "<AES_KEY>");
-            string portIp = AES_Decrypt(IniCon.Read("Porta", "Generale"), "<AES_KEY>");
-            string SSlMode = AES_Decrypt(IniCon.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string serverIP = AES_Decrypt(IniCon.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string userDB = AES_Decrypt(IniCon.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string passwordDb = AES_Decrypt(IniCon.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string portIp = AES_Decrypt(IniCon.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSlMode = AES_Decrypt(IniCon.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string connectionString = "server=" + serverIP + @";database=gestgaredb;uid=" + userDB + @";port=" + portIp + ";" + "UseCompression=True;Pwd=" + passwordDb + ";" + ("S" == SSlMode || "" == SSlMode ? "SslMode=Required;" : "");
             try
@@ -701,11 +701,11 @@ namespace GestGareC_Stampe
 
             IniFile IniCon = new IniFile("GestGareCMySQL.ini");
 
-            string serverIP = AES_Decrypt(IniCon.Read("IP", "Generale"), "<AES_KEY>");
-            string userDB = AES_Decrypt(IniCon.Read("Utente", "Generale"), "<AES_KEY>");
-            string passwordDb = AES_Decrypt(IniCon.Read("Password", "Generale"), "<AES_KEY>");
-            string portIp = AES_Decrypt(IniCon.Read("Porta", "Generale"), "<AES_KEY>");
-            string SSlMode = AES_Decrypt(IniCon.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string serverIP = AES_Decrypt(IniCon.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string userDB = AES_Decrypt(IniCon.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string passwordDb = AES_Decrypt(IniCon.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string portIp = AES_Decrypt(IniCon.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSlMode = AES_Decrypt(IniCon.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string connectionString = "server=" + serverIP + @";database=gestgaredb;uid=" + userDB + @";port=" + portIp + ";" + "UseCompression=True;Pwd=" + passwordDb + ";" + ("S" == SSlMode || "" == SSlMode ? "SslMode=Required;" : "");
             try

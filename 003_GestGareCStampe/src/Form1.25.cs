@@ -17,6 +17,7 @@ namespace GestGareC_Stampe
 {
     public partial class Form1 : Form
     {
+#if DOPPIONE // stesso metodo compilato in Form1.31.cs
         private DataTable queryParametri(string mQry, MySqlConnection connection, params MySqlParameter[] parametri)
         {
             using (MySqlCommand comando = new MySqlCommand(mQry, connection))
@@ -30,6 +31,7 @@ namespace GestGareC_Stampe
                 return risultato;
             }
         }
+#endif
 
         #region 009 finalresults8skeet.rpt
 
@@ -43,12 +45,12 @@ namespace GestGareC_Stampe
         {
             string mQry = "";
             IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string hostName = AES_Decrypt(iniFile.Read("IP", "Generale"), "<AES_KEY>");
-            string userName = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<AES_KEY>");
-            string pwd = AES_Decrypt(iniFile.Read("Password", "Generale"), "<AES_KEY>");
-            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<AES_KEY>");
+            string hostName = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string userName = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string pwd = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string path = "";
-            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             // SSL is required when SSLMode decrypts to "S" or to an empty value. Any other value
             // leaves SslMode out of the string, so the connector's own default applies. The same
@@ -472,12 +474,12 @@ namespace GestGareC_Stampe
         {
             string mQry = "";
             IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string hostName = AES_Decrypt(iniFile.Read("IP", "Generale"), "<AES_KEY>");
-            string userName = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<AES_KEY>");
-            string pwd = AES_Decrypt(iniFile.Read("Password", "Generale"), "<AES_KEY>");
-            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<AES_KEY>");
+            string hostName = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string userName = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string pwd = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string path = "";
-            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string sqlCnStr =
                             "server=" + hostName + ";database=" +
@@ -741,12 +743,12 @@ namespace GestGareC_Stampe
         {
             string mQry = "";
             IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string hostName = AES_Decrypt(iniFile.Read("IP", "Generale"), "<AES_KEY>");
-            string userName = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<AES_KEY>");
-            string pwd = AES_Decrypt(iniFile.Read("Password", "Generale"), "<AES_KEY>");
-            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<AES_KEY>");
+            string hostName = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string userName = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string pwd = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string path = "";
-            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string sqlCnStr =
                             "server=" + hostName + ";database=" +

@@ -17,11 +17,11 @@ namespace GestGareC_Stampe
         {
             string sql = "";
             IniFile initile = new IniFile("GestGareCMySQL.ini");
-            string ip = AES_Decrypt(initile.Read("IP", "Generale"), "<AES_KEY>");
-            string user = AES_Decrypt(initile.Read("Utente", "Generale"), "<AES_KEY>");
-            string passw = AES_Decrypt(initile.Read("Password", "Generale"), "<AES_KEY>");
-            string port = AES_Decrypt(initile.Read("Porta", "Generale"), "<AES_KEY>");
-            string ssl = AES_Decrypt(initile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string ip = AES_Decrypt(initile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string user = AES_Decrypt(initile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string passw = AES_Decrypt(initile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string port = AES_Decrypt(initile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string ssl = AES_Decrypt(initile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SSL is required when the decrypted flag is "S" or empty. Any other value leaves the
             // connection string without an SslMode.
             string connectionString = "server=" + ip + ";database=gestgaredb;uid=" + user + ";port=" + port + ";UseCompression=True" + ";Pwd=" + passw + ";" + ((ssl == "S" || ssl == "") ? "SslMode=Required;" : "");
@@ -70,6 +70,7 @@ namespace GestGareC_Stampe
             }
         }
 
+#if DOPPIONE // stesso metodo compilato in Form1.3.cs
         private System.Data.DataTable queryParametri(string sql, MySqlConnection cnn, params object[] valori)
         {
             System.Data.DataTable risultato = new System.Data.DataTable();
@@ -88,17 +89,18 @@ namespace GestGareC_Stampe
             }
             return risultato;
         }
+#endif
 
         private void StartListOris_Mediterraneo()
         {
             string sql="";
             IniFile initile = new IniFile("GestGareCMySQL.ini");
-            string ip = AES_Decrypt(initile.Read("IP", "Generale"), "<AES_KEY>");
-            string user = AES_Decrypt(initile.Read("Utente", "Generale"), "<AES_KEY>");
-            string passw = AES_Decrypt(initile.Read("Password", "Generale"), "<AES_KEY>");
-            string port = AES_Decrypt(initile.Read("Porta", "Generale"), "<AES_KEY>");
+            string ip = AES_Decrypt(initile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string user = AES_Decrypt(initile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string passw = AES_Decrypt(initile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string port = AES_Decrypt(initile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string outpath = "";
-            string ssl = AES_Decrypt(initile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string ssl = AES_Decrypt(initile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionString = "server=" + ip + ";database=gestgaredb;uid=" + user + ";port=" + port + ";UseCompression=True" + ";Pwd=" + passw + ";" + ((ssl == "S" || ssl == "") ? "SslMode=Required;" : "");
 
             try

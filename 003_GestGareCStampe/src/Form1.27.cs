@@ -12,6 +12,7 @@ namespace GestGareC_Stampe
 {
     public partial class Form1 : Form
     {
+#if DOPPIONE // stesso metodo compilato in Form1.3.cs
         private DataTable queryParametri(string strQuery, MySqlConnection sqlConn, params object[] valori)
         {
             using (MySqlCommand cmd = new MySqlCommand(strQuery, sqlConn))
@@ -29,6 +30,7 @@ namespace GestGareC_Stampe
                 return dt;
             }
         }
+#endif
 
         private void StartListOrisF()
         {
@@ -36,12 +38,12 @@ namespace GestGareC_Stampe
             string Datiserver;
             Form1.IniFile iniFile = new IniFile("GestGareCMySQL.ini");
 
-            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "YOUR_AES_KEY_16B");
-            string User = AES_Decrypt(iniFile.Read("Utente", "Generale"), "YOUR_AES_KEY_16B");
-            string Passw = AES_Decrypt(iniFile.Read("Password", "Generale"), "YOUR_AES_KEY_16B");
-            string Port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "YOUR_AES_KEY_16B");
+            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string User = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Passw = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string Database = "";
-            string SSLM = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "YOUR_AES_KEY_16B");
+            string SSLM = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added when SSLMode is "S" or empty. Any other value leaves
             // SslMode out, so the driver's default applies.
             Datiserver = "server=" + server + ";database=gestgaredb;uid=" + User + ";port=" + Port + ";UseCompression=True;Pwd=" + Passw + ";" + (SSLM == "S" || SSLM == "" ? "SslMode=Required;" : "");
@@ -626,12 +628,12 @@ namespace GestGareC_Stampe
             string Datiserver;
             Form1.IniFile iniFile = new IniFile("GestGareCMySQL.ini");
 
-            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "YOUR_AES_KEY_16B");
-            string User = AES_Decrypt(iniFile.Read("Utente", "Generale"), "YOUR_AES_KEY_16B");
-            string Passw = AES_Decrypt(iniFile.Read("Password", "Generale"), "YOUR_AES_KEY_16B");
-            string Port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "YOUR_AES_KEY_16B");
+            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string User = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Passw = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string Database = "";
-            string SSLM = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "YOUR_AES_KEY_16B");
+            string SSLM = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             Datiserver = "server=" + server + ";database=gestgaredb;uid=" + User + ";port=" + Port + ";UseCompression=True;Pwd=" + Passw + ";" + (SSLM == "S" || SSLM == "" ? "SslMode=Required;" : "");
 
             try
@@ -806,12 +808,12 @@ namespace GestGareC_Stampe
             string Datiserver;
             Form1.IniFile iniFile = new IniFile("GestGareCMySQL.ini");
 
-            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "YOUR_AES_KEY_16B");
-            string User = AES_Decrypt(iniFile.Read("Utente", "Generale"), "YOUR_AES_KEY_16B");
-            string Passw = AES_Decrypt(iniFile.Read("Password", "Generale"), "YOUR_AES_KEY_16B");
-            string Port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "YOUR_AES_KEY_16B");
+            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string User = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Passw = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Port = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string Database = "";
-            string SSLM = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "YOUR_AES_KEY_16B");
+            string SSLM = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             Datiserver = "server=" + server + ";database=gestgaredb;uid=" + User + ";port=" + Port + ";UseCompression=True;Pwd=" + Passw + ";" + (SSLM == "S" || SSLM == "" ? "SslMode=Required;" : "");
 
             try

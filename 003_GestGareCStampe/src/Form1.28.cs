@@ -19,11 +19,11 @@ namespace GestGareC_Stampe
             string sql = "";
 
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string server = AES_Decrypt(ini.Read("IP", "Generale"), "YOUR_AES_KEY_16B");
-            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "YOUR_AES_KEY_16B");
-            string password = AES_Decrypt(ini.Read("Password", "Generale"), "YOUR_AES_KEY_16B");
-            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "YOUR_AES_KEY_16B");
-            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "YOUR_AES_KEY_16B");
+            string server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connstring = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;Pwd=" + password +
                     ";" + ((SSLMode == "S" || SSLMode == "") ? "SslMode=Required;" : "");
 
@@ -334,11 +334,11 @@ namespace GestGareC_Stampe
             string sql = "";
 
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string server = AES_Decrypt(ini.Read("IP", "Generale"), "YOUR_AES_KEY_16B");
-            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "YOUR_AES_KEY_16B");
-            string password = AES_Decrypt(ini.Read("Password", "Generale"), "YOUR_AES_KEY_16B");
-            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "YOUR_AES_KEY_16B");
-            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "YOUR_AES_KEY_16B");
+            string server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connstring = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;Pwd=" + password +
                 ";" + ((SSLMode == "S" || SSLMode == "") ? "SslMode=Required;" : "");
 
@@ -448,11 +448,11 @@ namespace GestGareC_Stampe
             {
                 //Legge il db dal ini
                 IniFile ini = new IniFile("GestGareCMySQL.ini");
-                string server = AES_Decrypt(ini.Read("IP", "Generale"), "YOUR_AES_KEY_16B");
-                string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "YOUR_AES_KEY_16B");
-                string password = AES_Decrypt(ini.Read("Password", "Generale"), "YOUR_AES_KEY_16B");
-                string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "YOUR_AES_KEY_16B");
-                string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "YOUR_AES_KEY_16B");
+                string server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+                string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+                string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+                string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+                string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
                 string connstring = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;Pwd=" + password +
                     ";" + ((SSLMode == "S" || SSLMode == "") ? "SslMode=Required;" : "");
 

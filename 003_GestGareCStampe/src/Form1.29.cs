@@ -20,12 +20,12 @@ namespace GestGareC_Stampe
         {
             string S = "";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string IP_Server = AES_Decrypt(ini.Read("IP", "Generale"), "YOUR-AES-KEY-16B");
-            string UserID = AES_Decrypt(ini.Read("Utente", "Generale"), "YOUR-AES-KEY-16B");
-            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "YOUR-AES-KEY-16B");
-            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "YOUR-AES-KEY-16B");
+            string IP_Server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string UserID = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string Database = "";
-            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "YOUR-AES-KEY-16B");
+            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string strConnessioneMySQL = "server=" + IP_Server + ";" +
                                          "database=gestgaredb;" +
                                          "uid=" + UserID + ";" +
@@ -651,6 +651,7 @@ namespace GestGareC_Stampe
             }
         }
 
+#if DOPPIONE // stesso metodo compilato in Form1.16.cs
         private DataTable queryConParametri(string sql, MySql.Data.MySqlClient.MySqlConnection conn, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();
@@ -668,5 +669,6 @@ namespace GestGareC_Stampe
             }
             return dt;
         }
+#endif
     }
 }

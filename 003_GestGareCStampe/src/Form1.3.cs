@@ -31,13 +31,13 @@ namespace GestGareC_Stampe
         {
             string vSQLCmd = "";
             IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string IP = AES_Decrypt(iniFile.Read("IP", "Generale"), "CHANGE_ME_AESKEY");
-            string utente = AES_Decrypt(iniFile.Read("Utente", "Generale"), "CHANGE_ME_AESKEY");
-            string paswd = AES_Decrypt(iniFile.Read("Password", "Generale"), "CHANGE_ME_AESKEY");
-            string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "CHANGE_ME_AESKEY");
+            string IP = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string paswd = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string logsql = "";
-            string lc_SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "CHANGE_ME_AESKEY");
+            string lc_SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added when the decrypted SSLMode value is "S" or empty, so a
             // missing setting still gets a required TLS connection. Any other value leaves the
             // connector's default in place.
@@ -638,13 +638,13 @@ namespace GestGareC_Stampe
         {
             string vSQLCmd = "";
             IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string IP = AES_Decrypt(iniFile.Read("IP", "Generale"), "CHANGE_ME_AESKEY");
-            string utente = AES_Decrypt(iniFile.Read("Utente", "Generale"), "CHANGE_ME_AESKEY");
-            string paswd = AES_Decrypt(iniFile.Read("Password", "Generale"), "CHANGE_ME_AESKEY");
-            string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "CHANGE_ME_AESKEY");
+            string IP = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string paswd = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string logsql = "";
-            string lc_SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "CHANGE_ME_AESKEY");
+            string lc_SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionstring = "server=" + IP + ";database=gestgaredb;uid=" + utente + ";" + "port=" + porta + ";" + "UseCompression=True" + ";" + "Pwd=" + paswd + ";" + ((lc_SSLMode == "S" || lc_SSLMode == "") ? "SslMode=Required;" : "");
 
             try

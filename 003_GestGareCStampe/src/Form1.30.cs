@@ -19,15 +19,15 @@ namespace GestGareC_Stampe
 
             IniFile ini = new IniFile("GestGareCMySQL.ini");
 
-            string server = AES_Decrypt(ini.Read("IP", "Generale"), "PLACEHOLDER_KEY!");
-            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "PLACEHOLDER_KEY!");
-            string password = AES_Decrypt(ini.Read("Password", "Generale"), "PLACEHOLDER_KEY!");
-            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "PLACEHOLDER_KEY!");
+            string server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
 
 
 
             string database = "";
-            string sslmode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "PLACEHOLDER_KEY!");
+            string sslmode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SSL is required when the setting is "S" and also when it is empty. Any other value
             // leaves SslMode out of the connection string.
             string cnstr = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta

@@ -28,12 +28,12 @@ namespace GestGareC_Stampe
 
             var iniFile = new IniFile("GestGareCMySQL.ini");
 
-            String server = AES_Decrypt(iniFile.Read("IP", "Generale"), "<AES_KEY>");
-            String user = AES_Decrypt(iniFile.Read("Utente", "Generale"), "<AES_KEY>");
-            String password = AES_Decrypt(iniFile.Read("Password", "Generale"), "<AES_KEY>");
-            String porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "<AES_KEY>");
+            String server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            String user = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            String password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            String porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string sslMode = "";
-            string sslm = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string sslm = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SSL is required when the stored SSLMode value is "S" and also when it decrypts to
             // empty; any other value leaves SslMode out of the connection string.
             string connectionString = "server=" + server + ";database=gestgaredb;uid=" + user + ";port=" + porta + ";UseCompression=True;Pwd=" + password + ";" + ((sslm == "S" || sslm.Equals("") ? "SslMode=Required;" : ""));

@@ -19,12 +19,12 @@ namespace GestGareC_Stampe
         {
             String sqlString = "";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            var host = AES_Decrypt(ini.Read("IP", "Generale"), "<AES_KEY>");
-            var user = AES_Decrypt(ini.Read("Utente", "Generale"), "<AES_KEY>");
-            var psw = AES_Decrypt(ini.Read("Password", "Generale"), "<AES_KEY>");
+            var host = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            var user = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            var psw = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             var database = "gestgaredb";
-            var port = AES_Decrypt(ini.Read("Porta", "Generale"), "<AES_KEY>");
-            var ssl = AES_Decrypt(ini.Read("SSLMode", "Generale"), "<AES_KEY>");
+            var port = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            var ssl = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string myConnectionString = "server=" + host + ";database=" + database + ";uid=" + user + ";port=" + port + ";UseCompression=True;Pwd=" + psw + ";" + (ssl == "S" || ssl == "" ? "SslMode=Required;" : "");
             string programma = "";
             try
@@ -435,6 +435,7 @@ WHERE gestgaredb.iscrizioni.anno = @anno" +
 
         }
 
+#if DOPPIONE // stesso metodo compilato in Form1.18.cs
         DataTable queryParametrizzata(string sql, MySqlConnection conn, params MySqlParameter[] parametri)
         {
             using (MySqlCommand cmd = new MySqlCommand(sql, conn))
@@ -451,5 +452,6 @@ WHERE gestgaredb.iscrizioni.anno = @anno" +
                 return tabella;
             }
         }
+#endif
     }
 }

@@ -597,6 +597,7 @@ namespace GestGareC_Stampe
         }
 
         // Esegue una query con i valori passati come parametri @p0, @p1, ...
+#if DOPPIONE // stesso metodo compilato in Form1.3.cs
         DataTable queryParametri(string sql, MySql.Data.MySqlClient.MySqlConnection conn, params object[] valori)
         {
             DataTable dt = new DataTable();
@@ -615,5 +616,6 @@ namespace GestGareC_Stampe
             }
             return dt;
         }
+#endif
     }
 }

@@ -22,11 +22,11 @@ namespace GestGareC_Stampe
 
             IniFile ini = new IniFile("GestGareCMySQL.ini");
             string MyConString;
-            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "YOUR_AES_KEY");
-            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "YOUR_AES_KEY");
-            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "YOUR_AES_KEY");
-            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "YOUR_AES_KEY");
-            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "YOUR_AES_KEY");
+            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string sslStap = "";
             if (SSL == "S" || SSL == "")
             {
@@ -488,6 +488,7 @@ namespace GestGareC_Stampe
         }
 
 
+#if DOPPIONE // stesso metodo compilato in Form1.31.cs
         private static DataTable queryParametri(string sql, MySqlConnection con, params MySqlParameter[] parametri)
         {
             using (MySqlCommand cmd = new MySqlCommand(sql, con))
@@ -501,6 +502,7 @@ namespace GestGareC_Stampe
                 }
             }
         }
+#endif
 
         private void PettoraleOrizzontaleMED()
         {
@@ -508,11 +510,11 @@ namespace GestGareC_Stampe
 
             IniFile ini = new IniFile("GestGareCMySQL.ini");
             string MyConString;
-            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "YOUR_AES_KEY");
-            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "YOUR_AES_KEY");
-            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "YOUR_AES_KEY");
-            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "YOUR_AES_KEY");
-            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "YOUR_AES_KEY");
+            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string sslStap = "";
             if (SSL == "S" || SSL == "")
@@ -686,11 +688,11 @@ namespace GestGareC_Stampe
 
             IniFile ini = new IniFile("GestGareCMySQL.ini");
             string MyConString;
-            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "YOUR_AES_KEY");
-            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "YOUR_AES_KEY");
-            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "YOUR_AES_KEY");
-            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "YOUR_AES_KEY");
-            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "YOUR_AES_KEY");
+            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string sslStap = "";
             if (SSL == "S" || SSL == "")

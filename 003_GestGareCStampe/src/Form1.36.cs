@@ -10,6 +10,7 @@ namespace GestGareC_Stampe
     public partial class Form1 : Form
     {
         // Esegue una query parametrizzata (@p0, @p1, ...) e restituisce i dati in un DataTable
+#if DOPPIONE // stesso metodo compilato in Form1.3.cs
         private DataTable queryParametri(string mSQL, MySql.Data.MySqlClient.MySqlConnection conn, params object[] valori)
         {
             using (MySql.Data.MySqlClient.MySqlCommand cmd = new MySql.Data.MySqlClient.MySqlCommand(mSQL, conn))
@@ -24,6 +25,7 @@ namespace GestGareC_Stampe
                 return dt;
             }
         }
+#endif
 
         /// <summary>
         /// Fills the mixed-team sheet from apposorteggio, asking for Italian or English once if the

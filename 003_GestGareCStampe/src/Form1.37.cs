@@ -21,12 +21,12 @@ namespace GestGareC_Stampe
         {
             string stringa_qry = "";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string ip = AES_Decrypt(ini.Read("IP", "Generale"), "$fmasdi%!pxn$gB1");
-            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "$fmasdi%!pxn$gB1");
-            string password = AES_Decrypt(ini.Read("Password", "Generale"), "$fmasdi%!pxn$gB1");
-            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "$fmasdi%!pxn$gB1");
+            string ip = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string separatore = "";
-            string sslMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "$fmasdi%!pxn$gB1");
+            string sslMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added only when the decrypted setting is "S" or empty. Any other
             // value leaves the driver's default SSL behaviour.
             string server = "server=" + ip + ";" + "database=gestgaredb;" + "uid=" + utente + ";" + "port=" + porta + ";" + "UseCompression=True;" + "Pwd=" + password + ";" + ((sslMode == "S" || sslMode == "") ? "SslMode=Required;" : "");
@@ -244,12 +244,12 @@ namespace GestGareC_Stampe
         {
             string stringa_qry = "";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string ip = AES_Decrypt(ini.Read("IP", "Generale"), "$fmasdi%!pxn$gB1");
-            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "$fmasdi%!pxn$gB1");
-            string password = AES_Decrypt(ini.Read("Password", "Generale"), "$fmasdi%!pxn$gB1");
-            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "$fmasdi%!pxn$gB1");
+            string ip = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string separatore = "";
-            string sslMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "$fmasdi%!pxn$gB1");
+            string sslMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string server = "server=" + ip + ";" + "database=gestgaredb;" + "uid=" + utente + ";" + "port=" + porta + ";" + "UseCompression=True;" + "Pwd=" + password + ";" + ((sslMode == "S" || sslMode == "") ? "SslMode=Required;" : "");
             try
             {
@@ -527,11 +527,11 @@ namespace GestGareC_Stampe
             string anno = "";
             string gara = "";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string ip = AES_Decrypt(ini.Read("IP", "Generale"), "$fmasdi%!pxn$gB1");
-            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "$fmasdi%!pxn$gB1");
-            string password = AES_Decrypt(ini.Read("Password", "Generale"), "$fmasdi%!pxn$gB1");
-            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "$fmasdi%!pxn$gB1");
-            string sslMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "$fmasdi%!pxn$gB1");
+            string ip = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string sslMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string server = "server=" + ip + ";" + "database=gestgaredb;" + "uid=" + utente + ";" + "port=" + porta + ";" + "UseCompression=True;" + "Pwd=" + password + ";" + ((sslMode == "S" || sslMode == "") ? "SslMode=Required;" : "");
             try
             {

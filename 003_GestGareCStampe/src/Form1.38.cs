@@ -14,7 +14,7 @@ namespace GestGareC_Stampe
         private void StatinoSkeetCompletoMED()
         {
             string sql = "";
-            string chiave = "<AES_KEY_PLACEHOLDER>";
+            string chiave = "AES_KEY_PLACEHOLDER";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
             // Every connection setting is stored AES-encrypted in the ini file's Generale section
             // and is decrypted with the same key.
@@ -379,6 +379,7 @@ namespace GestGareC_Stampe
             }
         }
 
+#if DOPPIONE // stesso metodo compilato in Form1.3.cs
         private DataTable queryParametri(string sql, MySqlConnection con, params object[] valori)
         {
             DataTable risultato = new DataTable();
@@ -400,5 +401,6 @@ namespace GestGareC_Stampe
             }
             return risultato;
         }
+#endif
     }
 }

@@ -23,11 +23,11 @@ namespace GestGareC_Stampe
             //carico la connectstring
             string sql = "";
             GestGareC_Stampe.Form1.IniFile ini = new GestGareC_Stampe.Form1.IniFile("GestGareCMySQL.ini");
-            string par1 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("IP", "Generale"), "INI_KEY_PLACEHOLDER");
-            string par2 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Utente", "Generale"), "INI_KEY_PLACEHOLDER");
-            string par3 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Password", "Generale"), "INI_KEY_PLACEHOLDER");
-            string par4 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Porta", "Generale"), "INI_KEY_PLACEHOLDER");
-            string par5 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("SSLMode", "Generale"), "INI_KEY_PLACEHOLDER");
+            string par1 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string par2 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string par3 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string par4 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string par5 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionString = "server=" + par1 + ";database=" + "gestgaredb;uid=" + par2 + @";port=" + par4 + @";UseCompression=True;Pwd=" + par3 + @";" +
                 ((par5 == "S" || par5 == "") ? "SslMode=Required;" : "");
             try
@@ -332,10 +332,10 @@ namespace GestGareC_Stampe
         private void scrivilog(string a, string b, string c, string d)
         {
             GestGareC_Stampe.Form1.IniFile ini = new GestGareC_Stampe.Form1.IniFile("GestGareCMySQL.ini");
-            string par1 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("IP", "Generale"), "INI_KEY_PLACEHOLDER");
-            string par2 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Utente", "Generale"), "INI_KEY_PLACEHOLDER");
-            string par3 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Password", "Generale"), "INI_KEY_PLACEHOLDER");
-            string par4 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Porta", "Generale"), "INI_KEY_PLACEHOLDER");
+            string par1 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string par2 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string par3 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string par4 = GestGareC_Stampe.Form1.AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionString = "server=" + par1 + "; database=" + "gestgaredb;uid=" + par2 + ";port=" + par4 + ";UseCompression=True;Pwd=" + par3 + @";SslMode=Required";
             try
             {

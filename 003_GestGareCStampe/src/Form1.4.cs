@@ -18,6 +18,7 @@ namespace GestGareC_Stampe
     public partial class Form1 : Form
     {
         #region QUERY CON PARAMETRI
+#if DOPPIONE // stesso metodo compilato in Form1.3.cs
         private DataTable queryParametri(string sql, MySqlConnection CONNECT, params object[] valori)
         {
             using (MySqlCommand cmd = new MySqlCommand(sql, CONNECT))
@@ -38,6 +39,7 @@ namespace GestGareC_Stampe
                 return tabella;
             }
         }
+#endif
         #endregion
         #region TIME TABLE TIRATORE
         /// <summary>
@@ -52,11 +54,11 @@ namespace GestGareC_Stampe
             IniFile ini = new IniFile("GestGareCMySQL.ini");
             // Every connection setting is stored encrypted in the ini file and decrypted here with
             // the same key. The five reads must stay in step with whatever writes that file.
-            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "<AES_KEY>");
-            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "<AES_KEY>");
-            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "<AES_KEY>");
-            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "<AES_KEY>");
-            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "<AES_KEY>"); //Modalità Encrypted
+            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER"); //Modalità Encrypted
             // SslMode=Required is added when the setting is "S" or when it is empty. A missing
             // SSLMode entry therefore still demands an encrypted connection, and only another
             // explicit value turns it off.
@@ -683,11 +685,11 @@ namespace GestGareC_Stampe
         {
             string sql = "";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "<AES_KEY>");
-            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "<AES_KEY>");
-            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "<AES_KEY>");
-            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "<AES_KEY>");
-            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "<AES_KEY>"); //Modalità Encrypted
+            string IP = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string Porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSL = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER"); //Modalità Encrypted
             string StringaDiConnessione = ("server=" + IP + ";database=gestgaredb;" + "uid=" + Utente + ";port=" + Porta + ";" + "UseCompression=True;" + "Pwd=" + Password + ";" + ((SSL == "S" || SSL == "") ? "SslMode=Required;" : "") + "");
             try
             {

@@ -13,6 +13,7 @@ namespace GestGareC_Stampe
 {
     public partial class Form1 : Form
     {
+#if DOPPIONE // stesso metodo compilato in Form1.3.cs
         private DataTable queryParametri(string sql, MySqlConnection conn, params object[] valori)
         {
             DataTable dt = new DataTable();
@@ -31,6 +32,7 @@ namespace GestGareC_Stampe
             }
             return dt;
         }
+#endif
 
         /// <summary>
         /// Builds the individual ranking for the print request identified by id and shows it in the

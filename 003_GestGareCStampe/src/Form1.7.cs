@@ -19,6 +19,7 @@ namespace GestGareC_Stampe
         /// If nothing matches, it returns an empty table with the result columns rather than null,
         /// so callers must check Rows.Count before reading Rows[0].
         /// </summary>
+#if DOPPIONE // stesso metodo compilato in Form1.31.cs
         private DataTable queryParametri(string sqlText, MySqlConnection connection, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();
@@ -32,6 +33,7 @@ namespace GestGareC_Stampe
             }
             return dt;
         }
+#endif
 
         /// <summary>
         /// Builds one priority ranking for the entries stored under the current id in stamperiga,
@@ -43,11 +45,11 @@ namespace GestGareC_Stampe
         {
             string sqlText = "";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string server = AES_Decrypt(ini.Read("IP", "Generale"), "<AES_KEY>");
-            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "<AES_KEY>");
-            string password = AES_Decrypt(ini.Read("Password", "Generale"), "<AES_KEY>");
-            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "<AES_KEY>");
-            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionString = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;";
             connectionString += "Pwd=" + password + ";";
             // Both an explicit "S" and an empty setting require SSL. Any other value adds no
@@ -458,11 +460,11 @@ namespace GestGareC_Stampe
         {
             string sqlText = "";
             IniFile ini = new IniFile("GestGareCMySQL.ini");
-            string server = AES_Decrypt(ini.Read("IP", "Generale"), "<AES_KEY>");
-            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "<AES_KEY>");
-            string password = AES_Decrypt(ini.Read("Password", "Generale"), "<AES_KEY>");
-            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "<AES_KEY>");
-            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "<AES_KEY>");
+            string server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string SSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionString = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;";
             connectionString += "Pwd=" + password + ";";
             if (SSLMode == "S" || SSLMode == "")

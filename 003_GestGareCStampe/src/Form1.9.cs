@@ -20,6 +20,7 @@ namespace GestGareC_Stampe
         /// row in a new DataTable. The connection stays open so that one connection can serve
         /// several queries in a row.
         /// </summary>
+#if DOPPIONE // stesso metodo compilato in Form1.18.cs
         private DataTable queryParametrizzata(string sql, MySqlConnection con, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();
@@ -35,6 +36,7 @@ namespace GestGareC_Stampe
             }
             return dt;
         }
+#endif
 
         /// <summary>
         /// Builds the team ranking report from the pipe-separated rows stored in stamperiga for the
@@ -47,13 +49,13 @@ namespace GestGareC_Stampe
             IniFile ini;
             ini = new IniFile("GestGareCMySQL.ini");
 
-            var server = AES_Decrypt(ini.Read("IP", "Generale"), "<AES-KEY-PLACEHOLDER>");
-            var user = AES_Decrypt(ini.Read("Utente", "Generale"), "<AES-KEY-PLACEHOLDER>");
-            var psw = AES_Decrypt(ini.Read("Password", "Generale"), "<AES-KEY-PLACEHOLDER>");
-            var porta = AES_Decrypt(ini.Read("Porta", "Generale"), "<AES-KEY-PLACEHOLDER>");
+            var server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            var user = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            var psw = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            var porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string s = "";
 
-            string MySSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "<AES-KEY-PLACEHOLDER>");
+            string MySSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string checkSSL = "";
             // SSL is required when the setting is "S" or empty; any other value leaves SslMode out
@@ -385,13 +387,13 @@ namespace GestGareC_Stampe
             IniFile ini;
             ini = new IniFile("GestGareCMySQL.ini");
 
-            var server = AES_Decrypt(ini.Read("IP", "Generale"), "<AES-KEY-PLACEHOLDER>");
-            var user = AES_Decrypt(ini.Read("Utente", "Generale"), "<AES-KEY-PLACEHOLDER>");
-            var psw = AES_Decrypt(ini.Read("Password", "Generale"), "<AES-KEY-PLACEHOLDER>");
-            var porta = AES_Decrypt(ini.Read("Porta", "Generale"), "<AES-KEY-PLACEHOLDER>");
+            var server = AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            var user = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            var psw = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            var porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string s = "";
 
-            string MySSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "<AES-KEY-PLACEHOLDER>");
+            string MySSLMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
 
             string checkSSL = "";
             // SSL is required when the setting is "S" or empty.

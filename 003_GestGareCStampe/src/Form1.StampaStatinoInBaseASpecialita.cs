@@ -31,7 +31,7 @@ namespace GestGareC_Stampe
             mysqlConnection += ";port=" + AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             mysqlConnection += ";UseCompression=True;Pwd=" + AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER") + ";";
             var SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            if (!(SSLMode == "S" | SSLMode == "")) { mysqlConnection += "SslMode=Required;"; }
+            if (SSLMode == "S" | SSLMode == "") { mysqlConnection += "SslMode=Required;"; }
 
             try
             {

@@ -25,9 +25,8 @@ namespace GestGareC_Stampe
             mysqlConnection += ";port=" + AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             mysqlConnection += ";UseCompression=True;Pwd=" + AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER") + ";";
             var SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            // Encryption is only required when SSLMode holds something other than "S" or an empty
-            // string; both of those leave the driver default in place.
-            if (!(SSLMode == "S" | SSLMode == "")) { mysqlConnection += "SslMode=Required;"; }
+            // Encryption is required when SSLMode is "S" or an empty string.
+            if (SSLMode == "S" | SSLMode == "") { mysqlConnection += "SslMode=Required;"; }
 
 
             try
