@@ -209,6 +209,6 @@ namespace CrystalDecisions.Windows.Forms
 
         protected override void OnLoad(EventArgs e) { Mostra(); base.OnLoad(e); }
 
-        void Mostra() { testo.Text = (reportSource as ReportDocument)?.Testo() ?? ""; }
+        void Mostra() { testo.Text = (reportSource as ReportDocument)?.Testo() ?? ""; testo.Select(0, 0); }
     }
 }

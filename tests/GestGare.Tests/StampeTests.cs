@@ -1,0 +1,134 @@
+using System;
+using System.Linq;
+using System.Text;
+using GestGareC_Controller;
+using GestGareC_Stampe;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace GestGare.Tests
+{
+    // Print viewer (issue 6): the rows the main program writes, the argument it passes, Form1's dispatch; Anno 2093.
+    public class StampeTests
+    {
+        static readonly string Cn = UserController.glo.connectionString;
+
+        static StampeTests()
+        {
+            Sql("delete from programma where Anno = 2093; delete from batterie where Anno = 2093; delete from tabspecialita where Codice = 'F9'");
+            Sql("insert into tabspecialita (Codice, Descrizione) values ('F9', 'FOSSA PROVA')");
+            Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Piattelli_Ind, PiattelliSerie, Data_Inizio, Data_Fine, Nome_Societa, Tipo_Competizione, MakeaBreak) values (2093, 1, 'GRAN PREMIO PROVA', 'F9', 100, 25, '2093-05-01', '2093-05-02', 'TAV PROVA', 'N', 0)");
+            Sql("insert into batterie (Anno, Gara, giorno, data, CampoFisico, Squadra, Serie) values (2093, 1, 1, '2093-05-01', 3, 1, '1')");
+        }
+
+        static long Sql(string sql, params object[] valori)
+        {
+            using (var con = new MySqlConnection(Cn))
+            {
+                con.Open();
+                var cmd = new MySqlCommand(sql, con);
+                for (int i = 0; i < valori.Length; i++) cmd.Parameters.AddWithValue("@p" + i, valori[i]);
+                cmd.ExecuteNonQuery();
+                return cmd.LastInsertedId;
+            }
+        }
+
+        // As the main program: a stampetestata row, the stamperiga rows, then the Base64 argument
+        static string Stampa(string layout, string coda, params string[] righe)
+        {
+            long id = Sql("insert into stampetestata (Descrizione, TipoFunzione) values ('2093-1', @p0)", layout);
+            for (int i = 0; i < righe.Length; i++) Sql("insert into stamperiga values (@p0, @p1, @p2)", id, i, righe[i]);
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(id + "|" + layout + "|" + coda));
+        }
+
+        // Preview: the window opens and its viewer shows the report
+        static string Anteprima(string argomento)
+        {
+            using (var f = new Form1(argomento))
+            {
+                f.Show();
+                return f.Controls["crptw"].Text;
+            }
+        }
+
+        static string Riga(params object[] campi) => string.Join("|", campi);
+
+        [Fact]
+        public void Classifica_individuale()
+        {
+            string t = Anteprima(Stampa("classifiche", " logo.png||ANT",
+                Riga(2093, 1, 0, 1, "ROSSI MARIO", 1, "EC", 25, 24, 25, 23, "", 97, "", "", "", "", "", "", "", "", 101, "SQ1", "A", "T001", "", "ITA", "", "", "", "")));
+            Assert.Contains("ROSSI MARIO\t1\tEC\t25\t24\t25\t23\t\t\t\t\t\t97", t);
+            Assert.Contains("DescrizioneGruppo = GENERALE", t);
+            Assert.Contains("GRAN PREMIO PROVA\tFOSSA PROVA\t100", t);
+        }
+
+        [Fact]
+        public void Classifica_squadre()
+        {
+            string t = Anteprima(Stampa("classificasquadre", "logo.png||ANT|1",
+                Riga(2093, 1, "A", "TAV PROVA", 1, "ROSSI MARIO", 101, "1EC", 25, 24, 25, 23, 97, "")));
+            Assert.Contains("2093\t1\tA\tTAV PROVA\t1\tROSSI MARIO\t101\t1EC\t25\t24\t25\t23\t\t\t\t\t97", t);
+            Assert.Contains("Lingua = it", t);
+        }
+
+        [Fact]
+        public void Elenco_iscritti()
+        {
+            string t = Anteprima(Stampa("iscrittiservizio", "logo.png|Cognome_Nome|ANT", Riga(2093, 1, "ROSSI MARIO  1 EC  TAV PROVA")));
+            Assert.Contains("2093\t1\tROSSI MARIO  1 EC  TAV PROVA", t);
+            Assert.Contains("FOSSA PROVA", t);
+        }
+
+        [Fact]
+        public void Start_list()
+        {
+            string t = Anteprima(Stampa("startlistoris", "logo.png||ANT|0|2093-05-01",
+                Riga(2093, 1, "B", 1, 1, 101, "ROSSI MARIO", "ITA", "01/01/1990", 97, "")));
+            Assert.Contains("1\t1\t101\tROSSI MARIO\tITA\t01/01/1990", t);
+            Assert.Contains("Range\t3", t);
+        }
+
+        [Fact]
+        public void Statino()
+        {
+            var colpi = Enumerable.Repeat<object>(1, 25);
+            string t = Anteprima(Stampa("statino", "logo.png||ANT",
+                Riga(new object[] { 2093, 1, "01/05/2093", 3, 1, 1, 1, 1, "ROSSI MARIO", "1EC" }.Concat(colpi).Concat(new object[] { 0, "", 7, "" }).ToArray())));
+            Assert.Contains("ROSSI MARIO\t1EC\t" + string.Join("\t", colpi) + "\t0", t);
+            Assert.Contains("P25 = 25", t);
+        }
+
+        [Theory]
+        [InlineData("7|classifiche| logo.png||STM", "7", "classifiche", "logo.png", "STM", null, null)]
+        [InlineData("7|riepilogosquadre| logo.png|||ANT", "7", "riepilogosquadre", "logo.png", "ANT", null, null)]
+        [InlineData("7|startlistoris|logo.png||PDF|12|2093-05-01", "7", "startlistoris", "logo.png", "PDF", "12", "2093-05-01")]
+        [InlineData("0|statinoa8|2093|1|ANT", "0", "statinoa8", "", "ANT", "2093", "1")]
+        [InlineData("3|ricevutaisc|5|logo.png|STM|Stampante1", "3", "ricevutaisc", "logo.png", "STM", "Stampante1", null)]
+        public void Argomento_per_famiglia(string testo, string id, string layout, string logo, string modo, string a, string b)
+        {
+            var f = new Form1("");
+            Assert.Equal(layout, f.LeggiArgomento(Convert.ToBase64String(Encoding.UTF8.GetBytes(testo))));
+            Assert.Equal(new[] { id, logo, modo }, new[] { f.id, f.logo, f.modostampa });
+            if (layout == "startlistoris") Assert.Equal(new[] { a, b }, new[] { f.IDversion, f.giorno });
+            if (layout == "statinoa8") Assert.Equal(new[] { a, b }, new[] { f.anno, f.gara });
+            if (layout == "ricevutaisc") Assert.Equal(a, f.Stampante);
+        }
+
+        [Fact]
+        public void Layout_senza_stampa()
+        {
+            string arg = Stampa("iscrittioris", "logo.png||ANT");
+            var f = new Form1(arg);
+            f.Show();
+            Assert.False(f.Visible);
+            using (var con = new MySqlConnection(Cn))
+            {
+                con.Open();
+                var cmd = new MySqlCommand("select count(*) from errori where Descrizione = @p0 and DataOra >= now() - interval 1 minute", con);
+                cmd.Parameters.AddWithValue("@p0", "Stampa non prevista: iscrittioris");
+                Assert.True(Convert.ToInt32(cmd.ExecuteScalar()) > 0);
+            }
+        }
+    }
+}
