@@ -32,7 +32,8 @@ namespace GestGareC_Stampe
         /// Reads the argument into the fields the handlers use and returns the layout. Fields: id, layout,
         /// logo, ord, modostampa, then the layout's extra value (IDversion, giorno_odt, gruppof, dettagli)
         /// and giorno. Layouts sent with "|||" carry the mode in the sixth field; statinoa8* and
-        /// moduloiscrizioni carry anno and gara in place of logo and ord; ricevutaisc carries logo, mode and printer one place on.
+        /// moduloiscrizioni carry anno and gara in place of logo and ord; ricevutaisc carries anno, then logo,
+        /// mode and printer one place on.
         /// </summary>
         public string LeggiArgomento(string argomento)
         {
@@ -49,7 +50,7 @@ namespace GestGareC_Stampe
                     anno = p[2]; gara = p[3]; logo = p[4].Trim(); modostampa = "ANT";
                     break;
                 case "ricevutaisc":
-                    logo = p[3].Trim(); modostampa = p[4]; Stampante = p[5];
+                    anno = p[2]; logo = p[3].Trim(); modostampa = p[4]; Stampante = p[5];
                     break;
                 default:
                     logo = p[2].Trim(); ord = p[3];

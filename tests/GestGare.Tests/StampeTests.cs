@@ -100,19 +100,16 @@ namespace GestGare.Tests
         }
 
         [Theory]
-        [InlineData("7|classifiche| logo.png||STM", "7", "classifiche", "logo.png", "STM", null, null)]
-        [InlineData("7|riepilogosquadre| logo.png|||ANT", "7", "riepilogosquadre", "logo.png", "ANT", null, null)]
-        [InlineData("7|startlistoris|logo.png||PDF|12|2093-05-01", "7", "startlistoris", "logo.png", "PDF", "12", "2093-05-01")]
-        [InlineData("0|statinoa8|2093|1|ANT", "0", "statinoa8", "", "ANT", "2093", "1")]
-        [InlineData("3|ricevutaisc|5|logo.png|STM|Stampante1", "3", "ricevutaisc", "logo.png", "STM", "Stampante1", null)]
-        public void Argomento_per_famiglia(string testo, string id, string layout, string logo, string modo, string a, string b)
+        [InlineData("7|classifiche| logo.png||STM", "classifiche", "7,logo.png,STM,,,,,")]
+        [InlineData("7|riepilogosquadre| logo.png|||ANT", "riepilogosquadre", "7,logo.png,ANT,,,ANT,,")]
+        [InlineData("7|startlistoris|logo.png||PDF|12|2093-05-01", "startlistoris", "7,logo.png,PDF,,,12,2093-05-01,")]
+        [InlineData("0|statinoa8|2093|1|ANT", "statinoa8", "0,,ANT,2093,1,,,")]
+        [InlineData("3|ricevutaisc|2093|logo.png|STM|Stampante1", "ricevutaisc", "3,logo.png,STM,2093,,,,Stampante1")]
+        public void Argomento_per_famiglia(string testo, string layout, string campi)
         {
             var f = new Form1("");
             Assert.Equal(layout, f.LeggiArgomento(Convert.ToBase64String(Encoding.UTF8.GetBytes(testo))));
-            Assert.Equal(new[] { id, logo, modo }, new[] { f.id, f.logo, f.modostampa });
-            if (layout == "startlistoris") Assert.Equal(new[] { a, b }, new[] { f.IDversion, f.giorno });
-            if (layout == "statinoa8") Assert.Equal(new[] { a, b }, new[] { f.anno, f.gara });
-            if (layout == "ricevutaisc") Assert.Equal(a, f.Stampante);
+            Assert.Equal(campi, string.Join(",", f.id, f.logo, f.modostampa, f.anno, f.gara, f.IDversion, f.giorno, f.Stampante));
         }
 
         [Fact]
