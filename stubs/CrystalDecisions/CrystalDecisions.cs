@@ -2,7 +2,7 @@
 // .Windows.Forms), which no package registry serves. Only the types and members the print viewer calls.
 // A report keeps the data tables, sub-report tables and parameters it is given; ExportToDisk writes them as
 // plain text to the given path, PrintToPrinter writes the same to the folder spool\<printer> under the
-// working folder, and CrystalReportViewer shows the same text.
+// working folder, and CrystalReportViewer shows the same text (a PDF export holds that text in Courier pages).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -138,7 +138,37 @@ namespace CrystalDecisions.CrystalReports.Engine
 
         public void ExportToDisk(ExportFormatType formato, string fileName)
         {
-            File.WriteAllText(fileName, Testo(), Encoding.UTF8);
+            if (formato == ExportFormatType.PortableDocFormat) ScriviPdf(fileName, Testo());
+            else File.WriteAllText(fileName, Testo(), Encoding.UTF8);
+        }
+
+        /// <summary>The text as the plainest PDF: A4 landscape pages of 50 lines in Courier.</summary>
+        static void ScriviPdf(string fileName, string testo)
+        {
+            string[] righe = testo.Replace("\r", "").TrimEnd('\n').Split('\n');
+            int nPagine = (righe.Length + 49) / 50;
+            List<string> oggetti = new List<string> { "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [" + string.Join(" ", Enumerable.Range(0, nPagine).Select(i => (4 + 2 * i) + " 0 R")) + "] /Count " + nPagine + " >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Courier /Encoding /WinAnsiEncoding >>" };
+            for (int i = 0; i < nPagine; i++)
+            {
+                string flusso = "BT /F1 7 Tf 20 570 Td 11 TL\n" + string.Concat(righe.Skip(50 * i).Take(50).Select(r =>
+                    "(" + r.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)").Replace("\t", "  ") + ") '\n")) + "ET";
+                oggetti.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 842 595] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (5 + 2 * i) + " 0 R >>");
+                oggetti.Add("<< /Length " + flusso.Length + " >>\nstream\n" + flusso + "\nendstream");
+            }
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            List<int> posizioni = new List<int>();
+            for (int i = 0; i < oggetti.Count; i++)
+            {
+                posizioni.Add(pdf.Length);
+                pdf.Append((i + 1) + " 0 obj\n" + oggetti[i] + "\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 " + (oggetti.Count + 1) + "\n0000000000 65535 f \n");
+            foreach (int p in posizioni) pdf.Append(p.ToString("D10") + " 00000 n \n");
+            pdf.Append("trailer\n<< /Size " + (oggetti.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
+            File.WriteAllBytes(fileName, Encoding.GetEncoding(28591).GetBytes(pdf.ToString()));
         }
 
         public void PrintToPrinter(int nCopies, bool collated, int startPageN, int endPageN)

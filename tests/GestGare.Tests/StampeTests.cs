@@ -18,7 +18,7 @@ namespace GestGare.Tests
             Sql("delete from programma where Anno = 2093; delete from batterie where Anno = 2093; delete from tabspecialita where Codice = 'F9'");
             Sql("insert into tabspecialita (Codice, Descrizione) values ('F9', 'FOSSA PROVA')");
             Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Piattelli_Ind, PiattelliSerie, Data_Inizio, Data_Fine, Nome_Societa, Tipo_Competizione, MakeaBreak) values (2093, 1, 'GRAN PREMIO PROVA', 'F9', 100, 25, '2093-05-01', '2093-05-02', 'TAV PROVA', 'N', 0)");
-            Sql("insert into batterie (Anno, Gara, giorno, data, CampoFisico, Squadra, Serie) values (2093, 1, 1, '2093-05-01', 3, 1, '1')");
+            Sql("insert into batterie (Anno, Gara, giorno, data, CampoFisico, Squadra, Serie, Batteria, orario) values (2093, 1, 1, '2093-05-01', 3, 1, '1', 1, '09:00')");
         }
 
         static long Sql(string sql, params object[] valori)
