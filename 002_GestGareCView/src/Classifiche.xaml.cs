@@ -1295,8 +1295,8 @@ namespace GestGareC_View
                             var progressivo = ClassificaQuery.Rows[grid.SelectedIndex][0].ToString().Trim();
                             var Reiscriozione = ClassificaQuery.Rows[grid.SelectedIndex][1].ToString().Trim();
                             var Pettorale = ClassificaQuery.Rows[grid.SelectedIndex]["Pettorale"].ToString().Trim();
-                            MainWindow.progressivodaclassifica = progressivo;
-                            MainWindow.reiscrizionedaclassifica = Reiscriozione;
+                            MainWindow.progressivoselezionato = Convert.ToInt32(progressivo);
+                            MainWindow.reiscrizioneselezionato = Reiscriozione;
                             MainWindow.pettoraledaclassifica = Pettorale;
 
                             Uri uri = new Uri("GestGareC_View;component/Risultati.xaml", UriKind.Relative);

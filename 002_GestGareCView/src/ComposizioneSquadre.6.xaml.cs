@@ -788,14 +788,5 @@ namespace GestGareC_View
             ss++;
             return ss;
         }
-        /// <summary>
-        /// Doubles backslashes before escaping quotes, as needed by MySQL-style string literals.
-        /// Null becomes an empty literal.
-        /// </summary>
-        private static string EscapeSql(string value)
-        {
-            if (value == null) return "";
-            return value.Replace("\\", "\\\\").Replace("'", "\\'");
-        }
     }
 }

@@ -27,7 +27,7 @@ using File = System.IO.File;
 using GestGareC_View.Resources;
 using System.Drawing.Printing;
 using System.Runtime.Remoting.Messaging;
-using Programma;
+using static GestGareC_View.Programma;
 using GestGare25Utility;
 
 namespace GestGareC_View

@@ -15,7 +15,7 @@ namespace GestGareC_View
         /// Selectable entry for a special ranking; raises PropertyChanged only when IsSelected
         /// actually changes, so bound check boxes do not loop.
         /// </summary>
-        public class ClassificheSpeciali : INotifyPropertyChanged
+        public partial class ClassificheSpeciali : INotifyPropertyChanged
         {
             private bool _isSelected;
             public bool IsSelected

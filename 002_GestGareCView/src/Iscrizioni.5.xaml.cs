@@ -1,6 +1,6 @@
 using GestGareC_Controller;
 using GestGareC_Model;
-using GestGareC_View.Utilita;
+using static GestGareC_View.Utilita;
 using System;
 using System.Data;
 using System.Globalization;

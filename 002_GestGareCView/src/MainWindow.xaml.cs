@@ -126,7 +126,7 @@ namespace GestGareC_View
             _busy = true;
             try
             {
-                await FitavAsync();
+                await FidisInvioRisultati();
             }
             catch (Exception ex)
             {

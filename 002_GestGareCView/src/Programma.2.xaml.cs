@@ -3,7 +3,7 @@ using GestGare25Utility;
 using GestGareC_Controller;
 using GestGareC_Model;
 using GestGareC_View.Resources;
-using GestGareC_View.Impostazioni;
+using static GestGareC_View.Impostazioni;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -65,6 +65,9 @@ namespace GestGareC_View
         public Programma()
         {
             InitializeComponent();
+            // The controls are created by their field initializers (Programma.14), which run
+            // before this body; CollegaEventi wires their handlers once.
+            CollegaEventi();
             
             // The page is its own DataContext, so XAML bindings to ElementiSequenza, Categorie and
             // Qualifiche resolve against these properties.

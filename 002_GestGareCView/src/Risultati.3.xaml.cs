@@ -11,7 +11,7 @@ using Microsoft.Win32;
 
 using GestGareC_Model;
 using GestGareC_Controller;
-using Utility = GestGare25Utility.Utility;
+using Utility = GestGare25Utility.Class1;
 using WpfMessageBox = GestGareC_View.WpfMessageBox;
 using WpfStandardButton = GestGareC_View.WpfMessageBox.StandardButton;
 using WpfMessageBoxButton = GestGareC_View.WpfMessageBox.MessageBoxButton;

@@ -1,6 +1,6 @@
 using GestGareC_Controller;
 using GestGareC_Model;
-using Programma;
+using static GestGareC_View.Programma;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;

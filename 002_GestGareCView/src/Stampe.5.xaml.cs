@@ -515,14 +515,6 @@ namespace GestGareC_View
             }
         }
 
-        /// <summary>
-        /// Backslashes are doubled first, so the backslashes added before quotes are not doubled
-        /// again. A null value becomes an empty string.
-        /// </summary>
-        private static string EscapeSqlString(string value)
-        {
-            return (value ?? "").Replace("\\", "\\\\").Replace("'", "\\'");
-        }
 
         private void cSelezioneCampi_DropDownClosed(object sender, EventArgs e)
         {

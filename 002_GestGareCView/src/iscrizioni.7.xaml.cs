@@ -146,8 +146,6 @@ namespace GestGareC_View
 
         public partial class ClassificheSpeciali : INotifyPropertyChanged
         {
-            private bool _isSelected;
-
             public string Nome { get; set; }
         }
     }
