@@ -101,6 +101,8 @@ namespace GestGareC_View
 
         int n_Campi = 1;
         int gloVisOti = 0;
+        // Giorno del sorteggio mostrato dalla pagina (scheda VisOTI).
+        int xNumeroGiorno = 1;
         DispatcherTimer timer;
         int[] SeqCam = new int[32];
         public ComposizioneSquadre()

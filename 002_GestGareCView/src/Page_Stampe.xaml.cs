@@ -192,7 +192,7 @@ namespace GestGareC_View
             DataTable dtSocieta = new DataTable();
             DataTable dtTiri = new DataTable();
 
-            bool dbEsiste = MainWindow._controller.LeggiGara(MainWindow.glo.anno, MainWindow.glo.gara, out dtGara, out dtIscrizioni, out dtCategorie, out dtQualifiche, out dtSocieta, out dtTiri);
+            bool dbEsiste = MainWindow._controller.LeggiGara(MainWindow.glo.anno, MainWindow.glo.gara, ref dtGara, ref dtIscrizioni, ref dtCategorie, ref dtQualifiche, ref dtSocieta, ref dtTiri);
             if (dbEsiste == false)
             {
                 System.Windows.MessageBox.Show("La gara non esiste in archivio");

@@ -66,8 +66,9 @@ namespace GestGareC_View
         {
             InitializeComponent();
             // The controls are created by their field initializers (Programma.14), which run
-            // before this body; CollegaEventi wires their handlers once.
+            // before this body; CollegaEventi wires their handlers once, ComponiPagina places them.
             CollegaEventi();
+            ComponiPagina();
             
             // The page is its own DataContext, so XAML bindings to ElementiSequenza, Categorie and
             // Qualifiche resolve against these properties.

@@ -483,10 +483,10 @@ namespace GestGareC_View
                 if (tGruppoPremioRiservato.Text =="")
                 {
                     xSql = "Select GruppoPremioRiservato, Gruppo from gestgaredb.premi where Anno = " + Convert.ToInt32(tAnno.Text).ToString() + " and Gara = " + Convert.ToInt32(tGara.Text).ToString() + " order by GruppoPremioRiservato desc limit 0,1";
-                    DataTable dt = MainWindow._controller.EseguiQuery(xSql);
-                    if (dt.Rows.Count > 0)
+                    DataTable dtGruppo = MainWindow._controller.EseguiQuery(xSql);
+                    if (dtGruppo.Rows.Count > 0)
                     {
-                        xGruppo = Convert.ToInt32(dt.Rows[0][0].ToString().Trim()=="" ? "0" : dt.Rows[0][0].ToString().Trim()) + 1;
+                        xGruppo = Convert.ToInt32(dtGruppo.Rows[0][0].ToString().Trim()=="" ? "0" : dtGruppo.Rows[0][0].ToString().Trim()) + 1;
                     }
                     xSql = "Select  Gruppo from gestgaredb.premi where Anno = " + Convert.ToInt32(tAnno.Text).ToString() + " and Gara = " + Convert.ToInt32(tGara.Text).ToString() + " order by Gruppo desc limit 0,1";
                     DataTable dtNorm = MainWindow._controller.EseguiQuery(xSql);

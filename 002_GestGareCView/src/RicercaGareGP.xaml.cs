@@ -39,7 +39,7 @@ namespace GestGareC_View
 
         private void dgGare_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            System.Windows.Input.IInputElement element = e.MouseDevice.DirectlyOver;
+            System.Windows.IInputElement element = e.MouseDevice.DirectlyOver;
             if (element != null && element is FrameworkElement)
             {
                 if (((FrameworkElement)element).Parent is DataGridCell)

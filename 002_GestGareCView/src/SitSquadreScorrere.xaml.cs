@@ -157,6 +157,16 @@ namespace GestGareC_View
             }
         }
 
+        /// <summary>
+        /// Colora le righe già generate con le regole di odt_LoadingRow.
+        /// </summary>
+        private void CreaColori()
+        {
+            for (int i = 0; i < odt.Items.Count; i++)
+                if (odt.ItemContainerGenerator.ContainerFromIndex(i) is DataGridRow riga)
+                    odt_LoadingRow(odt, new DataGridRowEventArgs(riga));
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             //  Prima carica la CULTURE corretta

@@ -44,6 +44,14 @@ namespace GestGareC_View
             GP.denominazione = "";
         }
 
+        /// <summary>
+        /// "Esporta vs GestGare": l'esportazione della gara nell'archivio del vecchio GestGare non è nel codice.
+        /// </summary>
+        private void ribalta()
+        {
+            MessageBox.Show("Esportazione verso GestGare non disponibile");
+        }
+
         private void bCrea_Click(object sender, RoutedEventArgs e)
         {
 

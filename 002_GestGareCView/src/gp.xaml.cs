@@ -547,13 +547,13 @@ namespace GestGareC_View
             string query = "select a.Anno, a.Gara,a.Progressivo, CONCAT(a.Cognome, ' ', a.Nome), c.Imponibile, \r\n                c.Imposta, c.Reintegro,c.Importo, date_format(b.DataPagamento, '%d/%m/%Y') 'Data Pagamento'\r\n                from gestgaredb.ricevutepremi a, gestpremi.premi b, gestpremi.movimenti c where\r\n                a.Anno = b.Anno and a.Progressivo = b.Progressivo and a.Tipo = a.Tipo and\r\n                c.Anno = b.Anno and c.Progressivo = b.Progressivo and c.Tipo = a.Tipo and c.Annullato = 'N' ";
             if (DalPagamento.Text != "")
             {
-                DateTime data = DalPagamento.SelectedDate.Value;
-                query += " and DataPagamento >='" + data.ToString("yyyy-MM-dd") + "' ";
+                DateTime dal = DalPagamento.SelectedDate.Value;
+                query += " and DataPagamento >='" + dal.ToString("yyyy-MM-dd") + "' ";
             }
             if (AlPagamento.Text != "")
             {
-                DateTime data = AlPagamento.SelectedDate.Value;
-                query += " and DataPagamento <='" + data.ToString("yyyy-MM-dd") + "' ";
+                DateTime al = AlPagamento.SelectedDate.Value;
+                query += " and DataPagamento <='" + al.ToString("yyyy-MM-dd") + "' ";
             }
             query += " and CONCAT(a.Cognome, ' ' , a.Nome) like '%" + MainWindow._controller.Safe(tTiratorePremiPagati.Text) + "%' ";
             query += " and a.Tessera like '%" + MainWindow._controller.Safe(tTesseraPremiPagati.Text) + "%' ";

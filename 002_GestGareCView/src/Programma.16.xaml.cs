@@ -1,0 +1,38 @@
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace GestGareC_View
+{
+    public partial class Programma
+    {
+        /// <summary>
+        /// Mette nella pagina i controlli che Programma.14 crea nel codice, nell'ordine in cui li dichiara:
+        /// ogni scheda (TabItem) va in tabMain, ogni altro controllo nella scheda che lo precede; quelli
+        /// prima di tabMain e i pulsanti Leggi/Memorizza/Cancella gara stanno in testa alla pagina.
+        /// </summary>
+        private void ComponiPagina()
+        {
+            WrapPanel testa = new WrapPanel();
+            WrapPanel corrente = testa;
+            foreach (FieldInfo campo in typeof(Programma).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                FrameworkElement controllo = campo.GetValue(this) as FrameworkElement;
+                if (controllo == null || controllo.Parent != null || controllo == tabMain) continue;
+                if (controllo is TabItem scheda)
+                {
+                    corrente = new WrapPanel();
+                    scheda.Header = scheda.Name = campo.Name;
+                    scheda.Content = new ScrollViewer { Content = corrente };
+                    tabMain.Items.Add(scheda);
+                }
+                else if (controllo == bLeggiGara || controllo == bMemorizza || controllo == bCancellaGara || tabMain.Items.Count == 0)
+                    testa.Children.Add(controllo);
+                else
+                    corrente.Children.Add(controllo);
+            }
+            DockPanel.SetDock(testa, Dock.Top);
+            Content = new DockPanel { Children = { testa, tabMain } };
+        }
+    }
+}
