@@ -52,7 +52,7 @@ namespace GestGareC_View
             // user name, password or client id ends up inside the JSON unescaped. Column 0 holds
             // the user name, column 1 the encrypted password and column 3 the client id.
             string json = $"{{\"username\": \"{tFitav.Rows[0][0].ToString().Trim()}\", " +
-                          $"\"password\": \"{MainWindow._controller.decripta(tFitav.Rows[0][1].ToString(), "<DECRYPTION_KEY>")}\", " +
+                          $"\"password\": \"{MainWindow._controller.decripta(tFitav.Rows[0][1].ToString(), "DECRYPTION_KEY_PLACEHOLDER")}\", " +
                           $"\"clientId\": \"{tFitav.Rows[0][3].ToString().Trim()}\"}}";
             DataTable membri = new DataTable();
             membri.Columns.Add("Cognome");

@@ -230,7 +230,7 @@ namespace GestGareC_View
                 tUtenteFitav.Text = dtled.Rows[0][0].ToString();
                 // The password column holds encrypted text. It must be decrypted with the same key
                 // that bMemorizzaFitav_Click passes to cripta.
-                tPasswordFitav.Password = MainWindow._controller.decripta(dtled.Rows[0][1].ToString(), "CHIAVE_CIFRATURA_PLACEHOLDER");
+                tPasswordFitav.Password = MainWindow._controller.decripta(dtled.Rows[0][1].ToString(), "DECRYPTION_KEY_PLACEHOLDER");
                 tNomePCFitav.Text = dtled.Rows[0][2].ToString();
                 tClientID.Text = dtled.Rows[0][3].ToString();
             }
@@ -667,7 +667,7 @@ namespace GestGareC_View
             sql = "delete from quariza.fitavapi";
             MainWindow._controller.EseguiQueryGenerica(sql);
 
-            sql = "insert into quariza.fitavapi values ('" + MainWindow._controller.Safe(tUtenteFitav.Text) + "' , '" + MainWindow._controller.cripta(tPasswordFitav.Password, "CHIAVE_CIFRATURA_PLACEHOLDER") + "' , '" + MainWindow._controller.Safe(tNomePCFitav.Text) + "' , '" + MainWindow._controller.Safe(tClientID.Text) + "')";
+            sql = "insert into quariza.fitavapi values ('" + MainWindow._controller.Safe(tUtenteFitav.Text) + "' , '" + MainWindow._controller.cripta(tPasswordFitav.Password, "DECRYPTION_KEY_PLACEHOLDER") + "' , '" + MainWindow._controller.Safe(tNomePCFitav.Text) + "' , '" + MainWindow._controller.Safe(tClientID.Text) + "')";
 
             MainWindow._controller.EseguiQueryGenerica(sql);
 

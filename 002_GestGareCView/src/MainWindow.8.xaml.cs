@@ -267,7 +267,7 @@ namespace GestGareC_View
                     // Username, encrypted password and client id come from columns 0, 1 and 3 of
                     // the first stored row. Only the password is decrypted before it is put into
                     // the JSON.
-                    string data = "{\"username\": \"" + dtDefinitivi.Rows[0][0].ToString().Trim() + "\", \"password\": \"" + _controller.decripta(dtDefinitivi.Rows[0][1].ToString().Trim(), "<DECRYPTION_KEY>") + "\", \"clientId\": \"" + dtDefinitivi.Rows[0][3].ToString().Trim() + "\"}";
+                    string data = "{\"username\": \"" + dtDefinitivi.Rows[0][0].ToString().Trim() + "\", \"password\": \"" + _controller.decripta(dtDefinitivi.Rows[0][1].ToString().Trim(), "DECRYPTION_KEY_PLACEHOLDER") + "\", \"clientId\": \"" + dtDefinitivi.Rows[0][3].ToString().Trim() + "\"}";
 
                     using (var httpClient = new HttpClient())
                     {

@@ -31,9 +31,3 @@ namespace GestGareU { }
 namespace GG25Utility { }
 namespace Utility { }
 
-// Destinazioni di "using static" (ComposizioneSquadre.3, Programma.8): nessun membro è usato.
-namespace GestGareC_Controller
-{
-    public static class DataController { }
-    public static class Models { }
-}

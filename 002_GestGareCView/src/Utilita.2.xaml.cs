@@ -38,7 +38,7 @@ namespace GestGareC_View
             pathBACKUPFile = pathBACKUP + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".xml";
 
 
-            MainWindow._controller.DecriptaFile(file, pathBACKUPFile, "CHIAVE_DECRIPTAZIONE_PLACEHOLDER");
+            MainWindow._controller.DecriptaFile(file, pathBACKUPFile, "<file-encryption-password>");
 
             XDocument xdoc = XDocument.Load(pathBACKUPFile);
             var AnnoGarExport = xdoc.Element("Gara");

@@ -271,7 +271,7 @@ namespace GestGareC_View
             }
             // The XML is deleted only after encryption returns, so a failure in CriptaFile throws
             // and leaves the plain file on disk.
-            MainWindow._controller.CriptaFile(filename + ".xml", filename + ".gg25", "CHIAVE_CRITTOGRAFIA");
+            MainWindow._controller.CriptaFile(filename + ".xml", filename + ".gg25", "<file-encryption-password>");
             File.Delete(filename + ".xml");
             MessageBox.Show("Elaborazione completata. Creato il file " + filename + ".gg25 nella cartella c:\\Gestgare25\\CopiaGara");
             // The e-mail step runs only after the file is complete and encrypted, and only when an

@@ -635,7 +635,7 @@ namespace GestGareC_View
 
                 string url = "https://fidis.fitav.it:9090/auth/login";
                 string payload = @"{""username"": """ + dati1.Rows[0][0].ToString().Trim()
-                                    + @""", ""password"": """ + MainWindow._controller.decripta(dati1.Rows[0][1].ToString().Trim(), "<DECRYPTION_KEY>")
+                                    + @""", ""password"": """ + MainWindow._controller.decripta(dati1.Rows[0][1].ToString().Trim(), "DECRYPTION_KEY_PLACEHOLDER")
                                    + @""", ""clientId"": """ + dati1.Rows[0][3].ToString().Trim() + @"""}";
 
                 using (var client = new HttpClient())
