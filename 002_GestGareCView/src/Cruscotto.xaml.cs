@@ -28,7 +28,7 @@ namespace GestGareC_View
 {
 	public partial class Cruscotto : System.Windows.Controls.Page
 	{
-		Glo glo = new Glo();
+		Glo glo = MainWindow.glo;
 		public Cruscotto()
 		{
 			InitializeComponent();

@@ -30,7 +30,7 @@ namespace GestGareC_View
         public DB _database;
         public string serviceName = "ElfipaService";
 
-        Glo glo = new Glo();
+        Glo glo = MainWindow.glo;
         private Button[] bCampi;
         private Label[] lCampi;
         bool xBool = true;

@@ -481,8 +481,11 @@ namespace GestGareC_View
             crea_tree(menu_tree, "Monitor Campi", "");
             crea_tree(menu_tree, "Gestione Live", "");
             crea_tree(menu_tree, "VS25 - Vis. Classifiche", "");
+            crea_tree(menu_tree, "GestGare VS", "");
             crea_tree(menu_tree, "GestPremi", "");
+            crea_tree(menu_tree, "IOL", "");
             crea_tree(menu_tree, "Utilità", "");
+            crea_tree(menu_tree, "Allinea Quariza", "");
             crea_tree(menu_tree, "Classifica su più gare", "");
 
             if (glo.GiochiMediterraneo == true)

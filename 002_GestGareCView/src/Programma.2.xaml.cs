@@ -35,7 +35,7 @@ namespace GestGareC_View
     /// </summary>
     public partial class Programma : Page, Interface1
     {
-        Glo glo = new Glo();
+        Glo glo = MainWindow.glo;
         public ObservableCollection<ElementoIOL> ElementiSequenza { get; set; } = new ObservableCollection<ElementoIOL>();
         public ObservableCollection<FiltroItem> Categorie { get; set; } = new ObservableCollection<FiltroItem>();
         public ObservableCollection<FiltroItem> Qualifiche { get; set; } = new ObservableCollection<FiltroItem>();

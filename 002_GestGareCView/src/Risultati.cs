@@ -79,10 +79,9 @@ namespace GestGareC_View
 
         public ObservableCollection<Elemento> Elementi { get; set; }
         /// <summary>
-        /// Page-local Glo instance, separate from the shared MainWindow.glo that the other fields
-        /// and handlers read.
+        /// The shared MainWindow.glo, read here under the short name.
         /// </summary>
-        GestGareC_Model.Glo glo = new GestGareC_Model.Glo();
+        GestGareC_Model.Glo glo = MainWindow.glo;
 
         GestGareC_Controller.Multipull multipull = new GestGareC_Controller.Multipull();
         public Risultati()
