@@ -439,7 +439,7 @@ namespace GestGareC_View {
 					MessageBox.Show("Memorizzazione completata");
 					string errore = "";
 					if (MainWindow.glo.centralinaAttiva) {
-						if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.idgara, MainWindow.glo.giorniDiGara, vSquadra, tSerie.Text, ref errore);
+						if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.gara, MainWindow.glo.giorniDiGara, vSquadra, tSerie.Text, ref errore);
 					}
 
 					if (fase < vnFasi_c) {

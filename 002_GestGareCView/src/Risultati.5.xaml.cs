@@ -356,7 +356,7 @@ namespace GestGareC_View
                     {
                         // The competition id is passed both as the first and the second argument
                         // here, and in the other save and delete paths as well.
-                        if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.idgara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
+                        if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.gara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
                     }
                     string serie = tSerie.Text;
                     _01_ClearRisultati();
@@ -488,7 +488,7 @@ namespace GestGareC_View
                     {
                         // The series is taken from tSerie rather than tSerieMab when the
                         // controller is notified.
-                        if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.idgara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
+                        if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.gara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
                     }
                     _01_ClearRisultatiMab();
                     tSquadraMab.Text = "";
@@ -565,7 +565,7 @@ namespace GestGareC_View
                     string strerr = "";
                     if (MainWindow.glo.centralinaAttiva)
                     {
-                        if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.idgara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
+                        if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.gara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
                     }
                     _01_ClearRisultati();
                     tSquadra.Text = "";
@@ -691,7 +691,7 @@ namespace GestGareC_View
                     string strerr = "";
                     if (MainWindow.glo.centralinaAttiva)
                     {
-                        if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.idgara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
+                        if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.gara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
                     }
                     _01_ClearRisultati();
                     // The grid is read again after clearing so that the updated data from the
