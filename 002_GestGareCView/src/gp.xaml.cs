@@ -327,18 +327,18 @@ namespace GestGareC_View
                                 
                                 if (modalita != "")
                                 {
-                                    if (System.IO.File.Exists("firme/" + anno + "-" + Progressivo + "-" + Tipo + ".jpg"))
+                                    if (System.IO.File.Exists("firme/" + Anno + "-" + Progressivo + "-" + Tipo + ".jpg"))
                                     {
-                                        System.IO.File.Delete("firme/" + anno + "-" + Progressivo + "-" + Tipo + ".jpg");
+                                        System.IO.File.Delete("firme/" + Anno + "-" + Progressivo + "-" + Tipo + ".jpg");
                                     }
-                                    System.IO.File.Copy("signature_output.jpg", "firme/" + anno + "-" + Progressivo + "-" + Tipo + ".jpg");
-                                    string query1 = "Insert into gestpremi.premi values (" + anno + ", " + Progressivo + ", now(),'" + MainWindow._controller.Safe(anno + "-" + Progressivo + "-" + Tipo + ".jpg") + "', 'N','N','N','" + MainWindow._controller.Safe(modalita) + "', '" + MainWindow._controller.Safe(Tipo) + "' , DATE(now()))  on duplicate key update DataPagamento=(NOW())";
+                                    System.IO.File.Copy("signature_output.jpg", "firme/" + Anno + "-" + Progressivo + "-" + Tipo + ".jpg");
+                                    string query1 = "Insert into gestpremi.premi values (" + Anno + ", " + Progressivo + ", now(),'" + MainWindow._controller.Safe(Anno + "-" + Progressivo + "-" + Tipo + ".jpg") + "', 'N','N','N','" + MainWindow._controller.Safe(modalita) + "', '" + MainWindow._controller.Safe(Tipo) + "' , DATE(now()))  on duplicate key update DataPagamento=(NOW())";
                                     bool esecuzione = MainWindow._controller.EseguiQueryGenerica(query1);
-                                    query1 = "insert into gestpremi.movimenti values (" + anno + ", " + Progressivo + ",'" + MainWindow._controller.Safe(Tipo) + "' , " + netto.ToString().Replace(",", ".") + ", 'N'," + imponibile.ToString().Replace(",", ".") + ", " + ritenuta.ToString().Replace(",", ".") + ", " + reintegro.ToString().Replace(",", ".") + ")";
+                                    query1 = "insert into gestpremi.movimenti values (" + Anno + ", " + Progressivo + ",'" + MainWindow._controller.Safe(Tipo) + "' , " + netto.ToString().Replace(",", ".") + ", 'N'," + imponibile.ToString().Replace(",", ".") + ", " + ritenuta.ToString().Replace(",", ".") + ", " + reintegro.ToString().Replace(",", ".") + ")";
                                     esecuzione = MainWindow._controller.EseguiQueryGenerica(query1);
                                     System.Windows.MessageBox.Show("Premio registrato");
 
-                                    query1 = "insert into gestgaredb.StampeTestata (Descrizione,TipoFunzione) values ('" + MainWindow._controller.Safe(anno + "-" + Progressivo + "-" + Tipo) + "','ricevutagestpremi')";
+                                    query1 = "insert into gestgaredb.StampeTestata (Descrizione,TipoFunzione) values ('" + MainWindow._controller.Safe(Anno + "-" + Progressivo + "-" + Tipo) + "','ricevutagestpremi')";
                                     bool esecuzione1 = MainWindow._controller.EseguiQueryGenerica(query1);
                                     DataTable dtStampetestata = MainWindow._controller.EseguiQuery("select id from gestgaredb.stampetestata order by id desc limit 0,1;");
 
@@ -786,18 +786,18 @@ namespace GestGareC_View
 
                         if (modalita != "")
                         {
-                            if(System.IO.File.Exists("firme/" + anno + "-" + Progressivo + "-" + Tipo + ".jpg"))
+                            if(System.IO.File.Exists("firme/" + Anno + "-" + Progressivo + "-" + Tipo + ".jpg"))
                             {
-                                System.IO.File.Delete("firme/" + anno + "-" + Progressivo + "-" + Tipo + ".jpg");
+                                System.IO.File.Delete("firme/" + Anno + "-" + Progressivo + "-" + Tipo + ".jpg");
                             }
-                            System.IO.File.Copy("signature_output.jpg", "firme/" + anno + "-" + Progressivo + "-" + Tipo + ".jpg");
-                            string query = "Insert into gestpremi.premi values (" + anno + ", " + Progressivo + ", now(),'" + MainWindow._controller.Safe(anno + "-" + Progressivo + "-" + Tipo + ".jpg") + "', 'N','N','N','" + MainWindow._controller.Safe(modalita) + "', '" + MainWindow._controller.Safe(Tipo) + "' , DATE(now()))  on duplicate key update DataPagamento=(NOW())";
+                            System.IO.File.Copy("signature_output.jpg", "firme/" + Anno + "-" + Progressivo + "-" + Tipo + ".jpg");
+                            string query = "Insert into gestpremi.premi values (" + Anno + ", " + Progressivo + ", now(),'" + MainWindow._controller.Safe(Anno + "-" + Progressivo + "-" + Tipo + ".jpg") + "', 'N','N','N','" + MainWindow._controller.Safe(modalita) + "', '" + MainWindow._controller.Safe(Tipo) + "' , DATE(now()))  on duplicate key update DataPagamento=(NOW())";
                             bool esecuzione = MainWindow._controller.EseguiQueryGenerica(query);
-                            query = "insert into gestpremi.movimenti values (" + anno + ", " + Progressivo + ",'" + MainWindow._controller.Safe(Tipo) + "' , " + netto.ToString().Replace(",",".") + ", 'N'," + imponibile.ToString().Replace(",", ".") + ", "+ ritenuta.ToString().Replace(",", ".") +", " + reintegro.ToString().Replace(",", ".") + ")";
+                            query = "insert into gestpremi.movimenti values (" + Anno + ", " + Progressivo + ",'" + MainWindow._controller.Safe(Tipo) + "' , " + netto.ToString().Replace(",",".") + ", 'N'," + imponibile.ToString().Replace(",", ".") + ", "+ ritenuta.ToString().Replace(",", ".") +", " + reintegro.ToString().Replace(",", ".") + ")";
                             esecuzione = MainWindow._controller.EseguiQueryGenerica(query);
                             System.Windows.MessageBox.Show("Premio registrato");
 
-                            query = "insert into gestgaredb.StampeTestata (Descrizione,TipoFunzione) values ('" + MainWindow._controller.Safe(anno + "-" + Progressivo + "-" + Tipo) + "','ricevutagestpremi')";
+                            query = "insert into gestgaredb.StampeTestata (Descrizione,TipoFunzione) values ('" + MainWindow._controller.Safe(Anno + "-" + Progressivo + "-" + Tipo) + "','ricevutagestpremi')";
                             bool esecuzione1 = MainWindow._controller.EseguiQueryGenerica(query);
                             DataTable dtStampetestata = MainWindow._controller.EseguiQuery("select id from gestgaredb.stampetestata order by id desc limit 0,1;");
 
