@@ -1,6 +1,8 @@
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 
 namespace GestGareC_View
 {
@@ -31,6 +33,11 @@ namespace GestGareC_View
                 else
                     corrente.Children.Add(controllo);
             }
+            // Le liste di Elemento/ElementoIOL si spuntano: una casella legata a Selezionato con il testo di Nome.
+            FrameworkElementFactory casella = new FrameworkElementFactory(typeof(CheckBox));
+            casella.SetBinding(ContentControl.ContentProperty, new Binding("Nome"));
+            casella.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Selezionato") { Mode = BindingMode.TwoWay });
+            listCategorie.ItemTemplate = listQualifiche.ItemTemplate = listClaSpe.ItemTemplate = lvSequenze.ItemTemplate = new DataTemplate { VisualTree = casella };
             DockPanel.SetDock(testa, Dock.Top);
             Content = new DockPanel { Children = { testa, tabMain } };
         }
