@@ -31,9 +31,9 @@ namespace GestGareC_Stampe
         /// <summary>
         /// Reads the argument into the fields the handlers use and returns the layout. Fields: id, layout,
         /// logo, ord, modostampa, then the layout's extra value (IDversion, giorno_odt, gruppof, dettagli)
-        /// and giorno. Layouts sent with "|||" carry the mode in the sixth field; statinoa8* and
-        /// moduloiscrizioni carry anno and gara in place of logo and ord; ricevutaisc carries anno, then logo,
-        /// mode and printer one place on.
+        /// and giorno. Layouts sent with "|||" carry the mode in the sixth field; statinoa8* carry anno and
+        /// gara in place of logo and ord; moduloiscrizioni sends anno, gara, logo and no mode (the report
+        /// stays on screen); ricevutaisc carries anno, then logo, mode and printer one place on.
         /// </summary>
         public string LeggiArgomento(string argomento)
         {
@@ -47,7 +47,7 @@ namespace GestGareC_Stampe
                     anno = p[2]; gara = p[3]; modostampa = p[4];
                     break;
                 case "moduloiscrizioni":
-                    anno = p[2]; gara = p[3]; logo = p[4].Trim(); modostampa = "ANT";
+                    anno = p[2]; gara = p[3]; logo = p[4].Trim();
                     break;
                 case "ricevutaisc":
                     anno = p[2]; logo = p[3].Trim(); modostampa = p[4]; Stampante = p[5];
