@@ -15,7 +15,7 @@ using CrystalDecisions.Shared;
 
 namespace CrystalDecisions.Shared
 {
-    public enum PaperSize { DefaultPaperSize = 0, PaperA4 = 9 }
+    public enum PaperSize { PaperA4 = 9 }
     public enum ExportFormatType { Excel = 4, PortableDocFormat = 5 }
     public interface IParameterField { string Name { get; } object CurrentValue { get; } }
     public class ExportOptions { }
