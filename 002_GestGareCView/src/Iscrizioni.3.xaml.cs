@@ -393,12 +393,12 @@ namespace GestGareC_View
                 {
                     sQuery += @" AND (";
 
-                    for (int i = 0; i < rt1.Rows.Count; i++)
+                    for (int i = 0; i < rt2.Rows.Count; i++)
                     {
-                        sQuery += "CATEGORIA='" + sqlEsc(rt1.Rows[i][1]?.ToString()) + "' ";
+                        sQuery += "CATEGORIA='" + sqlEsc(rt2.Rows[i][1]?.ToString()) + "' ";
                         // Conditions are joined with OR, and the closing bracket goes after the
                         // last one.
-                        if (i < rt1.Rows.Count - 1) sQuery += " OR "; else sQuery += ") ";
+                        if (i < rt2.Rows.Count - 1) sQuery += " OR "; else sQuery += ") ";
                     }
                 }
                 if (cQualifica_Test.Text != "" & cQualifica_Test.Text != "TUTTE")

@@ -180,7 +180,7 @@ namespace GestGareC_View
             // without checking the row count, so it relies on a true result meaning at least one
             // programme row exists.
             bool ok = MainWindow._controller.LeggiGara(MainWindow.glo.anno, MainWindow.glo.gara, ref daTutti, ref  daDisciplineArchi,
-                                                                        ref daPrenotazioni, ref daCategorie, ref daQualifiche, ref DaFucili);
+                                                                        ref daCategorie, ref daQualifiche, ref daPrenotazioni, ref DaFucili);
             if (ok == false)
             {
                 MessageBox.Show("La gara non esiste in archivio");

@@ -295,7 +295,7 @@ namespace GestGareC_View
             DataTable dt = MainWindow._controller.EseguiQuery(query);
 
             string queryElimina = "delete FROM gestgaredb.criterisquadreprefissate_gruppi where IdCriterio = " + SoloNumero(dt.Rows[0][0].ToString())
-                + " and Testata = " + SoloNumero(tGruppoCriterioPrefissate.Text);
+                + " and IDTestata = " + SoloNumero(tGruppoCriterioPrefissate.Text);
             MainWindow._controller.EseguiQueryGenerica(queryElimina);
 
             queryElimina = "delete FROM gestgaredb.criterisquadreprefissate_testata where IdCriterio = " + SoloNumero(dt.Rows[0][0].ToString())

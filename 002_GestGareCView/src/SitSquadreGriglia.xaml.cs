@@ -1025,7 +1025,7 @@ namespace GestGareC_View {
 
 										DataTable parametri = MainWindow._controller.EseguiQuery("select FitascPosiz, Fitasc from gestgaredb.programma where ID = " + MainWindow.glo.idgara.ToString());
 
-										sql = "select * from gestgare.batterie where Anno =" + MainWindow.glo.anno.ToString() +
+										sql = "select * from gestgaredb.batterie where Anno =" + MainWindow.glo.anno.ToString() +
 														" and Gara = " + MainWindow.glo.gara.ToString() +
 														"  and Squadra = " + (srcsqhor) +
 														" and Serie <> '" + srcserie + "'";
@@ -1042,7 +1042,7 @@ namespace GestGareC_View {
 											sql = "select Progressivo, Reiscrizione from gestgaredb.batterie_posizione where IDBatteria = " + tabellaSerie.Rows[i][0].ToString().Trim() + " and Posizione = " + srcbat;
 											DataTable posSeriePresPrec = MainWindow._controller.EseguiQuery(sql);
 
-											sql = "select * from gestgare.batterie where Anno =" + MainWindow.glo.anno.ToString() +
+											sql = "select * from gestgaredb.batterie where Anno =" + MainWindow.glo.anno.ToString() +
 												" and Gara = " + MainWindow.glo.gara.ToString() +
 												" and  Data = '" + giorno + "' " +
 												" and Squadra = " + (dstsqhor) +
