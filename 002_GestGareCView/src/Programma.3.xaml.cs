@@ -32,24 +32,6 @@ namespace GestGareC_View
 
     public partial class Programma : Page, Interface1
     {
-        public class Item
-        {
-            public string Description { get; set; }
-
-            public bool IsSelected { get; set; }
-        }
-
-        public class MyItem
-        {
-            public string Nome { get; set; }
-            public bool IsSelected { get; set; }
-        }
-
-        public class Elemento
-        {
-            public string Nome { get; set; }
-        }
-
         /// <summary>
         /// Returns the trimmed text as an invariant-culture integer literal, or the SQL keyword
         /// NULL when it does not parse, so only digits or NULL reach the concatenated queries.
@@ -313,7 +295,7 @@ namespace GestGareC_View
             DataTable dt = MainWindow._controller.EseguiQuery(query);
 
             string queryElimina = "delete FROM gestgaredb.criterisquadreprefissate_gruppi where IdCriterio = " + SoloNumero(dt.Rows[0][0].ToString())
-                + " and Testata = " + SoloNumero(tGruppoCriterioPrefissate.Text);
+                + " and IDTestata = " + SoloNumero(tGruppoCriterioPrefissate.Text);
             MainWindow._controller.EseguiQueryGenerica(queryElimina);
 
             queryElimina = "delete FROM gestgaredb.criterisquadreprefissate_testata where IdCriterio = " + SoloNumero(dt.Rows[0][0].ToString())
