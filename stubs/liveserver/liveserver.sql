@@ -32,7 +32,7 @@ CREATE TABLE IF NOT EXISTS gruppiclassifiche (
 CREATE TABLE IF NOT EXISTS gruppiclassifichesquadra (
   Anno int NOT NULL, Gara int NOT NULL, Gruppo int NOT NULL, Descrizione varchar(100), PRIMARY KEY (Anno, Gara, Gruppo));
 CREATE TABLE IF NOT EXISTS classifichetestata (
-  Anno int, Gara int, Gruppo int, Posizione int, Col5 varchar(100), Col6 varchar(100), PiattelliSerie int,
+  Anno int, Gara int, Gruppo int, Posizione int, Progressivo int, Reiscrizione int, PiattelliSerie int,
   TotaleQualifica int, Col9 int, TotaleFinale int);
 -- Gruppo last: the service's CSV fills the first seven fields; its deletes of special rankings name Gruppo.
 CREATE TABLE IF NOT EXISTS classificheriga (
