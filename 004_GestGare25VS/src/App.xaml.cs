@@ -3,7 +3,9 @@ using System.Windows;
 
 namespace GestGare25_VS
 {
-    public partial class App : Application
+    // La classe base (Application) viene da App.xaml: così i tabelloni WinForms leggono queste
+    // impostazioni anche dove WPF non c'è (test sotto Mono).
+    public partial class App
     {
         /// <summary>
         /// Shared settings held as static fields, so every window reads and writes the same values

@@ -203,6 +203,8 @@ namespace GestGare25_VS
             this.Name = "FormVisClassifica";
             this.Text = "FormVisClassifica";
             this.Load += new System.EventHandler(this.FormVisClassifica_Load);
+            this.KeyPreview = true;
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.FormVisClassifica_KeyDown);
             this.panel2.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dataGridView1)).EndInit();
             this.panel1.ResumeLayout(false);

@@ -191,7 +191,7 @@ namespace GestGare25_VS
 
             try
             {
-                SQLDB = " select * FROM TAB_SETTING_FONT where SIZE_FONT=" + SizeFont.ToString();
+                SQLDB = " select * FROM visgare.TAB_SETTING_FONT where SIZE_FONT=" + SizeFont.ToString();
                 UserController.ConnessioneDB_VS();
                 DataTable FilterTable = UserController.EseguiQuery_VS(SQLDB);
 

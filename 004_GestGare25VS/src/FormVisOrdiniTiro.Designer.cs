@@ -273,6 +273,8 @@ namespace GestGare25_VS
             this.Name = "FormVisOrdiniTiro";
             this.Text = "Ordine di Tiro";
             this.Load += new System.EventHandler(this.FormVisOrdiniTiro_Load);
+            this.KeyPreview = true;
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.FormVisOrdiniTiro_KeyDown);
             ((System.ComponentModel.ISupportInitialize)(this.dGridV4)).EndInit();
             this.panel2.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dGridV3)).EndInit();

@@ -439,7 +439,7 @@ namespace GestGare25_VS
             {
                 // cancello il contenuto e risalvo i dati sul DB
                 GestGareC_Controller.UserController.ConnessioneDB_VS();
-                bool bRet = GestGareC_Controller.UserController.EseguiQueryGenerica_VS("DELETE * FROM visgare.MESSAGGISTICA");
+                bool bRet = GestGareC_Controller.UserController.EseguiQueryGenerica_VS("DELETE FROM visgare.MESSAGGISTICA");
 
                 // The same speed is stored on every inserted row. If the text is not a plain
                 // number with an optional decimal point (invariant culture), it becomes 8000.

@@ -88,7 +88,7 @@ namespace GestGare25_VS
             LoadTableCampi();
 
             //Pulisce la tabela degli ORDINI 
-            clsDB.DeleteRecord("DELETE * FROM visgare.ORDINE_TIRO where DATA_BATTERIE <> DATE(NOW())");
+            clsDB.DeleteRecord("DELETE FROM visgare.ORDINE_TIRO where DATA_BATTERIE <> DATE(NOW())");
 
             //Carico la tabella BATTERIE_VIS_MONITOR
             CaricaParametriMonitorDB();
@@ -585,7 +585,7 @@ namespace GestGare25_VS
                
 
                 //se il monitor selezioanto collideva gia con un'altro elo cancello.
-                clsDB.DeleteRecord("DELETE * FROM visgare.ORDINE_TIRO where MONITOR=" + ID_MONITOR_Selezionato.ToString() + " and  DATA_BATTERIE=DATE(NOW())");
+                clsDB.DeleteRecord("DELETE FROM visgare.ORDINE_TIRO where MONITOR=" + ID_MONITOR_Selezionato.ToString() + " and  DATA_BATTERIE=DATE(NOW())");
 
                 //Preparo le stringhe delle Batteria da caricare
                 for (int i = 0; i < lstElencoGruppiMonitor.Count; i++)

@@ -576,12 +576,12 @@ namespace GestGare25_VS
                         // Quotes are escaped with a backslash here, while the duplicate check
                         // above doubles them. Both forms must stay consistent with the database's
                         // string syntax.
-                        sSQL = "INSERT INTO " + this.sTABELLA + " (`DESCRIZIONE`)" +
+                        sSQL = "INSERT INTO visgare." + this.sTABELLA + " (`DESCRIZIONE`)" +
                                "   VALUES('" + this.txtDescizione.Text.ToString().Replace("\\", "\\\\").Replace("'", "\\'") + "')  ";
                     }
                     else
                     {
-                        sSQL = "UPDATE " + this.sTABELLA + " SET DESCRIZIONE='" + this.txtDescizione.Text.ToString().Replace("\\", "\\\\").Replace("'", "\\'") + "'" +
+                        sSQL = "UPDATE visgare." + this.sTABELLA + " SET DESCRIZIONE='" + this.txtDescizione.Text.ToString().Replace("\\", "\\\\").Replace("'", "\\'") + "'" +
                                " where id=" + this.ID_Tab.ToString() + "; ";
                     }
 
@@ -677,7 +677,7 @@ namespace GestGare25_VS
                 // Colour columns are stored as text of four numbers separated by semicolons, each
                 // with a trailing ';'. GIALLO_* gives "255;255;255;255;". NERO_* is written in
                 // A;R;G;B order, giving "255;0;0;0;".
-                sSQL = "INSERT INTO SETUP_CLASSIFICA " +
+                sSQL = "INSERT INTO visgare.SETUP_CLASSIFICA " +
                        " (`ID_TAB_CONFIGURAZIONE_CLASSIFICA`,`COLORE_TITOLO_T`,`COLORE_TITOLO_S`,`COLORE_TESTATA_T`,`COLORE_TESTATA_S`, " +
                        " `COLORE_TESTATA_CLASS_T`,`COLORE_TESTATA_CLASS_S`,`COLORE_SPECIALITA_T`,`COLORE_SPECIALITA_S`, " +
                        " `COLORE_POSIZIONE_T`,`COLORE_POSIZIONE_S`,`COLORE_PETTORALE_T`,`COLORE_PETTORALE_S`,   " +
@@ -745,7 +745,7 @@ namespace GestGare25_VS
                 // This uses the same colour text format as the classification setup but without
                 // the trailing ';'. For example, GIALLO gives "255;255;255;255" and NERO gives
                 // "255;0;0;0".
-                sSQL = "INSERT INTO SETUP_ORDINE_TIRO " +
+                sSQL = "INSERT INTO visgare.SETUP_ORDINE_TIRO " +
                        " (`ID_TAB_CONFIGURAZIONE_ORDINE_TIRO`,`COLORE_TITOLO_T`,`COLORE_TITOLO_S`,`COLORE_TESTATA_T`,`COLORE_TESTATA_S`, " +
                        " `COLORE_CAMPO_T`,`COLORE_CAMPO_S`,`COLORE_TESTATA_BATT_T`,`COLORE_TESTATA_BATT_S`, " +
                        " `COLORE_TESTATA_SQUADRA_T`,`COLORE_TESTATA_SQUADRA_S`,`COLORE_TESTATA_SERIE_T`,`COLORE_TESTATA_SERIE_S`, " +
@@ -958,7 +958,7 @@ namespace GestGare25_VS
                     if ((Convert.ToInt32(rowview.Row[0].ToString()) == 1))
                         CANCELLAZIONE_CONSENTITA = true;
                     else if (clsDB.SelectCountTable("visgare.GRUPPI", " WHERE ID_SETUP_CLASSIFICA in " +
-                                                                                   "(select ID from SETUP_CLASSIFICA where " +
+                                                                                   "(select ID from visgare.SETUP_CLASSIFICA where " +
                                                                                    "ID_TAB_CONFIGURAZIONE_CLASSIFICA=" + Convert.ToInt32(rowview.Row[0].ToString()).ToString() + ")") > 0)
                         CANCELLAZIONE_CONSENTITA = true;
                     break;
@@ -967,7 +967,7 @@ namespace GestGare25_VS
                     if ((Convert.ToInt32(rowview.Row[0].ToString()) == 1))
                         CANCELLAZIONE_CONSENTITA = true;
                     else if (clsDB.SelectCountTable("visgare.ORDINE_TIRO", " WHERE ID_SETUP_ORDINE_TIRO in " +
-                                                                                   "(select ID from SETUP_ORDINE_TIRO where " +
+                                                                                   "(select ID from visgare.SETUP_ORDINE_TIRO where " +
                                                                                    " ID_TAB_CONFIGURAZIONE_ORDINE_TIRO=" + Convert.ToInt32(rowview.Row[0].ToString()).ToString() + ")") > 0)
                         CANCELLAZIONE_CONSENTITA = true;
                     break;
@@ -999,7 +999,7 @@ namespace GestGare25_VS
                 try
                 {
                     // The delete uses the ID of the selected grid row, not ID_Tab.
-                    sSQL = "DELETE FROM " + this.sTABELLA + " WHERE id=" + Convert.ToInt32(rowview.Row[0].ToString()).ToString();
+                    sSQL = "DELETE FROM visgare." + this.sTABELLA + " WHERE id=" + Convert.ToInt32(rowview.Row[0].ToString()).ToString();
 
                     UserController.ConnessioneDB_VS();
                     bool risultato = UserController.EseguiQueryGenerica_VS(sSQL);

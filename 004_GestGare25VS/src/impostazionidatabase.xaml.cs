@@ -25,10 +25,10 @@ namespace GestGare25_VS
         private void leggi_impostazioni()
         {
             IniFile new_iniFile = new IniFile(AppDomain.CurrentDomain.BaseDirectory + "/GestGareCMySQL.ini");
-            txtip.Text = UserController.AES_Decrypt(new_iniFile.Read("IP", "Generale"), "YOUR_AES_KEY_16B");
-            txtutente.Text = UserController.AES_Decrypt(new_iniFile.Read("Utente", "Generale"), "YOUR_AES_KEY_16B");
-            txtpwd.Password = UserController.AES_Decrypt(new_iniFile.Read("Password", "Generale"), "YOUR_AES_KEY_16B");
-            txtporta.Text = UserController.AES_Decrypt(new_iniFile.Read("Porta", "Generale"), "YOUR_AES_KEY_16B");
+            txtip.Text = UserController.AES_Decrypt(new_iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            txtutente.Text = UserController.AES_Decrypt(new_iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            txtpwd.Password = UserController.AES_Decrypt(new_iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            txtporta.Text = UserController.AES_Decrypt(new_iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
         }
         /// <summary>
         /// Passes the plain text from the boxes to scrivi_ini_File_vs under section GENERALE, while
