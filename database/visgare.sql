@@ -83,6 +83,7 @@ CREATE TABLE setup_classifica (
 CREATE TABLE setup_messaggistica (
   ID int NOT NULL AUTO_INCREMENT,
   ID_TAB_CONFIGURAZIONE_MESSAGGISTICA int DEFAULT NULL,
+  TESTO text,
   PRIMARY KEY (ID)
 );
 
@@ -145,6 +146,18 @@ CREATE TABLE tab_setting_font (
   SIZE_FONT int DEFAULT NULL
 );
 
+-- Testi dei tabelloni: colonna 3 inglese, 4 italiano (App.iLingua)
 CREATE TABLE tab_setting_lingua (
-  ID int DEFAULT NULL
+  ID int DEFAULT NULL,
+  TIPO_OGGETTO varchar(50) DEFAULT NULL,
+  NOME_OGGETTO varchar(50) DEFAULT NULL,
+  INGLESE varchar(100) DEFAULT NULL,
+  ITALIANO varchar(100) DEFAULT NULL
 );
+INSERT INTO tab_setting_lingua VALUES
+  (1, 'DataGrid', 'ORDINE_TIRO_TITOLO', 'SHOOTING ORDER', 'ORDINE DI TIRO'),
+  (2, 'DataGrid', 'ORDINE_TIRO_GRID_TITOLO', 'FIELD', 'CAMPO'),
+  (3, 'DataGrid', 'ORDINE_TIRO_COL1', 'Squad', 'Batteria'),
+  (4, 'DataGrid', 'ORDINE_TIRO_COL2', 'Team', 'Squadra'),
+  (5, 'DataGrid', 'ORDINE_TIRO_COL3_1', 'Series ', 'Serie '),
+  (6, 'DataGrid', 'ORDINE_TIRO_COL3_2', 'Final ', 'Finale ');

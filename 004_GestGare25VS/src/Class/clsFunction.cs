@@ -3,6 +3,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Media;
 using GestGareC_Controller;
+using GestGareC_Model;
 
 namespace GestGare25_VS.Class
 {

@@ -1,0 +1,100 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using GestGare25_VS;
+using GestGare25_VS.Class;
+using GestGareC_Controller;
+using Xunit;
+
+namespace GestGare.Tests
+{
+    // Display program (issue 7): the three full-screen WinForms boards of 004 on monitor 1 (Xvfb),
+    // with visgare settings and gestgaredb data of Anno 2094. GESTGARE_SHOTS=<folder> saves a screenshot of each.
+    public class DisplayTests
+    {
+        static DisplayTests()
+        {
+            // What MainWindow does at start: the monitor list and the board texts of TAB_SETTING_LINGUA.
+            UserController.ConnessioneDB_VS();
+            App.dsLingua.Tables.Add(UserController.EseguiQuery_VS("SELECT * FROM visgare.TAB_SETTING_LINGUA order by ID"));
+            App.dataViewLingua = App.dsLingua.Tables[0].DefaultView;
+            int i = 1;
+            foreach (Screen s in Screen.AllScreens)
+                clsINI.lstListaScreen.Add(new clsINI.ListaScreen { ID = i++, WIDTH = s.Bounds.Width, HEIGHT = s.Bounds.Height });
+        }
+
+        static void Sql(string sql) => Assert.True(UserController.EseguiQueryGenerica_VS(sql), sql);
+
+        static string Testo(Form f, string nome) => f.Controls.Find(nome, true)[0].Text;
+
+        // As MainWindow.VisualizzaTutto opens a board: on the monitor's whole screen; then lets it run.
+        static void Mostra(Form f, int ms, string foto)
+        {
+            f.StartPosition = FormStartPosition.Manual;
+            f.Bounds = Screen.AllScreens[0].Bounds;
+            f.Show();
+            var t = Stopwatch.StartNew();
+            while (t.ElapsedMilliseconds < ms) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            Assert.Equal(Screen.AllScreens[0].Bounds, f.Bounds);
+            string cartella = Environment.GetEnvironmentVariable("GESTGARE_SHOTS");
+            if (cartella == null) return;
+            using (var bmp = new Bitmap(f.Width, f.Height))
+            {
+                using (var g = Graphics.FromImage(bmp)) g.CopyFromScreen(f.Left, f.Top, 0, 0, bmp.Size);
+                bmp.Save(Path.Combine(cartella, foto + ".png"));
+            }
+        }
+
+        [Fact]
+        public void Messaggistica_mostra_a_turno_i_messaggi_del_monitor()
+        {
+            Sql("delete from visgare.MESSAGGISTICA where MONITOR = 1");
+            Sql("delete from visgare.TAB_CONFIGURAZIONE_MESSAGGISTICA where ID in (2094, 2095)");
+            Sql("delete from visgare.SETUP_MESSAGGISTICA where ID in (2094, 2095)");
+            Sql("insert into visgare.TAB_CONFIGURAZIONE_MESSAGGISTICA (ID, DESCRIZIONE) values (2094, 'BENVENUTI'), (2095, 'PREMIAZIONI')");
+            Sql("insert into visgare.SETUP_MESSAGGISTICA (ID, ID_TAB_CONFIGURAZIONE_MESSAGGISTICA, TESTO) values (2094, 2094, 'Gran Premio 2094: buona gara a tutti'), (2095, 2095, 'Premiazioni alle ore 18 in club house')");
+            Sql("insert into visgare.MESSAGGISTICA (ID_SETUP_MESSAGGISTICA, MONITOR, FREQUENZA) values (2094, 1, '1500'), (2095, 1, '1500')");
+
+            using (var f = new FormVisMessaggistica(1))
+            {
+                Mostra(f, 700, "messaggistica");
+                Assert.Equal("BENVENUTI", Testo(f, "txtTitle"));
+                Assert.Equal("Gran Premio 2094: buona gara a tutti", Testo(f, "lblMessaggio"));
+                Mostra(f, 1500, "messaggistica2");
+                Assert.Equal("Premiazioni alle ore 18 in club house", Testo(f, "lblMessaggio"));
+            }
+        }
+
+        [Fact]
+        public void OrdiniTiro_mostra_le_batterie_di_oggi_del_campo()
+        {
+            Sql("delete from visgare.ORDINE_TIRO where MONITOR = 1");
+            Sql("delete from visgare.SETUP_ORDINE_TIRO where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
+            Sql("insert into visgare.SETUP_ORDINE_TIRO (ID_TAB_CONFIGURAZIONE_ORDINE_TIRO, COLORE_TITOLO_T, COLORE_TITOLO_S, COLORE_TESTATA_T, COLORE_TESTATA_S, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA) " +
+                "values (2094, '255;255;255;0;', '255;0;0;128;', '255;0;0;0;', '255;255;255;0;', 'Arial', 'True', 'SI', 20)");
+            Sql("insert into visgare.ORDINE_TIRO (DATA_BATTERIE, ID_SETUP_ORDINE_TIRO, MONITOR, BATVISMON, BATVID, SIZE_FONT, BATC1, BATC2) values (CURDATE(), 2094, 1, '2', '1', 'M', 29, 0)");
+            Sql("delete a from gestgaredb.batterie_posizione a join gestgaredb.batterie b on b.ID = a.idBatteria where b.Anno = 2094");
+            Sql("delete from gestgaredb.batterie where Anno = 2094");
+            Sql("delete from gestgaredb.programma where Anno = 2094");
+            Sql("delete from gestgaredb.iscrizioni where Anno = 2094");
+            Sql("insert into gestgaredb.programma (Anno, Gara, Specialita, Data_Inizio, Data_Fine) values (2094, 1, 'FO', CURDATE(), CURDATE())");
+            Sql("insert into gestgaredb.iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Nazione) values (2094, 1, 1, 0, 'ROSSI MARIO', 'ITA'), (2094, 1, 2, 0, 'BIANCHI LUCA', 'SMR')");
+            Sql("insert into gestgaredb.batterie (Anno, Gara, giorno, Campo, Batteria, Squadra, Serie, data) values (2094, 1, 1, 29, 3, 7, 'A', CURDATE())");
+            Sql("insert into gestgaredb.batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale) " +
+                "select ID, 1, 1, 0, 11 from gestgaredb.batterie where Anno = 2094 union all select ID, 2, 2, 0, 12 from gestgaredb.batterie where Anno = 2094");
+
+            using (var f = new FormVisOrdiniTiro(1))
+            {
+                Mostra(f, 1000, "ordinitiro");
+                Assert.StartsWith("ORDINE DI TIRO", Testo(f, "txtTitle"));
+                Assert.Equal("FO     CAMPO 29", Testo(f, "txtTitle1"));
+                var g = (DataGridView)f.Controls.Find("dGridV1", true)[0];
+                Assert.Equal(new[] { "Batteria 3", "Squadra 7", "Serie A" }, new[] { g[0, 0].Value + "", g[1, 0].Value + "", g[2, 0].Value + "" });
+                Assert.Equal(new[] { "11", "ROSSI MARIO", "ITA" }, new[] { g[0, 1].Value + "", g[1, 1].Value + "", g[2, 1].Value + "" });
+                Assert.Equal("BIANCHI LUCA", g[1, 2].Value + "");
+            }
+        }
+    }
+}
