@@ -72,8 +72,10 @@ namespace GestGare.Tests
         {
             Sql("delete from visgare.ORDINE_TIRO where MONITOR = 1");
             Sql("delete from visgare.SETUP_ORDINE_TIRO where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
-            Sql("insert into visgare.SETUP_ORDINE_TIRO (ID_TAB_CONFIGURAZIONE_ORDINE_TIRO, COLORE_TITOLO_T, COLORE_TITOLO_S, COLORE_TESTATA_T, COLORE_TESTATA_S, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA) " +
-                "values (2094, '255;255;255;0;', '255;0;0;128;', '255;0;0;0;', '255;255;255;0;', 'Arial', 'True', 'SI', 20)");
+            Sql("insert into visgare.SETUP_ORDINE_TIRO (ID_TAB_CONFIGURAZIONE_ORDINE_TIRO, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, BATT_INI, BATT_FIN) values (2094, 'Arial', 'True', 'SI', 20, 1, 999)");
+            // text yellow on black, title on blue: "A;R;G;B;" as SetupClassifica writes it
+            Sql("update visgare.SETUP_ORDINE_TIRO set " + string.Join(", ", Array.ConvertAll(new[] { "TITOLO", "TESTATA", "CAMPO", "TESTATA_BATT", "TESTATA_SQUADRA", "TESTATA_SERIE", "PETTORALE", "NOMINATIVO", "CATEGORIA" },
+                c => "COLORE_" + c + "_T = '255;255;255;0;', COLORE_" + c + "_S = '" + (c == "TITOLO" ? "255;0;0;128;" : "255;0;0;0;") + "'")) + " where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
             Sql("insert into visgare.ORDINE_TIRO (DATA_BATTERIE, ID_SETUP_ORDINE_TIRO, MONITOR, BATVISMON, BATVID, SIZE_FONT, BATC1, BATC2) values (CURDATE(), 2094, 1, '2', '1', 'M', 29, 0)");
             Sql("delete a from gestgaredb.batterie_posizione a join gestgaredb.batterie b on b.ID = a.idBatteria where b.Anno = 2094");
             Sql("delete from gestgaredb.batterie where Anno = 2094");
