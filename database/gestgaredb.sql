@@ -445,7 +445,6 @@ CREATE TABLE gruppi (
   Descrizione varchar(100) DEFAULT NULL,
   TipoFinale char(1) DEFAULT NULL,
   Online char(1) DEFAULT NULL,
-  DATA date DEFAULT NULL,
   PRIMARY KEY (id)
 );
 

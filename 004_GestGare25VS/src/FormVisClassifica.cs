@@ -1022,7 +1022,7 @@ namespace GestGare25_VS
                             // freed width through a negative Colonna5.
                             if (sFont == "G")
                             {
-                                dataGridView1.Columns[0].Width = 0;
+                                dataGridView1.Columns[0].Width = dataGridView1.Columns[0].MinimumWidth; // larghezza 0: il minimo consentito (.NET lo applica da solo, Mono solleva eccezione)
                                 dataGridView1.Columns[1].Width = HCol + 5;
                                 Colonna2 = 24;
                                 Colonna5 = 34 - (HCol + 6);
@@ -1030,7 +1030,7 @@ namespace GestGare25_VS
                             }
                             else
                             {
-                                dataGridView1.Columns[0].Width = 0;
+                                dataGridView1.Columns[0].Width = dataGridView1.Columns[0].MinimumWidth;
                                 dataGridView1.Columns[1].Width = HCol + 5;
                                 if (VisualizzaPettorate) dataGridView1.Columns[2].Width = HCol + 5;
                                 else
@@ -1443,7 +1443,7 @@ namespace GestGare25_VS
                             var Colonna5 = 25;
                             if (sFont == "G")
                             {
-                                dataGridView1.Columns[0].Width = 0;
+                                dataGridView1.Columns[0].Width = dataGridView1.Columns[0].MinimumWidth;
                                 dataGridView1.Columns[1].Width = HCol + 5;
                                 Colonna2 = 24;
                                 Colonna5 = 34 - (HCol + 6);
@@ -1451,7 +1451,7 @@ namespace GestGare25_VS
                             }
                             else
                             {
-                                dataGridView1.Columns[0].Width = 0;
+                                dataGridView1.Columns[0].Width = dataGridView1.Columns[0].MinimumWidth;
                                 dataGridView1.Columns[1].Width = HCol + 5;
                                 if (VisualizzaPettorate) dataGridView1.Columns[2].Width = HCol + 5;
                                 else
@@ -1813,7 +1813,7 @@ namespace GestGare25_VS
                         var Colonna5 = 25;
                         if (sFont == "G")
                         {
-                            dataGridView1.Columns[0].Width = 0;
+                            dataGridView1.Columns[0].Width = dataGridView1.Columns[0].MinimumWidth;
                             dataGridView1.Columns[1].Width = HCol + 5;
                             Colonna2 = 24;
                             Colonna5 = 34 - (HCol + 6);
@@ -1821,7 +1821,7 @@ namespace GestGare25_VS
                         }
                         else
                         {
-                            dataGridView1.Columns[0].Width = 0;
+                            dataGridView1.Columns[0].Width = dataGridView1.Columns[0].MinimumWidth;
                             dataGridView1.Columns[1].Width = HCol + 5;
                             if (VisualizzaPettorate) dataGridView1.Columns[2].Width = HCol + 5;
                             else

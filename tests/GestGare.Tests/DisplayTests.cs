@@ -27,6 +27,28 @@ namespace GestGare.Tests
 
         static void Sql(string sql) => Assert.True(UserController.EseguiQueryGenerica_VS(sql), sql);
 
+        // A competition of Anno 2094 running today, with its entries; the old data of that Gara goes first.
+        static void GaraDiOggi(int gara, params string[] nomi)
+        {
+            Sql("delete a from gestgaredb.batterie_posizione a join gestgaredb.batterie b on b.ID = a.idBatteria where b.Anno = 2094 and b.Gara = " + gara);
+            foreach (string t in new[] { "batterie", "programma", "iscrizioni" }) Sql("delete from gestgaredb." + t + " where Anno = 2094 and Gara = " + gara);
+            Sql("insert into gestgaredb.programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2094, " + gara + ", 'FO', 'GRAN PREMIO 2094', CURDATE(), CURDATE(), 25, 50, 0)");
+            for (int p = 1; p <= nomi.Length; p++)
+                Sql("insert into gestgaredb.iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Categoria, Qualifica, Nazione) values (2094, " + gara + ", " + p + ", 0, '" + nomi[p - 1] + "', 'A', '', 'ITA')");
+        }
+
+        // One squad of the competition on a field; shooters by entry number, with bib 10 + number.
+        static void Batteria(int gara, int campo, string serie, string data, params int[] progBuoni)
+        {
+            Sql("insert into gestgaredb.batterie (Anno, Gara, giorno, Campo, Batteria, Squadra, Serie, data) values (2094, " + gara + ", 1, " + campo + ", 3, 7, '" + serie + "', " + data + ")");
+            for (int i = 0; i < progBuoni.Length; i += 2)
+                Sql("insert into gestgaredb.batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, buoni) select ID, " + (i / 2 + 1) + ", " + progBuoni[i] + ", 0, " + (10 + progBuoni[i]) + ", " + progBuoni[i + 1] + " from gestgaredb.batterie where Anno = 2094 and Gara = " + gara + " and Serie = '" + serie + "'");
+        }
+
+        // Colours of a setup: text yellow on black, title on blue ("A;R;G;B;" as SetupClassifica writes them).
+        static string Colori(params string[] oggetti) => string.Join(", ", Array.ConvertAll(oggetti,
+            c => "COLORE_" + c + "_T = '255;255;255;0;', COLORE_" + c + "_S = '" + (c == "TITOLO" ? "255;0;0;128;" : "255;0;0;0;") + "'"));
+
         static string Testo(Form f, string nome) => f.Controls.Find(nome, true)[0].Text;
 
         // As MainWindow.VisualizzaTutto opens a board: on the monitor's whole screen; then lets it run.
@@ -73,20 +95,11 @@ namespace GestGare.Tests
             Sql("delete from visgare.ORDINE_TIRO where MONITOR = 1");
             Sql("delete from visgare.SETUP_ORDINE_TIRO where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
             Sql("insert into visgare.SETUP_ORDINE_TIRO (ID_TAB_CONFIGURAZIONE_ORDINE_TIRO, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, BATT_INI, BATT_FIN) values (2094, 'Arial', 'True', 'SI', 20, 1, 999)");
-            // text yellow on black, title on blue: "A;R;G;B;" as SetupClassifica writes it
-            Sql("update visgare.SETUP_ORDINE_TIRO set " + string.Join(", ", Array.ConvertAll(new[] { "TITOLO", "TESTATA", "CAMPO", "TESTATA_BATT", "TESTATA_SQUADRA", "TESTATA_SERIE", "PETTORALE", "NOMINATIVO", "CATEGORIA" },
-                c => "COLORE_" + c + "_T = '255;255;255;0;', COLORE_" + c + "_S = '" + (c == "TITOLO" ? "255;0;0;128;" : "255;0;0;0;") + "'")) + " where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
+            Sql("update visgare.SETUP_ORDINE_TIRO set " + Colori("TITOLO", "TESTATA", "CAMPO", "TESTATA_BATT", "TESTATA_SQUADRA", "TESTATA_SERIE", "PETTORALE", "NOMINATIVO", "CATEGORIA") + " where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
             Sql("insert into visgare.ORDINE_TIRO (DATA_BATTERIE, ID_SETUP_ORDINE_TIRO, MONITOR, BATVISMON, BATVID, SIZE_FONT, BATC1, BATC2) values (CURDATE(), 2094, 1, '2', '1', 'M', 29, 0)");
-            Sql("delete a from gestgaredb.batterie_posizione a join gestgaredb.batterie b on b.ID = a.idBatteria where b.Anno = 2094");
-            Sql("delete from gestgaredb.batterie where Anno = 2094");
-            Sql("delete from gestgaredb.programma where Anno = 2094");
-            Sql("delete from gestgaredb.iscrizioni where Anno = 2094");
-            Sql("insert into gestgaredb.programma (Anno, Gara, Specialita, Data_Inizio, Data_Fine) values (2094, 1, 'FO', CURDATE(), CURDATE())");
-            Sql("insert into gestgaredb.iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Nazione) values (2094, 1, 1, 0, 'ROSSI MARIO', 'ITA'), (2094, 1, 2, 0, 'BIANCHI LUCA', 'SMR')");
-            Sql("insert into gestgaredb.batterie (Anno, Gara, giorno, Campo, Batteria, Squadra, Serie, data) values (2094, 1, 1, 29, 3, 7, 'A', CURDATE())");
-            Sql("insert into gestgaredb.batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale) " +
-                "select ID, 1, 1, 0, 11 from gestgaredb.batterie where Anno = 2094 union all select ID, 2, 2, 0, 12 from gestgaredb.batterie where Anno = 2094");
-
+            GaraDiOggi(1, "ROSSI MARIO", "BIANCHI LUCA");
+            Sql("update gestgaredb.iscrizioni set Nazione = 'SMR' where Anno = 2094 and Gara = 1 and Progressivo = 2");
+            Batteria(1, 29, "A", "CURDATE()", 1, 0, 2, 0);
             using (var f = new FormVisOrdiniTiro(1))
             {
                 Mostra(f, 1000, "ordinitiro");
@@ -96,6 +109,32 @@ namespace GestGare.Tests
                 Assert.Equal(new[] { "Batteria 3", "Squadra 7", "Serie A" }, new[] { g[0, 0].Value + "", g[1, 0].Value + "", g[2, 0].Value + "" });
                 Assert.Equal(new[] { "11", "ROSSI MARIO", "ITA" }, new[] { g[0, 1].Value + "", g[1, 1].Value + "", g[2, 1].Value + "" });
                 Assert.Equal("BIANCHI LUCA", g[1, 2].Value + "");
+            }
+        }
+    
+        [Fact]
+        public void Classifica_mostra_la_classifica_della_gara_di_oggi()
+        {
+            GaraDiOggi(2, "ROSSI MARIO", "BIANCHI LUCA", "VERDI ANNA");
+            Batteria(2, 28, "1", "NULL", 1, 23, 2, 25, 3, 21);
+            Batteria(2, 28, "2", "NULL", 1, 24, 2, 20, 3, 25);
+            Sql("delete from visgare.GRUPPI where MONITOR = 1");
+            Sql("insert into visgare.GRUPPI (GRUPPO, SPECIALITA, GARA, ORDINE, DATA, MONITOR, Descrizione, ID_SETUP_CLASSIFICA, SIZE_FONT) values ('GENERALE I', 'FOSSA OLIMPICA', 2, 1, '2094-06-01', 1, 'GENERALE INDIVIDUALE', 2094, 'P')");
+            Sql("delete from visgare.SETUP_CLASSIFICA where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
+            Sql("insert into visgare.SETUP_CLASSIFICA (ID_TAB_CONFIGURAZIONE_CLASSIFICA, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, RITARDO_SCO) values (2094, 'Arial', 'True', 'SI', 10, 2000)");
+            Sql("update visgare.SETUP_CLASSIFICA set " + Colori("TITOLO", "TESTATA", "TESTATA_CLASS", "SPECIALITA", "POSIZIONE", "PETTORALE", "NOMINATIVO", "CATEGORIA", "TOTALI", "SERIE", "PETTORALE_PREMIO") + " where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
+
+            using (var f = new FormVisClassifica(1))
+            {
+                var g = (DataGridView)f.Controls.Find("dataGridView1", true)[0];
+                // Load makes the scrolling list 300000 px tall; X11/libgdiplus paint at most 32767 px.
+                f.Load += (o, e) => g.Height = 30000;
+                Mostra(f, 3500, "classifica");
+                var righe = new System.Collections.Generic.List<string>();
+                foreach (DataGridViewRow r in g.Rows) righe.Add(r.Cells[1].Value + " " + r.Cells[3].Value + " " + r.Cells[5].Value + " " + r.Cells[6].Value + " " + r.Cells[7].Value);
+                Assert.Contains("1 (ITA) ROSSI MARIO 47 23 24", righe);
+                Assert.Contains("2 (ITA) VERDI ANNA 46 21 25", righe);
+                Assert.Contains("3 (ITA) BIANCHI LUCA 45 25 20", righe);
             }
         }
     }
