@@ -140,14 +140,17 @@ namespace GestGare25_VS
         #region visualizza
         private void btnVisualizza_Click(object sender, RoutedEventArgs e)
         {
+            VisualizzaTutto(1, 2, 3);
         }
 
         private void btnVisualizzaClassifica_Click(object sender, RoutedEventArgs e)
         {
+            VisualizzaTutto(1, 0, 0);
         }
 
         private void btnVisualizzaOrdineTiro_Click(object sender, RoutedEventArgs e)
         {
+            VisualizzaTutto(0, 2, 0);
         }
 
         /// <summary>
