@@ -1,4 +1,5 @@
--- Database gestgaredb: tables read and written by the code (plainest working form).
+-- Database gestgaredb: the competitions (programme, entries, squads, scores, rankings, prizes, prints).
+-- Written from the code's SQL: positional inserts fix column count and order.
 DROP DATABASE IF EXISTS gestgaredb;
 CREATE DATABASE gestgaredb;
 USE gestgaredb;
@@ -14,7 +15,7 @@ CREATE TABLE aggiornamentoanates (
   DataAggiornamento varchar(50) DEFAULT NULL
 );
 
--- pos insert n=?(loop-built) @Tabelle.xaml.cs:668: insert ignore into anagrafica <interno>
+-- insert ignore with the columns of the imported table (Tabelle.xaml.cs:668)
 CREATE TABLE anagrafica (
   tipotessera varchar(20) DEFAULT NULL,
   cognome varchar(100) DEFAULT NULL,
@@ -39,7 +40,15 @@ CREATE TABLE anagrafica (
 );
 
 CREATE TABLE appobilancio (
-  ID int DEFAULT NULL
+  ID int DEFAULT NULL,
+  Anno int DEFAULT NULL,
+  Gara int DEFAULT NULL,
+  Progressivo int DEFAULT NULL,
+  VoceBilancio varchar(100) DEFAULT NULL,
+  Numero decimal(10,2) DEFAULT 0,
+  Entrate decimal(10,2) DEFAULT 0,
+  Uscite decimal(10,2) DEFAULT 0,
+  Differenza decimal(10,2) DEFAULT 0
 );
 
 CREATE TABLE apposorteggio (
@@ -49,7 +58,8 @@ CREATE TABLE apposorteggio (
   POS varchar(50) DEFAULT NULL,
   TIRATORE varchar(50) DEFAULT NULL,
   CAT varchar(50) DEFAULT NULL,
-  TESSERA varchar(20) DEFAULT NULL
+  TESSERA varchar(20) DEFAULT NULL,
+  QUA varchar(20) DEFAULT NULL
 );
 
 CREATE TABLE batterie (
@@ -323,7 +333,7 @@ CREATE TABLE competitiontype (
   PRIMARY KEY (id)
 );
 
--- pos insert n=5 @ImportaIscrittiDaGestGare.xaml.cs:634 (+5): <dt>|0|<j>|<NumeroSql>|<NumeroSql>
+-- positional insert of 5 values (ImportaIscrittiDaGestGare.xaml.cs)
 CREATE TABLE criteri_catqua_gruppi (
   IdCriterio int DEFAULT NULL,
   IDCriterioTestata int DEFAULT NULL,
@@ -332,7 +342,7 @@ CREATE TABLE criteri_catqua_gruppi (
   Massimo int DEFAULT 0
 );
 
--- pos insert n=5 @ImportaIscrittiDaGestGare.xaml.cs:641 (+13): <dt>|0|'<TestoSql>'|''|<j>
+-- positional insert of 5 values (ImportaIscrittiDaGestGare.xaml.cs)
 CREATE TABLE criteri_catqua_righe (
   IdCriterio int DEFAULT 0,
   IDCriterioTestata int DEFAULT NULL,
@@ -376,7 +386,7 @@ CREATE TABLE criterisquadreprefissate (
   PRIMARY KEY (id)
 );
 
--- pos insert n=5 @Programma.cs:433 (+1): (SelectIDfromgestgaredb|<IdTestata>|<dtgruppicriteripre
+-- positional insert of 5 values (Programma.cs)
 CREATE TABLE criterisquadreprefissate_catqua (
   IDCriterio int DEFAULT 0,
   IDTestata int DEFAULT NULL,
@@ -385,7 +395,7 @@ CREATE TABLE criterisquadreprefissate_catqua (
   Qualifica varchar(10) DEFAULT NULL
 );
 
--- pos insert n=5 @Programma.cs:421 (+1): (SelectIDfromgestgaredb|<IdTestata>|<dtgruppicriteripre
+-- positional insert of 5 values (Programma.cs)
 CREATE TABLE criterisquadreprefissate_gruppi (
   IDCriterio int DEFAULT NULL,
   IDTestata int DEFAULT NULL,
@@ -394,7 +404,7 @@ CREATE TABLE criterisquadreprefissate_gruppi (
   Massimo int DEFAULT 0
 );
 
--- pos insert n=3 @Programma.cs:413: (SelectIDfromgestgaredb|<IdTestata>|'<Safe>'
+-- positional insert of 3 values (Programma.cs)
 CREATE TABLE criterisquadreprefissate_testata (
   IDCriterio int DEFAULT NULL,
   IDTestata int DEFAULT 0,
@@ -431,7 +441,9 @@ CREATE TABLE finali (
 
 CREATE TABLE finalifasi (
   CODICEFINALE varchar(20) DEFAULT NULL,
-  FASE varchar(50) DEFAULT NULL
+  FASE varchar(50) DEFAULT NULL,
+  Piattelli int DEFAULT 0,
+  TiratoridaEscludere int DEFAULT 0
 );
 
 -- select * is read by position: 5 = Gruppo, 6 = Descrizione (Classifiche.xaml.cs)
@@ -442,6 +454,7 @@ CREATE TABLE gruppi (
   Gara int DEFAULT NULL,
   Tipo char(1) DEFAULT NULL,
   Gruppo int DEFAULT 0,
+  GruppoPriorita int DEFAULT 0,
   Descrizione varchar(100) DEFAULT NULL,
   TipoFinale char(1) DEFAULT NULL,
   Online char(1) DEFAULT NULL,
@@ -815,7 +828,7 @@ CREATE TABLE programma (
   Isc_2Giorno char(1) DEFAULT NULL,
   MatPom char(1) DEFAULT NULL,
   PartGio char(1) DEFAULT NULL,
-  Reintegro decimal(10,2) DEFAULT NULL,
+  Reintegro char(1) DEFAULT NULL,
   Importo_Iscrizione decimal(10,2) DEFAULT NULL,
   Importo_Abbonamento decimal(10,2) DEFAULT NULL,
   Importo_Cauzione decimal(10,2) DEFAULT NULL,
@@ -824,7 +837,8 @@ CREATE TABLE programma (
   Importo_Reiscrizione decimal(10,2) DEFAULT NULL,
   Importo_Servizio_Campo decimal(10,2) DEFAULT NULL,
   Importo_Iscriz_Abb decimal(10,2) DEFAULT NULL,
-  Reiscrizione int DEFAULT NULL,
+  QuotaPremio decimal(10,2) DEFAULT NULL,
+  Reiscrizione char(1) DEFAULT NULL,
   Piattelli_Squ int DEFAULT NULL,
   N_Campi int DEFAULT NULL,
   Numero_Giurie int DEFAULT NULL,
@@ -845,6 +859,7 @@ CREATE TABLE programma (
   FlagZeriElica char(1) DEFAULT NULL,
   FlagFineGara char(1) DEFAULT NULL,
   FlagReiClass char(1) DEFAULT NULL,
+  MakeaBreak int DEFAULT 0,
   Data_Ultimo_Agg date DEFAULT NULL,
   Ora_Ultimo_Agg varchar(8) DEFAULT NULL,
   PRIMARY KEY (id)
@@ -926,7 +941,21 @@ CREATE TABLE progressivi (
 
 CREATE TABLE ricevuteiscrizioni (
   Anno int DEFAULT NULL,
-  Progressivo int DEFAULT NULL
+  Progressivo int DEFAULT NULL,
+  Societa varchar(100) DEFAULT NULL,
+  Indirizzo varchar(100) DEFAULT NULL,
+  CAP varchar(20) DEFAULT NULL,
+  Localita varchar(100) DEFAULT NULL,
+  Provincia varchar(20) DEFAULT NULL,
+  CFSocieta varchar(20) DEFAULT NULL,
+  Data date DEFAULT NULL,
+  Cognome_Nome varchar(100) DEFAULT NULL,
+  Tessera varchar(20) DEFAULT NULL,
+  CF varchar(20) DEFAULT NULL,
+  Iscrizione decimal(10,2) DEFAULT 0,
+  DataGara date DEFAULT NULL,
+  Totale decimal(10,2) DEFAULT 0,
+  ServizioCampo decimal(10,2) DEFAULT 0
 );
 
 -- column order: Premi.xaml.cs positional insert and the import of Tabelle.xaml.cs
@@ -1039,7 +1068,7 @@ CREATE TABLE sequenzacampi_dett (
   Campo int DEFAULT NULL
 );
 
--- pos insert n=3 @Classifiche.xaml.cs:748 (+59): <Idstampa>|<i>|'<Safe>'
+-- positional insert of 3 values (Classifiche.xaml.cs)
 CREATE TABLE stamperiga (
   Id int DEFAULT 0,
   Progressivo int DEFAULT NULL,
@@ -1057,44 +1086,44 @@ CREATE TABLE svuotacampo (
   Campo int DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:614: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabcartucce (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=3 @Tabelle.xaml.cs:596 (+1): '<EscapeSql>'|'<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 3 values (Tabelle.xaml.cs)
 CREATE TABLE tabcategorie (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL,
   Sequenza int DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:620: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabcatsquadre (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:605: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabclaspeciali (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:611: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabfucili (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=2 @Tabelle.xaml.cs:617: '<EscapeSql>'|'<EscapeSql>'
+-- positional insert of 2 values (Tabelle.xaml.cs)
 CREATE TABLE tabnazioni (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- pos insert n=3 @Tabelle.xaml.cs:602 (+1): '<EscapeSql>'|'<EscapeSql>'|'<i>'
+-- positional insert of 3 values (Tabelle.xaml.cs)
 CREATE TABLE tabqualifiche (
   Codice varchar(20) DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL,

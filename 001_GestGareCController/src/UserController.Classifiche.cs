@@ -80,14 +80,14 @@ namespace GestGareC_Controller
         // gruppo > 0: solo le categorie/qualifiche del gruppo (gruppi_catqua); claSpe: solo gli iscritti a quella classifica
         // speciale; trofeo: solo chi ha tirato le batterie T/L% con quella descrizione; priorita: colonne Campo<n>.
         private static DataTable _05_CalcolaClassifica(int anno, int gara, int gruppo, string claSpe, string trofeo, string serieDa, string serieA,
-            int limite, string squadra, bool finale, bool priorita, string giorno = "T")
+            int limite, string squadra, bool finale, bool priorita, string giorno = "T", List<int> soloSerie = null)
         {
             try
             {
                 int da = _05_Int(serieDa), a = _05_Int(serieA);
                 if (da < 1) da = 1;
                 DataTable iscr = _05_Leggi("select * from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1 order by Progressivo, Reiscrizione", anno, gara);
-                DataTable ris = _05_Leggi("select b.ID, b.Serie, b.Descrizione, b.Campo, b.giorno, bp.Progressivo, bp.reiscrizione, bp.buoni, bp.pettorale " +
+                DataTable ris = _05_Leggi("select b.ID, b.Serie, b.Descrizione, b.Campo, b.giorno, ifnull(b.GRUPPO, 0) GRUPPO, bp.Progressivo, bp.reiscrizione, bp.buoni, bp.pettorale " +
                     "from gestgaredb.batterie b, gestgaredb.batterie_posizione bp where bp.idBatteria = b.ID and b.Anno = @p0 and b.Gara = @p1 " +
                     "and bp.Progressivo > 0 order by b.ID, bp.Posizione", anno, gara);
 
@@ -129,7 +129,8 @@ namespace GestGareC_Controller
                     elenco.Add(t);
                 }
 
-                // Passi ISSF (I..M) e finale a squadre miste: valori cumulati per passo
+                // Risultati per tiratore: serie numeriche (o per campo), A shoot-in, B shoot-off, F finale, I..M passi ISSF
+                // (cumulati), T/L.. e U trofeo e suo spareggio
                 foreach (DataRow r in ris.Rows)
                 {
                     RigaTiratore t;
@@ -140,7 +141,7 @@ namespace GestGareC_Controller
                     int ns;
                     if (int.TryParse(serie, out ns))
                     {
-                        if (ns < da || ns > a) continue;
+                        if (ns < da || ns > a || (soloSerie != null && soloSerie.Count > 0 && !soloSerie.Contains(ns))) continue;
                         if (giorno != "T" && giorno != "" && r["giorno"].ToString().Trim() != giorno) continue;
                         int chiave = priorita ? _05_Int(r["Campo"]) : ns;
                         t.Serie[chiave] = (t.Serie.ContainsKey(chiave) ? t.Serie[chiave] : 0) + buoni;
@@ -148,6 +149,7 @@ namespace GestGareC_Controller
                     }
                     else if (serie == "A") t.ShootIn.Add(buoni);
                     else if (serie == "B") t.ShootOff.Add(buoni);
+                    else if ((serie == "F" || ("IJKLM".Contains(serie) && serie.Length == 1)) && _05_Int(r["GRUPPO"]) != gruppo) continue;   // la finale è del suo gruppo
                     else if (serie == "F") { t.SerieF += buoni; t.HaFinale = true; }
                     else if ("IJKLM".Contains(serie) && serie.Length == 1) { t.Issf.Add((t.Issf.Count > 0 ? t.Issf[t.Issf.Count - 1] : 0) + buoni); t.HaFinale = true; }
                     else if ((serie == "T" || serie.StartsWith("L")) && trofeo != "" && r["Descrizione"].ToString().Trim() == trofeo) { t.SerieT += buoni; t.HaTrofeo = true; }
@@ -190,13 +192,17 @@ namespace GestGareC_Controller
                     return x.Progressivo != y.Progressivo ? x.Progressivo.CompareTo(y.Progressivo) : x.Reiscrizione.CompareTo(y.Reiscrizione);
                 };
                 elenco.Sort(confronto);
+                // "Reiscritti con più posizioni in classifica" (programma.FlagReiClass = S); altrimenti solo la migliore iscrizione
+                DataTable prog = _05_Leggi("select FlagReiClass from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
+                if (prog.Rows.Count == 0 || prog.Rows[0][0].ToString().Trim() != "S")
+                    elenco = elenco.GroupBy(t => t.Progressivo).Select(g => g.First()).ToList();
                 if (limite > 0) elenco = elenco.Take(limite).ToList();
 
                 DataTable dt = new DataTable();
                 foreach (string c in new[] { "Progressivo", "Reiscrizione", "Tiratore", "Categoria", "Qualifica" }) dt.Columns.Add(c);
                 foreach (int c in colonne) dt.Columns.Add((priorita ? "Campo" : "Serie") + c);
                 foreach (string c in new[] { "SerieA", "TotaleQualifica", "SerieF", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5",
-                    "SerieB", "Pettorale", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Societa", "Fucile", "Cartucce" }) dt.Columns.Add(c);
+                    "SerieB", "Pettorale", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" }) dt.Columns.Add(c);
                 if (!string.IsNullOrEmpty(trofeo)) { dt.Columns.Add("SerieT"); dt.Columns.Add("SerieU"); }
                 foreach (RigaTiratore t in elenco)
                 {
@@ -204,7 +210,7 @@ namespace GestGareC_Controller
                     r["Progressivo"] = t.Progressivo.ToString();
                     r["Reiscrizione"] = t.Reiscrizione.ToString();
                     r["Tiratore"] = t.Iscr["Cognome_Nome"].ToString().Trim();
-                    foreach (string c in new[] { "Categoria", "Qualifica", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Societa", "Fucile", "Cartucce" })
+                    foreach (string c in new[] { "Categoria", "Qualifica", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" })
                         r[c] = t.Iscr[c].ToString().Trim();
                     foreach (int c in colonne) r[(priorita ? "Campo" : "Serie") + c] = t.Serie.ContainsKey(c) ? t.Serie[c].ToString() : "";
                     r["SerieA"] = _05_Unisci(t.ShootIn);
@@ -243,7 +249,8 @@ namespace GestGareC_Controller
         }
         public static DataTable _05_ClassificaPriorita_VS(int anno, int gara, int gruppo, string serieDa, string serieA, int limite, string squadra, bool b8)
         {
-            return _05_CalcolaClassifica(anno, gara, gruppo, "", "", serieDa, serieA, limite, squadra, true, true);
+            // la classifica a priorità non riceve la scelta "finale": solo qualificazione, parità decise dai campi
+            return _05_CalcolaClassifica(anno, gara, gruppo, "", "", serieDa, serieA, limite, squadra, false, true);
         }
         public DataTable _05_ClassificaSpeciale(int anno, int gara, string codiceClaSpe, string serieDa, string serieA, int limite)
         {
@@ -403,13 +410,13 @@ namespace GestGareC_Controller
 
         #region classifica su più gare
         // Somma per tiratore (tessera) o squadra i migliori "numerogare" risultati delle gare scelte.
-        // Colonne individuali: Posizione, Tessera, Tiratore, Categoria, Qualifica, Societa, Gare, Totale, una colonna per gara
+        // Colonne individuali (come le stampa PiuGare): Posizione, Tiratore, Tessera, Categoria, Qualifica, Fucile, Cartucce, Totale, una colonna per gara
         // (negativa = non conteggiata), Punti. A squadre: Posizione, Squadra, Cat_Squadra, Totale, una colonna per gara, Punti.
         public DataTable _10_ClassificaPiùGare(PiuGareImpostazioni s)
         {
             try
             {
-                bool squadre = s.tipoclassifica == 1;
+                bool squadre = s.tipoclassifica >= 1;   // 1 squadre, 2 squadre prefissate
                 int numero = Math.Max(1, _05_Int(s.numerogare));
                 Func<string, bool> tutti = v => string.IsNullOrEmpty(v) || v == "-";
                 var punti = new Dictionary<string, Dictionary<string, int>>();
@@ -440,14 +447,14 @@ namespace GestGareC_Controller
                         if (!tutti(s.fucili) && r["Fucile"].ToString() != s.fucili) continue;
                         if (!tutti(s.cartucce) && r["Cartucce"].ToString() != s.cartucce) continue;
                         string k = r["Tessera"].ToString() != "" ? r["Tessera"].ToString() : r["Tiratore"].ToString();
-                        info[k] = new[] { k, r["Tiratore"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Societa"].ToString() };
+                        info[k] = new[] { r["Tiratore"].ToString(), r["Tessera"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Fucile"].ToString(), r["Cartucce"].ToString() };
                         if (!punti.ContainsKey(k)) punti[k] = new Dictionary<string, int>();
                         int v = _05_Int(r["TotaleQualifica"]);
                         if (!punti[k].ContainsKey(g) || punti[k][g] < v) punti[k][g] = v;
                     }
                 }
                 DataTable dt = new DataTable();
-                foreach (string c in squadre ? new[] { "Posizione", "Squadra", "Cat_Squadra", "Totale" } : new[] { "Posizione", "Tessera", "Tiratore", "Categoria", "Qualifica", "Societa", "Gare", "Totale" })
+                foreach (string c in squadre ? new[] { "Posizione", "Squadra", "Cat_Squadra", "Totale" } : new[] { "Posizione", "Tiratore", "Tessera", "Categoria", "Qualifica", "Fucile", "Cartucce", "Totale" })
                     dt.Columns.Add(c);
                 foreach (string g in s.gare) dt.Columns.Add(g);
                 dt.Columns.Add("Punti", typeof(int));
@@ -455,15 +462,19 @@ namespace GestGareC_Controller
                 {
                     List<string> migliori = p.Value.OrderByDescending(v => v.Value).Take(numero).Select(v => v.Key).ToList();
                     return new { Chiave = p.Key, Punti = p.Value, Migliori = migliori, Totale = migliori.Sum(m => p.Value[m]) };
-                }).OrderByDescending(r => r.Totale).ThenBy(r => r.Chiave).ToList();
+                })
+                    .Where(r => s.esclusigareinferiore != true || r.Punti.Count >= numero)          // escludi chi ha meno gare del numero richiesto
+                    .OrderBy(r => s.rotturacatqua == true && !squadre ? info[r.Chiave][2] + "|" + info[r.Chiave][3] : "")  // classifica per categoria/qualifica
+                    .ThenByDescending(r => r.Totale).ThenBy(r => r.Chiave).ToList();
                 int pos = 0;
+                string gruppo = null;
                 foreach (var r in righe)
                 {
                     DataRow d = dt.NewRow();
-                    d["Posizione"] = (++pos).ToString();
                     string[] i = info[r.Chiave];
+                    if (s.rotturacatqua == true && !squadre && i[2] + "|" + i[3] != gruppo) { gruppo = i[2] + "|" + i[3]; pos = 0; }
+                    d["Posizione"] = (++pos).ToString();
                     for (int k = 0; k < i.Length; k++) d[k + 1] = i[k];
-                    if (!squadre) d["Gare"] = r.Punti.Count.ToString();
                     d["Totale"] = r.Totale.ToString();
                     foreach (var p in r.Punti) d[p.Key] = (r.Migliori.Contains(p.Key) ? p.Value : -p.Value).ToString();
                     d["Punti"] = r.Totale;
@@ -481,7 +492,7 @@ namespace GestGareC_Controller
         #region premi
         // Assegna i premi del gruppo premio scorrendo la classifica (generale o speciale ClaSpe), solo agli iscritti con
         // categoria/qualifica ammesse (premi_catqua); importi da premi_importi (NumeroPremi a ImportoPremio), netto =
-        // lordo - ritenuta % + reintegro. Per i riservati con ContaReiscritti = S sono esclusi i già premiati.
+        // lordo - ritenuta % + reintegro (importi nella cultura corrente, come li rilegge la stampa). Per i riservati con ContaReiscritti = S sono esclusi i già premiati.
         private static DataTable _08_CalcolaPremi(int anno, int gara, int gruppoPremio, bool priorita)
         {
             try
@@ -498,7 +509,9 @@ namespace GestGareC_Controller
                     ? (_05_Int(prog.Rows[0]["Piattelli_Ind"]) / _05_Int(prog.Rows[0]["PiattelliSerie"])).ToString() : "8";
                 string claSpe = p["ClaSpe"].ToString().Trim();
                 bool finale = p["TipoFinale"].ToString().Trim() != "" && p["TipoFinale"].ToString().Trim() != "N";
-                DataTable cla = _05_CalcolaClassifica(anno, gara, 0, claSpe, "", "1", serieA, 0, "", finale, priorita, p["Giorno"].ToString().Trim());
+                // serie scelte per il premio (premi_serie); nessuna = tutte
+                List<int> serie = _05_Leggi("select * from gestgaredb.premi_serie where IdPremio = @p0", p["id"]).Rows.Cast<DataRow>().Select(r => _05_Int(r[1])).ToList();
+                DataTable cla = _05_CalcolaClassifica(anno, gara, 0, claSpe, "", "1", serieA, 0, "", finale, priorita, p["Giorno"].ToString().Trim(), serie);
                 List<string[]> catqua = _05_Leggi("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", p["id"]).Rows.Cast<DataRow>()
                     .Select(r => new[] { r[0].ToString().Trim(), r[1].ToString().Trim() }).ToList();
                 List<decimal> importi = new List<decimal>();
@@ -529,9 +542,9 @@ namespace GestGareC_Controller
                     d["Categoria"] = cat;
                     d["Qualifica"] = qua;
                     d["Risultato"] = r["TotaleFinale"];
-                    d["Importo Lordo"] = lordo.ToString("0.00", CultureInfo.InvariantCulture);
-                    d["Reintegro"] = reintegro.ToString("0.00", CultureInfo.InvariantCulture);
-                    d["Importo Netto"] = netto.ToString("0.00", CultureInfo.InvariantCulture);
+                    d["Importo Lordo"] = lordo.ToString("0.00");
+                    d["Reintegro"] = reintegro.ToString("0.00");
+                    d["Importo Netto"] = netto.ToString("0.00");
                     d["Progressivo"] = r["Progressivo"];
                     d["Reiscrizione"] = r["Reiscrizione"];
                     d["Gruppo"] = gruppoPremio.ToString();
@@ -582,8 +595,8 @@ namespace GestGareC_Controller
                     if (i == dt.Rows.Count - 1 && totale > 0) np = numPremiRiservati - assegnati;   // l'ultima riga chiude la somma
                     np = Math.Max(0, np);
                     assegnati += np;
-                    dt.Rows[i]["Percentuale"] = perc.ToString(CultureInfo.InvariantCulture);
-                    dt.Rows[i]["Premi"] = quota.ToString(CultureInfo.InvariantCulture);
+                    dt.Rows[i]["Percentuale"] = perc.ToString();
+                    dt.Rows[i]["Premi"] = quota.ToString();
                     dt.Rows[i]["NumeroPremi"] = np.ToString();
                 }
                 return dt;

@@ -210,12 +210,11 @@ namespace GestGareC_Controller
             new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)).Write(chiave, AES_Encrypt(valore, chiaveIni), sezione);
         }
 
-        // GestGareCMySQL.ini per un client che si collega a questo server (ip), in <path>\GestGareCMySQL.ini
+        // file GestGareCMySQL.ini (path) per un client che si collega a questo server (ip)
         public void scrivi_conf(string ip, string path)
         {
             IniFile origine = new IniFile(PercorsoFile("GestGareCMySQL.ini"));
-            Directory.CreateDirectory(path);
-            IniFile ini = new IniFile(Path.Combine(path, "GestGareCMySQL.ini"));
+            IniFile ini = new IniFile(path);
             ini.Write("IP", AES_Encrypt(ip, chiaveIni), "Generale");
             foreach (string chiave in new[] { "Utente", "Password", "Porta", "SSLMode" })
                 ini.Write(chiave, origine.Read(chiave, "Generale"), "Generale");
@@ -456,10 +455,11 @@ namespace GestGareC_Controller
             return dt != null && dt.Rows.Count > 0 ? n : 0;
         }
 
+        // campo della gara alla sequenza indicata (batterie.Campo), "" se non c'è
         public string campoStri(int idgara, int campo)
         {
-            DataTable dt = Seleziona("select Campo from programma_campi where idprogramma = @p0 and Campo = @p1", idgara, campo);
-            return dt != null && dt.Rows.Count > 0 ? campo.ToString() : "";
+            DataTable dt = Seleziona("select Campo from programma_campi where idprogramma = @p0 and Sequenza = @p1", idgara, campo);
+            return dt != null && dt.Rows.Count > 0 ? dt.Rows[0][0].ToString() : "";
         }
 
         // descrizione della specialità

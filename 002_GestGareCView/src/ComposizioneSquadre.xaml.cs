@@ -27,7 +27,7 @@ using File = System.IO.File;
 using GestGareC_View.Resources;
 using System.Drawing.Printing;
 using System.Runtime.Remoting.Messaging;
-using Programma;
+using static GestGareC_View.Programma;
 using GestGare25Utility;
 
 namespace GestGareC_View
@@ -101,6 +101,8 @@ namespace GestGareC_View
 
         int n_Campi = 1;
         int gloVisOti = 0;
+        // Giorno del sorteggio mostrato dalla pagina (scheda VisOTI).
+        int xNumeroGiorno = 1;
         DispatcherTimer timer;
         int[] SeqCam = new int[32];
         public ComposizioneSquadre()

@@ -3,7 +3,7 @@ using GestGare25Utility;
 using GestGareC_Controller;
 using GestGareC_Model;
 using GestGareC_View.Resources;
-using GestGareC_View.Impostazioni;
+using static GestGareC_View.Impostazioni;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -35,7 +35,7 @@ namespace GestGareC_View
     /// </summary>
     public partial class Programma : Page, Interface1
     {
-        Glo glo = new Glo();
+        Glo glo = MainWindow.glo;
         public ObservableCollection<ElementoIOL> ElementiSequenza { get; set; } = new ObservableCollection<ElementoIOL>();
         public ObservableCollection<FiltroItem> Categorie { get; set; } = new ObservableCollection<FiltroItem>();
         public ObservableCollection<FiltroItem> Qualifiche { get; set; } = new ObservableCollection<FiltroItem>();
@@ -65,6 +65,10 @@ namespace GestGareC_View
         public Programma()
         {
             InitializeComponent();
+            // The controls are created by their field initializers (Programma.14), which run
+            // before this body; CollegaEventi wires their handlers once, ComponiPagina places them.
+            CollegaEventi();
+            ComponiPagina();
             
             // The page is its own DataContext, so XAML bindings to ElementiSequenza, Categorie and
             // Qualifiche resolve against these properties.

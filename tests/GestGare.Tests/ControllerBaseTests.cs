@@ -26,7 +26,7 @@ namespace GestGare.Tests
             int id = NuovaGara(1);
             Sql("insert into programma_giorni (IdProgramma, Giorno, Numero_Serie) values (" + id + ", 2, 3), (" + id + ", 1, 5)");
             Sql("insert into gruppi (IdGara, Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (" + id + ", 2090, 1, 1, 'ASSOLUTA', 'N', 'S')");
-            Sql("insert into gruppi_catqua values (LAST_INSERT_ID(), 'EC', 'M')");
+            Sql("insert into gruppi_catqua select max(id), 'EC', 'M' from gruppi where IdGara = " + id);
             DataTable g = null, gi = null, ca = null, qu = null, cs = null, gr = null;
 
             Assert.True(c.LeggiGara(2090, 1, ref g, ref gi, ref ca, ref qu, ref cs, ref gr));
@@ -47,6 +47,23 @@ namespace GestGare.Tests
             Assert.Equal("", c.leggi_ini_File(file, "Generale", "Manca"));
             Assert.NotEqual("logo.png", c.leggi_ini_File_no_cry(file, "Generale", "Logo"));
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
+        }
+
+        [Fact]
+        public void Copia_gara_cifrata_e_configurazione_client_si_rileggono()
+        {
+            string f = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            File.WriteAllText(f + ".xml", "<Gara Anno=\"2090\">àè</Gara>");
+            c.CriptaFile(f + ".xml", f + ".gg25", "K1");
+            Assert.DoesNotContain("Gara", File.ReadAllText(f + ".gg25"));
+            c.DecriptaFile(f + ".gg25", f + ".out", "K1");
+            Assert.Equal("2090", System.Xml.Linq.XDocument.Load(f + ".out").Root.Attribute("Anno").Value);
+            Assert.Equal("p'wd", c.decripta(c.cripta("p'wd", "K2"), "K2"));
+
+            c.scrivi_conf("10.0.0.5", f + ".ini");
+            var ini = new GestGareC_Model.IniFile(f + ".ini");
+            Assert.Equal("10.0.0.5/gestgare", UserController.AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER") + "/" + UserController.AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER"));
+            foreach (string x in Directory.GetFiles(Path.GetTempPath(), Path.GetFileName(f) + ".*")) File.Delete(x);
         }
 
         [Fact]
@@ -89,6 +106,17 @@ namespace GestGare.Tests
             Assert.Equal("MODIFICATA/7", c.EseguiQuery("select concat(Descrizione, '/', Sequenza) from tabcategorie where Codice = 'Z90'").Rows[0][0]);
             Assert.True(c.EseguiDeleteGenerico("tabcategorie", chiave));
             Assert.Equal(0, c.EseguiQuery("select * from tabcategorie where Codice = 'Z90'").Rows.Count);
+        }
+
+        [Fact]
+        public void Ora_digitata_normalizzata_e_campo_fuori_gara_zero()
+        {
+            Assert.Equal(new[] { "09:30", "09:30", "14:05", "" }, new[] { c.CheckOra("930"), c.CheckOra("9.30"), c.CheckOra("14:5"), c.CheckOra("25:00") });
+            int id = NuovaGara(4);
+            Sql("delete from programma_campi where idprogramma = " + id);
+            Sql("insert into programma_campi (idprogramma, Sequenza, Campo) values (" + id + ", 1, 3)");
+            Assert.Equal(new[] { 3, 0 }, new[] { c.campoInt(id, "3"), c.campoInt(id, "5") });
+            Assert.Equal("3", c.campoStri(id, 1));
         }
     }
 }
