@@ -15,7 +15,7 @@ namespace GestGare25_VS
         {
             InitializeComponent();
             Stati = new RadioButton[] { rbEscluso, rbClassifica, rbOrdineTiro, rbMessaggistica };
-            Stati[(Alert >= 0 && Alert <= 3) ? Alert : 0].IsChecked = true;
+            Stati[Alert].IsChecked = true;
             if (App.iLingua != 4)
             {
                 Title = "Monitor Status";

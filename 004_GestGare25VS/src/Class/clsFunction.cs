@@ -30,14 +30,13 @@ namespace GestGare25_VS.Class
         {
             string[] it = { "ESCLUSO", "CLASSIFICA", "ORDINE DI TIRO", "MESSAGGISTICA" };
             string[] en = { "EXCLUDED", "RANKING", "SHOOTING ORDER", "MESSAGING" };
-            if (st < 0 || st > 3) st = 0;
             return lingua == 4 ? it[st] : en[st];
         }
 
         /// <summary>
-        /// Icona 16x16 dello stato: rossa se escluso, verde se il monitor mostra qualcosa.
+        /// Icona 16x16 dello stato (un ImageSource): rossa se escluso, verde se il monitor mostra qualcosa.
         /// </summary>
-        public static ImageSource SetImageAlert16(int st)
+        public static object SetImageAlert16(int st)
         {
             Brush colore = st > 0 ? Brushes.LimeGreen : Brushes.Red;
             DrawingImage img = new DrawingImage(new GeometryDrawing(colore, null, new EllipseGeometry(new Point(8, 8), 8, 8)));
