@@ -111,7 +111,7 @@ namespace GestGare.Tests
                 Assert.Equal("BIANCHI LUCA", g[1, 2].Value + "");
             }
         }
-    
+
         [Fact]
         public void Classifica_mostra_la_classifica_della_gara_di_oggi()
         {
