@@ -109,6 +109,9 @@ namespace GestGare.Tests
                 Assert.Equal(new[] { "Batteria 3", "Squadra 7", "Serie A" }, new[] { g[0, 0].Value + "", g[1, 0].Value + "", g[2, 0].Value + "" });
                 Assert.Equal(new[] { "11", "ROSSI MARIO", "ITA" }, new[] { g[0, 1].Value + "", g[1, 1].Value + "", g[2, 1].Value + "" });
                 Assert.Equal("BIANCHI LUCA", g[1, 2].Value + "");
+                // Esc closes the board
+                typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { new KeyEventArgs(Keys.Escape) });
+                Assert.True(f.IsDisposed);
             }
         }
 
