@@ -454,10 +454,10 @@ CREATE TABLE gruppi (
   Gara int DEFAULT NULL,
   Tipo char(1) DEFAULT NULL,
   Gruppo int DEFAULT 0,
-  GruppoPriorita int DEFAULT 0,
   Descrizione varchar(100) DEFAULT NULL,
   TipoFinale char(1) DEFAULT NULL,
   Online char(1) DEFAULT NULL,
+  GruppoPriorita int DEFAULT 0,
   PRIMARY KEY (id)
 );
 
