@@ -80,7 +80,7 @@ namespace GestGareC_Controller
         // gruppo > 0: solo le categorie/qualifiche del gruppo (gruppi_catqua); claSpe: solo gli iscritti a quella classifica
         // speciale; trofeo: solo chi ha tirato le batterie T/L% con quella descrizione; priorita: colonne Campo<n>.
         private static DataTable _05_CalcolaClassifica(int anno, int gara, int gruppo, string claSpe, string trofeo, string serieDa, string serieA,
-            int limite, string squadra, bool finale, bool priorita, string giorno = "T", List<int> soloSerie = null)
+            int limite, string squadra, bool finale, bool priorita, string giorno = "T", List<int> soloSerie = null, int togli = 0)
         {
             try
             {
@@ -201,8 +201,9 @@ namespace GestGareC_Controller
                 DataTable dt = new DataTable();
                 foreach (string c in new[] { "Progressivo", "Reiscrizione", "Tiratore", "Categoria", "Qualifica" }) dt.Columns.Add(c);
                 foreach (int c in colonne) dt.Columns.Add((priorita ? "Campo" : "Serie") + c);
+                // togli: colonne finali lasciate fuori, come le leggono le stampe (classifica 1, a priorità 2, speciale 3)
                 foreach (string c in new[] { "SerieA", "TotaleQualifica", "SerieF", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5",
-                    "SerieB", "Pettorale", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" }) dt.Columns.Add(c);
+                    "SerieB", "Pettorale", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" }.Take(18 - togli)) dt.Columns.Add(c);
                 if (!string.IsNullOrEmpty(trofeo)) { dt.Columns.Add("SerieT"); dt.Columns.Add("SerieU"); }
                 foreach (RigaTiratore t in elenco)
                 {
@@ -211,7 +212,7 @@ namespace GestGareC_Controller
                     r["Reiscrizione"] = t.Reiscrizione.ToString();
                     r["Tiratore"] = t.Iscr["Cognome_Nome"].ToString().Trim();
                     foreach (string c in new[] { "Categoria", "Qualifica", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" })
-                        r[c] = t.Iscr[c].ToString().Trim();
+                        if (dt.Columns.Contains(c)) r[c] = t.Iscr[c].ToString().Trim();
                     foreach (int c in colonne) r[(priorita ? "Campo" : "Serie") + c] = t.Serie.ContainsKey(c) ? t.Serie[c].ToString() : "";
                     r["SerieA"] = _05_Unisci(t.ShootIn);
                     r["TotaleQualifica"] = t.Totale.ToString();
@@ -241,7 +242,7 @@ namespace GestGareC_Controller
         }
         public static DataTable _05_Classifica_VS(int anno, int gara, int gruppo, string serieDa, string serieA, int limite = 0, string squadra = "", bool b8 = false, string s9 = "T", bool finale = true, int i11 = -1)
         {
-            return _05_CalcolaClassifica(anno, gara, gruppo, "", "", serieDa, serieA, limite, squadra, finale, false);
+            return _05_CalcolaClassifica(anno, gara, gruppo, "", "", serieDa, serieA, limite, squadra, finale, false, togli: 1);
         }
         public DataTable _05_ClassificaPriorita(int anno, int gara, int gruppo, string serieDa, string serieA, int limite, string squadra, bool b8)
         {
@@ -250,7 +251,7 @@ namespace GestGareC_Controller
         public static DataTable _05_ClassificaPriorita_VS(int anno, int gara, int gruppo, string serieDa, string serieA, int limite, string squadra, bool b8)
         {
             // la classifica a priorità non riceve la scelta "finale": solo qualificazione, parità decise dai campi
-            return _05_CalcolaClassifica(anno, gara, gruppo, "", "", serieDa, serieA, limite, squadra, false, true);
+            return _05_CalcolaClassifica(anno, gara, gruppo, "", "", serieDa, serieA, limite, squadra, false, true, togli: 2);
         }
         public DataTable _05_ClassificaSpeciale(int anno, int gara, string codiceClaSpe, string serieDa, string serieA, int limite)
         {
@@ -258,7 +259,7 @@ namespace GestGareC_Controller
         }
         public static DataTable _05_ClassificaSpeciale_VS(int anno, int gara, string codiceClaSpe, string serieDa, string serieA, int limite)
         {
-            return _05_CalcolaClassifica(anno, gara, 0, codiceClaSpe, "", serieDa, serieA, limite, "", true, false);
+            return _05_CalcolaClassifica(anno, gara, 0, codiceClaSpe, "", serieDa, serieA, limite, "", true, false, togli: 3);
         }
         public DataTable _05_Classifica_trofei(int anno, int gara, int gruppo, string serieDa, string serieA, int limite, string squadra, string trofeo, bool finale)
         {
@@ -266,7 +267,7 @@ namespace GestGareC_Controller
         }
         public static DataTable _05_Classifica_trofei_VS(int anno, int gara, int gruppo, string serieDa, string serieA, int limite, string squadra, string trofeo, bool finale)
         {
-            return _05_CalcolaClassifica(anno, gara, gruppo, "", trofeo ?? "", serieDa, serieA, limite, squadra, finale, false);
+            return _05_CalcolaClassifica(anno, gara, gruppo, "", trofeo ?? "", serieDa, serieA, limite, squadra, finale, false, togli: 1);
         }
         #endregion
 
@@ -279,9 +280,13 @@ namespace GestGareC_Controller
             try
             {
                 Dictionary<int, int> componenti = new Dictionary<int, int>();
-                foreach (DataRow r in _05_Leggi("select id, N_Componenti from gestgaredb.criterisquadre where Anno = @p0 and Gara = @p1", anno, gara).Rows)
+                HashSet<int> accettaInferiore = new HashSet<int>();   // criteri con AccettaNumeroInferiore: in classifica anche le squadre incomplete
+                foreach (DataRow r in _05_Leggi("select id, N_Componenti, ifnull(AccettaNumeroInferiore, 0) + 0 from gestgaredb.criterisquadre where Anno = @p0 and Gara = @p1", anno, gara).Rows)
+                {
                     componenti[_05_Int(r[0])] = _05_Int(r[1]);
-                // Passi della finale a squadre miste (batterie X), cumulati per squadra
+                    if (_05_Int(r[2]) != 0) accettaInferiore.Add(_05_Int(r[0]));
+                }
+                // Passi della finale a squadre miste (batterie X), per squadra e per tiratore (Progressivo-Reiscrizione)
                 Dictionary<string, List<int>> passiX = new Dictionary<string, List<int>>();
                 if (mixed && finale)
                 {
@@ -292,11 +297,13 @@ namespace GestGareC_Controller
                     {
                         DataRow m = ind.Rows.Cast<DataRow>().FirstOrDefault(i => i["Progressivo"].ToString() == r["Progressivo"].ToString().Trim() && i["Reiscrizione"].ToString() == r["reiscrizione"].ToString().Trim());
                         if (m == null) continue;
-                        string k = m["Squadra"] + "|" + m["Cat_Squadra"];
-                        if (!passiX.ContainsKey(k)) passiX[k] = new List<int>();
-                        int passo = batterieX.IndexOf(_05_Int(r["ID"]));
-                        while (passiX[k].Count <= passo) passiX[k].Add(0);
-                        passiX[k][passo] += _05_Int(r["buoni"]);
+                        foreach (string k in new[] { m["Squadra"] + "|" + m["Cat_Squadra"], m["Progressivo"] + "-" + m["Reiscrizione"] })
+                        {
+                            if (!passiX.ContainsKey(k)) passiX[k] = new List<int>();
+                            int passo = batterieX.IndexOf(_05_Int(r["ID"]));
+                            while (passiX[k].Count <= passo) passiX[k].Add(0);
+                            passiX[k][passo] += _05_Int(r["buoni"]);
+                        }
                     }
                 }
                 List<string> serie = ind.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(c => c.StartsWith(priorita ? "Campo" : "Serie") && c.Length > 5 && char.IsDigit(c[5])).ToList();
@@ -304,6 +311,7 @@ namespace GestGareC_Controller
                 var squadre = ind.Rows.Cast<DataRow>()
                     .Where(r => r["Squadra"].ToString() != "" && (string.IsNullOrEmpty(catSquadra) || r["Cat_Squadra"].ToString() == catSquadra.Trim()))
                     .GroupBy(r => r["Squadra"] + "|" + r["Cat_Squadra"])
+                    .Where(g => { int cr = _05_Int(g.First()["Criteri_Squadra"]), n; return !componenti.TryGetValue(cr, out n) || g.Count() >= n || accettaInferiore.Contains(cr); })
                     .Select(g =>
                     {
                         List<DataRow> membri = g.ToList();   // già in ordine di classifica individuale
@@ -354,7 +362,16 @@ namespace GestGareC_Controller
                         r["Totale"] = m["TotaleQualifica"];
                         r["Sp"] = m["SerieB"];
                         if (mixed)
+                        {
                             foreach (string c in new[] { "SerieA", "SerieB", "TotaleQualifica", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5" }) r[c] = m[c];
+                            // anche il tiratore ha i suoi valori di finale (le classifiche statiche li scrivono come numeri)
+                            List<int> pm = passiX.ContainsKey(m["Progressivo"] + "-" + m["Reiscrizione"]) ? passiX[m["Progressivo"] + "-" + m["Reiscrizione"]] : new List<int>();
+                            for (int i = 1; i < pm.Count; i++) pm[i] += pm[i - 1];
+                            r["Shoot IN"] = m["SerieA"].ToString().Split(' ').Sum(v => _05_Int(v)).ToString();
+                            for (int i = 0; i < 3; i++) r["Step" + (i + 1)] = i < pm.Count ? pm[i].ToString() : "";
+                            r["Totale Finale"] = pm.Count > 0 ? pm.Last().ToString() : m["TotaleQualifica"].ToString();
+                            r["Shoot OFF"] = m["SerieB"].ToString().Split(' ').Sum(v => _05_Int(v)).ToString();
+                        }
                         dt.Rows.Add(r);
                     }
                     DataRow t = dt.NewRow();
@@ -438,8 +455,8 @@ namespace GestGareC_Controller
                         }
                         continue;
                     }
-                    DataTable c = tutti(s.classifichespeciali) ? _05_Classifica_VS(anno, gara, 0, "1", s.serie, 0, "", false, "T", false, -1)
-                        : _05_ClassificaSpeciale_VS(anno, gara, s.classifichespeciali, "1", s.serie, 0);
+                    // tabella completa (con Fucile e Cartucce), generale o della classifica speciale scelta
+                    DataTable c = _05_CalcolaClassifica(anno, gara, 0, tutti(s.classifichespeciali) ? "" : s.classifichespeciali, "", "1", s.serie, 0, "", false, false);
                     foreach (DataRow r in c.Rows)
                     {
                         if (!tutti(s.categorie) && r["Categoria"].ToString() != s.categorie) continue;
