@@ -438,10 +438,12 @@ namespace GestGareC_Controller
                 Func<string, bool> tutti = v => string.IsNullOrEmpty(v) || v == "-";
                 var punti = new Dictionary<string, Dictionary<string, int>>();
                 var info = new Dictionary<string, string[]>();
+                var data = new Dictionary<string, string>();   // gara -> data di inizio (stessadata)
                 foreach (string g in s.gare)
                 {
                     string[] ag = g.Split('-');
                     int anno = _05_Int(ag[0]), gara = _05_Int(ag[1]);
+                    data[g] = _05_Leggi("select Data_Inizio from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara).Rows.Cast<DataRow>().Select(r => r[0].ToString()).FirstOrDefault() ?? g;
                     if (squadre)
                     {
                         DataTable t = _05_ClassificheSquadra_VS(anno, gara, true, "1", s.serie, tutti(s.categoriesquadra) ? "" : s.categoriesquadra);
@@ -463,6 +465,7 @@ namespace GestGareC_Controller
                         if (!tutti(s.qualifiche) && r["Qualifica"].ToString() != s.qualifiche) continue;
                         if (!tutti(s.fucili) && r["Fucile"].ToString() != s.fucili) continue;
                         if (!tutti(s.cartucce) && r["Cartucce"].ToString() != s.cartucce) continue;
+                        if (s.primaiscrizione == true && r["Reiscrizione"].ToString() != "0") continue;   // "Prende risultato prima iscrizione"
                         string k = r["Tessera"].ToString() != "" ? r["Tessera"].ToString() : r["Tiratore"].ToString();
                         info[k] = new[] { r["Tiratore"].ToString(), r["Tessera"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Fucile"].ToString(), r["Cartucce"].ToString() };
                         if (!punti.ContainsKey(k)) punti[k] = new Dictionary<string, int>();
@@ -477,10 +480,12 @@ namespace GestGareC_Controller
                 dt.Columns.Add("Punti", typeof(int));
                 var righe = punti.Select(p =>
                 {
-                    List<string> migliori = p.Value.OrderByDescending(v => v.Value).Take(numero).Select(v => v.Key).ToList();
-                    return new { Chiave = p.Key, Punti = p.Value, Migliori = migliori, Totale = migliori.Sum(m => p.Value[m]) };
+                    // "Stessa data -> risultato migliore": delle gare dello stesso giorno conta solo la migliore
+                    var valide = p.Value.Where(v => s.stessadata != true || !p.Value.Any(w => data[w.Key] == data[v.Key] && (w.Value > v.Value || (w.Value == v.Value && string.CompareOrdinal(w.Key, v.Key) < 0)))).ToList();
+                    List<string> migliori = valide.OrderByDescending(v => v.Value).Take(numero).Select(v => v.Key).ToList();
+                    return new { Chiave = p.Key, Punti = p.Value, Migliori = migliori, Totale = migliori.Sum(m => p.Value[m]), Gare = valide.Count };
                 })
-                    .Where(r => s.esclusigareinferiore != true || r.Punti.Count >= numero)          // escludi chi ha meno gare del numero richiesto
+                    .Where(r => s.esclusigareinferiore != true || r.Gare >= numero)          // escludi chi ha meno gare del numero richiesto
                     .OrderBy(r => s.rotturacatqua == true && !squadre ? info[r.Chiave][2] + "|" + info[r.Chiave][3] : "")  // classifica per categoria/qualifica
                     .ThenByDescending(r => r.Totale).ThenBy(r => r.Chiave).ToList();
                 int pos = 0;
@@ -516,7 +521,8 @@ namespace GestGareC_Controller
             {
                 DataTable premio = _05_Leggi("select * from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", anno, gara, gruppoPremio);
                 DataTable dt = new DataTable();
-                foreach (string c in new[] { "Posizione", "Nominativo", "Pettorale", "Categoria", "Qualifica", "Risultato", "Importo Lordo", "Reintegro", "Importo Netto",
+                // [5] lordo, [6] reintegro, [7] netto: le ricevute premi (Premi.xaml.cs) li leggono per posizione
+                foreach (string c in new[] { "Posizione", "Nominativo", "Pettorale", "Categoria", "Qualifica", "Importo Lordo", "Reintegro", "Importo Netto", "Risultato",
                     "Progressivo", "Reiscrizione", "Gruppo", "Descrizione", "Cognome", "Nome", "DataNascita", "CodiceFiscale", "Specialita", "DesGruppo",
                     "N_Componenti", "Flag_Inferiore", "SoloCategorie", "TotMinimoQua", "AccettaNumeroInferiore" }) dt.Columns.Add(c);
                 if (premio.Rows.Count == 0) return dt;
