@@ -387,8 +387,8 @@ namespace GestGareC_View
                                             // blank, 3 values are sent.
                                             for (int t = 1; t <= Convert.ToInt32(serie); t++)
                                             {
-                                                bool tryb = Int32.TryParse(dtClsSq.Rows[j]["Serie" + t.ToString()].ToString().Trim(), out int valoreSerie);
-                                                if (tryb) lstTeamSeriePt.Add(Convert.ToInt32(dtClsSq.Rows[j]["Serie" + t.ToString()]));
+                                                bool tryb = Int32.TryParse(dtClsSq.Rows[z]["Serie" + t.ToString()].ToString().Trim(), out int valoreSerie);
+                                                if (tryb) lstTeamSeriePt.Add(Convert.ToInt32(dtClsSq.Rows[z]["Serie" + t.ToString()]));
                                             }
 
                                             // Team rank n is taken from column 0 of the team row,

@@ -719,7 +719,7 @@ namespace GestGareC_View
                                         var seriesq = new List<int>();
                                         for (int j = 1; j <= Convert.ToInt32(numeropiattelli); j++)
                                         {
-                                            seriesq.Add(Convert.ToInt32(datiSquadra.Rows[i]["Serie" + j]));
+                                            seriesq.Add(Convert.ToInt32(datiSquadra.Rows[k]["Serie" + j]));
                                         }
 
                                         Pos1 = new TeamPositionSq
@@ -827,7 +827,7 @@ namespace GestGareC_View
                                                 var seriesq = new List<int>();
                                                 for (int jj = 1; jj <= Convert.ToInt32(numeropiattelli); jj++)
                                                 {
-                                                    seriesq.Add(Convert.ToInt32(datiSquadra.Rows[i]["Serie" + jj]));
+                                                    seriesq.Add(Convert.ToInt32(datiSquadra.Rows[k]["Serie" + jj]));
                                                 }
 
 
