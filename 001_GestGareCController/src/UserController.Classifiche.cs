@@ -443,7 +443,7 @@ namespace GestGareC_Controller
                 {
                     string[] ag = g.Split('-');
                     int anno = _05_Int(ag[0]), gara = _05_Int(ag[1]);
-                    data[g] = _05_Leggi("select Data_Inizio from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara).Rows.Cast<DataRow>().Select(r => r[0].ToString()).FirstOrDefault() ?? g;
+                    data[g] = _05_Leggi("select Data_Inizio from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara).Rows.Cast<DataRow>().Select(r => r[0].ToString()).FirstOrDefault(d => d != "") ?? g;
                     if (squadre)
                     {
                         DataTable t = _05_ClassificheSquadra_VS(anno, gara, true, "1", s.serie, tutti(s.categoriesquadra) ? "" : s.categoriesquadra);

@@ -110,7 +110,11 @@ namespace GestGare.Tests
             Assert.Equal(new[] { "93", "24", "69" }, new[] { f.Rows[0]["TotaleFinale"], f.Rows[0]["SerieF"], f.Rows[0]["TotaleQualifica"] });
             Assert.Equal("Progressivo,Reiscrizione,Tiratore,Categoria,Qualifica,Serie1,Serie2,Serie3,SerieA,TotaleQualifica,SerieF,TotaleFinale,ISSF Step 1",
                 string.Join(",", q.Columns.Cast<DataColumn>().Take(13).Select(c => c.ColumnName)));
-            Assert.Equal(8 + 18, q.Columns.Count);              // la stampa (003) legge le ultime 20 voci della riga per posizione
+            // le stampe (003) leggono le voci finali della riga per posizione: dopo Pettorale la classifica ha 6 colonne
+            // (Form1.5: 20 voci con Progressivo, Reiscrizione e la vuota finale), la priorità 5 (Form1.7), la speciale 4 (Form1.22)
+            Assert.Equal(6, q.Columns.Count - 1 - q.Columns.IndexOf("Pettorale"));
+            DataTable pr = UserController._05_ClassificaPriorita_VS(2091, 1, 0, "1", "3", 0, "", false), sp = g.c._05_ClassificaSpeciale(2091, 1, "VET", "1", "3", 0);
+            Assert.Equal(new[] { 5, 4 }, new[] { pr.Columns.Count - 1 - pr.Columns.IndexOf("Pettorale"), sp.Columns.Count - 1 - sp.Columns.IndexOf("Pettorale") });
             Assert.Equal("2", q.Rows[0]["SerieB"]);
             Assert.Equal(Ordine(f), Ordine(UserController._05_Classifica_VS(2091, 1, 0, "1", "3")));
         }
@@ -148,6 +152,7 @@ namespace GestGare.Tests
             Assert.Equal(0, UserController._05_ClassificheSquadra_VS(2091, 1, false, "1", "3", "9").Rows.Count);
             DataTable m = g.c._05_ClassificheSquadraMixedTeam(2091, 1, true, "1", "3", "", true);
             Assert.Equal(new object[] { "1", "144", "144", "3" }, new[] { m.Rows[2]["Posizione"], m.Rows[2]["Totale"], m.Rows[2]["Totale Finale"], m.Rows[2]["Shoot OFF"] });
+            Assert.Equal(new object[] { "0", "72", "2" }, new[] { m.Rows[0]["Shoot IN"], m.Rows[0]["Totale Finale"], m.Rows[0]["Shoot OFF"] });   // MainWindow li scrive come numeri
         }
 
         [Fact]
@@ -165,6 +170,7 @@ namespace GestGare.Tests
             DataTable p = g.c._08_premi(2091, 1, 1);
             Assert.Equal("2,1", Ordine(p));
             Assert.Equal(new[] { 100m, 80m, 40m }, new[] { p.Rows[0]["Importo Lordo"], p.Rows[0]["Importo Netto"], p.Rows[1]["Importo Netto"] }.Select(Convert.ToDecimal));
+            Assert.Equal(new[] { "Importo Lordo", "Reintegro", "Importo Netto" }, new[] { p.Columns[5].ColumnName, p.Columns[6].ColumnName, p.Columns[7].ColumnName });   // le ricevute leggono [5] [6] [7]
             Assert.Equal("1", Ordine(g.c._08_premi(2091, 1, 4)));                 // solo la serie 3 (premi_serie): 25 con shoot-off
             Assert.Equal("4", Ordine(UserController._08_premi_VS(2091, 1, 2)));   // P1 e P2 già premiati nei gruppi 1 e 4
             DataTable r = g.c._01_CalcolaPremiRiservati(5, "9", 2091, 1);
@@ -183,6 +189,9 @@ namespace GestGare.Tests
             Assert.Equal(new object[] { "T3", "75", "-70" }, new[] { t.Rows[0]["Tessera"], t.Rows[0]["Totale"], t.Rows[0]["2091-1"] });
             s.numerogare = "2";
             Assert.Equal("145", g.c._10_ClassificaPiùGare(s).Rows[0]["Totale"]);
+            s.primaiscrizione = true;                                            // ROSSI in gara 2: 70 della prima iscrizione, non 71
+            Assert.Equal("70", g.c._10_ClassificaPiùGare(s).Rows.Cast<DataRow>().First(r => r["Tessera"].ToString() == "T1")["2091-2"]);
+            s.primaiscrizione = null;
             s.esclusigareinferiore = true;                                       // solo chi ha tirato due gare
             Assert.Equal("T3,T1", Ordine(g.c._10_ClassificaPiùGare(s), "Tessera"));
         }
