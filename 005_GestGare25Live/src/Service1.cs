@@ -951,11 +951,11 @@ namespace GestGare25Live
                     DataTable data = new DataTable();
                     if (gestione_campi.Rows[0][0].ToString().Trim() == "0")
                     {
-                        data = UserController._05_Classifica_VS(Convert.ToInt32(dtGruppi_Classifiche.Rows[i][0].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][1].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), Serie, riga2, Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), "", false, "T", true, -1);
+                        data = UserController._05_Classifica_VS(Convert.ToInt32(dtGruppi_Classifiche.Rows[i][0].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][1].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), Serie, riga2, 0, "", false, "T", true, -1);
                     }
                     else
                     {
-                        data = UserController._05_ClassificaPriorita_VS(Convert.ToInt32(Convert.ToInt32(dtGruppi_Classifiche.Rows[i][0].ToString().Trim())), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][1].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), Serie, riga2, Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), "", false);
+                        data = UserController._05_ClassificaPriorita_VS(Convert.ToInt32(Convert.ToInt32(dtGruppi_Classifiche.Rows[i][0].ToString().Trim())), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][1].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), Serie, riga2, 0, "", false);
                     }
 
                     for (int k = 0; k < data.Rows.Count; k++)
@@ -1206,7 +1206,7 @@ namespace GestGare25Live
                     riga2 = programma.Rows[0][0].ToString().Trim();
                     riga1 = programma.Rows[0][1].ToString().Trim();
 
-                    DataTable data = UserController._05_Classifica_VS(Convert.ToInt32(dtGruppi_Classifiche.Rows[i][0].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][1].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), Serie, riga2, Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), "", false, "T", true, -1);
+                    DataTable data = UserController._05_Classifica_VS(Convert.ToInt32(dtGruppi_Classifiche.Rows[i][0].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][1].ToString().Trim()), Convert.ToInt32(dtGruppi_Classifiche.Rows[i][2].ToString().Trim()), Serie, riga2, 0, "", false, "T", true, -1);
                     string sql1 = @"SELECT * FROM gestgaredb.premi where Anno = " + anno + @" and Gara = " + gara + @" order by Anno, Gara";
                     DataTable dtPremi = UserController.EseguiQuery_VS(sql1);
                     sql1 = "delete from " + codicelicenza + ".premi where Anno = " + anno + " and Gara = " + gara + " and CodiceGruppo = "
