@@ -163,8 +163,8 @@ namespace GestGareC_Controller
                 _opX("delete from gruppi where IdGara=@p0", id);
                 for (int i = 0; i < _opI(dg, "NumeroClassifiche"); i++)
                 {
-                    int idg = _opX("insert into gruppi (IdGara, Anno, Gara, Tipo, Gruppo, Descrizione, TipoFinale, Online) values (@p0,@p1,@p2,'C',@p3,@p4,@p5,@p6)",
-                        id, anno, gara, _opI(dg, "Gruppo" + i), _opS(dg, "DesGruppo" + i), _opS(dg, "TipoFinale" + i), _opS(dg, "Pubblica" + i, "S"));
+                    int idg = _opX("insert into gruppi (IdGara, Anno, Gara, Tipo, Gruppo, Descrizione, TipoFinale, Online, GruppoPriorita) values (@p0,@p1,@p2,'C',@p3,@p4,@p5,@p6,@p7)",
+                        id, anno, gara, _opI(dg, "Gruppo" + i), _opS(dg, "DesGruppo" + i), _opS(dg, "TipoFinale" + i), _opS(dg, "Pubblica" + i, "S"), _opI(dg, "GruppiPriorita" + i));
                     foreach (string cq in _opS(dg, "Scelte" + i).Split('|').Where(x => x.Trim() != ""))
                     {
                         string[] c = cq.Split(';');
@@ -200,7 +200,8 @@ namespace GestGareC_Controller
                         int s = _opI(r[1]);
                         if (!serieRot.ContainsKey(s))
                             serieRot[s] = _opX("insert into sequenzacampi (Anno, Gara, N_Serie, Giorno, MatPom, idGara) values (@p0,@p1,@p2,0,'',@p3)", anno, gara, s, id);
-                        _opX("insert into sequenzacampi_dett values (@p0,@p1,@p2)", serieRot[s], _opI(r[0]), _opI(dg, n));
+                        // Progressivo = posizione della colonna nella riga della serie (le colonne di dg seguono l'ordine della griglia)
+                        _opX("insert into sequenzacampi_dett select @p0, count(*) + 1, @p1 from sequenzacampi_dett where id_sequenzacampi=@p0", serieRot[s], _opI(dg, n));
                     }
                 }
                 return true;

@@ -21,14 +21,16 @@ namespace GestGareC_Controller
         {
             try
             {
-                int idgara = _opI(r, "IdGara"), giorno = _opI(r, "Giorno", 1), campo = _opI(r, "Campo");
+                // Campo = campo fisico (campoInt); in batterie.Campo va la sua sequenza tra i campi della gara
+                int idgara = _opI(r, "IdGara"), giorno = _opI(r, "Giorno", 1), fisico = _opI(r, "Campo");
                 DataTable pr = _opQ("select * from programma where id=@p0", idgara);
                 if (pr.Rows.Count == 0) return false;
                 squadra = _opI(r, "Squadra");
                 if (squadra == 0)
                     squadra = 1 + Math.Max(_opI(_opQ("select max(Squadra) from batterie where idgara=@p0", idgara).Rows[0][0]),
                         _opI(_opQ("select max(g.N_Squadra) from iscrizioni i join iscrizioni_giorni g on g.idIscrizioni=i.id where i.IdGara=@p0", idgara).Rows[0][0]));
-                int fisico = campo > 0 ? _opCampi(idgara, campo)[campo - 1] : 0;
+                DataTable seq = _opQ("select Sequenza from programma_campi where idprogramma=@p0 and Campo=@p1", idgara, fisico);
+                int campo = seq.Rows.Count > 0 ? _opI(seq.Rows[0][0]) : fisico;
                 batteria = 1 + _opI(_opQ("select max(Batteria) from batterie where idgara=@p0 and giorno=@p1 and CampoFisico=@p2", idgara, giorno, fisico).Rows[0][0]);
                 DateTime data;
                 if (!DateTime.TryParse(_opS(r, "DataBatteria"), out data)) data = DateTime.Today;
@@ -335,11 +337,12 @@ namespace GestGareC_Controller
 
         // ---------------------------------------------------------------- statini ed elenchi
 
+        // colonne lette a posizione dalle pagine: 0-7 intestazione, 8 piattelli, 9 zeri, 10 buoni, 13 pettorale
         private static DataTable _opStatino(string filtro, string ordine, params object[] v)
         {
             DataTable t = _opQ("select date_format(ifnull(b.data, p.Data_Inizio),'%Y-%m-%d') Data, b.CampoFisico Campo, b.Batteria, b.Squadra, b.Serie, bp.Posizione, " +
-                "ifnull(i.Cognome_Nome,'') Tiratore, ifnull(i.Categoria,'') Categoria, ifnull(bp.Piattelli1,'') Piattelli, bp.zeri Zeri, bp.buoni Buoni, bp.pettorale Pettorale, " +
-                "ifnull(i.Qualifica,'') Qualifica, b.ID from batterie b join programma p on p.id=b.idgara join batterie_posizione bp on bp.idBatteria=b.ID " +
+                "ifnull(i.Cognome_Nome,'') Tiratore, ifnull(i.Categoria,'') Categoria, ifnull(bp.Piattelli1,'') Piattelli, bp.zeri Zeri, bp.buoni Buoni, ifnull(i.Qualifica,'') Qualifica, " +
+                "b.ID, bp.pettorale Pettorale from batterie b join programma p on p.id=b.idgara join batterie_posizione bp on bp.idBatteria=b.ID " +
                 "left join iscrizioni i on i.IdGara=b.idgara and i.Progressivo=bp.Progressivo and i.Reiscrizione=bp.reiscrizione and bp.Progressivo>0 " +
                 "where p.Anno=@p0 and p.Gara=@p1 and " + filtro + " order by " + ordine, v);
             return t;
@@ -382,7 +385,7 @@ namespace GestGareC_Controller
             try
             {
                 string sql = "select i.Progressivo, i.Reiscrizione, i.Cognome_Nome, i.Tessera, i.Categoria, i.Qualifica, i.Nazione, i.Squadra, i.Cat_Squadra, i.Societa, " +
-                    "i.Fucile, i.Cartucce, i.GruppoSorteggio, i.MatPom, i.GiornoIsc from iscrizioni i where i.Anno=@p0 and i.Gara=@p1";
+                    "i.Fucile, i.Cartucce, i.GruppoSorteggio, i.MatPom, i.GiornoIsc, (select max(g.Pettorale) from iscrizioni_giorni g where g.idIscrizioni=i.id) Pettorale from iscrizioni i where i.Anno=@p0 and i.Gara=@p1";
                 string[] campi = { "Categoria", "Qualifica", "Squadra", "Nazione", "Fucile", "Cartucce", null, "Societa" };
                 object[] v = { anno, gara, cat, qua, squadra, nazione, fucile, cartucce, claSpe, societa };
                 for (int k = 0; k < campi.Length; k++)
@@ -418,10 +421,11 @@ namespace GestGareC_Controller
 
         // ---------------------------------------------------------------- centraline
 
-        /// <summary>Invia alla centralina Elfipa la batteria del campo (formato e porta della classe CentralinaElfipa).</summary>
+        /// <summary>Invia alla centralina Elfipa la batteria del campo fisico (formato e porta della classe CentralinaElfipa).</summary>
         public bool _20C00_InviaBatterieElfipa(int idgara, int gara, string specialita, int campo, int batteria, string porta, ref string messaggio)
         {
-            return new CentralinaElfipa()._old_InviaBatterieElfipa(idgara, batteria, campo, ref messaggio);
+            new CentralinaElfipa().InviaBatterieElfipaNoAsync(idgara, batteria, campo);
+            return true;
         }
 
         /// <summary>Una riga per campo dell'impianto: Campo, Gara, Abil, idGara, giorno, Batteria, Spec., Descrizione, Stato (batteria in corso oggi).</summary>

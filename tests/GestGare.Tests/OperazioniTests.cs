@@ -60,7 +60,7 @@ namespace GestGare.Tests
             Assert.Equal(2, ca.Rows.Count);
             Assert.Equal("EC;M|", gr.Rows[0]["Scelte"]);
             Assert.True(c.LeggiGaraDettagli("2092", "1", ref rot, ref campi, ref gc));
-            Assert.Equal("11,12", string.Join(",", campi.Rows.Cast<DataRow>().Select(r => r["Campo"])));
+            Assert.Equal("11,12", string.Join(",", campi.Rows.Cast<DataRow>().Select(r => r[1])));
             Assert.Equal("1|2", rot.Rows[0]["Campi"]);
             Assert.Equal("1|2", gc.Rows[0]["Prog"]);
         }
@@ -197,7 +197,7 @@ namespace GestGare.Tests
             int id = Gara(5, "2", new[] { 1 });
             Iscrivi(id, 5, 1);
             Iscrivi(id, 5, 2, "SE");
-            DataTable r = Riga("IdGara", id, "Anno", 2092, "Gara", 5, "Gruppo", 0, "Campo", 1, "Giorno", 1, "Squadra", 0, "Serie", "1", "Orario", "10:00",
+            DataTable r = Riga("IdGara", id, "Anno", 2092, "Gara", 5, "Gruppo", 0, "Campo", 11, "Giorno", 1, "Squadra", 0, "Serie", "1", "Orario", "10:00",
                 "Descrizione", "", "DataBatteria", "2092-06-01", "NComponenti", 2, "NFasi", 1, "Progressivo", 1, "Reiscrizione", "0");
             r.Rows.Add(); r.Rows[1]["Progressivo"] = 2; r.Rows[1]["Reiscrizione"] = "0";
             int sq = 0, batt = 0;
