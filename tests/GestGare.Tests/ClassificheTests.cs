@@ -156,6 +156,25 @@ namespace GestGare.Tests
         }
 
         [Fact]
+        public void Squadre_incomplete_e_piu_gare_stessa_data()   // gara 2097/1 e 2097/2, stesso giorno
+        {
+            g.Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = 2097)");
+            foreach (string t in new[] { "batterie", "iscrizioni", "criterisquadre", "programma" }) g.Sql("delete from " + t + " where Anno = 2097");
+            g.Sql("insert into criterisquadre (Anno, Gara, N_Componenti, AccettaNumeroInferiore) values (2097, 1, 3, FALSE)");
+            g.Sql("insert into programma (Anno, Gara, Data_Inizio) values (2097, 1, '2097-01-01'), (2097, 2, '2097-01-01')");
+            g.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Squadra, Cat_Squadra, Criteri_Squadra) select 2097, 1, p, 0, 'X', concat('X', p), " +
+                "if(p < 4, 'S1', 'S2'), '1', (select max(id) from criterisquadre) from (select 1 p union select 2 union select 3 union select 4) n union all select 2097, 2, 1, 0, 'X', 'X1', '', '', ''");
+            g.Sql("insert into batterie (idgara, Anno, Gara, Serie) values (0, 2097, 1, '1'); insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) values " +
+                "(LAST_INSERT_ID(), 1, 0, 20), (LAST_INSERT_ID(), 2, 0, 20), (LAST_INSERT_ID(), 3, 0, 20), (LAST_INSERT_ID(), 4, 0, 25); insert into batterie (idgara, Anno, Gara, Serie) values (0, 2097, 2, '1');" +
+                "insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) values (LAST_INSERT_ID(), 1, 0, 24)");
+            Assert.Equal("S1", Ordine(UserController._05_ClassificheSquadra_VS(2097, 1, true, "1", "1", ""), "Squadra").Trim(','));   // S2 ha 1 tiratore su 3
+            g.Sql("update criterisquadre set AccettaNumeroInferiore = TRUE where Anno = 2097");
+            Assert.Equal("S1,,S2", Ordine(UserController._05_ClassificheSquadra_VS(2097, 1, true, "1", "1", ""), "Squadra").Trim(','));
+            DataRow x1 = g.c._10_ClassificaPiùGare(new PiuGareImpostazioni { gare = new[] { "2097-1", "2097-2" }, numerogare = "2", serie = "1", stessadata = true }).Rows[1];
+            Assert.Equal(new object[] { "X1", "24", "-20" }, new[] { x1["Tessera"], x1["Totale"], x1["2097-1"] });   // dello stesso giorno conta la migliore
+        }
+
+        [Fact]
         public void Speciale_e_trofeo_solo_i_loro_tiratori()
         {
             Assert.Equal("5", Ordine(g.c._05_ClassificaSpeciale(2091, 1, "VET", "1", "3", 0)));
