@@ -24,6 +24,9 @@ for h in localhost 127.0.0.1 %; do
   GRANT ALL PRIVILEGES ON ep0001.* TO 'MPGG'@'$h'; GRANT SELECT ON gestgaredb.* TO 'MPGG'@'$h';"
 done
 mysql < "$here/stubs/ep/ep0001.sql"
+# With no interface settings yet, the drivers' settings point at the stand-ins (README.live.md).
+mysql -e "INSERT INTO gestgaredb.impostazioni_interfacce (ELFIPAPORTASERIALE, ELFIPAFREQUENZA, ELFIPABATTERIE, SERVEREP, MULTIPULLFREQUENZA)
+  SELECT '/tmp/ttyElfipaCtl', 100, 10, '127.0.0.1', 500 FROM DUAL WHERE NOT EXISTS (SELECT * FROM gestgaredb.impostazioni_interfacce)" 2>/dev/null || true
 # The live database is named after the club code (TA02 -> TAXX, as the service maps it).
 code=$(mysql -N -e "SELECT IF(UPPER(TRIM(Codice_Societa)) = 'TA02', 'TAXX', TRIM(Codice_Societa)) FROM gestgaredb.impostazioni LIMIT 1" 2>/dev/null || true)
 if [ -n "$code" ]; then
