@@ -12,7 +12,7 @@ SHIM=/usr/local/lib/gestgare/libmodemshim.so
 need=""
 for p in socat gcc python3; do command -v $p >/dev/null || need="$need $p"; done
 if [ -n "$need" ]; then apt-get update -qq && apt-get install -y -qq $need >/dev/null; fi
-grep -q '[[:space:]]live-server\.example' /etc/hosts || echo "127.0.0.1 live-server.example" >> /etc/hosts
+grep -q '[[:space:]]live-server\.example' /etc/hosts || echo "127.0.0.1 live-server.example" >> /etc/hosts || echo "stubs-setup: cannot write /etc/hosts" >&2
 mkdir -p "$(dirname $SHIM)"
 gcc -shared -fPIC -O2 -o $SHIM "$here/stubs/elfipa/modemshim.c" -ldl
 mysql -e "SET GLOBAL local_infile = 1;
