@@ -20,31 +20,7 @@ namespace GestGareC_Controller
     // Classifiche e premi. Le righe tornano già in ordine di classifica (posizione = indice + 1).
     public partial class UserController
     {
-        #region accesso al database con parametri
-        private static DataTable _05_Leggi(string sql, params object[] valori)
-        {
-            using (MySqlConnection cn = new MySqlConnection(glo.connectionString))
-            using (MySqlCommand cmd = new MySqlCommand(sql, cn))
-            {
-                cmd.CommandTimeout = 0;
-                for (int i = 0; i < valori.Length; i++) cmd.Parameters.AddWithValue("@p" + i, valori[i]);
-                DataTable dt = new DataTable();
-                new MySqlDataAdapter(cmd).Fill(dt);
-                return dt;
-            }
-        }
-        private static long _05_Esegui(string sql, params object[] valori)
-        {
-            using (MySqlConnection cn = new MySqlConnection(glo.connectionString))
-            using (MySqlCommand cmd = new MySqlCommand(sql, cn))
-            {
-                cn.Open();
-                for (int i = 0; i < valori.Length; i++) cmd.Parameters.AddWithValue("@p" + i, valori[i]);
-                cmd.ExecuteNonQuery();
-                return cmd.LastInsertedId;
-            }
-        }
-        private static int _05_Int(object o) { int n; return int.TryParse(Convert.ToString(o).Trim(), out n) ? n : 0; }
+        #region conversioni
         private static decimal _05_Dec(object o)
         {
             decimal d; string s = Convert.ToString(o).Trim().Replace(',', '.');
@@ -84,10 +60,10 @@ namespace GestGareC_Controller
         {
             try
             {
-                int da = _05_Int(serieDa), a = _05_Int(serieA);
+                int da = _opI(serieDa), a = _opI(serieA);
                 if (da < 1) da = 1;
-                DataTable iscr = _05_Leggi("select * from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1 order by Progressivo, Reiscrizione", anno, gara);
-                DataTable ris = _05_Leggi("select b.ID, b.Serie, b.Descrizione, b.Campo, b.giorno, ifnull(b.GRUPPO, 0) GRUPPO, bp.Progressivo, bp.reiscrizione, bp.buoni, bp.pettorale " +
+                DataTable iscr = _opQ("select * from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1 order by Progressivo, Reiscrizione", anno, gara);
+                DataTable ris = _opQ("select b.ID, b.Serie, b.Descrizione, b.Campo, b.giorno, ifnull(b.GRUPPO, 0) GRUPPO, bp.Progressivo, bp.reiscrizione, bp.buoni, bp.pettorale " +
                     "from gestgaredb.batterie b, gestgaredb.batterie_posizione bp where bp.idBatteria = b.ID and b.Anno = @p0 and b.Gara = @p1 " +
                     "and bp.Progressivo > 0 order by b.ID, bp.Posizione", anno, gara);
 
@@ -95,22 +71,22 @@ namespace GestGareC_Controller
                 if (gruppo > 0)
                 {
                     catqua = new List<string[]>();
-                    foreach (DataRow r in _05_Leggi("select c.* from gestgaredb.gruppi_catqua c, gestgaredb.gruppi g where c.idgruppi = g.id and g.Anno = @p0 and g.Gara = @p1 and g.Gruppo = @p2", anno, gara, gruppo).Rows)
+                    foreach (DataRow r in _opQ("select c.* from gestgaredb.gruppi_catqua c, gestgaredb.gruppi g where c.idgruppi = g.id and g.Anno = @p0 and g.Gara = @p1 and g.Gruppo = @p2", anno, gara, gruppo).Rows)
                         catqua.Add(new[] { r[1].ToString().Trim(), r[2].ToString().Trim() });
                 }
                 HashSet<string> speciali = null;
                 if (!string.IsNullOrEmpty(claSpe))
                 {
                     speciali = new HashSet<string>();
-                    foreach (DataRow r in _05_Leggi("select idIscrizioni from gestgaredb.iscrizioni_classifichespeciali where classifica_speciale = @p0", claSpe).Rows)
+                    foreach (DataRow r in _opQ("select idIscrizioni from gestgaredb.iscrizioni_classifichespeciali where classifica_speciale = @p0", claSpe).Rows)
                         speciali.Add(r[0].ToString().Trim());
                 }
 
                 // Campi in ordine di sequenza per la classifica a priorità
                 List<int> campi = new List<int>();
                 if (priorita)
-                    foreach (DataRow r in _05_Leggi("select c.Campo from gestgaredb.programma_campi c, gestgaredb.programma p where c.idprogramma = p.id and p.Anno = @p0 and p.Gara = @p1 order by c.Sequenza", anno, gara).Rows)
-                        if (!campi.Contains(_05_Int(r[0]))) campi.Add(_05_Int(r[0]));
+                    foreach (DataRow r in _opQ("select c.Campo from gestgaredb.programma_campi c, gestgaredb.programma p where c.idprogramma = p.id and p.Anno = @p0 and p.Gara = @p1 order by c.Sequenza", anno, gara).Rows)
+                        if (!campi.Contains(_opI(r[0]))) campi.Add(_opI(r[0]));
 
                 Dictionary<string, RigaTiratore> tiratori = new Dictionary<string, RigaTiratore>();
                 List<RigaTiratore> elenco = new List<RigaTiratore>();
@@ -124,7 +100,7 @@ namespace GestGareC_Controller
                         string sq = r["Squadra"].ToString().Trim();
                         if (squadra.Trim() != sq && squadra.Trim() != (sq + " - " + r["Cat_Squadra"].ToString().Trim() + " - " + r["Criteri_Squadra"].ToString().Trim()).Trim()) continue;
                     }
-                    RigaTiratore t = new RigaTiratore { Iscr = r, Progressivo = _05_Int(r["Progressivo"]), Reiscrizione = _05_Int(r["Reiscrizione"]) };
+                    RigaTiratore t = new RigaTiratore { Iscr = r, Progressivo = _opI(r["Progressivo"]), Reiscrizione = _opI(r["Reiscrizione"]) };
                     tiratori[t.Progressivo + "-" + t.Reiscrizione] = t;
                     elenco.Add(t);
                 }
@@ -134,22 +110,22 @@ namespace GestGareC_Controller
                 foreach (DataRow r in ris.Rows)
                 {
                     RigaTiratore t;
-                    if (!tiratori.TryGetValue(_05_Int(r["Progressivo"]) + "-" + _05_Int(r["reiscrizione"]), out t)) continue;
+                    if (!tiratori.TryGetValue(_opI(r["Progressivo"]) + "-" + _opI(r["reiscrizione"]), out t)) continue;
                     string serie = r["Serie"].ToString().Trim().ToUpper();
-                    int buoni = _05_Int(r["buoni"]);
-                    if (_05_Int(r["pettorale"]) > 0) t.Pettorale = r["pettorale"].ToString().Trim();
+                    int buoni = _opI(r["buoni"]);
+                    if (_opI(r["pettorale"]) > 0) t.Pettorale = r["pettorale"].ToString().Trim();
                     int ns;
                     if (int.TryParse(serie, out ns))
                     {
                         if (ns < da || ns > a || (soloSerie != null && soloSerie.Count > 0 && !soloSerie.Contains(ns))) continue;
                         if (giorno != "T" && giorno != "" && r["giorno"].ToString().Trim() != giorno) continue;
-                        int chiave = priorita ? _05_Int(r["Campo"]) : ns;
+                        int chiave = priorita ? _opI(r["Campo"]) : ns;
                         t.Serie[chiave] = (t.Serie.ContainsKey(chiave) ? t.Serie[chiave] : 0) + buoni;
                         t.Totale += buoni;
                     }
                     else if (serie == "A") t.ShootIn.Add(buoni);
                     else if (serie == "B") t.ShootOff.Add(buoni);
-                    else if ((serie == "F" || ("IJKLM".Contains(serie) && serie.Length == 1)) && _05_Int(r["GRUPPO"]) != gruppo) continue;   // la finale è del suo gruppo
+                    else if ((serie == "F" || ("IJKLM".Contains(serie) && serie.Length == 1)) && _opI(r["GRUPPO"]) != gruppo) continue;   // la finale è del suo gruppo
                     else if (serie == "F") { t.SerieF += buoni; t.HaFinale = true; }
                     else if ("IJKLM".Contains(serie) && serie.Length == 1) { t.Issf.Add((t.Issf.Count > 0 ? t.Issf[t.Issf.Count - 1] : 0) + buoni); t.HaFinale = true; }
                     else if ((serie == "T" || serie.StartsWith("L")) && trofeo != "" && r["Descrizione"].ToString().Trim() == trofeo) { t.SerieT += buoni; t.HaTrofeo = true; }
@@ -193,7 +169,7 @@ namespace GestGareC_Controller
                 };
                 elenco.Sort(confronto);
                 // "Reiscritti con più posizioni in classifica" (programma.FlagReiClass = S); altrimenti solo la migliore iscrizione
-                DataTable prog = _05_Leggi("select FlagReiClass from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
+                DataTable prog = _opQ("select FlagReiClass from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
                 if (prog.Rows.Count == 0 || prog.Rows[0][0].ToString().Trim() != "S")
                     elenco = elenco.GroupBy(t => t.Progressivo).Select(g => g.First()).ToList();
                 if (limite > 0) elenco = elenco.Take(limite).ToList();
@@ -281,18 +257,18 @@ namespace GestGareC_Controller
             {
                 Dictionary<int, int> componenti = new Dictionary<int, int>();
                 HashSet<int> accettaInferiore = new HashSet<int>();   // criteri con AccettaNumeroInferiore: in classifica anche le squadre incomplete
-                foreach (DataRow r in _05_Leggi("select id, N_Componenti, ifnull(AccettaNumeroInferiore, 0) + 0 from gestgaredb.criterisquadre where Anno = @p0 and Gara = @p1", anno, gara).Rows)
+                foreach (DataRow r in _opQ("select id, N_Componenti, ifnull(AccettaNumeroInferiore, 0) + 0 from gestgaredb.criterisquadre where Anno = @p0 and Gara = @p1", anno, gara).Rows)
                 {
-                    componenti[_05_Int(r[0])] = _05_Int(r[1]);
-                    if (_05_Int(r[2]) != 0) accettaInferiore.Add(_05_Int(r[0]));
+                    componenti[_opI(r[0])] = _opI(r[1]);
+                    if (_opI(r[2]) != 0) accettaInferiore.Add(_opI(r[0]));
                 }
                 // Passi della finale a squadre miste (batterie X), per squadra e per tiratore (Progressivo-Reiscrizione)
                 Dictionary<string, List<int>> passiX = new Dictionary<string, List<int>>();
                 if (mixed && finale)
                 {
-                    DataTable x = _05_Leggi("select b.ID, bp.Progressivo, bp.reiscrizione, bp.buoni from gestgaredb.batterie b, gestgaredb.batterie_posizione bp " +
+                    DataTable x = _opQ("select b.ID, bp.Progressivo, bp.reiscrizione, bp.buoni from gestgaredb.batterie b, gestgaredb.batterie_posizione bp " +
                         "where bp.idBatteria = b.ID and b.Anno = @p0 and b.Gara = @p1 and b.Serie = 'X' order by b.ID", anno, gara);
-                    List<int> batterieX = x.Rows.Cast<DataRow>().Select(r => _05_Int(r["ID"])).Distinct().ToList();
+                    List<int> batterieX = x.Rows.Cast<DataRow>().Select(r => _opI(r["ID"])).Distinct().ToList();
                     foreach (DataRow r in x.Rows)
                     {
                         DataRow m = ind.Rows.Cast<DataRow>().FirstOrDefault(i => i["Progressivo"].ToString() == r["Progressivo"].ToString().Trim() && i["Reiscrizione"].ToString() == r["reiscrizione"].ToString().Trim());
@@ -300,9 +276,9 @@ namespace GestGareC_Controller
                         foreach (string k in new[] { m["Squadra"] + "|" + m["Cat_Squadra"], m["Progressivo"] + "-" + m["Reiscrizione"] })
                         {
                             if (!passiX.ContainsKey(k)) passiX[k] = new List<int>();
-                            int passo = batterieX.IndexOf(_05_Int(r["ID"]));
+                            int passo = batterieX.IndexOf(_opI(r["ID"]));
                             while (passiX[k].Count <= passo) passiX[k].Add(0);
-                            passiX[k][passo] += _05_Int(r["buoni"]);
+                            passiX[k][passo] += _opI(r["buoni"]);
                         }
                     }
                 }
@@ -311,12 +287,12 @@ namespace GestGareC_Controller
                 var squadre = ind.Rows.Cast<DataRow>()
                     .Where(r => r["Squadra"].ToString() != "" && (string.IsNullOrEmpty(catSquadra) || r["Cat_Squadra"].ToString() == catSquadra.Trim()))
                     .GroupBy(r => r["Squadra"] + "|" + r["Cat_Squadra"])
-                    .Where(g => { int cr = _05_Int(g.First()["Criteri_Squadra"]), n; return !componenti.TryGetValue(cr, out n) || g.Count() >= n || accettaInferiore.Contains(cr); })
+                    .Where(g => { int cr = _opI(g.First()["Criteri_Squadra"]), n; return !componenti.TryGetValue(cr, out n) || g.Count() >= n || accettaInferiore.Contains(cr); })
                     .Select(g =>
                     {
                         List<DataRow> membri = g.ToList();   // già in ordine di classifica individuale
                         int n = 0;
-                        componenti.TryGetValue(_05_Int(membri[0]["Criteri_Squadra"]), out n);
+                        componenti.TryGetValue(_opI(membri[0]["Criteri_Squadra"]), out n);
                         List<DataRow> contano = n > 0 ? membri.Take(n).ToList() : membri;
                         List<int> passi = passiX.ContainsKey(g.Key) ? passiX[g.Key] : new List<int>();
                         for (int i = 1; i < passi.Count; i++) passi[i] += passi[i - 1];
@@ -324,9 +300,9 @@ namespace GestGareC_Controller
                         {
                             Membri = membri,
                             Contano = contano,
-                            Totale = contano.Sum(r => _05_Int(r["TotaleQualifica"])),
-                            ShootIn = membri.Sum(r => r["SerieA"].ToString().Split(' ').Sum(v => _05_Int(v))),
-                            ShootOff = membri.Sum(r => r["SerieB"].ToString().Split(' ').Sum(v => _05_Int(v))),
+                            Totale = contano.Sum(r => _opI(r["TotaleQualifica"])),
+                            ShootIn = membri.Sum(r => r["SerieA"].ToString().Split(' ').Sum(v => _opI(v))),
+                            ShootOff = membri.Sum(r => r["SerieB"].ToString().Split(' ').Sum(v => _opI(v))),
                             Passi = passi
                         };
                     }).ToList();
@@ -367,10 +343,10 @@ namespace GestGareC_Controller
                             // anche il tiratore ha i suoi valori di finale (le classifiche statiche li scrivono come numeri)
                             List<int> pm = passiX.ContainsKey(m["Progressivo"] + "-" + m["Reiscrizione"]) ? passiX[m["Progressivo"] + "-" + m["Reiscrizione"]] : new List<int>();
                             for (int i = 1; i < pm.Count; i++) pm[i] += pm[i - 1];
-                            r["Shoot IN"] = m["SerieA"].ToString().Split(' ').Sum(v => _05_Int(v)).ToString();
+                            r["Shoot IN"] = m["SerieA"].ToString().Split(' ').Sum(v => _opI(v)).ToString();
                             for (int i = 0; i < 3; i++) r["Step" + (i + 1)] = i < pm.Count ? pm[i].ToString() : "";
                             r["Totale Finale"] = pm.Count > 0 ? pm.Last().ToString() : m["TotaleQualifica"].ToString();
-                            r["Shoot OFF"] = m["SerieB"].ToString().Split(' ').Sum(v => _05_Int(v)).ToString();
+                            r["Shoot OFF"] = m["SerieB"].ToString().Split(' ').Sum(v => _opI(v)).ToString();
                         }
                         dt.Rows.Add(r);
                     }
@@ -379,7 +355,7 @@ namespace GestGareC_Controller
                     t["Squadra"] = s.Membri[0]["Squadra"];
                     t["Categoria_Squadra"] = s.Membri[0]["Cat_Squadra"];
                     t["Nominativo"] = "";
-                    foreach (string c in serie) t[priorita ? "C" + c.Substring(5) : c] = s.Contano.Sum(m => _05_Int(m[c])).ToString();
+                    foreach (string c in serie) t[priorita ? "C" + c.Substring(5) : c] = s.Contano.Sum(m => _opI(m[c])).ToString();
                     t["Totale"] = s.Totale.ToString();
                     t["Sp"] = s.ShootOff.ToString();
                     if (mixed)
@@ -434,7 +410,7 @@ namespace GestGareC_Controller
             try
             {
                 bool squadre = s.tipoclassifica >= 1;   // 1 squadre, 2 squadre prefissate
-                int numero = Math.Max(1, _05_Int(s.numerogare));
+                int numero = Math.Max(1, _opI(s.numerogare));
                 Func<string, bool> tutti = v => string.IsNullOrEmpty(v) || v == "-";
                 var punti = new Dictionary<string, Dictionary<string, int>>();
                 var info = new Dictionary<string, string[]>();
@@ -442,8 +418,8 @@ namespace GestGareC_Controller
                 foreach (string g in s.gare)
                 {
                     string[] ag = g.Split('-');
-                    int anno = _05_Int(ag[0]), gara = _05_Int(ag[1]);
-                    data[g] = _05_Leggi("select Data_Inizio from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara).Rows.Cast<DataRow>().Select(r => r[0].ToString()).FirstOrDefault(d => d != "") ?? g;
+                    int anno = _opI(ag[0]), gara = _opI(ag[1]);
+                    data[g] = _opQ("select Data_Inizio from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara).Rows.Cast<DataRow>().Select(r => r[0].ToString()).FirstOrDefault(d => d != "") ?? g;
                     if (squadre)
                     {
                         DataTable t = _05_ClassificheSquadra_VS(anno, gara, true, "1", s.serie, tutti(s.categoriesquadra) ? "" : s.categoriesquadra);
@@ -453,7 +429,7 @@ namespace GestGareC_Controller
                             string k = r["Squadra"].ToString();
                             info[k] = new[] { k, r["Categoria_Squadra"].ToString() };
                             if (!punti.ContainsKey(k)) punti[k] = new Dictionary<string, int>();
-                            punti[k][g] = _05_Int(r["Totale"]);
+                            punti[k][g] = _opI(r["Totale"]);
                         }
                         continue;
                     }
@@ -469,7 +445,7 @@ namespace GestGareC_Controller
                         string k = r["Tessera"].ToString() != "" ? r["Tessera"].ToString() : r["Tiratore"].ToString();
                         info[k] = new[] { r["Tiratore"].ToString(), r["Tessera"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Fucile"].ToString(), r["Cartucce"].ToString() };
                         if (!punti.ContainsKey(k)) punti[k] = new Dictionary<string, int>();
-                        int v = _05_Int(r["TotaleQualifica"]);
+                        int v = _opI(r["TotaleQualifica"]);
                         if (!punti[k].ContainsKey(g) || punti[k][g] < v) punti[k][g] = v;
                     }
                 }
@@ -519,7 +495,7 @@ namespace GestGareC_Controller
         {
             try
             {
-                DataTable premio = _05_Leggi("select * from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", anno, gara, gruppoPremio);
+                DataTable premio = _opQ("select * from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", anno, gara, gruppoPremio);
                 DataTable dt = new DataTable();
                 // [5] lordo, [6] reintegro, [7] netto: le ricevute premi (Premi.xaml.cs) li leggono per posizione
                 foreach (string c in new[] { "Posizione", "Nominativo", "Pettorale", "Categoria", "Qualifica", "Importo Lordo", "Reintegro", "Importo Netto", "Risultato",
@@ -527,24 +503,24 @@ namespace GestGareC_Controller
                     "N_Componenti", "Flag_Inferiore", "SoloCategorie", "TotMinimoQua", "AccettaNumeroInferiore" }) dt.Columns.Add(c);
                 if (premio.Rows.Count == 0) return dt;
                 DataRow p = premio.Rows[0];
-                DataTable prog = _05_Leggi("select * from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
-                string serieA = prog.Rows.Count > 0 && _05_Int(prog.Rows[0]["PiattelliSerie"]) > 0
-                    ? (_05_Int(prog.Rows[0]["Piattelli_Ind"]) / _05_Int(prog.Rows[0]["PiattelliSerie"])).ToString() : "8";
+                DataTable prog = _opQ("select * from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
+                string serieA = prog.Rows.Count > 0 && _opI(prog.Rows[0]["PiattelliSerie"]) > 0
+                    ? (_opI(prog.Rows[0]["Piattelli_Ind"]) / _opI(prog.Rows[0]["PiattelliSerie"])).ToString() : "8";
                 string claSpe = p["ClaSpe"].ToString().Trim();
                 bool finale = p["TipoFinale"].ToString().Trim() != "" && p["TipoFinale"].ToString().Trim() != "N";
                 // serie scelte per il premio (premi_serie); nessuna = tutte
-                List<int> serie = _05_Leggi("select * from gestgaredb.premi_serie where IdPremio = @p0", p["id"]).Rows.Cast<DataRow>().Select(r => _05_Int(r[1])).ToList();
+                List<int> serie = _opQ("select * from gestgaredb.premi_serie where IdPremio = @p0", p["id"]).Rows.Cast<DataRow>().Select(r => _opI(r[1])).ToList();
                 DataTable cla = _05_CalcolaClassifica(anno, gara, 0, claSpe, "", "1", serieA, 0, "", finale, priorita, p["Giorno"].ToString().Trim(), serie);
-                List<string[]> catqua = _05_Leggi("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", p["id"]).Rows.Cast<DataRow>()
+                List<string[]> catqua = _opQ("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", p["id"]).Rows.Cast<DataRow>()
                     .Select(r => new[] { r[0].ToString().Trim(), r[1].ToString().Trim() }).ToList();
                 List<decimal> importi = new List<decimal>();
-                foreach (DataRow r in _05_Leggi("select NumeroPremi, ImportoPremio from gestgaredb.premi_importi where IdPremi = @p0 order by Progressivo", p["id"]).Rows)
-                    for (int i = 0; i < _05_Int(r[0]); i++) importi.Add(_05_Dec(r[1]));
-                int numero = _05_Int(p["Numero_Premi"]);
+                foreach (DataRow r in _opQ("select NumeroPremi, ImportoPremio from gestgaredb.premi_importi where IdPremi = @p0 order by Progressivo", p["id"]).Rows)
+                    for (int i = 0; i < _opI(r[0]); i++) importi.Add(_05_Dec(r[1]));
+                int numero = _opI(p["Numero_Premi"]);
                 HashSet<string> premiati = new HashSet<string>();
                 if (p["Riservato"].ToString().Trim() == "S" && p["ContaReiscritti"].ToString().Trim() == "S")
-                    foreach (DataRow g in _05_Leggi("select Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 and (Riservato is null or Riservato <> 'S')", anno, gara).Rows)
-                        foreach (DataRow r in _08_CalcolaPremi(anno, gara, _05_Int(g[0]), priorita).Rows) premiati.Add(r["Progressivo"] + "-" + r["Reiscrizione"]);
+                    foreach (DataRow g in _opQ("select Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 and (Riservato is null or Riservato <> 'S')", anno, gara).Rows)
+                        foreach (DataRow r in _08_CalcolaPremi(anno, gara, _opI(g[0]), priorita).Rows) premiati.Add(r["Progressivo"] + "-" + r["Reiscrizione"]);
                 decimal ritenuta = _05_Dec(p["Ritenuta_Acconto"]), reintegro = _05_Dec(p["Reintegro"]);
                 decimal lordoUnico = numero > 0 ? _05_Dec(p["Importo_Lordo"]) / numero : 0;
                 int pos = 0;
@@ -596,23 +572,23 @@ namespace GestGareC_Controller
         {
             try
             {
-                DataTable premi = _05_Leggi("select id, Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Riservato = 'S' and GruppoPremioRiservato = @p2 order by Gruppo",
-                    anno, gara, _05_Int(gruppoPremioRiservato));
-                DataTable iscr = _05_Leggi("select Categoria, Qualifica from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1", anno, gara);
+                DataTable premi = _opQ("select id, Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Riservato = 'S' and GruppoPremioRiservato = @p2 order by Gruppo",
+                    anno, gara, _opI(gruppoPremioRiservato));
+                DataTable iscr = _opQ("select Categoria, Qualifica from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1", anno, gara);
                 DataTable dt = new DataTable();
                 foreach (string c in new[] { "ID", "Gruppo", "Iscritti", "Percentuale", "Premi", "NumeroPremi", "Selezioni" }) dt.Columns.Add(c);
                 foreach (DataRow p in premi.Rows)
                 {
-                    List<string[]> catqua = _05_Leggi("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", p[0]).Rows.Cast<DataRow>()
+                    List<string[]> catqua = _opQ("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", p[0]).Rows.Cast<DataRow>()
                         .Select(r => new[] { r[0].ToString().Trim(), r[1].ToString().Trim() }).ToList();
                     int n = iscr.Rows.Cast<DataRow>().Count(r => catqua.Any(c => (c[0] == "" || c[0] == r[0].ToString().Trim()) && (c[1] == "" || c[1] == r[1].ToString().Trim())));
                     dt.Rows.Add(p[0].ToString(), p[1].ToString(), n.ToString(), "", "", "", string.Join("|", catqua.Select(c => c[0] + ";" + c[1])));
                 }
-                int totale = dt.Rows.Cast<DataRow>().Sum(r => _05_Int(r["Iscritti"]));
+                int totale = dt.Rows.Cast<DataRow>().Sum(r => _opI(r["Iscritti"]));
                 int assegnati = 0;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    decimal perc = totale > 0 ? Math.Round(100m * _05_Int(dt.Rows[i]["Iscritti"]) / totale, 3) : 0;
+                    decimal perc = totale > 0 ? Math.Round(100m * _opI(dt.Rows[i]["Iscritti"]) / totale, 3) : 0;
                     decimal quota = Math.Round(numPremiRiservati * perc / 100, 3);
                     int np = (int)Math.Floor(quota + 0.5m);
                     if (i == dt.Rows.Count - 1 && totale > 0) np = numPremiRiservati - assegnati;   // l'ultima riga chiude la somma
@@ -640,15 +616,15 @@ namespace GestGareC_Controller
                 foreach (DataRow r in dt.Rows)
                 {
                     List<object> v = new List<object> { r["Anno"], r["Gara"], r["Gruppo"] };
-                    DataTable esiste = _05_Leggi("select id from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", v.ToArray());
+                    DataTable esiste = _opQ("select id from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", v.ToArray());
                     v = campi.Select(c => r[c] == DBNull.Value ? null : r[c]).ToList();
                     v.Add(r["IDGara"]);
                     if (esiste.Rows.Count == 0)
-                        _05_Esegui("insert into gestgaredb.premi (" + string.Join(",", campi) + ",IdGara) values (" + string.Join(",", v.Select((x, i) => "@p" + i)) + ")", v.ToArray());
+                        _opX("insert into gestgaredb.premi (" + string.Join(",", campi) + ",IdGara) values (" + string.Join(",", v.Select((x, i) => "@p" + i)) + ")", v.ToArray());
                     else
                     {
                         v.Add(esiste.Rows[0][0]);
-                        _05_Esegui("update gestgaredb.premi set " + string.Join(",", campi.Select((c, i) => c + " = @p" + i)) + ", IdGara = @p" + campi.Length + " where id = @p" + (campi.Length + 1), v.ToArray());
+                        _opX("update gestgaredb.premi set " + string.Join(",", campi.Select((c, i) => c + " = @p" + i)) + ", IdGara = @p" + campi.Length + " where id = @p" + (campi.Length + 1), v.ToArray());
                     }
                 }
                 return true;
@@ -667,11 +643,11 @@ namespace GestGareC_Controller
             {
                 foreach (DataRow r in dt.Rows)
                 {
-                    _05_Esegui("delete from gestgaredb.premi_catqua where IdPremi = @p0", r["IDPremi"]);
+                    _opX("delete from gestgaredb.premi_catqua where IdPremi = @p0", r["IDPremi"]);
                     foreach (string s in r["Selezioni"].ToString().Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         string[] cq = s.Split(';');
-                        _05_Esegui("insert into gestgaredb.premi_catqua (IdPremi, Categoria, Qualifica) values (@p0, @p1, @p2)", r["IDPremi"], cq[0].Trim(), cq.Length > 1 ? cq[1].Trim() : "");
+                        _opX("insert into gestgaredb.premi_catqua (IdPremi, Categoria, Qualifica) values (@p0, @p1, @p2)", r["IDPremi"], cq[0].Trim(), cq.Length > 1 ? cq[1].Trim() : "");
                     }
                 }
                 return true;
@@ -689,13 +665,13 @@ namespace GestGareC_Controller
             try
             {
                 foreach (string id in dt.Rows.Cast<DataRow>().Select(r => r["IDPremi"].ToString()).Distinct())
-                    _05_Esegui("delete from gestgaredb.premi_importi where IdPremi = @p0", id);
+                    _opX("delete from gestgaredb.premi_importi where IdPremi = @p0", id);
                 int progressivo = 0;
                 foreach (DataRow r in dt.Rows)
                 {
                     string[] p = r["Premi"].ToString().Split('|');
-                    _05_Esegui("insert into gestgaredb.premi_importi (IdPremi, Progressivo, NumeroPremi, ImportoPremio) values (@p0, @p1, @p2, @p3)",
-                        r["IDPremi"], ++progressivo, _05_Int(p[0]), p.Length > 1 ? _05_Dec(p[1]) : 0);
+                    _opX("insert into gestgaredb.premi_importi (IdPremi, Progressivo, NumeroPremi, ImportoPremio) values (@p0, @p1, @p2, @p3)",
+                        r["IDPremi"], ++progressivo, _opI(p[0]), p.Length > 1 ? _05_Dec(p[1]) : 0);
                 }
                 return true;
             }

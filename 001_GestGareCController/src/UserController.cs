@@ -166,14 +166,7 @@ namespace GestGareC_Controller
         {
             try
             {
-                using (MySqlConnection con = new MySqlConnection(glo.connectionString))
-                {
-                    MySqlCommand cmd = new MySqlCommand(sql, con);
-                    for (int i = 0; i < valori.Length; i++) cmd.Parameters.AddWithValue("@p" + i, valori[i]);
-                    DataTable dt = new DataTable();
-                    new MySqlDataAdapter(cmd).Fill(dt);
-                    return dt;
-                }
+                return _opQ(sql, valori);
             }
             catch (Exception ex)
             {
@@ -318,17 +311,8 @@ namespace GestGareC_Controller
             statoErrore = true;
             try
             {
-                using (MySqlConnection con = new MySqlConnection(glo.connectionString))
-                {
-                    con.Open();
-                    MySqlCommand cmd = new MySqlCommand("insert into gestgaredb.errori (DataOra, Modulo, Procedura, Descrizione, Anno, Gara) values (NOW(), @Modulo, @Procedura, @Descrizione, " +
-                        "(select Anno from gestgaredb.programma where Id = @IdGara), (select Gara from gestgaredb.programma where Id = @IdGara))", con);
-                    cmd.Parameters.AddWithValue("@Modulo", modulo);
-                    cmd.Parameters.AddWithValue("@Procedura", procedura);
-                    cmd.Parameters.AddWithValue("@Descrizione", descrizione);
-                    cmd.Parameters.AddWithValue("@IdGara", idgara);
-                    cmd.ExecuteNonQuery();
-                }
+                _opX("insert into gestgaredb.errori (DataOra, Modulo, Procedura, Descrizione, Anno, Gara) values (NOW(), @p0, @p1, @p2, " +
+                    "(select Anno from gestgaredb.programma where Id = @p3), (select Gara from gestgaredb.programma where Id = @p3))", modulo, procedura, descrizione, idgara);
             }
             catch
             {

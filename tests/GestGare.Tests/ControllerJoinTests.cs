@@ -10,17 +10,7 @@ namespace GestGare.Tests
     {
         readonly UserController c = new UserController();
 
-        static DataTable Riga(params object[] nv)
-        {
-            DataTable t = new DataTable();
-            t.Rows.Add();
-            for (int i = 0; i < nv.Length; i += 2)
-            {
-                t.Columns.Add((string)nv[i], nv[i + 1].GetType());
-                t.Rows[0][(string)nv[i]] = nv[i + 1];
-            }
-            return t;
-        }
+        static DataTable Riga(params object[] nv) => OperazioniTests.Riga(nv);
 
         int Gara(int gara)
         {

@@ -11,7 +11,8 @@ namespace GestGare.Tests
     {
         readonly UserController c = new UserController();
 
-        static DataTable Riga(params object[] nv)
+        // tabella di una riga con i nomi di colonna come chiavi, come la costruiscono le pagine
+        internal static DataTable Riga(params object[] nv)
         {
             DataTable t = new DataTable();
             t.Rows.Add();
