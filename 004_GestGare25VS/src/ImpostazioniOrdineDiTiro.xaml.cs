@@ -479,6 +479,17 @@ namespace GestGare25_VS
         }
         private void btnSetupColori_Click(object sender, RoutedEventArgs e)
         {
+            int l_Id = Convert.ToInt32(String.IsNullOrEmpty(cmbTabSupport.Text.ToString()) ? "1" : cmbTabSupport.SelectedValue.ToString());
+
+            // A new setup type also gets its default SETUP_ORDINE_TIRO row (Supporto).
+            bool? dlgRes = new Supporto("TAB_CONFIGURAZIONE_ORDINE_TIRO", lblFiltraNome.Content.ToString()).ShowDialog();
+            if (dlgRes != false)
+            {
+                InCarica = true;
+                cmbTabSupport_Loaded();
+                cmbTabSupport.SelectedValue = l_Id;
+                InCarica = false;
+            }
         }
         private void SettaLingua()
         {

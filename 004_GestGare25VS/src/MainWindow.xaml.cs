@@ -55,6 +55,11 @@ namespace GestGare25_VS
             // A database failure here is caught and shown inside the method, so the window still
             // opens with the monitor list filled.
             Load_TAB_SETTING_LINGUA();
+
+            // The board texts are read from column App.iLingua of TAB_SETTING_LINGUA: 3 English, 4 Italian.
+            cmbLingua.Items.Add("English");
+            cmbLingua.Items.Add("Italiano");
+            cmbLingua.SelectedIndex = App.iLingua - 3;
         }
 
         /// <summary>
@@ -129,6 +134,7 @@ namespace GestGare25_VS
         }
         private void cmbLingua_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            App.iLingua = cmbLingua.SelectedIndex + 3;
         }
 
         private void btnParametri_Click(object sender, RoutedEventArgs e)
