@@ -53,7 +53,7 @@ namespace GestGareC_Stampe
             string strportapub = AES_Decrypt(iniRemoto.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string vSSLMode = "";
             string SSLMODE = AES_Decrypt(iniRemoto.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            if (SSLMODE == "S" || SSLMODE == "") vSSLMode = ""; else vSSLMode = "SslMode=Required;";
+            if (SSLMODE == "S" || SSLMODE == "") vSSLMode = "SslMode=Required;"; else vSSLMode = "";
             // The connection settings are read from the ini file and decrypted with AES_Decrypt
             // before the string is assembled.
             string strconpub = "server=" + strippub + ";database=gestgaredb;uid=" + struidpub + ";port=" + strportapub + ";UseCompression=True;Pwd=" + strpwdpub + ";" + vSSLMode;
@@ -464,7 +464,7 @@ namespace GestGareC_Stampe
             string strportapub = AES_Decrypt(iniRemoto.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
             string vSSLMode = "";
             string SSLMODE = AES_Decrypt(iniRemoto.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            if (SSLMODE == "S" || SSLMODE == "") vSSLMode = ""; else vSSLMode = "SslMode=Required;";
+            if (SSLMODE == "S" || SSLMODE == "") vSSLMode = "SslMode=Required;"; else vSSLMode = "";
             string strconpub = "server=" + strippub + ";database=gestgaredb;uid=" + struidpub + ";port=" + strportapub + ";UseCompression=True;Pwd=" + strpwdpub + ";" + vSSLMode;
             try
             {

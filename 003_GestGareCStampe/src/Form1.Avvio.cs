@@ -134,11 +134,13 @@ namespace GestGareC_Stampe
                 case "riepilogoregionetesseraoris": RiepilogoIscrittiPerRegioneOris(); break;
                 case "riepilogosocietaoris": RiepilogoSocietaOris(); break;
                 case "riepilogopernazionalitaoris": RiepilogoIscrittiPerNazioneOris(); break;
-                case "riepilogosquadre": SituazioneSquadre(); break;
+                case "riepilogosquadre": RiepilogoSquadre(); break;
                 case "riepilogotiratorisquadra": RiepilogoTiratoriIscrittiPerSquadra_NEW(); break;
                 case "iscrittiservizio":
                 case "iscrittiservizioorizzontale": IscrittiServizio(layout); break;
                 case "iscrittiiol": IscrittiOnline(); break;
+                case "iscrittioris": IscrittiOris(); break;
+                case "iscrittimatpomgio": IscrittiMatPomGiorno(); break;
                 case "ricevutaisc": RicevutaIscrizioni(); break;
                 case "visualsort": VisualizzaSorteggio(); break;
                 case "moduloiscrizioni": ModuloIscrizioni(); break;

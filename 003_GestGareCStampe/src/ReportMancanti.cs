@@ -178,10 +178,22 @@ namespace GestGareC_Stampe {
         public override string FullResourceName { get { return "GestGareC_Stampe.Intestazione_Giochi_del_Mediterraneo_RPT.rpt"; } set { } }
     }
 
+    public class IscrittiMatPomGiornoRPT : ReportClass {
+        public override string ResourceName { get { return "IscrittiMatPomGiornoRPT.rpt"; } set { } }
+        public override bool NewGenerator { get { return true; } set { } }
+        public override string FullResourceName { get { return "GestGareC_Stampe.IscrittiMatPomGiornoRPT.rpt"; } set { } }
+    }
+
     public class IscrittiOnlineRPT : ReportClass {
         public override string ResourceName { get { return "IscrittiOnlineRPT.rpt"; } set { } }
         public override bool NewGenerator { get { return true; } set { } }
         public override string FullResourceName { get { return "GestGareC_Stampe.IscrittiOnlineRPT.rpt"; } set { } }
+    }
+
+    public class IscrittiOrisRPT : ReportClass {
+        public override string ResourceName { get { return "IscrittiOrisRPT.rpt"; } set { } }
+        public override bool NewGenerator { get { return true; } set { } }
+        public override string FullResourceName { get { return "GestGareC_Stampe.IscrittiOrisRPT.rpt"; } set { } }
     }
 
     public class IscrittiPrivataOrizzontaleRPT : ReportClass {
@@ -314,6 +326,12 @@ namespace GestGareC_Stampe {
         public override string ResourceName { get { return "RiepilogoSocietaOrisRPT.rpt"; } set { } }
         public override bool NewGenerator { get { return true; } set { } }
         public override string FullResourceName { get { return "GestGareC_Stampe.RiepilogoSocietaOrisRPT.rpt"; } set { } }
+    }
+
+    public class RiepilogoSquadreRPT : ReportClass {
+        public override string ResourceName { get { return "RiepilogoSquadreRPT.rpt"; } set { } }
+        public override bool NewGenerator { get { return true; } set { } }
+        public override string FullResourceName { get { return "GestGareC_Stampe.RiepilogoSquadreRPT.rpt"; } set { } }
     }
 
     public class SerieMancantiRPT : ReportClass {

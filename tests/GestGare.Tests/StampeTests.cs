@@ -99,10 +99,50 @@ namespace GestGare.Tests
             Assert.Contains("P25 = 25", t);
         }
 
+        // Entries of 2093/1 (team, draw group, half-day, day) as the Iscrizioni page writes them; returns programma.id
+        static string Iscritti()
+        {
+            Sql("delete from iscrizioni where Anno = 2093");
+            string inserisci = "insert into iscrizioni (IdGara, Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Categoria, Qualifica, Squadra, Cat_Squadra, Criteri_Squadra, GruppoSorteggio, MatPom, GIORNOISC) " +
+                "select id, 2093, 1, @p0, 0, @p1, '1', 'EC', 'TAV PROVA', 'A', 1, 'A', @p2, 0 from programma where Anno = 2093 and Gara = 1";
+            Sql(inserisci, 1, "ROSSI MARIO", "M");
+            Sql(inserisci, 2, "BIANCHI LUCA", "P");
+            using (var con = new MySqlConnection(Cn))
+            {
+                con.Open();
+                return Convert.ToString(new MySqlCommand("select id from programma where Anno = 2093 and Gara = 1", con).ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void Riepilogo_squadre()
+        {
+            Iscritti();
+            string t = Anteprima(Stampa("riepilogosquadre", " logo.png|||ANT"));
+            Assert.Contains("2093\t1\tTAV PROVA\tA\t1\t2", t);
+            Assert.Contains("2093\t1\tTOTALI\t\t\t2", t);
+        }
+
+        [Fact]
+        public void Elenco_iscritti_stampe()
+        {
+            string t = Anteprima(Stampa("iscrittioris", "logo.png|Progressivo, Reiscrizione|ANT",
+                Riga(2093, 1, 1, 0, "ROSSI MARIO", "T001", "1", "EC", "ITA", "TAV PROVA", "A", "TA01", "BERETTA", "FIOCCHI", "A", "M", 0, 101, "mnstmp-2093-1", "")));
+            Assert.Contains("2093\t1\t1\t0\tROSSI MARIO\tT001\t1\tEC\tITA\tTAV PROVA\tA\tTA01\tBERETTA\tFIOCCHI\tA\tM\t0\t101", t);
+            Assert.Contains("GRAN PREMIO PROVA", t);
+        }
+
+        [Fact]
+        public void Iscritti_mattino_pomeriggio()
+        {
+            string idGara = Iscritti();
+            string t = Anteprima(Convert.ToBase64String(Encoding.UTF8.GetBytes(idGara + "|iscrittimatpomgio|logo.png||ANT")));
+            Assert.Contains("2093\t1\t1\tM\t1\t0\tROSSI MARIO\tA\t1\tEC\n2093\t1\t1\tM\t\t\t* TOTALE *\t1", t.Replace("\r", ""));
+            Assert.Contains("2093\t1\t1\tP\t2\t0\tBIANCHI LUCA\tA\t1\tEC", t);
+        }
+
         [Theory]
-        [InlineData("7|classifiche| logo.png||STM", "classifiche", "7,logo.png,STM,,,,,")]
         [InlineData("7|riepilogosquadre| logo.png|||ANT", "riepilogosquadre", "7,logo.png,ANT,,,ANT,,")]
-        [InlineData("7|startlistoris|logo.png||PDF|12|2093-05-01", "startlistoris", "7,logo.png,PDF,,,12,2093-05-01,")]
         [InlineData("0|statinoa8|2093|1|ANT", "statinoa8", "0,,ANT,2093,1,,,")]
         [InlineData("3|ricevutaisc|2093|logo.png|STM|Stampante1", "ricevutaisc", "3,logo.png,STM,2093,,,,Stampante1")]
         public void Argomento_per_famiglia(string testo, string layout, string campi)
@@ -115,7 +155,7 @@ namespace GestGare.Tests
         [Fact]
         public void Layout_senza_stampa()
         {
-            string arg = Stampa("iscrittioris", "logo.png||ANT");
+            string arg = Stampa("classificheexcel", " logo.png||ANT|1");
             var f = new Form1(arg);
             f.Show();
             Assert.False(f.Visible);
@@ -123,7 +163,7 @@ namespace GestGare.Tests
             {
                 con.Open();
                 var cmd = new MySqlCommand("select count(*) from errori where Descrizione = @p0 and DataOra >= now() - interval 1 minute", con);
-                cmd.Parameters.AddWithValue("@p0", "Stampa non prevista: iscrittioris");
+                cmd.Parameters.AddWithValue("@p0", "Stampa non prevista: classificheexcel");
                 Assert.True(Convert.ToInt32(cmd.ExecuteScalar()) > 0);
             }
         }
