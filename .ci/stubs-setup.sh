@@ -33,4 +33,10 @@ if [ -n "$code" ]; then
   mysql -e "CREATE DATABASE IF NOT EXISTS \`$code\`"
   mysql --database="$code" < "$here/stubs/liveserver/liveserver.sql"
 fi
+# The vendor's remote server (online registrations gestgareiol, licence server gestgare25, which always refuses):
+# reached with the settings of GestGareCMySQL.ini, so the user gestgare works on both databases.
+mysql < "$here/stubs/remoteserver/remoteserver.sql"
+for h in localhost 127.0.0.1 %; do
+  mysql -e "GRANT SELECT, INSERT, UPDATE, DELETE ON gestgareiol.* TO 'gestgare'@'$h'; GRANT SELECT, INSERT ON gestgare25.* TO 'gestgare'@'$h';"
+done
 true

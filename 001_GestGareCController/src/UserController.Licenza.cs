@@ -9,7 +9,9 @@ namespace GestGareC_Controller
     // conservati cifrati su questo computer.
     public partial class UserController
     {
-        // segreto del fornitore per le chiavi di attivazione e cifratura dei file di licenza (non presente nel codice)
+        // segreto del fornitore per le chiavi di attivazione e cifratura dei file di licenza: non è in questo codice,
+        // al suo posto c'è il segnaposto; finché resta il segnaposto GenerateActivationKey restituisce null e nessun
+        // codice di attivazione viene accettato
         const string chiaveLicenza = "LICENSE_KEY_PLACEHOLDER";
 
         static string CartellaLicenza
@@ -48,9 +50,11 @@ namespace GestGareC_Controller
             return CaricaLicenza("licenza.key");
         }
 
-        // chiave di attivazione del codice di licenza: 12 caratteri A-Z 0-9 a gruppi di 4 (XXXX-XXXX-XXXX)
+        // chiave di attivazione del codice di licenza: 12 caratteri A-Z 0-9 a gruppi di 4 (XXXX-XXXX-XXXX);
+        // null senza il segreto del fornitore
         public string GenerateActivationKey(string licenseKey)
         {
+            if (chiaveLicenza == "LICENSE_KEY_PLACEHOLDER") return null;
             const string alfabeto = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
             byte[] h = new HMACSHA256(Encoding.UTF8.GetBytes(chiaveLicenza)).ComputeHash(Encoding.UTF8.GetBytes(licenseKey ?? ""));
             StringBuilder sb = new StringBuilder();

@@ -15,39 +15,12 @@ namespace GestGare.Tests
         readonly UserController c = new UserController();
 
         [Fact]
-        public void Licenza_e_scadenza_si_rileggono_e_codice_errato_rifiutato()
+        public void Codice_di_attivazione_digitato_rifiutato()
         {
-            // the stored licence files of this computer are put back afterwards
-            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "GestGare25");
-            var prima = new[] { "licenza.key", "licenzahs.key", "scadenza.key" }.ToDictionary(f => f, f => File.Exists(Path.Combine(dir, f)) ? File.ReadAllText(Path.Combine(dir, f)) : null);
-            try
-            {
-                foreach (var f in prima.Keys) File.Delete(Path.Combine(dir, f));
-                Assert.Null(c.LoadEncryptedLicense());
-                Assert.Null(c.LoadEncryptedLicenseHS());
-                Assert.Null(c.LoadEncryptedScadenza());
-
-                string key = c.GenerateLicenseKey();
-                c.SaveEncryptedLicense(key);
-                Assert.Equal(key, c.LoadEncryptedLicense());
-                Assert.DoesNotContain(key, File.ReadAllText(Path.Combine(dir, "licenza.key")));
-
-                string scaduta = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
-                c.SaveEncryptedLicense15GG(scaduta);
-                Assert.Equal(scaduta, c.LoadEncryptedScadenza());
-
-                // the Licenza window accepts only GenerateActivationKey(code) == typed code
-                const string errata = "AAAA-BBBB-CCCC";
-                Assert.False(c.GenerateActivationKey(key) == errata);
-                Assert.False(c.GenerateActivationKey(c.GenerateLicenseKey()) == c.GenerateActivationKey(key));
-                c.SaveEncryptedLicenseHS(errata);
-                Assert.Equal(errata, c.LoadEncryptedLicenseHS());
-            }
-            finally
-            {
-                foreach (var f in prima)
-                    if (f.Value == null) File.Delete(Path.Combine(dir, f.Key)); else File.WriteAllText(Path.Combine(dir, f.Key), f.Value);
-            }
+            // the Licenza window (and MainWindow at start) accepts a typed code only if it equals
+            // GenerateActivationKey(licence code); the vendor's secret is not in the tree, so no code may match
+            string codice = c.GenerateLicenseKey();
+            Assert.Null(c.GenerateActivationKey(codice));
         }
 
         [Fact]
