@@ -99,6 +99,22 @@ namespace GestGare.Tests
             Assert.Contains("P25 = 25", t);
         }
 
+        // A paid prize (gp.xaml.cs): the premi and movimenti rows, the signature file name, then the receipt
+        [Fact]
+        public void Ricevuta_premio_pagato()
+        {
+            Sql("delete from ricevutepremi where Anno = 2093; delete from gestpremi.premi where Anno = 2093; delete from gestpremi.movimenti where Anno = 2093");
+            Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
+            Sql("insert into ricevutepremi (Anno, Progressivo, Tipo, Cognome, Nome, Tessera, DataGara, DenominazioneGara, ImportoPremio, Imponibile, Imposta, Reintegro) values (2093, 7, 'S', 'ROSSI', 'MARIO', 'T001', '2093-05-01', 'GRAN PREMIO PROVA', 150, 150, 0, 0)");
+            Sql("insert into gestpremi.premi values (2093, 7, now(), @p0, 'N', 'N', 'N', 'C', 'S', DATE(now()))", "2093-7-S.jpg");
+            Sql("insert into gestpremi.movimenti values (2093, 7, 'S', 120, 'N', 150, 30, 0)");
+            long id = Sql("insert into stampetestata (Descrizione, TipoFunzione) values (@p0, 'ricevutagestpremi')", "2093-7-S");
+            string t = Anteprima(Convert.ToBase64String(Encoding.UTF8.GetBytes(id + "|ricevutagestpremi|logo.png|firme\\|ANT")));
+            Assert.Contains("T001\tMARIO\tROSSI", t);
+            Assert.Contains("GRAN PREMIO PROVA\t150.00\t120.00\t30.00\t0.00\tC\tC", t);
+            Assert.Contains("Logo2 = firme\\2093-7-S.jpg", t);
+        }
+
         [Theory]
         [InlineData("7|classifiche| logo.png||STM", "classifiche", "7,logo.png,STM,,,,,")]
         [InlineData("7|riepilogosquadre| logo.png|||ANT", "riepilogosquadre", "7,logo.png,ANT,,,ANT,,")]
