@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using System.Data.Odbc;
+using System.Data.OleDb;
 using GestGareC_Model;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 
@@ -45,11 +46,224 @@ namespace GestGareC_View
         }
 
         /// <summary>
-        /// "Esporta vs GestGare": l'esportazione della gara nell'archivio del vecchio GestGare non è nel codice.
+        /// "Esporta vs GestGare": writes the competition chosen on the page (tAnno/tGara) into the archive of the old
+        /// GestGare, C:\GestGare\GestGare.mdb, in the tables and columns that the import from GestGare reads back
+        /// (ImportaIscrittiDaGestGare, ImportazioneMassiva.GestGare): programma, iscrizioni, batterie and risultati.
+        /// In the archive it takes the year and number in tAnnoGG/tGaraGG when both are given, else its own; a
+        /// year and number the archive already holds are not written again.
         /// </summary>
         private void ribalta()
         {
-            MessageBox.Show("Esportazione verso GestGare non disponibile");
+            DataTable programma;
+            DataTable iscrizioni;
+            DataTable batterie;
+            DataTable righe;
+            DataSet archivio;
+            OleDbConnection cn;
+            OleDbCommand comando;
+            string[] colonne;
+            string idgara;
+            string annoArchivio;
+            int garaArchivio;
+            int barrage;
+            int americano;
+
+            if (!int.TryParse(tAnno.Text.Trim(), out int annoNumero) || !int.TryParse(tGara.Text.Trim(), out int garaNumero))
+            {
+                MessageBox.Show("Prego selezionare la gara");
+                return;
+            }
+            annoArchivio = annoNumero.ToString();
+            garaArchivio = garaNumero;
+            if (int.TryParse(tAnnoGG.Text.Trim(), out int annoGG) && int.TryParse(tGaraGG.Text.Trim(), out int garaGG))
+            {
+                annoArchivio = annoGG.ToString();
+                garaArchivio = garaGG;
+            }
+            programma = MainWindow._controller.EseguiQuery("Select * from gestgaredb.programma where Anno = " + annoNumero + " and Gara = " + garaNumero);
+            if (programma.Rows.Count == 0)
+            {
+                MessageBox.Show("Programma gara inesistente");
+                return;
+            }
+            idgara = programma.Rows[0]["id"].ToString();
+
+            cn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\\GestGare\\GestGare.mdb");
+            try
+            {
+                archivio = select_access(cn, "select Anno, Gara from programma");
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
+            for (int i = 0; i < archivio.Tables[0].Rows.Count; i++)
+            {
+                if (archivio.Tables[0].Rows[i][0].ToString().Trim() == annoArchivio && archivio.Tables[0].Rows[i][1].ToString().Trim() == garaArchivio.ToString())
+                {
+                    MessageBox.Show("Gara " + annoArchivio + " - " + garaArchivio + " gia' presente in GestGare");
+                    return;
+                }
+            }
+
+            // PROGRAMMA: the columns the import copies, then fields (Campo1..16), categories, qualifications and
+            // series per day (N_Serie_1..3). A field or day the import finds as 0 is not used.
+            comando = new OleDbCommand();
+            comando.Parameters.AddWithValue("Anno", annoArchivio);
+            comando.Parameters.AddWithValue("Gara", garaArchivio);
+            colonne = ("GaraOK, Gara_Fitav, Denominazione1, Denominazione2, Specialita, Codice_Societa, Nome_Societa, Localita, Provincia, Regione, " +
+                "Data_Inizio, Data_Fine, Tipo_Competizione, Gara_Scorrere, Individuale, Squadre_Prefissate, Squadre_Non_Prefissate, Sorteggio, " +
+                "Reintegro, Premi_Netti, Maggioranza, Gara_Abbinata1, Gara_Abbinata2, Reiscrizione, Piattelli_Ind, Piattelli_Squ, N_Campi, " +
+                "Importo_Iscrizione, Importo_Abbonamento, Importo_Cauzione, Importo_Rif_Reintegro, Importo_Rif_Reint_Abb, Importo_Reiscrizione, " +
+                "Importo_Servizio_Campo, Importo_Iscriz_Abb, Tipo_Consuntivazione, Numero_Zeri, Massimo_Class_Speciali, Serie_Clas, Isc_2Giorno, " +
+                "Gara_Maggioranza, FinaleCampIt, FlagZeriElica, ZeriElica, ElicaSingola, ElicaDoppietto, ElicaTripletto, Numero_Giurie, Fitasc, " +
+                "FitascPosiz, ClassInternaz, MolteSquadre, ClassUpDate, AcqBox_Aggiornamento, PiattelliSerie, StatinoFitasc, DistanziaEl, " +
+                "RegoleFinali, TriplettoPC, DoppiettoPC, MatPom, Giorni, NomiBattPC, TA2Colpi, Data_Ultimo_Agg, Ora_Ultimo_Agg, FUNuova, " +
+                "Indirizzo_EMail, Durata_Serie, IscIol, Versione, SudClaGru_Abilitato, SudClaGru_Serie, SudClaGru_A, SudClaGru_B, SudClaGru_Finale, " +
+                "PartGio, CampoAN, BibNumber, ClassificaPresunta, MixedTeam, MixedTeam_Iscr1, MixedTeam_Rei1, MixedTeam_Iscr2, MixedTeam_Rei2, " +
+                "Training, AnnoTraining, ShootingData, AltraSocieta, Cap, Logo, CodiceFiscale, CodiceEvento, OrariOnLine, FlagFineGara, " +
+                "PinFineGara, Coordinatore, FlagReiClass, Classificazione, Annullata, nGruppoSorteggio, GaraSG").Split(',');
+            for (int i = 0; i < colonne.Length; i++)
+            {
+                comando.Parameters.AddWithValue(colonne[i].Trim(), programma.Rows[0][colonne[i].Trim()]);
+            }
+            for (int i = 1; i <= 16; i++)
+            {
+                comando.Parameters.AddWithValue("Campo" + i, 0);
+            }
+            for (int i = 1; i <= 3; i++)
+            {
+                comando.Parameters.AddWithValue("N_Serie_" + i, 0);
+            }
+            righe = MainWindow._controller.EseguiQuery("Select Sequenza, Campo from gestgaredb.programma_campi where idprogramma = " + idgara);
+            for (int i = 0; i < righe.Rows.Count; i++)
+            {
+                if (comando.Parameters.Contains("Campo" + righe.Rows[i]["Sequenza"])) comando.Parameters["Campo" + righe.Rows[i]["Sequenza"]].Value = righe.Rows[i]["Campo"];
+            }
+            righe = MainWindow._controller.EseguiQuery("Select Categoria from gestgaredb.programma_categorie where idProgramma = " + idgara);
+            for (int i = 0; i < righe.Rows.Count && i < 10; i++)
+            {
+                comando.Parameters.AddWithValue("Categoria" + (i + 1), righe.Rows[i]["Categoria"]);
+            }
+            righe = MainWindow._controller.EseguiQuery("Select Qualifica from gestgaredb.programma_qualifiche where idprogramma = " + idgara);
+            for (int i = 0; i < righe.Rows.Count && i < 10; i++)
+            {
+                comando.Parameters.AddWithValue("Qualifica" + (i + 1), righe.Rows[i]["Qualifica"]);
+            }
+            righe = MainWindow._controller.EseguiQuery("Select Giorno, Numero_Serie from gestgaredb.programma_giorni where IdProgramma = " + idgara);
+            for (int i = 0; i < righe.Rows.Count; i++)
+            {
+                if (comando.Parameters.Contains("N_Serie_" + righe.Rows[i]["Giorno"])) comando.Parameters["N_Serie_" + righe.Rows[i]["Giorno"]].Value = righe.Rows[i]["Numero_Serie"];
+            }
+            esegui_insert_access(cn, "programma", comando);
+
+            // ISCRIZIONI with their special rankings (Class_Spec1..9) and squad places on days 1..3; then the entry's
+            // RISULTATI: hits, zeros and targets of each numbered series, the shoot-offs (series 'A') in Barrage,
+            // Barrage2, Barrage3 and series 'B' in Americano1..3, as the import turns them back into squads.
+            iscrizioni = MainWindow._controller.EseguiQuery("Select * from gestgaredb.iscrizioni where idgara = " + idgara + " order by Progressivo, Reiscrizione");
+            colonne = ("Progressivo, Reiscrizione, Codice, Pettorale_Pre, Cognome_Nome, Tessera, Tipo_Tessera, Categoria, Qualifica, Importo_Iscrizione, " +
+                "Importo_Rif_Reintegro, Fucile, Cartucce, Calibro, Importo_Servizio_Campo, Squadra, Cat_Squadra, Data_Nascita").Split(',');
+            for (int i = 0; i < iscrizioni.Rows.Count; i++)
+            {
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                for (int j = 0; j < colonne.Length; j++)
+                {
+                    comando.Parameters.AddWithValue(colonne[j].Trim(), iscrizioni.Rows[i][colonne[j].Trim()]);
+                }
+                // The import reads the qualification "SSS" as none.
+                if (iscrizioni.Rows[i]["Qualifica"].ToString().Trim() == "") comando.Parameters["Qualifica"].Value = "SSS";
+                for (int j = 1; j <= 3; j++)
+                {
+                    comando.Parameters.AddWithValue("N_Squadra" + j, 0);
+                    comando.Parameters.AddWithValue("N_Posizione" + j, 0);
+                    comando.Parameters.AddWithValue("Pettorale" + j, 0);
+                }
+                righe = MainWindow._controller.EseguiQuery("Select Giorno, N_Squadra, N_Posizione, Pettorale from gestgaredb.iscrizioni_giorni where idIscrizioni = " + iscrizioni.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    if (!comando.Parameters.Contains("N_Squadra" + righe.Rows[j]["Giorno"])) continue;
+                    comando.Parameters["N_Squadra" + righe.Rows[j]["Giorno"]].Value = righe.Rows[j]["N_Squadra"];
+                    comando.Parameters["N_Posizione" + righe.Rows[j]["Giorno"]].Value = righe.Rows[j]["N_Posizione"];
+                    comando.Parameters["Pettorale" + righe.Rows[j]["Giorno"]].Value = righe.Rows[j]["Pettorale"];
+                }
+                righe = MainWindow._controller.EseguiQuery("Select classifica_speciale from gestgaredb.iscrizioni_classifichespeciali where idIscrizioni = " + iscrizioni.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count && j < 9; j++)
+                {
+                    comando.Parameters.AddWithValue("Class_Spec" + (j + 1), righe.Rows[j]["classifica_speciale"]);
+                }
+                esegui_insert_access(cn, "iscrizioni", comando);
+
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                comando.Parameters.AddWithValue("Progressivo", iscrizioni.Rows[i]["Progressivo"]);
+                comando.Parameters.AddWithValue("Reiscrizione", iscrizioni.Rows[i]["Reiscrizione"].ToString());
+                for (int j = 1; j <= 3; j++)
+                {
+                    comando.Parameters.AddWithValue("Barrage" + (j == 1 ? "" : j.ToString()), 0);
+                    comando.Parameters.AddWithValue("Americano" + j, 0);
+                }
+                righe = MainWindow._controller.EseguiQuery("Select b.Serie, p.buoni, p.zeri, p.Piattelli1 from gestgaredb.batterie b, gestgaredb.batterie_posizione p where b.ID = p.idBatteria and b.idgara = " + idgara +
+                    " and p.Progressivo = " + iscrizioni.Rows[i]["Progressivo"] + " and p.reiscrizione = " + iscrizioni.Rows[i]["Reiscrizione"] + " order by b.ID");
+                barrage = 0;
+                americano = 0;
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    if (righe.Rows[j]["Serie"].ToString().Trim() == "A")
+                    {
+                        barrage++;
+                        if (comando.Parameters.Contains("Barrage" + (barrage == 1 ? "" : barrage.ToString()))) comando.Parameters["Barrage" + (barrage == 1 ? "" : barrage.ToString())].Value = righe.Rows[j]["buoni"];
+                    }
+                    else if (righe.Rows[j]["Serie"].ToString().Trim() == "B")
+                    {
+                        americano++;
+                        if (comando.Parameters.Contains("Americano" + americano)) comando.Parameters["Americano" + americano].Value = righe.Rows[j]["buoni"];
+                    }
+                    else if (int.TryParse(righe.Rows[j]["Serie"].ToString().Trim(), out int serie) && !comando.Parameters.Contains("Buoni" + serie))
+                    {
+                        comando.Parameters.AddWithValue("Buoni" + serie, righe.Rows[j]["buoni"]);
+                        comando.Parameters.AddWithValue("Zeri" + serie, righe.Rows[j]["zeri"]);
+                        comando.Parameters.AddWithValue("Serie" + serie + "_1", righe.Rows[j]["Piattelli1"]);
+                    }
+                }
+                esegui_insert_access(cn, "risultati", comando);
+            }
+
+            // BATTERIE of the numbered series (the import reads each series' scores from Buoni<serie> and so on),
+            // with the physical field as Campo, the time as hh.mm and the entries of places 1..6.
+            batterie = MainWindow._controller.EseguiQuery("Select * from gestgaredb.batterie where idgara = " + idgara + " order by ID");
+            for (int i = 0; i < batterie.Rows.Count; i++)
+            {
+                if (!int.TryParse(batterie.Rows[i]["Serie"].ToString().Trim(), out int serie)) continue;
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                comando.Parameters.AddWithValue("Giorno", batterie.Rows[i]["giorno"]);
+                comando.Parameters.AddWithValue("Campo", batterie.Rows[i]["CampoFisico"]);
+                comando.Parameters.AddWithValue("Batteria", batterie.Rows[i]["Batteria"]);
+                comando.Parameters.AddWithValue("Squadra", batterie.Rows[i]["Squadra"]);
+                comando.Parameters.AddWithValue("Serie", serie.ToString());
+                comando.Parameters.AddWithValue("Orario", batterie.Rows[i]["orario"].ToString().Trim().Replace(":", "."));
+                comando.Parameters.AddWithValue("Data", batterie.Rows[i]["data"]);
+                for (int j = 1; j <= 6; j++)
+                {
+                    comando.Parameters.AddWithValue("Progressivo" + j, 0);
+                    comando.Parameters.AddWithValue("Reiscrizione" + j, "");
+                }
+                righe = MainWindow._controller.EseguiQuery("Select Posizione, Progressivo, reiscrizione from gestgaredb.batterie_posizione where idBatteria = " + batterie.Rows[i]["ID"]);
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    if (!comando.Parameters.Contains("Progressivo" + righe.Rows[j]["Posizione"])) continue;
+                    comando.Parameters["Progressivo" + righe.Rows[j]["Posizione"]].Value = righe.Rows[j]["Progressivo"];
+                    comando.Parameters["Reiscrizione" + righe.Rows[j]["Posizione"]].Value = righe.Rows[j]["reiscrizione"].ToString();
+                }
+                esegui_insert_access(cn, "batterie", comando);
+            }
+            cn.Close();
+            MessageBox.Show("Elaborazione completata. Gara " + annoArchivio + " - " + garaArchivio + " scritta in C:\\GestGare\\GestGare.mdb");
         }
 
         private void bCrea_Click(object sender, RoutedEventArgs e)

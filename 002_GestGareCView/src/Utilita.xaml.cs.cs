@@ -314,6 +314,34 @@ namespace GestGareC_View
         }
 
         /// <summary>
+        /// Inserts one row into tabella on an OLE DB connection: the columns are the names of the command's
+        /// parameters and the values their values, in the order they were added (Jet takes the ? placeholders by
+        /// position). Errors are shown as by the other overload.
+        /// </summary>
+        private void esegui_insert_access(OleDbConnection cn, string tabella, OleDbCommand cmd)
+        {
+            string colonne = "";
+            string valori = "";
+            try
+            {
+                for (int i = 0; i < cmd.Parameters.Count; i++)
+                {
+                    colonne = colonne + (i == 0 ? "[" : ", [") + cmd.Parameters[i].ParameterName + "]";
+                    valori = valori + (i == 0 ? "?" : ", ?");
+                }
+                if (cn.State == ConnectionState.Closed) cn.Open();
+                cmd.Connection = cn;
+                cmd.CommandType = CommandType.Text;
+                cmd.CommandText = "insert into " + tabella + " (" + colonne + ") values (" + valori + ")";
+                cmd.ExecuteNonQuery();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(tabella + ": " + ex.Message);
+            }
+        }
+
+        /// <summary>
         /// Fills a new DataSet with the result of sql in a table named "tabella". Fill opens a
         /// closed connection and closes it again, but leaves an already open one open. Exceptions
         /// propagate to the caller.
