@@ -162,7 +162,7 @@ namespace GestGareC_Controller
         }
 
         // select con parametri @p0..@pN
-        DataTable Seleziona(string sql, params object[] valori)
+        public DataTable Seleziona(string sql, params object[] valori)
         {
             try
             {

@@ -48,7 +48,8 @@ namespace GestGareC_View
         /// <summary>
         /// "Esporta vs GestGare": writes the competition chosen on the page (tAnno/tGara) into the archive of the old
         /// GestGare, C:\GestGare\GestGare.mdb, in the tables and columns that the import from GestGare reads back
-        /// (ImportaIscrittiDaGestGare, ImportazioneMassiva.GestGare): programma, iscrizioni, batterie and risultati.
+        /// (ImportaIscrittiDaGestGare, ImportazioneMassiva.GestGare): programma, iscrizioni, risultati, batterie, gruppiclassifiche,
+        /// SequenzaCampi, gruppisquadre, CriteriSquadre, premi, SeqImpostata and tracking.
         /// In the archive it takes the year and number in tAnnoGG/tGaraGG when both are given, else its own; a
         /// year and number the archive already holds are not written again.
         /// </summary>
@@ -58,11 +59,13 @@ namespace GestGareC_View
             DataTable iscrizioni;
             DataTable batterie;
             DataTable righe;
+            DataTable elenco;
             DataSet archivio;
             OleDbConnection cn;
             OleDbCommand comando;
             string[] colonne;
             string idgara;
+            string campoSequenza;
             string annoArchivio;
             int garaArchivio;
             int barrage;
@@ -80,8 +83,8 @@ namespace GestGareC_View
                 annoArchivio = annoGG.ToString();
                 garaArchivio = garaGG;
             }
-            programma = MainWindow._controller.EseguiQuery("Select * from gestgaredb.programma where Anno = " + annoNumero + " and Gara = " + garaNumero);
-            if (programma.Rows.Count == 0)
+            programma = MainWindow._controller.Seleziona("Select * from gestgaredb.programma where Anno = @p0 and Gara = @p1", annoNumero, garaNumero);
+            if (programma == null || programma.Rows.Count == 0)
             {
                 MessageBox.Show("Programma gara inesistente");
                 return;
@@ -136,22 +139,22 @@ namespace GestGareC_View
             {
                 comando.Parameters.AddWithValue("N_Serie_" + i, 0);
             }
-            righe = MainWindow._controller.EseguiQuery("Select Sequenza, Campo from gestgaredb.programma_campi where idprogramma = " + idgara);
+            righe = MainWindow._controller.Seleziona("Select Sequenza, Campo from gestgaredb.programma_campi where idprogramma = @p0", idgara);
             for (int i = 0; i < righe.Rows.Count; i++)
             {
                 if (comando.Parameters.Contains("Campo" + righe.Rows[i]["Sequenza"])) comando.Parameters["Campo" + righe.Rows[i]["Sequenza"]].Value = righe.Rows[i]["Campo"];
             }
-            righe = MainWindow._controller.EseguiQuery("Select Categoria from gestgaredb.programma_categorie where idProgramma = " + idgara);
+            righe = MainWindow._controller.Seleziona("Select Categoria from gestgaredb.programma_categorie where idProgramma = @p0", idgara);
             for (int i = 0; i < righe.Rows.Count && i < 10; i++)
             {
                 comando.Parameters.AddWithValue("Categoria" + (i + 1), righe.Rows[i]["Categoria"]);
             }
-            righe = MainWindow._controller.EseguiQuery("Select Qualifica from gestgaredb.programma_qualifiche where idprogramma = " + idgara);
+            righe = MainWindow._controller.Seleziona("Select Qualifica from gestgaredb.programma_qualifiche where idprogramma = @p0", idgara);
             for (int i = 0; i < righe.Rows.Count && i < 10; i++)
             {
                 comando.Parameters.AddWithValue("Qualifica" + (i + 1), righe.Rows[i]["Qualifica"]);
             }
-            righe = MainWindow._controller.EseguiQuery("Select Giorno, Numero_Serie from gestgaredb.programma_giorni where IdProgramma = " + idgara);
+            righe = MainWindow._controller.Seleziona("Select Giorno, Numero_Serie from gestgaredb.programma_giorni where IdProgramma = @p0", idgara);
             for (int i = 0; i < righe.Rows.Count; i++)
             {
                 if (comando.Parameters.Contains("N_Serie_" + righe.Rows[i]["Giorno"])) comando.Parameters["N_Serie_" + righe.Rows[i]["Giorno"]].Value = righe.Rows[i]["Numero_Serie"];
@@ -161,7 +164,7 @@ namespace GestGareC_View
             // ISCRIZIONI with their special rankings (Class_Spec1..9) and squad places on days 1..3; then the entry's
             // RISULTATI: hits, zeros and targets of each numbered series, the shoot-offs (series 'A') in Barrage,
             // Barrage2, Barrage3 and series 'B' in Americano1..3, as the import turns them back into squads.
-            iscrizioni = MainWindow._controller.EseguiQuery("Select * from gestgaredb.iscrizioni where idgara = " + idgara + " order by Progressivo, Reiscrizione");
+            iscrizioni = MainWindow._controller.Seleziona("Select * from gestgaredb.iscrizioni where idgara = @p0 order by Progressivo, Reiscrizione", idgara);
             colonne = ("Progressivo, Reiscrizione, Codice, Pettorale_Pre, Cognome_Nome, Tessera, Tipo_Tessera, Categoria, Qualifica, Importo_Iscrizione, " +
                 "Importo_Rif_Reintegro, Fucile, Cartucce, Calibro, Importo_Servizio_Campo, Squadra, Cat_Squadra, Data_Nascita").Split(',');
             for (int i = 0; i < iscrizioni.Rows.Count; i++)
@@ -181,7 +184,7 @@ namespace GestGareC_View
                     comando.Parameters.AddWithValue("N_Posizione" + j, 0);
                     comando.Parameters.AddWithValue("Pettorale" + j, 0);
                 }
-                righe = MainWindow._controller.EseguiQuery("Select Giorno, N_Squadra, N_Posizione, Pettorale from gestgaredb.iscrizioni_giorni where idIscrizioni = " + iscrizioni.Rows[i]["id"]);
+                righe = MainWindow._controller.Seleziona("Select Giorno, N_Squadra, N_Posizione, Pettorale from gestgaredb.iscrizioni_giorni where idIscrizioni = @p0", iscrizioni.Rows[i]["id"]);
                 for (int j = 0; j < righe.Rows.Count; j++)
                 {
                     if (!comando.Parameters.Contains("N_Squadra" + righe.Rows[j]["Giorno"])) continue;
@@ -189,7 +192,7 @@ namespace GestGareC_View
                     comando.Parameters["N_Posizione" + righe.Rows[j]["Giorno"]].Value = righe.Rows[j]["N_Posizione"];
                     comando.Parameters["Pettorale" + righe.Rows[j]["Giorno"]].Value = righe.Rows[j]["Pettorale"];
                 }
-                righe = MainWindow._controller.EseguiQuery("Select classifica_speciale from gestgaredb.iscrizioni_classifichespeciali where idIscrizioni = " + iscrizioni.Rows[i]["id"]);
+                righe = MainWindow._controller.Seleziona("Select classifica_speciale from gestgaredb.iscrizioni_classifichespeciali where idIscrizioni = @p0", iscrizioni.Rows[i]["id"]);
                 for (int j = 0; j < righe.Rows.Count && j < 9; j++)
                 {
                     comando.Parameters.AddWithValue("Class_Spec" + (j + 1), righe.Rows[j]["classifica_speciale"]);
@@ -206,8 +209,8 @@ namespace GestGareC_View
                     comando.Parameters.AddWithValue("Barrage" + (j == 1 ? "" : j.ToString()), 0);
                     comando.Parameters.AddWithValue("Americano" + j, 0);
                 }
-                righe = MainWindow._controller.EseguiQuery("Select b.Serie, p.buoni, p.zeri, p.Piattelli1 from gestgaredb.batterie b, gestgaredb.batterie_posizione p where b.ID = p.idBatteria and b.idgara = " + idgara +
-                    " and p.Progressivo = " + iscrizioni.Rows[i]["Progressivo"] + " and p.reiscrizione = " + iscrizioni.Rows[i]["Reiscrizione"] + " order by b.ID");
+                righe = MainWindow._controller.Seleziona("Select b.Serie, p.buoni, p.zeri, p.Piattelli1 from gestgaredb.batterie b, gestgaredb.batterie_posizione p where b.ID = p.idBatteria and b.idgara = @p0" +
+                    " and p.Progressivo = @p1 and p.reiscrizione = @p2 order by b.ID", idgara, iscrizioni.Rows[i]["Progressivo"], iscrizioni.Rows[i]["Reiscrizione"]);
                 barrage = 0;
                 americano = 0;
                 for (int j = 0; j < righe.Rows.Count; j++)
@@ -234,7 +237,7 @@ namespace GestGareC_View
 
             // BATTERIE of the numbered series (the import reads each series' scores from Buoni<serie> and so on),
             // with the physical field as Campo, the time as hh.mm and the entries of places 1..6.
-            batterie = MainWindow._controller.EseguiQuery("Select * from gestgaredb.batterie where idgara = " + idgara + " order by ID");
+            batterie = MainWindow._controller.Seleziona("Select * from gestgaredb.batterie where idgara = @p0 order by ID", idgara);
             for (int i = 0; i < batterie.Rows.Count; i++)
             {
                 if (!int.TryParse(batterie.Rows[i]["Serie"].ToString().Trim(), out int serie)) continue;
@@ -253,7 +256,7 @@ namespace GestGareC_View
                     comando.Parameters.AddWithValue("Progressivo" + j, 0);
                     comando.Parameters.AddWithValue("Reiscrizione" + j, "");
                 }
-                righe = MainWindow._controller.EseguiQuery("Select Posizione, Progressivo, reiscrizione from gestgaredb.batterie_posizione where idBatteria = " + batterie.Rows[i]["ID"]);
+                righe = MainWindow._controller.Seleziona("Select Posizione, Progressivo, reiscrizione from gestgaredb.batterie_posizione where idBatteria = @p0", batterie.Rows[i]["ID"]);
                 for (int j = 0; j < righe.Rows.Count; j++)
                 {
                     if (!comando.Parameters.Contains("Progressivo" + righe.Rows[j]["Posizione"])) continue;
@@ -261,6 +264,177 @@ namespace GestGareC_View
                     comando.Parameters["Reiscrizione" + righe.Rows[j]["Posizione"]].Value = righe.Rows[j]["reiscrizione"].ToString();
                 }
                 esegui_insert_access(cn, "batterie", comando);
+            }
+
+            // GRUPPICLASSIFICHE: the ranking groups with their category and qualification pairs in Cat1..50/Qua1..50.
+            elenco = MainWindow._controller.Seleziona("Select * from gestgaredb.gruppi where IdGara = @p0 order by Gruppo", idgara);
+            colonne = "Gruppo, Descrizione, TipoFinale".Split(',');
+            for (int i = 0; i < elenco.Rows.Count; i++)
+            {
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                for (int j = 0; j < colonne.Length; j++)
+                {
+                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
+                }
+                righe = MainWindow._controller.Seleziona("Select Categoria, Qualifica from gestgaredb.gruppi_catqua where idgruppi = @p0", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count && j < 50; j++)
+                {
+                    comando.Parameters.AddWithValue("Cat" + (j + 1), righe.Rows[j]["Categoria"]);
+                    comando.Parameters.AddWithValue("Qua" + (j + 1), righe.Rows[j]["Qualifica"]);
+                }
+                esegui_insert_access(cn, "gruppiclassifiche", comando);
+            }
+
+            // SEQUENZACAMPI: the fields of each series in Campo1..16, in the order of sequenzacampi_dett.
+            elenco = MainWindow._controller.Seleziona("Select * from gestgaredb.sequenzacampi where idGara = @p0 order by N_Serie", idgara);
+            colonne = "N_Serie, Giorno, MatPom".Split(',');
+            for (int i = 0; i < elenco.Rows.Count; i++)
+            {
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                for (int j = 0; j < colonne.Length; j++)
+                {
+                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
+                }
+                righe = MainWindow._controller.Seleziona("Select Progressivo, Campo from gestgaredb.sequenzacampi_dett where id_sequenzacampi = @p0 and Progressivo between 1 and 16 order by Progressivo", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    if (!comando.Parameters.Contains("Campo" + righe.Rows[j]["Progressivo"])) comando.Parameters.AddWithValue("Campo" + righe.Rows[j]["Progressivo"], righe.Rows[j]["Campo"]);
+                }
+                esegui_insert_access(cn, "SequenzaCampi", comando);
+            }
+
+            // GRUPPISQUADRE: the squad groups with their category and qualification pairs (Cat1..50/Qua1..50) and the
+            // number of squads of 1..6 members (Squadre_1..6).
+            elenco = MainWindow._controller.Seleziona("Select * from gestgaredb.gruppisquadre where idgara = @p0 order by gruppo", idgara);
+            colonne = "Gruppo, Descrizione, Squadra_Iniziale, Pettorale_Iniziale, MatPom, Isc2Giorno".Split(',');
+            for (int i = 0; i < elenco.Rows.Count; i++)
+            {
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                for (int j = 0; j < colonne.Length; j++)
+                {
+                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
+                }
+                righe = MainWindow._controller.Seleziona("Select Categoria, Qualifica from gestgaredb.gruppisquadre_catqua where idgruppisquadre = @p0", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count && j < 50; j++)
+                {
+                    comando.Parameters.AddWithValue("Cat" + (j + 1), righe.Rows[j]["Categoria"]);
+                    comando.Parameters.AddWithValue("Qua" + (j + 1), righe.Rows[j]["Qualifica"]);
+                }
+                for (int j = 1; j <= 6; j++)
+                {
+                    comando.Parameters.AddWithValue("Squadre_" + j, 0);
+                }
+                righe = MainWindow._controller.Seleziona("Select N_Componenti, N_SQUADRE from gestgaredb.gruppisquadre_dett where IDGRUPPISQUADRE = @p0 and N_Componenti between 1 and 6", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    comando.Parameters["Squadre_" + righe.Rows[j]["N_Componenti"]].Value = righe.Rows[j]["N_SQUADRE"];
+                }
+                esegui_insert_access(cn, "gruppisquadre", comando);
+            }
+
+            // CRITERISQUADRE: the team criteria of the competition's year and number, with the limits of groups 1..5
+            // (Minimo/Massimo<n>) and the first two categories of each group (Cat1_<n>, Cat2_<n>).
+            elenco = MainWindow._controller.Seleziona("Select * from gestgaredb.criterisquadre where Anno = @p0 and Gara = @p1 order by id", annoNumero, garaNumero);
+            colonne = "N_Componenti, Flag_Inferiore, SoloCategorie, TotMinimoQua, N_Jolly, AccettaNumeroInferiore".Split(',');
+            for (int i = 0; i < elenco.Rows.Count; i++)
+            {
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                for (int j = 0; j < colonne.Length; j++)
+                {
+                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
+                }
+                for (int j = 1; j <= 5; j++)
+                {
+                    comando.Parameters.AddWithValue("Minimo" + j, 0);
+                    comando.Parameters.AddWithValue("Massimo" + j, 0);
+                    comando.Parameters.AddWithValue("Cat1_" + j, "");
+                    comando.Parameters.AddWithValue("Cat2_" + j, "");
+                }
+                righe = MainWindow._controller.Seleziona("Select IDGruppo, Minimo, Massimo from gestgaredb.criteri_catqua_gruppi where IdCriterio = @p0 and IDGruppo between 1 and 5", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    comando.Parameters["Minimo" + righe.Rows[j]["IDGruppo"]].Value = righe.Rows[j]["Minimo"];
+                    comando.Parameters["Massimo" + righe.Rows[j]["IDGruppo"]].Value = righe.Rows[j]["Massimo"];
+                }
+                righe = MainWindow._controller.Seleziona("Select distinct IDGruppo, Categoria from gestgaredb.criteri_catqua_righe where IdCriterio = @p0 and IDGruppo between 1 and 5 order by IDGruppo", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    if (comando.Parameters["Cat1_" + righe.Rows[j]["IDGruppo"]].Value.ToString() == "") comando.Parameters["Cat1_" + righe.Rows[j]["IDGruppo"]].Value = righe.Rows[j]["Categoria"];
+                    else if (comando.Parameters["Cat2_" + righe.Rows[j]["IDGruppo"]].Value.ToString() == "") comando.Parameters["Cat2_" + righe.Rows[j]["IDGruppo"]].Value = righe.Rows[j]["Categoria"];
+                }
+                esegui_insert_access(cn, "CriteriSquadre", comando);
+            }
+
+            // PREMI: each prize group with number and amount of the prizes of places 1..16 (NPre/ImpPre<n>) and the
+            // categories (Cat1..50) and qualifications (Qua1..50, "SSS" for none) it is for.
+            elenco = MainWindow._controller.Seleziona("Select * from gestgaredb.premi where IdGara = @p0 order by Gruppo", idgara);
+            colonne = "Gruppo, Numero_Premi, Descrizione, Importo_Lordo, Ritenuta_Acconto, Reintegro, TipoFinale, ClaSpe".Split(',');
+            for (int i = 0; i < elenco.Rows.Count; i++)
+            {
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                for (int j = 0; j < colonne.Length; j++)
+                {
+                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
+                }
+                righe = MainWindow._controller.Seleziona("Select Progressivo, NumeroPremi, ImportoPremio from gestgaredb.premi_importi where IdPremi = @p0 and Progressivo between 1 and 16 order by Progressivo", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    if (comando.Parameters.Contains("NPre" + righe.Rows[j]["Progressivo"])) continue;
+                    comando.Parameters.AddWithValue("NPre" + righe.Rows[j]["Progressivo"], righe.Rows[j]["NumeroPremi"]);
+                    comando.Parameters.AddWithValue("ImpPre" + righe.Rows[j]["Progressivo"], righe.Rows[j]["ImportoPremio"]);
+                }
+                righe = MainWindow._controller.Seleziona("Select distinct Categoria from gestgaredb.premi_catqua where IdPremi = @p0", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count && j < 50; j++)
+                {
+                    comando.Parameters.AddWithValue("Cat" + (j + 1), righe.Rows[j]["Categoria"]);
+                }
+                righe = MainWindow._controller.Seleziona("Select distinct Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", elenco.Rows[i]["id"]);
+                for (int j = 0; j < righe.Rows.Count && j < 50; j++)
+                {
+                    comando.Parameters.AddWithValue("Qua" + (j + 1), righe.Rows[j]["Qualifica"].ToString().Trim() == "" ? "SSS" : righe.Rows[j]["Qualifica"]);
+                }
+                esegui_insert_access(cn, "premi", comando);
+            }
+
+            // SEQIMPOSTATA: the field groups in one row, the fields of group n in Seq<(n-1)*8+1>..Seq<n*8>.
+            righe = MainWindow._controller.Seleziona("Select q.Grupposequenza, q.Progressivo, c.Campo from gestgaredb.seqimpostata s, gestgaredb.seqimpostata_sequenza q, gestgaredb.programma_campi c" +
+                " where q.Id_SeqImpostata = s.id and c.idprogramma = s.IdGara and c.Sequenza = q.sequenza and s.IdGara = @p0 and q.Grupposequenza between 1 and 5 and q.Progressivo between 1 and 8", idgara);
+            if (righe.Rows.Count > 0)
+            {
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                for (int j = 0; j < righe.Rows.Count; j++)
+                {
+                    campoSequenza = "Seq" + ((Convert.ToInt32(righe.Rows[j]["Grupposequenza"]) - 1) * 8 + Convert.ToInt32(righe.Rows[j]["Progressivo"]));
+                    if (!comando.Parameters.Contains(campoSequenza)) comando.Parameters.AddWithValue(campoSequenza, righe.Rows[j]["Campo"]);
+                }
+                esegui_insert_access(cn, "SeqImpostata", comando);
+            }
+
+            // TRACKING: the state of each day (squads composed, draw, shooting order), after Anno and Gara.
+            elenco = MainWindow._controller.Seleziona("Select * from gestgaredb.tracking where IDGARA = @p0 order by GIORNO", idgara);
+            colonne = "Giorno, Composizione_Squadre, Sorteggio, Ordine_Tiro".Split(',');
+            for (int i = 0; i < elenco.Rows.Count; i++)
+            {
+                comando = new OleDbCommand();
+                comando.Parameters.AddWithValue("Anno", annoArchivio);
+                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                for (int j = 0; j < colonne.Length; j++)
+                {
+                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
+                }
+                esegui_insert_access(cn, "tracking", comando);
             }
             cn.Close();
             MessageBox.Show("Elaborazione completata. Gara " + annoArchivio + " - " + garaArchivio + " scritta in C:\\GestGare\\GestGare.mdb");
