@@ -390,7 +390,7 @@ namespace GestGareC_Controller
                 object[] v = { anno, gara, cat, qua, squadra, nazione, fucile, cartucce, claSpe, societa };
                 for (int k = 0; k < campi.Length; k++)
                     if (!string.IsNullOrEmpty(Convert.ToString(v[k + 2])))
-                        sql += campi[k] == null ? " and exists (select 1 from iscrizioni_classifichespeciali c where c.idIscrizioni=i.id and c." + _opColonna("iscrizioni_classifichespeciali", 1) + "=@p8)"
+                        sql += campi[k] == null ? " and exists (select 1 from iscrizioni_classifichespeciali c where c.idIscrizioni=i.id and c.classifica_speciale=@p8)"
                             : " and i." + campi[k] + "=@p" + (k + 2);
                 if (string.IsNullOrWhiteSpace(orderBy) || !Regex.IsMatch(orderBy, "^[A-Za-z_, ]+$")) orderBy = "Progressivo, Reiscrizione";
                 return _opQ(sql + " order by " + orderBy, v);
