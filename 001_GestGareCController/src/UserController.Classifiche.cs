@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
-using System.Linq;
 using MySql.Data.MySqlClient;
 
 namespace GestGareC_Controller
@@ -21,10 +20,11 @@ namespace GestGareC_Controller
     public partial class UserController
     {
         #region conversioni
-        private static decimal _05_Dec(object o)
+        private static decimal _05_Dec(object valore)
         {
-            decimal d; string s = Convert.ToString(o).Trim().Replace(',', '.');
-            return decimal.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out d) ? d : 0;
+            decimal numero;
+            string testo = Convert.ToString(valore).Trim().Replace(',', '.');
+            return decimal.TryParse(testo, NumberStyles.Any, CultureInfo.InvariantCulture, out numero) ? numero : 0;
         }
         #endregion
 
@@ -34,22 +34,68 @@ namespace GestGareC_Controller
             public DataRow Iscr;
             public int Progressivo, Reiscrizione, Totale, SerieF, SerieT;
             public Dictionary<int, int> Serie = new Dictionary<int, int>();      // serie di qualifica (o campo) -> buoni
-            public List<int> ShootIn = new List<int>(), ShootOff = new List<int>(), Issf = new List<int>(), TrofeoSp = new List<int>();
+            public List<int> ShootIn = new List<int>();
+            public List<int> ShootOff = new List<int>();
+            public List<int> Issf = new List<int>();
+            public List<int> TrofeoSp = new List<int>();
             public bool HaFinale, HaTrofeo;
             public string Pettorale = "";
         }
 
-        private static string _05_Unisci(List<int> v) { return string.Join(" ", v.Select(x => x.ToString())); }
+        private static string _05_Unisci(List<int> valori) { return string.Join(" ", valori); }
 
         // Confronta due liste di colpi di spareggio, colpo per colpo: vince il primo valore più alto.
-        private static int _05_ConfrontaLista(List<int> a, List<int> b)
+        private static int _05_ConfrontaLista(List<int> prima, List<int> seconda)
         {
-            for (int i = 0; i < Math.Max(a.Count, b.Count); i++)
+            for (int i = 0; i < Math.Max(prima.Count, seconda.Count); i++)
             {
-                int x = i < a.Count ? a[i] : -1, y = i < b.Count ? b[i] : -1;
-                if (x != y) return y.CompareTo(x);
+                int colpoPrima = i < prima.Count ? prima[i] : -1;
+                int colpoSeconda = i < seconda.Count ? seconda[i] : -1;
+                if (colpoPrima != colpoSeconda) return colpoSeconda.CompareTo(colpoPrima);
             }
             return 0;
+        }
+
+        // Vero se una delle coppie categoria/qualifica ammette l'iscritto ("" = tutte).
+        private static bool _05_CatQuaAmmessa(List<string[]> catqua, string categoria, string qualifica)
+        {
+            foreach (string[] ammessa in catqua)
+                if ((ammessa[0] == "" || ammessa[0] == categoria) && (ammessa[1] == "" || ammessa[1] == qualifica)) return true;
+            return false;
+        }
+
+        // Ordine: (classifica con finale) i finalisti prima, per passi ISSF superati e punteggio finale;
+        // poi totale, shoot-in, shoot-off e, a parità, le colonne di spareggio.
+        private static int _05_ConfrontaTiratori(RigaTiratore primo, RigaTiratore secondo, string trofeo, bool finale, List<int> spareggio)
+        {
+            int confronto;
+            if (!string.IsNullOrEmpty(trofeo))
+            {
+                if ((confronto = secondo.SerieT.CompareTo(primo.SerieT)) != 0) return confronto;
+                if ((confronto = _05_ConfrontaLista(primo.TrofeoSp, secondo.TrofeoSp)) != 0) return confronto;
+            }
+            if (finale)
+            {
+                if ((confronto = secondo.HaFinale.CompareTo(primo.HaFinale)) != 0) return confronto;
+                if (primo.HaFinale)
+                {
+                    if ((confronto = secondo.Issf.Count.CompareTo(primo.Issf.Count)) != 0) return confronto;
+                    int finalePrimo = primo.Issf.Count > 0 ? primo.Issf[primo.Issf.Count - 1] : primo.Totale + primo.SerieF;
+                    int finaleSecondo = secondo.Issf.Count > 0 ? secondo.Issf[secondo.Issf.Count - 1] : secondo.Totale + secondo.SerieF;
+                    if ((confronto = finaleSecondo.CompareTo(finalePrimo)) != 0) return confronto;
+                    if ((confronto = _05_ConfrontaLista(primo.ShootOff, secondo.ShootOff)) != 0) return confronto;
+                }
+            }
+            if ((confronto = secondo.Totale.CompareTo(primo.Totale)) != 0) return confronto;
+            if ((confronto = _05_ConfrontaLista(primo.ShootIn, secondo.ShootIn)) != 0) return confronto;
+            if ((confronto = _05_ConfrontaLista(primo.ShootOff, secondo.ShootOff)) != 0) return confronto;
+            foreach (int colonna in spareggio)
+            {
+                int seriePrimo = primo.Serie.ContainsKey(colonna) ? primo.Serie[colonna] : 0;
+                int serieSecondo = secondo.Serie.ContainsKey(colonna) ? secondo.Serie[colonna] : 0;
+                if ((confronto = serieSecondo.CompareTo(seriePrimo)) != 0) return confronto;
+            }
+            return primo.Progressivo != secondo.Progressivo ? primo.Progressivo.CompareTo(secondo.Progressivo) : primo.Reiscrizione.CompareTo(secondo.Reiscrizione);
         }
 
         // Legge iscritti e risultati della gara e calcola la classifica.
@@ -60,10 +106,11 @@ namespace GestGareC_Controller
         {
             try
             {
-                int da = _opI(serieDa), a = _opI(serieA);
-                if (da < 1) da = 1;
-                DataTable iscr = _opQ("select * from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1 order by Progressivo, Reiscrizione", anno, gara);
-                DataTable ris = _opQ("select b.ID, b.Serie, b.Descrizione, b.Campo, b.giorno, ifnull(b.GRUPPO, 0) GRUPPO, bp.Progressivo, bp.reiscrizione, bp.buoni, bp.pettorale " +
+                int primaSerie = _opI(serieDa);
+                int ultimaSerie = _opI(serieA);
+                if (primaSerie < 1) primaSerie = 1;
+                DataTable iscritti = _opQ("select * from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1 order by Progressivo, Reiscrizione", anno, gara);
+                DataTable risultati = _opQ("select b.ID, b.Serie, b.Descrizione, b.Campo, b.giorno, ifnull(b.GRUPPO, 0) GRUPPO, bp.Progressivo, bp.reiscrizione, bp.buoni, bp.pettorale " +
                     "from gestgaredb.batterie b, gestgaredb.batterie_posizione bp where bp.idBatteria = b.ID and b.Anno = @p0 and b.Gara = @p1 " +
                     "and bp.Progressivo > 0 order by b.ID, bp.Posizione", anno, gara);
 
@@ -71,138 +118,128 @@ namespace GestGareC_Controller
                 if (gruppo > 0)
                 {
                     catqua = new List<string[]>();
-                    foreach (DataRow r in _opQ("select c.* from gestgaredb.gruppi_catqua c, gestgaredb.gruppi g where c.idgruppi = g.id and g.Anno = @p0 and g.Gara = @p1 and g.Gruppo = @p2", anno, gara, gruppo).Rows)
-                        catqua.Add(new[] { r[1].ToString().Trim(), r[2].ToString().Trim() });
+                    foreach (DataRow riga in _opQ("select c.* from gestgaredb.gruppi_catqua c, gestgaredb.gruppi g where c.idgruppi = g.id and g.Anno = @p0 and g.Gara = @p1 and g.Gruppo = @p2", anno, gara, gruppo).Rows)
+                        catqua.Add(new[] { riga["Categoria"].ToString().Trim(), riga["Qualifica"].ToString().Trim() });
                 }
                 HashSet<string> speciali = null;
                 if (!string.IsNullOrEmpty(claSpe))
                 {
                     speciali = new HashSet<string>();
-                    foreach (DataRow r in _opQ("select idIscrizioni from gestgaredb.iscrizioni_classifichespeciali where classifica_speciale = @p0", claSpe).Rows)
-                        speciali.Add(r[0].ToString().Trim());
+                    foreach (DataRow riga in _opQ("select idIscrizioni from gestgaredb.iscrizioni_classifichespeciali where classifica_speciale = @p0", claSpe).Rows)
+                        speciali.Add(riga["idIscrizioni"].ToString().Trim());
                 }
 
                 // Campi in ordine di sequenza per la classifica a priorità
                 List<int> campi = new List<int>();
                 if (priorita)
-                    foreach (DataRow r in _opQ("select c.Campo from gestgaredb.programma_campi c, gestgaredb.programma p where c.idprogramma = p.id and p.Anno = @p0 and p.Gara = @p1 order by c.Sequenza", anno, gara).Rows)
-                        if (!campi.Contains(_opI(r[0]))) campi.Add(_opI(r[0]));
+                    foreach (DataRow riga in _opQ("select c.Campo from gestgaredb.programma_campi c, gestgaredb.programma p where c.idprogramma = p.id and p.Anno = @p0 and p.Gara = @p1 order by c.Sequenza", anno, gara).Rows)
+                        if (!campi.Contains(_opI(riga["Campo"]))) campi.Add(_opI(riga["Campo"]));
 
                 Dictionary<string, RigaTiratore> tiratori = new Dictionary<string, RigaTiratore>();
                 List<RigaTiratore> elenco = new List<RigaTiratore>();
-                foreach (DataRow r in iscr.Rows)
+                foreach (DataRow iscritto in iscritti.Rows)
                 {
-                    string cat = r["Categoria"].ToString().Trim(), qua = r["Qualifica"].ToString().Trim();
-                    if (catqua != null && catqua.Count > 0 && !catqua.Any(c => (c[0] == "" || c[0] == cat) && (c[1] == "" || c[1] == qua))) continue;
-                    if (speciali != null && !speciali.Contains(r["id"].ToString().Trim())) continue;
+                    string categoria = iscritto["Categoria"].ToString().Trim();
+                    string qualifica = iscritto["Qualifica"].ToString().Trim();
+                    if (catqua != null && catqua.Count > 0 && !_05_CatQuaAmmessa(catqua, categoria, qualifica)) continue;
+                    if (speciali != null && !speciali.Contains(iscritto["id"].ToString().Trim())) continue;
                     if (!string.IsNullOrEmpty(squadra))
                     {
-                        string sq = r["Squadra"].ToString().Trim();
-                        if (squadra.Trim() != sq && squadra.Trim() != (sq + " - " + r["Cat_Squadra"].ToString().Trim() + " - " + r["Criteri_Squadra"].ToString().Trim()).Trim()) continue;
+                        string squadraIscritto = iscritto["Squadra"].ToString().Trim();
+                        if (squadra.Trim() != squadraIscritto && squadra.Trim() != (squadraIscritto + " - " + iscritto["Cat_Squadra"].ToString().Trim() + " - " + iscritto["Criteri_Squadra"].ToString().Trim()).Trim()) continue;
                     }
-                    RigaTiratore t = new RigaTiratore { Iscr = r, Progressivo = _opI(r["Progressivo"]), Reiscrizione = _opI(r["Reiscrizione"]) };
-                    tiratori[t.Progressivo + "-" + t.Reiscrizione] = t;
-                    elenco.Add(t);
+                    RigaTiratore tiratore = new RigaTiratore { Iscr = iscritto, Progressivo = _opI(iscritto["Progressivo"]), Reiscrizione = _opI(iscritto["Reiscrizione"]) };
+                    tiratori[tiratore.Progressivo + "-" + tiratore.Reiscrizione] = tiratore;
+                    elenco.Add(tiratore);
                 }
 
                 // Risultati per tiratore: serie numeriche (o per campo), A shoot-in, B shoot-off, F finale, I..M passi ISSF
                 // (cumulati), T/L.. e U trofeo e suo spareggio
-                foreach (DataRow r in ris.Rows)
+                foreach (DataRow risultato in risultati.Rows)
                 {
-                    RigaTiratore t;
-                    if (!tiratori.TryGetValue(_opI(r["Progressivo"]) + "-" + _opI(r["reiscrizione"]), out t)) continue;
-                    string serie = r["Serie"].ToString().Trim().ToUpper();
-                    int buoni = _opI(r["buoni"]);
-                    if (_opI(r["pettorale"]) > 0) t.Pettorale = r["pettorale"].ToString().Trim();
-                    int ns;
-                    if (int.TryParse(serie, out ns))
+                    RigaTiratore tiratore;
+                    if (!tiratori.TryGetValue(_opI(risultato["Progressivo"]) + "-" + _opI(risultato["reiscrizione"]), out tiratore)) continue;
+                    string serie = risultato["Serie"].ToString().Trim().ToUpper();
+                    int buoni = _opI(risultato["buoni"]);
+                    if (_opI(risultato["pettorale"]) > 0) tiratore.Pettorale = risultato["pettorale"].ToString().Trim();
+                    int numeroSerie;
+                    if (int.TryParse(serie, out numeroSerie))
                     {
-                        if (ns < da || ns > a || (soloSerie != null && soloSerie.Count > 0 && !soloSerie.Contains(ns))) continue;
-                        if (giorno != "T" && giorno != "" && r["giorno"].ToString().Trim() != giorno) continue;
-                        int chiave = priorita ? _opI(r["Campo"]) : ns;
-                        t.Serie[chiave] = (t.Serie.ContainsKey(chiave) ? t.Serie[chiave] : 0) + buoni;
-                        t.Totale += buoni;
+                        if (numeroSerie < primaSerie || numeroSerie > ultimaSerie || (soloSerie != null && soloSerie.Count > 0 && !soloSerie.Contains(numeroSerie))) continue;
+                        if (giorno != "T" && giorno != "" && risultato["giorno"].ToString().Trim() != giorno) continue;
+                        int chiave = priorita ? _opI(risultato["Campo"]) : numeroSerie;
+                        tiratore.Serie[chiave] = (tiratore.Serie.ContainsKey(chiave) ? tiratore.Serie[chiave] : 0) + buoni;
+                        tiratore.Totale += buoni;
                     }
-                    else if (serie == "A") t.ShootIn.Add(buoni);
-                    else if (serie == "B") t.ShootOff.Add(buoni);
-                    else if ((serie == "F" || ("IJKLM".Contains(serie) && serie.Length == 1)) && _opI(r["GRUPPO"]) != gruppo) continue;   // la finale è del suo gruppo
-                    else if (serie == "F") { t.SerieF += buoni; t.HaFinale = true; }
-                    else if ("IJKLM".Contains(serie) && serie.Length == 1) { t.Issf.Add((t.Issf.Count > 0 ? t.Issf[t.Issf.Count - 1] : 0) + buoni); t.HaFinale = true; }
-                    else if ((serie == "T" || serie.StartsWith("L")) && trofeo != "" && r["Descrizione"].ToString().Trim() == trofeo) { t.SerieT += buoni; t.HaTrofeo = true; }
-                    else if (serie == "U" && trofeo != "" && r["Descrizione"].ToString().Trim() == trofeo) t.TrofeoSp.Add(buoni);
+                    else if (serie == "A") tiratore.ShootIn.Add(buoni);
+                    else if (serie == "B") tiratore.ShootOff.Add(buoni);
+                    else if ((serie == "F" || ("IJKLM".Contains(serie) && serie.Length == 1)) && _opI(risultato["GRUPPO"]) != gruppo) continue;   // la finale è del suo gruppo
+                    else if (serie == "F") { tiratore.SerieF += buoni; tiratore.HaFinale = true; }
+                    else if ("IJKLM".Contains(serie) && serie.Length == 1) { tiratore.Issf.Add((tiratore.Issf.Count > 0 ? tiratore.Issf[tiratore.Issf.Count - 1] : 0) + buoni); tiratore.HaFinale = true; }
+                    else if ((serie == "T" || serie.StartsWith("L")) && trofeo != "" && risultato["Descrizione"].ToString().Trim() == trofeo) { tiratore.SerieT += buoni; tiratore.HaTrofeo = true; }
+                    else if (serie == "U" && trofeo != "" && risultato["Descrizione"].ToString().Trim() == trofeo) tiratore.TrofeoSp.Add(buoni);
                 }
-                if (!string.IsNullOrEmpty(trofeo)) elenco = elenco.Where(t => t.HaTrofeo).ToList();
+                if (!string.IsNullOrEmpty(trofeo)) elenco.RemoveAll(tiratore => !tiratore.HaTrofeo);
 
-                // Ordine: (classifica con finale) i finalisti prima, per passi ISSF superati e punteggio finale;
-                // poi totale, shoot-in, shoot-off e, a parità, le serie dall'ultima alla prima.
-                List<int> colonne = priorita ? campi.Union(elenco.SelectMany(t => t.Serie.Keys).Distinct().OrderBy(x => x)).ToList() : Enumerable.Range(1, Math.Max(a, 0)).ToList();
-                // a parità: campi a priorità nell'ordine di sequenza, serie dall'ultima alla prima
-                List<int> spareggio = priorita ? colonne : Enumerable.Reverse(colonne).ToList();
-                Comparison<RigaTiratore> confronto = (x, y) =>
+                // colonne: i campi a priorità in ordine di sequenza, poi gli altri campi con risultati; altrimenti le serie 1..serieA
+                List<int> colonne = new List<int>();
+                if (priorita)
                 {
-                    int c;
-                    if (!string.IsNullOrEmpty(trofeo))
-                    {
-                        if ((c = y.SerieT.CompareTo(x.SerieT)) != 0) return c;
-                        if ((c = _05_ConfrontaLista(x.TrofeoSp, y.TrofeoSp)) != 0) return c;
-                    }
-                    if (finale)
-                    {
-                        if ((c = y.HaFinale.CompareTo(x.HaFinale)) != 0) return c;
-                        if (x.HaFinale)
-                        {
-                            if ((c = y.Issf.Count.CompareTo(x.Issf.Count)) != 0) return c;
-                            int fx = x.Issf.Count > 0 ? x.Issf.Last() : x.Totale + x.SerieF, fy = y.Issf.Count > 0 ? y.Issf.Last() : y.Totale + y.SerieF;
-                            if ((c = fy.CompareTo(fx)) != 0) return c;
-                            if ((c = _05_ConfrontaLista(x.ShootOff, y.ShootOff)) != 0) return c;
-                        }
-                    }
-                    if ((c = y.Totale.CompareTo(x.Totale)) != 0) return c;
-                    if ((c = _05_ConfrontaLista(x.ShootIn, y.ShootIn)) != 0) return c;
-                    if ((c = _05_ConfrontaLista(x.ShootOff, y.ShootOff)) != 0) return c;
-                    foreach (int k in spareggio)
-                    {
-                        int sx = x.Serie.ContainsKey(k) ? x.Serie[k] : 0, sy = y.Serie.ContainsKey(k) ? y.Serie[k] : 0;
-                        if ((c = sy.CompareTo(sx)) != 0) return c;
-                    }
-                    return x.Progressivo != y.Progressivo ? x.Progressivo.CompareTo(y.Progressivo) : x.Reiscrizione.CompareTo(y.Reiscrizione);
-                };
-                elenco.Sort(confronto);
+                    List<int> altri = new List<int>();
+                    foreach (RigaTiratore tiratore in elenco)
+                        foreach (int campo in tiratore.Serie.Keys)
+                            if (!altri.Contains(campo)) altri.Add(campo);
+                    altri.Sort();
+                    colonne.AddRange(campi);
+                    foreach (int campo in altri) if (!colonne.Contains(campo)) colonne.Add(campo);
+                }
+                else
+                    for (int serie = 1; serie <= ultimaSerie; serie++) colonne.Add(serie);
+                // a parità: campi a priorità nell'ordine di sequenza, serie dall'ultima alla prima
+                List<int> spareggio = new List<int>(colonne);
+                if (!priorita) spareggio.Reverse();
+                elenco.Sort((primo, secondo) => _05_ConfrontaTiratori(primo, secondo, trofeo, finale, spareggio));
                 // "Reiscritti con più posizioni in classifica" (programma.FlagReiClass = S); altrimenti solo la migliore iscrizione
-                DataTable prog = _opQ("select FlagReiClass from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
-                if (prog.Rows.Count == 0 || prog.Rows[0][0].ToString().Trim() != "S")
-                    elenco = elenco.GroupBy(t => t.Progressivo).Select(g => g.First()).ToList();
-                if (limite > 0) elenco = elenco.Take(limite).ToList();
+                DataTable programma = _opQ("select FlagReiClass from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
+                if (programma.Rows.Count == 0 || programma.Rows[0]["FlagReiClass"].ToString().Trim() != "S")
+                {
+                    HashSet<int> presi = new HashSet<int>();
+                    List<RigaTiratore> migliori = new List<RigaTiratore>();
+                    foreach (RigaTiratore tiratore in elenco) if (presi.Add(tiratore.Progressivo)) migliori.Add(tiratore);
+                    elenco = migliori;
+                }
+                if (limite > 0 && elenco.Count > limite) elenco.RemoveRange(limite, elenco.Count - limite);
 
                 DataTable dt = new DataTable();
-                foreach (string c in new[] { "Progressivo", "Reiscrizione", "Tiratore", "Categoria", "Qualifica" }) dt.Columns.Add(c);
-                foreach (int c in colonne) dt.Columns.Add((priorita ? "Campo" : "Serie") + c);
+                foreach (string colonna in new[] { "Progressivo", "Reiscrizione", "Tiratore", "Categoria", "Qualifica" }) dt.Columns.Add(colonna);
+                foreach (int colonna in colonne) dt.Columns.Add((priorita ? "Campo" : "Serie") + colonna);
                 // togli: colonne finali lasciate fuori, come le leggono le stampe (classifica 1, a priorità 2, speciale 3)
-                foreach (string c in new[] { "SerieA", "TotaleQualifica", "SerieF", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5",
-                    "SerieB", "Pettorale", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" }.Take(18 - togli)) dt.Columns.Add(c);
+                string[] colonneFinali = { "SerieA", "TotaleQualifica", "SerieF", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5",
+                    "SerieB", "Pettorale", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" };
+                for (int i = 0; i < colonneFinali.Length - togli; i++) dt.Columns.Add(colonneFinali[i]);
                 if (!string.IsNullOrEmpty(trofeo)) { dt.Columns.Add("SerieT"); dt.Columns.Add("SerieU"); }
-                foreach (RigaTiratore t in elenco)
+                foreach (RigaTiratore tiratore in elenco)
                 {
-                    DataRow r = dt.NewRow();
-                    r["Progressivo"] = t.Progressivo.ToString();
-                    r["Reiscrizione"] = t.Reiscrizione.ToString();
-                    r["Tiratore"] = t.Iscr["Cognome_Nome"].ToString().Trim();
-                    foreach (string c in new[] { "Categoria", "Qualifica", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" })
-                        if (dt.Columns.Contains(c)) r[c] = t.Iscr[c].ToString().Trim();
-                    foreach (int c in colonne) r[(priorita ? "Campo" : "Serie") + c] = t.Serie.ContainsKey(c) ? t.Serie[c].ToString() : "";
-                    r["SerieA"] = _05_Unisci(t.ShootIn);
-                    r["TotaleQualifica"] = t.Totale.ToString();
-                    r["SerieB"] = _05_Unisci(t.ShootOff);
-                    r["Pettorale"] = t.Pettorale;
-                    r["TotaleFinale"] = t.Totale.ToString();
+                    DataRow riga = dt.NewRow();
+                    riga["Progressivo"] = tiratore.Progressivo.ToString();
+                    riga["Reiscrizione"] = tiratore.Reiscrizione.ToString();
+                    riga["Tiratore"] = tiratore.Iscr["Cognome_Nome"].ToString().Trim();
+                    foreach (string colonna in new[] { "Categoria", "Qualifica", "Squadra", "Cat_Squadra", "Tessera", "Criteri_Squadra", "Nazione", "Fucile", "Cartucce" })
+                        if (dt.Columns.Contains(colonna)) riga[colonna] = tiratore.Iscr[colonna].ToString().Trim();
+                    foreach (int colonna in colonne) riga[(priorita ? "Campo" : "Serie") + colonna] = tiratore.Serie.ContainsKey(colonna) ? tiratore.Serie[colonna].ToString() : "";
+                    riga["SerieA"] = _05_Unisci(tiratore.ShootIn);
+                    riga["TotaleQualifica"] = tiratore.Totale.ToString();
+                    riga["SerieB"] = _05_Unisci(tiratore.ShootOff);
+                    riga["Pettorale"] = tiratore.Pettorale;
+                    riga["TotaleFinale"] = tiratore.Totale.ToString();
                     if (finale)
                     {
-                        if (t.SerieF > 0 || (t.HaFinale && t.Issf.Count == 0)) { r["SerieF"] = t.SerieF.ToString(); r["TotaleFinale"] = (t.Totale + t.SerieF).ToString(); }
-                        for (int i = 0; i < t.Issf.Count && i < 5; i++) r["ISSF Step " + (i + 1)] = t.Issf[i].ToString();
-                        if (t.Issf.Count > 0) r["TotaleFinale"] = t.Issf.Last().ToString();
+                        if (tiratore.SerieF > 0 || (tiratore.HaFinale && tiratore.Issf.Count == 0)) { riga["SerieF"] = tiratore.SerieF.ToString(); riga["TotaleFinale"] = (tiratore.Totale + tiratore.SerieF).ToString(); }
+                        for (int i = 0; i < tiratore.Issf.Count && i < 5; i++) riga["ISSF Step " + (i + 1)] = tiratore.Issf[i].ToString();
+                        if (tiratore.Issf.Count > 0) riga["TotaleFinale"] = tiratore.Issf[tiratore.Issf.Count - 1].ToString();
                     }
-                    if (!string.IsNullOrEmpty(trofeo)) { r["SerieT"] = t.SerieT.ToString(); r["SerieU"] = _05_Unisci(t.TrofeoSp); }
-                    dt.Rows.Add(r);
+                    if (!string.IsNullOrEmpty(trofeo)) { riga["SerieT"] = tiratore.SerieT.ToString(); riga["SerieU"] = _05_Unisci(tiratore.TrofeoSp); }
+                    dt.Rows.Add(riga);
                 }
                 return dt;
             }
@@ -248,124 +285,164 @@ namespace GestGareC_Controller
         #endregion
 
         #region classifiche a squadre
+        private class RigaSquadra
+        {
+            public List<DataRow> Membri, Contano;
+            public int Totale, ShootIn, ShootOff;
+            public List<int> Passi;
+        }
+
+        // Somma dei colpi scritti separati da spazi ("1 2" = 3).
+        private static int _05_SommaColpi(object colpi)
+        {
+            int somma = 0;
+            foreach (string colpo in colpi.ToString().Split(' ')) somma += _opI(colpo);
+            return somma;
+        }
+
         // Righe dei componenti, poi una riga riepilogo per squadra (Posizione valorizzata solo lì).
         private static DataTable _05_CalcolaSquadre(int anno, int gara, string serieDa, string serieA, string catSquadra, bool priorita, bool mixed, bool finale)
         {
-            DataTable ind = _05_CalcolaClassifica(anno, gara, 0, "", "", serieDa, serieA, 0, "", mixed && finale, priorita);
-            if (ind == null) return null;
+            DataTable individuale = _05_CalcolaClassifica(anno, gara, 0, "", "", serieDa, serieA, 0, "", mixed && finale, priorita);
+            if (individuale == null) return null;
             try
             {
                 Dictionary<int, int> componenti = new Dictionary<int, int>();
                 HashSet<int> accettaInferiore = new HashSet<int>();   // criteri con AccettaNumeroInferiore: in classifica anche le squadre incomplete
-                foreach (DataRow r in _opQ("select id, N_Componenti, ifnull(AccettaNumeroInferiore, 0) + 0 from gestgaredb.criterisquadre where Anno = @p0 and Gara = @p1", anno, gara).Rows)
+                foreach (DataRow criterio in _opQ("select id, N_Componenti, ifnull(AccettaNumeroInferiore, 0) + 0 from gestgaredb.criterisquadre where Anno = @p0 and Gara = @p1", anno, gara).Rows)
                 {
-                    componenti[_opI(r[0])] = _opI(r[1]);
-                    if (_opI(r[2]) != 0) accettaInferiore.Add(_opI(r[0]));
+                    componenti[_opI(criterio[0])] = _opI(criterio[1]);
+                    if (_opI(criterio[2]) != 0) accettaInferiore.Add(_opI(criterio[0]));
                 }
                 // Passi della finale a squadre miste (batterie X), per squadra e per tiratore (Progressivo-Reiscrizione)
                 Dictionary<string, List<int>> passiX = new Dictionary<string, List<int>>();
                 if (mixed && finale)
                 {
-                    DataTable x = _opQ("select b.ID, bp.Progressivo, bp.reiscrizione, bp.buoni from gestgaredb.batterie b, gestgaredb.batterie_posizione bp " +
+                    DataTable finaleMista = _opQ("select b.ID, bp.Progressivo, bp.reiscrizione, bp.buoni from gestgaredb.batterie b, gestgaredb.batterie_posizione bp " +
                         "where bp.idBatteria = b.ID and b.Anno = @p0 and b.Gara = @p1 and b.Serie = 'X' order by b.ID", anno, gara);
-                    List<int> batterieX = x.Rows.Cast<DataRow>().Select(r => _opI(r["ID"])).Distinct().ToList();
-                    foreach (DataRow r in x.Rows)
+                    List<int> batterieX = new List<int>();
+                    for (int i = 0; i < finaleMista.Rows.Count; i++)
+                        if (!batterieX.Contains(_opI(finaleMista.Rows[i]["ID"]))) batterieX.Add(_opI(finaleMista.Rows[i]["ID"]));
+                    foreach (DataRow rigaFinale in finaleMista.Rows)
                     {
-                        DataRow m = ind.Rows.Cast<DataRow>().FirstOrDefault(i => i["Progressivo"].ToString() == r["Progressivo"].ToString().Trim() && i["Reiscrizione"].ToString() == r["reiscrizione"].ToString().Trim());
-                        if (m == null) continue;
-                        foreach (string k in new[] { m["Squadra"] + "|" + m["Cat_Squadra"], m["Progressivo"] + "-" + m["Reiscrizione"] })
+                        DataRow membro = null;
+                        for (int i = 0; i < individuale.Rows.Count && membro == null; i++)
+                            if (individuale.Rows[i]["Progressivo"].ToString() == rigaFinale["Progressivo"].ToString().Trim() &&
+                                individuale.Rows[i]["Reiscrizione"].ToString() == rigaFinale["reiscrizione"].ToString().Trim()) membro = individuale.Rows[i];
+                        if (membro == null) continue;
+                        foreach (string chiave in new[] { membro["Squadra"] + "|" + membro["Cat_Squadra"], membro["Progressivo"] + "-" + membro["Reiscrizione"] })
                         {
-                            if (!passiX.ContainsKey(k)) passiX[k] = new List<int>();
-                            int passo = batterieX.IndexOf(_opI(r["ID"]));
-                            while (passiX[k].Count <= passo) passiX[k].Add(0);
-                            passiX[k][passo] += _opI(r["buoni"]);
+                            if (!passiX.ContainsKey(chiave)) passiX[chiave] = new List<int>();
+                            int passo = batterieX.IndexOf(_opI(rigaFinale["ID"]));
+                            while (passiX[chiave].Count <= passo) passiX[chiave].Add(0);
+                            passiX[chiave][passo] += _opI(rigaFinale["buoni"]);
                         }
                     }
                 }
-                List<string> serie = ind.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(c => c.StartsWith(priorita ? "Campo" : "Serie") && c.Length > 5 && char.IsDigit(c[5])).ToList();
+                List<string> serie = new List<string>();
+                foreach (DataColumn colonna in individuale.Columns)
+                    if (colonna.ColumnName.StartsWith(priorita ? "Campo" : "Serie") && colonna.ColumnName.Length > 5 && char.IsDigit(colonna.ColumnName[5])) serie.Add(colonna.ColumnName);
 
-                var squadre = ind.Rows.Cast<DataRow>()
-                    .Where(r => r["Squadra"].ToString() != "" && (string.IsNullOrEmpty(catSquadra) || r["Cat_Squadra"].ToString() == catSquadra.Trim()))
-                    .GroupBy(r => r["Squadra"] + "|" + r["Cat_Squadra"])
-                    .Where(g => { int cr = _opI(g.First()["Criteri_Squadra"]), n; return !componenti.TryGetValue(cr, out n) || g.Count() >= n || accettaInferiore.Contains(cr); })
-                    .Select(g =>
-                    {
-                        List<DataRow> membri = g.ToList();   // già in ordine di classifica individuale
-                        int n = 0;
-                        componenti.TryGetValue(_opI(membri[0]["Criteri_Squadra"]), out n);
-                        List<DataRow> contano = n > 0 ? membri.Take(n).ToList() : membri;
-                        List<int> passi = passiX.ContainsKey(g.Key) ? passiX[g.Key] : new List<int>();
-                        for (int i = 1; i < passi.Count; i++) passi[i] += passi[i - 1];
-                        return new
-                        {
-                            Membri = membri,
-                            Contano = contano,
-                            Totale = contano.Sum(r => _opI(r["TotaleQualifica"])),
-                            ShootIn = membri.Sum(r => r["SerieA"].ToString().Split(' ').Sum(v => _opI(v))),
-                            ShootOff = membri.Sum(r => r["SerieB"].ToString().Split(' ').Sum(v => _opI(v))),
-                            Passi = passi
-                        };
-                    }).ToList();
-                squadre.Sort((x, y) =>
+                // componenti per squadra (Squadra|Cat_Squadra), già in ordine di classifica individuale
+                List<string> chiavi = new List<string>();
+                Dictionary<string, List<DataRow>> membriSquadra = new Dictionary<string, List<DataRow>>();
+                for (int i = 0; i < individuale.Rows.Count; i++)
                 {
-                    int c;
+                    DataRow tiratore = individuale.Rows[i];
+                    if (tiratore["Squadra"].ToString() == "" || (!string.IsNullOrEmpty(catSquadra) && tiratore["Cat_Squadra"].ToString() != catSquadra.Trim())) continue;
+                    string chiave = tiratore["Squadra"] + "|" + tiratore["Cat_Squadra"];
+                    if (!membriSquadra.ContainsKey(chiave))
+                    {
+                        membriSquadra[chiave] = new List<DataRow>();
+                        chiavi.Add(chiave);
+                    }
+                    membriSquadra[chiave].Add(tiratore);
+                }
+                List<RigaSquadra> squadre = new List<RigaSquadra>();
+                foreach (string chiave in chiavi)
+                {
+                    List<DataRow> membri = membriSquadra[chiave];
+                    int criterio = _opI(membri[0]["Criteri_Squadra"]);
+                    int numero;
+                    if (componenti.TryGetValue(criterio, out numero) && membri.Count < numero && !accettaInferiore.Contains(criterio)) continue;
+                    RigaSquadra squadra = new RigaSquadra { Membri = membri, Contano = membri };
+                    if (numero > 0 && membri.Count > numero) squadra.Contano = membri.GetRange(0, numero);
+                    squadra.Passi = passiX.ContainsKey(chiave) ? passiX[chiave] : new List<int>();
+                    for (int i = 1; i < squadra.Passi.Count; i++) squadra.Passi[i] += squadra.Passi[i - 1];
+                    foreach (DataRow membro in squadra.Contano) squadra.Totale += _opI(membro["TotaleQualifica"]);
+                    foreach (DataRow membro in membri)
+                    {
+                        squadra.ShootIn += _05_SommaColpi(membro["SerieA"]);
+                        squadra.ShootOff += _05_SommaColpi(membro["SerieB"]);
+                    }
+                    squadre.Add(squadra);
+                }
+                squadre.Sort((prima, seconda) =>
+                {
+                    int confronto;
                     if (mixed && finale)
                     {
-                        if ((c = y.Passi.Count.CompareTo(x.Passi.Count)) != 0) return c;
-                        if (x.Passi.Count > 0 && (c = y.Passi.Last().CompareTo(x.Passi.Last())) != 0) return c;
+                        if ((confronto = seconda.Passi.Count.CompareTo(prima.Passi.Count)) != 0) return confronto;
+                        if (prima.Passi.Count > 0 && (confronto = seconda.Passi[seconda.Passi.Count - 1].CompareTo(prima.Passi[prima.Passi.Count - 1])) != 0) return confronto;
                     }
-                    if ((c = y.Totale.CompareTo(x.Totale)) != 0) return c;
-                    return y.ShootOff.CompareTo(x.ShootOff);
+                    if ((confronto = seconda.Totale.CompareTo(prima.Totale)) != 0) return confronto;
+                    return seconda.ShootOff.CompareTo(prima.ShootOff);
                 });
 
                 DataTable dt = new DataTable();
-                foreach (string c in new[] { "Posizione", "Squadra", "Categoria_Squadra", "Nominativo", "Categoria", "Qualifica" }) dt.Columns.Add(c);
-                foreach (string c in serie) dt.Columns.Add(priorita ? "C" + c.Substring(5) : c);
-                foreach (string c in new[] { "Totale", "Sp", "Tessera", "Pettorale", "Nazione", "Progressivo", "Reiscrizione" }) dt.Columns.Add(c);
+                foreach (string colonna in new[] { "Posizione", "Squadra", "Categoria_Squadra", "Nominativo", "Categoria", "Qualifica" }) dt.Columns.Add(colonna);
+                foreach (string colonna in serie) dt.Columns.Add(priorita ? "C" + colonna.Substring(5) : colonna);
+                foreach (string colonna in new[] { "Totale", "Sp", "Tessera", "Pettorale", "Nazione", "Progressivo", "Reiscrizione" }) dt.Columns.Add(colonna);
                 if (mixed)
-                    foreach (string c in new[] { "SerieA", "SerieB", "TotaleQualifica", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5",
-                        "Shoot IN", "Step1", "Step2", "Step3", "Totale Finale", "Shoot OFF" }) dt.Columns.Add(c);
-                int pos = 0;
-                foreach (var s in squadre)
+                    foreach (string colonna in new[] { "SerieA", "SerieB", "TotaleQualifica", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5",
+                        "Shoot IN", "Step1", "Step2", "Step3", "Totale Finale", "Shoot OFF" }) dt.Columns.Add(colonna);
+                int posizione = 0;
+                foreach (RigaSquadra squadra in squadre)
                 {
-                    pos++;
-                    foreach (DataRow m in s.Membri)
+                    posizione++;
+                    foreach (DataRow membro in squadra.Membri)
                     {
-                        DataRow r = dt.NewRow();
-                        r["Nominativo"] = m["Tiratore"];
-                        foreach (string c in new[] { "Categoria", "Qualifica", "Tessera", "Pettorale", "Nazione", "Progressivo", "Reiscrizione" }) r[c] = m[c];
-                        foreach (string c in serie) r[priorita ? "C" + c.Substring(5) : c] = m[c];
-                        r["Totale"] = m["TotaleQualifica"];
-                        r["Sp"] = m["SerieB"];
+                        DataRow riga = dt.NewRow();
+                        riga["Nominativo"] = membro["Tiratore"];
+                        foreach (string colonna in new[] { "Categoria", "Qualifica", "Tessera", "Pettorale", "Nazione", "Progressivo", "Reiscrizione" }) riga[colonna] = membro[colonna];
+                        foreach (string colonna in serie) riga[priorita ? "C" + colonna.Substring(5) : colonna] = membro[colonna];
+                        riga["Totale"] = membro["TotaleQualifica"];
+                        riga["Sp"] = membro["SerieB"];
                         if (mixed)
                         {
-                            foreach (string c in new[] { "SerieA", "SerieB", "TotaleQualifica", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5" }) r[c] = m[c];
+                            foreach (string colonna in new[] { "SerieA", "SerieB", "TotaleQualifica", "TotaleFinale", "ISSF Step 1", "ISSF Step 2", "ISSF Step 3", "ISSF Step 4", "ISSF Step 5" }) riga[colonna] = membro[colonna];
                             // anche il tiratore ha i suoi valori di finale (le classifiche statiche li scrivono come numeri)
-                            List<int> pm = passiX.ContainsKey(m["Progressivo"] + "-" + m["Reiscrizione"]) ? passiX[m["Progressivo"] + "-" + m["Reiscrizione"]] : new List<int>();
-                            for (int i = 1; i < pm.Count; i++) pm[i] += pm[i - 1];
-                            r["Shoot IN"] = m["SerieA"].ToString().Split(' ').Sum(v => _opI(v)).ToString();
-                            for (int i = 0; i < 3; i++) r["Step" + (i + 1)] = i < pm.Count ? pm[i].ToString() : "";
-                            r["Totale Finale"] = pm.Count > 0 ? pm.Last().ToString() : m["TotaleQualifica"].ToString();
-                            r["Shoot OFF"] = m["SerieB"].ToString().Split(' ').Sum(v => _opI(v)).ToString();
+                            string chiaveMembro = membro["Progressivo"] + "-" + membro["Reiscrizione"];
+                            List<int> passiMembro = passiX.ContainsKey(chiaveMembro) ? passiX[chiaveMembro] : new List<int>();
+                            for (int i = 1; i < passiMembro.Count; i++) passiMembro[i] += passiMembro[i - 1];
+                            riga["Shoot IN"] = _05_SommaColpi(membro["SerieA"]).ToString();
+                            for (int i = 0; i < 3; i++) riga["Step" + (i + 1)] = i < passiMembro.Count ? passiMembro[i].ToString() : "";
+                            riga["Totale Finale"] = passiMembro.Count > 0 ? passiMembro[passiMembro.Count - 1].ToString() : membro["TotaleQualifica"].ToString();
+                            riga["Shoot OFF"] = _05_SommaColpi(membro["SerieB"]).ToString();
                         }
-                        dt.Rows.Add(r);
+                        dt.Rows.Add(riga);
                     }
-                    DataRow t = dt.NewRow();
-                    t["Posizione"] = pos.ToString();
-                    t["Squadra"] = s.Membri[0]["Squadra"];
-                    t["Categoria_Squadra"] = s.Membri[0]["Cat_Squadra"];
-                    t["Nominativo"] = "";
-                    foreach (string c in serie) t[priorita ? "C" + c.Substring(5) : c] = s.Contano.Sum(m => _opI(m[c])).ToString();
-                    t["Totale"] = s.Totale.ToString();
-                    t["Sp"] = s.ShootOff.ToString();
+                    DataRow riepilogo = dt.NewRow();
+                    riepilogo["Posizione"] = posizione.ToString();
+                    riepilogo["Squadra"] = squadra.Membri[0]["Squadra"];
+                    riepilogo["Categoria_Squadra"] = squadra.Membri[0]["Cat_Squadra"];
+                    riepilogo["Nominativo"] = "";
+                    foreach (string colonna in serie)
+                    {
+                        int somma = 0;
+                        foreach (DataRow membro in squadra.Contano) somma += _opI(membro[colonna]);
+                        riepilogo[priorita ? "C" + colonna.Substring(5) : colonna] = somma.ToString();
+                    }
+                    riepilogo["Totale"] = squadra.Totale.ToString();
+                    riepilogo["Sp"] = squadra.ShootOff.ToString();
                     if (mixed)
                     {
-                        t["Shoot IN"] = s.ShootIn.ToString();
-                        for (int i = 0; i < 3; i++) t["Step" + (i + 1)] = i < s.Passi.Count ? s.Passi[i].ToString() : "";
-                        t["Totale Finale"] = s.Passi.Count > 0 ? s.Passi.Last().ToString() : s.Totale.ToString();
-                        t["Shoot OFF"] = s.ShootOff.ToString();
+                        riepilogo["Shoot IN"] = squadra.ShootIn.ToString();
+                        for (int i = 0; i < 3; i++) riepilogo["Step" + (i + 1)] = i < squadra.Passi.Count ? squadra.Passi[i].ToString() : "";
+                        riepilogo["Totale Finale"] = squadra.Passi.Count > 0 ? squadra.Passi[squadra.Passi.Count - 1].ToString() : squadra.Totale.ToString();
+                        riepilogo["Shoot OFF"] = squadra.ShootOff.ToString();
                     }
-                    dt.Rows.Add(t);
+                    dt.Rows.Add(riepilogo);
                 }
                 return dt;
             }
@@ -402,81 +479,128 @@ namespace GestGareC_Controller
         #endregion
 
         #region classifica su più gare
+        private class RigaPiuGare
+        {
+            public string Chiave, Ordine;
+            public Dictionary<string, int> Punti;
+            public List<string> Migliori;
+            public int Totale;
+        }
+
+        // "-" o "" = nessun filtro
+        private static bool _10_Tutti(string valore)
+        {
+            return string.IsNullOrEmpty(valore) || valore == "-";
+        }
+
+        // Per categoria/qualifica (rottura), poi per totale decrescente e chiave.
+        private static int _10_Confronta(RigaPiuGare prima, RigaPiuGare seconda)
+        {
+            int confronto = string.Compare(prima.Ordine, seconda.Ordine);
+            if (confronto != 0) return confronto;
+            if ((confronto = seconda.Totale.CompareTo(prima.Totale)) != 0) return confronto;
+            return string.Compare(prima.Chiave, seconda.Chiave);
+        }
+
         // Somma per tiratore (tessera) o squadra i migliori "numerogare" risultati delle gare scelte.
         // Colonne individuali (come le stampa PiuGare): Posizione, Tiratore, Tessera, Categoria, Qualifica, Fucile, Cartucce, Totale, una colonna per gara
         // (negativa = non conteggiata), Punti. A squadre: Posizione, Squadra, Cat_Squadra, Totale, una colonna per gara, Punti.
-        public DataTable _10_ClassificaPiùGare(PiuGareImpostazioni s)
+        public DataTable _10_ClassificaPiùGare(PiuGareImpostazioni impostazioni)
         {
             try
             {
-                bool squadre = s.tipoclassifica >= 1;   // 1 squadre, 2 squadre prefissate
-                int numero = Math.Max(1, _opI(s.numerogare));
-                Func<string, bool> tutti = v => string.IsNullOrEmpty(v) || v == "-";
-                var punti = new Dictionary<string, Dictionary<string, int>>();
-                var info = new Dictionary<string, string[]>();
-                var data = new Dictionary<string, string>();   // gara -> data di inizio (stessadata)
-                foreach (string g in s.gare)
+                bool squadre = impostazioni.tipoclassifica >= 1;   // 1 squadre, 2 squadre prefissate
+                int numero = Math.Max(1, _opI(impostazioni.numerogare));
+                Dictionary<string, Dictionary<string, int>> punti = new Dictionary<string, Dictionary<string, int>>();
+                Dictionary<string, string[]> info = new Dictionary<string, string[]>();
+                Dictionary<string, string> data = new Dictionary<string, string>();   // gara -> data di inizio (stessadata)
+                foreach (string garaScelta in impostazioni.gare)
                 {
-                    string[] ag = g.Split('-');
-                    int anno = _opI(ag[0]), gara = _opI(ag[1]);
-                    data[g] = _opQ("select Data_Inizio from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara).Rows.Cast<DataRow>().Select(r => r[0].ToString()).FirstOrDefault(d => d != "") ?? g;
+                    string[] annoGara = garaScelta.Split('-');
+                    int anno = _opI(annoGara[0]);
+                    int gara = _opI(annoGara[1]);
+                    DataTable programma = _opQ("select Data_Inizio from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
+                    data[garaScelta] = garaScelta;
+                    for (int i = 0; i < programma.Rows.Count; i++)
+                        if (programma.Rows[i]["Data_Inizio"].ToString() != "") { data[garaScelta] = programma.Rows[i]["Data_Inizio"].ToString(); break; }
                     if (squadre)
                     {
-                        DataTable t = _05_ClassificheSquadra_VS(anno, gara, true, "1", s.serie, tutti(s.categoriesquadra) ? "" : s.categoriesquadra);
-                        foreach (DataRow r in t.Rows)
+                        DataTable classificaSquadre = _05_ClassificheSquadra_VS(anno, gara, true, "1", impostazioni.serie, _10_Tutti(impostazioni.categoriesquadra) ? "" : impostazioni.categoriesquadra);
+                        foreach (DataRow riga in classificaSquadre.Rows)
                         {
-                            if (r["Posizione"].ToString() == "") continue;
-                            string k = r["Squadra"].ToString();
-                            info[k] = new[] { k, r["Categoria_Squadra"].ToString() };
-                            if (!punti.ContainsKey(k)) punti[k] = new Dictionary<string, int>();
-                            punti[k][g] = _opI(r["Totale"]);
+                            if (riga["Posizione"].ToString() == "") continue;
+                            string chiave = riga["Squadra"].ToString();
+                            info[chiave] = new[] { chiave, riga["Categoria_Squadra"].ToString() };
+                            if (!punti.ContainsKey(chiave)) punti[chiave] = new Dictionary<string, int>();
+                            punti[chiave][garaScelta] = _opI(riga["Totale"]);
                         }
                         continue;
                     }
                     // tabella completa (con Fucile e Cartucce), generale o della classifica speciale scelta
-                    DataTable c = _05_CalcolaClassifica(anno, gara, 0, tutti(s.classifichespeciali) ? "" : s.classifichespeciali, "", "1", s.serie, 0, "", false, false);
-                    foreach (DataRow r in c.Rows)
+                    DataTable classifica = _05_CalcolaClassifica(anno, gara, 0, _10_Tutti(impostazioni.classifichespeciali) ? "" : impostazioni.classifichespeciali, "", "1", impostazioni.serie, 0, "", false, false);
+                    foreach (DataRow riga in classifica.Rows)
                     {
-                        if (!tutti(s.categorie) && r["Categoria"].ToString() != s.categorie) continue;
-                        if (!tutti(s.qualifiche) && r["Qualifica"].ToString() != s.qualifiche) continue;
-                        if (!tutti(s.fucili) && r["Fucile"].ToString() != s.fucili) continue;
-                        if (!tutti(s.cartucce) && r["Cartucce"].ToString() != s.cartucce) continue;
-                        if (s.primaiscrizione == true && r["Reiscrizione"].ToString() != "0") continue;   // "Prende risultato prima iscrizione"
-                        string k = r["Tessera"].ToString() != "" ? r["Tessera"].ToString() : r["Tiratore"].ToString();
-                        info[k] = new[] { r["Tiratore"].ToString(), r["Tessera"].ToString(), r["Categoria"].ToString(), r["Qualifica"].ToString(), r["Fucile"].ToString(), r["Cartucce"].ToString() };
-                        if (!punti.ContainsKey(k)) punti[k] = new Dictionary<string, int>();
-                        int v = _opI(r["TotaleQualifica"]);
-                        if (!punti[k].ContainsKey(g) || punti[k][g] < v) punti[k][g] = v;
+                        if (!_10_Tutti(impostazioni.categorie) && riga["Categoria"].ToString() != impostazioni.categorie) continue;
+                        if (!_10_Tutti(impostazioni.qualifiche) && riga["Qualifica"].ToString() != impostazioni.qualifiche) continue;
+                        if (!_10_Tutti(impostazioni.fucili) && riga["Fucile"].ToString() != impostazioni.fucili) continue;
+                        if (!_10_Tutti(impostazioni.cartucce) && riga["Cartucce"].ToString() != impostazioni.cartucce) continue;
+                        if (impostazioni.primaiscrizione == true && riga["Reiscrizione"].ToString() != "0") continue;   // "Prende risultato prima iscrizione"
+                        string chiave = riga["Tessera"].ToString() != "" ? riga["Tessera"].ToString() : riga["Tiratore"].ToString();
+                        info[chiave] = new[] { riga["Tiratore"].ToString(), riga["Tessera"].ToString(), riga["Categoria"].ToString(), riga["Qualifica"].ToString(), riga["Fucile"].ToString(), riga["Cartucce"].ToString() };
+                        if (!punti.ContainsKey(chiave)) punti[chiave] = new Dictionary<string, int>();
+                        int risultato = _opI(riga["TotaleQualifica"]);
+                        if (!punti[chiave].ContainsKey(garaScelta) || punti[chiave][garaScelta] < risultato) punti[chiave][garaScelta] = risultato;
                     }
                 }
                 DataTable dt = new DataTable();
-                foreach (string c in squadre ? new[] { "Posizione", "Squadra", "Cat_Squadra", "Totale" } : new[] { "Posizione", "Tiratore", "Tessera", "Categoria", "Qualifica", "Fucile", "Cartucce", "Totale" })
-                    dt.Columns.Add(c);
-                foreach (string g in s.gare) dt.Columns.Add(g);
+                foreach (string colonna in squadre ? new[] { "Posizione", "Squadra", "Cat_Squadra", "Totale" } : new[] { "Posizione", "Tiratore", "Tessera", "Categoria", "Qualifica", "Fucile", "Cartucce", "Totale" })
+                    dt.Columns.Add(colonna);
+                foreach (string garaScelta in impostazioni.gare) dt.Columns.Add(garaScelta);
                 dt.Columns.Add("Punti", typeof(int));
-                var righe = punti.Select(p =>
+                List<RigaPiuGare> righe = new List<RigaPiuGare>();
+                foreach (KeyValuePair<string, Dictionary<string, int>> concorrente in punti)
                 {
                     // "Stessa data -> risultato migliore": delle gare dello stesso giorno conta solo la migliore
-                    var valide = p.Value.Where(v => s.stessadata != true || !p.Value.Any(w => data[w.Key] == data[v.Key] && (w.Value > v.Value || (w.Value == v.Value && string.CompareOrdinal(w.Key, v.Key) < 0)))).ToList();
-                    List<string> migliori = valide.OrderByDescending(v => v.Value).Take(numero).Select(v => v.Key).ToList();
-                    return new { Chiave = p.Key, Punti = p.Value, Migliori = migliori, Totale = migliori.Sum(m => p.Value[m]), Gare = valide.Count };
-                })
-                    .Where(r => s.esclusigareinferiore != true || r.Gare >= numero)          // escludi chi ha meno gare del numero richiesto
-                    .OrderBy(r => s.rotturacatqua == true && !squadre ? info[r.Chiave][2] + "|" + info[r.Chiave][3] : "")  // classifica per categoria/qualifica
-                    .ThenByDescending(r => r.Totale).ThenBy(r => r.Chiave).ToList();
-                int pos = 0;
+                    List<string> valide = new List<string>();
+                    foreach (KeyValuePair<string, int> risultato in concorrente.Value)
+                    {
+                        bool superato = false;
+                        if (impostazioni.stessadata == true)
+                            foreach (KeyValuePair<string, int> altro in concorrente.Value)
+                                if (data[altro.Key] == data[risultato.Key] && (altro.Value > risultato.Value || (altro.Value == risultato.Value && string.CompareOrdinal(altro.Key, risultato.Key) < 0))) superato = true;
+                        if (!superato) valide.Add(risultato.Key);
+                    }
+                    if (impostazioni.esclusigareinferiore == true && valide.Count < numero) continue;          // escludi chi ha meno gare del numero richiesto
+                    // i risultati migliori (a parità nell'ordine delle gare), i primi "numerogare"
+                    List<string> migliori = new List<string>();
+                    foreach (string garaValida in valide)
+                    {
+                        int posto = migliori.Count;
+                        while (posto > 0 && concorrente.Value[migliori[posto - 1]] < concorrente.Value[garaValida]) posto--;
+                        migliori.Insert(posto, garaValida);
+                    }
+                    if (migliori.Count > numero) migliori.RemoveRange(numero, migliori.Count - numero);
+                    RigaPiuGare rigaPiuGare = new RigaPiuGare { Chiave = concorrente.Key, Punti = concorrente.Value, Migliori = migliori };
+                    foreach (string garaMigliore in migliori) rigaPiuGare.Totale += concorrente.Value[garaMigliore];
+                    // classifica per categoria/qualifica
+                    rigaPiuGare.Ordine = impostazioni.rotturacatqua == true && !squadre ? info[concorrente.Key][2] + "|" + info[concorrente.Key][3] : "";
+                    int indice = righe.Count;
+                    while (indice > 0 && _10_Confronta(righe[indice - 1], rigaPiuGare) > 0) indice--;
+                    righe.Insert(indice, rigaPiuGare);
+                }
+                int posizione = 0;
                 string gruppo = null;
-                foreach (var r in righe)
+                foreach (RigaPiuGare rigaPiuGare in righe)
                 {
-                    DataRow d = dt.NewRow();
-                    string[] i = info[r.Chiave];
-                    if (s.rotturacatqua == true && !squadre && i[2] + "|" + i[3] != gruppo) { gruppo = i[2] + "|" + i[3]; pos = 0; }
-                    d["Posizione"] = (++pos).ToString();
-                    for (int k = 0; k < i.Length; k++) d[k + 1] = i[k];
-                    d["Totale"] = r.Totale.ToString();
-                    foreach (var p in r.Punti) d[p.Key] = (r.Migliori.Contains(p.Key) ? p.Value : -p.Value).ToString();
-                    d["Punti"] = r.Totale;
-                    dt.Rows.Add(d);
+                    DataRow riga = dt.NewRow();
+                    string[] dati = info[rigaPiuGare.Chiave];
+                    if (impostazioni.rotturacatqua == true && !squadre && dati[2] + "|" + dati[3] != gruppo) { gruppo = dati[2] + "|" + dati[3]; posizione = 0; }
+                    riga["Posizione"] = (++posizione).ToString();
+                    for (int k = 0; k < dati.Length; k++) riga[k + 1] = dati[k];
+                    riga["Totale"] = rigaPiuGare.Totale.ToString();
+                    foreach (KeyValuePair<string, int> risultato in rigaPiuGare.Punti) riga[risultato.Key] = (rigaPiuGare.Migliori.Contains(risultato.Key) ? risultato.Value : -risultato.Value).ToString();
+                    riga["Punti"] = rigaPiuGare.Totale;
+                    dt.Rows.Add(riga);
                 }
                 return dt;
             }
@@ -488,6 +612,16 @@ namespace GestGareC_Controller
         #endregion
 
         #region premi
+        // Coppie categoria/qualifica ammesse al premio (premi_catqua).
+        private static List<string[]> _08_CatQuaPremio(object idPremio)
+        {
+            List<string[]> catqua = new List<string[]>();
+            DataTable righe = _opQ("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", idPremio);
+            for (int i = 0; i < righe.Rows.Count; i++)
+                catqua.Add(new[] { righe.Rows[i]["Categoria"].ToString().Trim(), righe.Rows[i]["Qualifica"].ToString().Trim() });
+            return catqua;
+        }
+
         // Assegna i premi del gruppo premio scorrendo la classifica (generale o speciale ClaSpe), solo agli iscritti con
         // categoria/qualifica ammesse (premi_catqua); importi da premi_importi (NumeroPremi a ImportoPremio), netto =
         // lordo - ritenuta % + reintegro (importi nella cultura corrente, come li rilegge la stampa). Per i riservati con ContaReiscritti = S sono esclusi i già premiati.
@@ -495,65 +629,68 @@ namespace GestGareC_Controller
         {
             try
             {
-                DataTable premio = _opQ("select * from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", anno, gara, gruppoPremio);
+                DataTable premi = _opQ("select * from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", anno, gara, gruppoPremio);
                 DataTable dt = new DataTable();
                 // [5] lordo, [6] reintegro, [7] netto: le ricevute premi (Premi.xaml.cs) li leggono per posizione
-                foreach (string c in new[] { "Posizione", "Nominativo", "Pettorale", "Categoria", "Qualifica", "Importo Lordo", "Reintegro", "Importo Netto", "Risultato",
+                foreach (string colonna in new[] { "Posizione", "Nominativo", "Pettorale", "Categoria", "Qualifica", "Importo Lordo", "Reintegro", "Importo Netto", "Risultato",
                     "Progressivo", "Reiscrizione", "Gruppo", "Descrizione", "Cognome", "Nome", "DataNascita", "CodiceFiscale", "Specialita", "DesGruppo",
-                    "N_Componenti", "Flag_Inferiore", "SoloCategorie", "TotMinimoQua", "AccettaNumeroInferiore" }) dt.Columns.Add(c);
-                if (premio.Rows.Count == 0) return dt;
-                DataRow p = premio.Rows[0];
-                DataTable prog = _opQ("select * from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
-                string serieA = prog.Rows.Count > 0 && _opI(prog.Rows[0]["PiattelliSerie"]) > 0
-                    ? (_opI(prog.Rows[0]["Piattelli_Ind"]) / _opI(prog.Rows[0]["PiattelliSerie"])).ToString() : "8";
-                string claSpe = p["ClaSpe"].ToString().Trim();
-                bool finale = p["TipoFinale"].ToString().Trim() != "" && p["TipoFinale"].ToString().Trim() != "N";
+                    "N_Componenti", "Flag_Inferiore", "SoloCategorie", "TotMinimoQua", "AccettaNumeroInferiore" }) dt.Columns.Add(colonna);
+                if (premi.Rows.Count == 0) return dt;
+                DataRow premio = premi.Rows[0];
+                DataTable programma = _opQ("select * from gestgaredb.programma where Anno = @p0 and Gara = @p1", anno, gara);
+                string serieA = programma.Rows.Count > 0 && _opI(programma.Rows[0]["PiattelliSerie"]) > 0
+                    ? (_opI(programma.Rows[0]["Piattelli_Ind"]) / _opI(programma.Rows[0]["PiattelliSerie"])).ToString() : "8";
+                string claSpe = premio["ClaSpe"].ToString().Trim();
+                bool finale = premio["TipoFinale"].ToString().Trim() != "" && premio["TipoFinale"].ToString().Trim() != "N";
                 // serie scelte per il premio (premi_serie); nessuna = tutte
-                List<int> serie = _opQ("select * from gestgaredb.premi_serie where IdPremio = @p0", p["id"]).Rows.Cast<DataRow>().Select(r => _opI(r[1])).ToList();
-                DataTable cla = _05_CalcolaClassifica(anno, gara, 0, claSpe, "", "1", serieA, 0, "", finale, priorita, p["Giorno"].ToString().Trim(), serie);
-                List<string[]> catqua = _opQ("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", p["id"]).Rows.Cast<DataRow>()
-                    .Select(r => new[] { r[0].ToString().Trim(), r[1].ToString().Trim() }).ToList();
+                List<int> serie = new List<int>();
+                DataTable premiSerie = _opQ("select * from gestgaredb.premi_serie where IdPremio = @p0", premio["id"]);
+                for (int i = 0; i < premiSerie.Rows.Count; i++) serie.Add(_opI(premiSerie.Rows[i]["Serie"]));
+                DataTable classifica = _05_CalcolaClassifica(anno, gara, 0, claSpe, "", "1", serieA, 0, "", finale, priorita, premio["Giorno"].ToString().Trim(), serie);
+                List<string[]> catqua = _08_CatQuaPremio(premio["id"]);
                 List<decimal> importi = new List<decimal>();
-                foreach (DataRow r in _opQ("select NumeroPremi, ImportoPremio from gestgaredb.premi_importi where IdPremi = @p0 order by Progressivo", p["id"]).Rows)
-                    for (int i = 0; i < _opI(r[0]); i++) importi.Add(_05_Dec(r[1]));
-                int numero = _opI(p["Numero_Premi"]);
+                foreach (DataRow importo in _opQ("select NumeroPremi, ImportoPremio from gestgaredb.premi_importi where IdPremi = @p0 order by Progressivo", premio["id"]).Rows)
+                    for (int i = 0; i < _opI(importo["NumeroPremi"]); i++) importi.Add(_05_Dec(importo["ImportoPremio"]));
+                int numero = _opI(premio["Numero_Premi"]);
                 HashSet<string> premiati = new HashSet<string>();
-                if (p["Riservato"].ToString().Trim() == "S" && p["ContaReiscritti"].ToString().Trim() == "S")
-                    foreach (DataRow g in _opQ("select Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 and (Riservato is null or Riservato <> 'S')", anno, gara).Rows)
-                        foreach (DataRow r in _08_CalcolaPremi(anno, gara, _opI(g[0]), priorita).Rows) premiati.Add(r["Progressivo"] + "-" + r["Reiscrizione"]);
-                decimal ritenuta = _05_Dec(p["Ritenuta_Acconto"]), reintegro = _05_Dec(p["Reintegro"]);
-                decimal lordoUnico = numero > 0 ? _05_Dec(p["Importo_Lordo"]) / numero : 0;
-                int pos = 0;
-                foreach (DataRow r in cla.Rows)
+                if (premio["Riservato"].ToString().Trim() == "S" && premio["ContaReiscritti"].ToString().Trim() == "S")
+                    foreach (DataRow altroPremio in _opQ("select Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 and (Riservato is null or Riservato <> 'S')", anno, gara).Rows)
+                        foreach (DataRow premiato in _08_CalcolaPremi(anno, gara, _opI(altroPremio["Gruppo"]), priorita).Rows) premiati.Add(premiato["Progressivo"] + "-" + premiato["Reiscrizione"]);
+                decimal ritenuta = _05_Dec(premio["Ritenuta_Acconto"]);
+                decimal reintegro = _05_Dec(premio["Reintegro"]);
+                decimal lordoUnico = numero > 0 ? _05_Dec(premio["Importo_Lordo"]) / numero : 0;
+                int posizione = 0;
+                foreach (DataRow classificato in classifica.Rows)
                 {
-                    pos++;
+                    posizione++;
                     if (dt.Rows.Count >= numero) break;
-                    string cat = r["Categoria"].ToString(), qua = r["Qualifica"].ToString();
-                    if (catqua.Count > 0 && !catqua.Any(c => (c[0] == "" || c[0] == cat) && (c[1] == "" || c[1] == qua))) continue;
-                    if (premiati.Contains(r["Progressivo"] + "-" + r["Reiscrizione"])) continue;
+                    string categoria = classificato["Categoria"].ToString();
+                    string qualifica = classificato["Qualifica"].ToString();
+                    if (catqua.Count > 0 && !_05_CatQuaAmmessa(catqua, categoria, qualifica)) continue;
+                    if (premiati.Contains(classificato["Progressivo"] + "-" + classificato["Reiscrizione"])) continue;
                     decimal lordo = dt.Rows.Count < importi.Count ? importi[dt.Rows.Count] : lordoUnico;
                     decimal netto = Math.Round(lordo - lordo * ritenuta / 100, 2) + reintegro;
-                    string nominativo = r["Tiratore"].ToString();
-                    DataRow d = dt.NewRow();
-                    d["Posizione"] = pos.ToString();
-                    d["Nominativo"] = nominativo;
-                    d["Pettorale"] = r["Pettorale"];
-                    d["Categoria"] = cat;
-                    d["Qualifica"] = qua;
-                    d["Risultato"] = r["TotaleFinale"];
-                    d["Importo Lordo"] = lordo.ToString("0.00");
-                    d["Reintegro"] = reintegro.ToString("0.00");
-                    d["Importo Netto"] = netto.ToString("0.00");
-                    d["Progressivo"] = r["Progressivo"];
-                    d["Reiscrizione"] = r["Reiscrizione"];
-                    d["Gruppo"] = gruppoPremio.ToString();
-                    d["Descrizione"] = p["Descrizione"].ToString().Trim();
-                    d["DesGruppo"] = p["Descrizione"].ToString().Trim();
-                    int sp = nominativo.LastIndexOf(' ');
-                    d["Cognome"] = sp > 0 ? nominativo.Substring(0, sp) : nominativo;
-                    d["Nome"] = sp > 0 ? nominativo.Substring(sp + 1) : "";
-                    d["Specialita"] = prog.Rows.Count > 0 ? prog.Rows[0]["Specialita"].ToString().Trim() : "";
-                    dt.Rows.Add(d);
+                    string nominativo = classificato["Tiratore"].ToString();
+                    DataRow riga = dt.NewRow();
+                    riga["Posizione"] = posizione.ToString();
+                    riga["Nominativo"] = nominativo;
+                    riga["Pettorale"] = classificato["Pettorale"];
+                    riga["Categoria"] = categoria;
+                    riga["Qualifica"] = qualifica;
+                    riga["Risultato"] = classificato["TotaleFinale"];
+                    riga["Importo Lordo"] = lordo.ToString("0.00");
+                    riga["Reintegro"] = reintegro.ToString("0.00");
+                    riga["Importo Netto"] = netto.ToString("0.00");
+                    riga["Progressivo"] = classificato["Progressivo"];
+                    riga["Reiscrizione"] = classificato["Reiscrizione"];
+                    riga["Gruppo"] = gruppoPremio.ToString();
+                    riga["Descrizione"] = premio["Descrizione"].ToString().Trim();
+                    riga["DesGruppo"] = premio["Descrizione"].ToString().Trim();
+                    int spazio = nominativo.LastIndexOf(' ');
+                    riga["Cognome"] = spazio > 0 ? nominativo.Substring(0, spazio) : nominativo;
+                    riga["Nome"] = spazio > 0 ? nominativo.Substring(spazio + 1) : "";
+                    riga["Specialita"] = programma.Rows.Count > 0 ? programma.Rows[0]["Specialita"].ToString().Trim() : "";
+                    dt.Rows.Add(riga);
                 }
                 return dt;
             }
@@ -574,29 +711,33 @@ namespace GestGareC_Controller
             {
                 DataTable premi = _opQ("select id, Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Riservato = 'S' and GruppoPremioRiservato = @p2 order by Gruppo",
                     anno, gara, _opI(gruppoPremioRiservato));
-                DataTable iscr = _opQ("select Categoria, Qualifica from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1", anno, gara);
+                DataTable iscritti = _opQ("select Categoria, Qualifica from gestgaredb.iscrizioni where Anno = @p0 and Gara = @p1", anno, gara);
                 DataTable dt = new DataTable();
-                foreach (string c in new[] { "ID", "Gruppo", "Iscritti", "Percentuale", "Premi", "NumeroPremi", "Selezioni" }) dt.Columns.Add(c);
-                foreach (DataRow p in premi.Rows)
+                foreach (string colonna in new[] { "ID", "Gruppo", "Iscritti", "Percentuale", "Premi", "NumeroPremi", "Selezioni" }) dt.Columns.Add(colonna);
+                int totale = 0;
+                foreach (DataRow premio in premi.Rows)
                 {
-                    List<string[]> catqua = _opQ("select Categoria, Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", p[0]).Rows.Cast<DataRow>()
-                        .Select(r => new[] { r[0].ToString().Trim(), r[1].ToString().Trim() }).ToList();
-                    int n = iscr.Rows.Cast<DataRow>().Count(r => catqua.Any(c => (c[0] == "" || c[0] == r[0].ToString().Trim()) && (c[1] == "" || c[1] == r[1].ToString().Trim())));
-                    dt.Rows.Add(p[0].ToString(), p[1].ToString(), n.ToString(), "", "", "", string.Join("|", catqua.Select(c => c[0] + ";" + c[1])));
+                    List<string[]> catqua = _08_CatQuaPremio(premio["id"]);
+                    int ammessi = 0;
+                    for (int i = 0; i < iscritti.Rows.Count; i++)
+                        if (_05_CatQuaAmmessa(catqua, iscritti.Rows[i]["Categoria"].ToString().Trim(), iscritti.Rows[i]["Qualifica"].ToString().Trim())) ammessi++;
+                    string selezioni = "";
+                    for (int i = 0; i < catqua.Count; i++) selezioni += (i == 0 ? "" : "|") + catqua[i][0] + ";" + catqua[i][1];
+                    dt.Rows.Add(premio["id"].ToString(), premio["Gruppo"].ToString(), ammessi.ToString(), "", "", "", selezioni);
+                    totale += ammessi;
                 }
-                int totale = dt.Rows.Cast<DataRow>().Sum(r => _opI(r["Iscritti"]));
                 int assegnati = 0;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    decimal perc = totale > 0 ? Math.Round(100m * _opI(dt.Rows[i]["Iscritti"]) / totale, 3) : 0;
-                    decimal quota = Math.Round(numPremiRiservati * perc / 100, 3);
-                    int np = (int)Math.Floor(quota + 0.5m);
-                    if (i == dt.Rows.Count - 1 && totale > 0) np = numPremiRiservati - assegnati;   // l'ultima riga chiude la somma
-                    np = Math.Max(0, np);
-                    assegnati += np;
-                    dt.Rows[i]["Percentuale"] = perc.ToString();
+                    decimal percentuale = totale > 0 ? Math.Round(100m * _opI(dt.Rows[i]["Iscritti"]) / totale, 3) : 0;
+                    decimal quota = Math.Round(numPremiRiservati * percentuale / 100, 3);
+                    int numeroPremi = (int)Math.Floor(quota + 0.5m);
+                    if (i == dt.Rows.Count - 1 && totale > 0) numeroPremi = numPremiRiservati - assegnati;   // l'ultima riga chiude la somma
+                    numeroPremi = Math.Max(0, numeroPremi);
+                    assegnati += numeroPremi;
+                    dt.Rows[i]["Percentuale"] = percentuale.ToString();
                     dt.Rows[i]["Premi"] = quota.ToString();
-                    dt.Rows[i]["NumeroPremi"] = np.ToString();
+                    dt.Rows[i]["NumeroPremi"] = numeroPremi.ToString();
                 }
                 return dt;
             }
@@ -612,19 +753,28 @@ namespace GestGareC_Controller
         {
             try
             {
-                string[] campi = dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(c => c.ToUpper() != "IDGARA").ToList().ToArray();
-                foreach (DataRow r in dt.Rows)
+                List<string> campi = new List<string>();
+                foreach (DataColumn colonna in dt.Columns)
+                    if (colonna.ColumnName.ToUpper() != "IDGARA") campi.Add(colonna.ColumnName);
+                string segnaposti = "";
+                string assegnazioni = "";
+                for (int i = 0; i < campi.Count; i++)
                 {
-                    List<object> v = new List<object> { r["Anno"], r["Gara"], r["Gruppo"] };
-                    DataTable esiste = _opQ("select id from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", v.ToArray());
-                    v = campi.Select(c => r[c] == DBNull.Value ? null : r[c]).ToList();
-                    v.Add(r["IDGara"]);
+                    segnaposti += "@p" + i + ",";
+                    assegnazioni += (i == 0 ? "" : ",") + campi[i] + " = @p" + i;
+                }
+                foreach (DataRow riga in dt.Rows)
+                {
+                    DataTable esiste = _opQ("select id from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", riga["Anno"], riga["Gara"], riga["Gruppo"]);
+                    List<object> valori = new List<object>();
+                    foreach (string campo in campi) valori.Add(riga[campo] == DBNull.Value ? null : riga[campo]);
+                    valori.Add(riga["IDGara"]);
                     if (esiste.Rows.Count == 0)
-                        _opX("insert into gestgaredb.premi (" + string.Join(",", campi) + ",IdGara) values (" + string.Join(",", v.Select((x, i) => "@p" + i)) + ")", v.ToArray());
+                        _opX("insert into gestgaredb.premi (" + string.Join(",", campi) + ",IdGara) values (" + segnaposti + "@p" + campi.Count + ")", valori.ToArray());
                     else
                     {
-                        v.Add(esiste.Rows[0][0]);
-                        _opX("update gestgaredb.premi set " + string.Join(",", campi.Select((c, i) => c + " = @p" + i)) + ", IdGara = @p" + campi.Length + " where id = @p" + (campi.Length + 1), v.ToArray());
+                        valori.Add(esiste.Rows[0]["id"]);
+                        _opX("update gestgaredb.premi set " + assegnazioni + ", IdGara = @p" + campi.Count + " where id = @p" + (campi.Count + 1), valori.ToArray());
                     }
                 }
                 return true;
@@ -641,13 +791,13 @@ namespace GestGareC_Controller
         {
             try
             {
-                foreach (DataRow r in dt.Rows)
+                foreach (DataRow riga in dt.Rows)
                 {
-                    _opX("delete from gestgaredb.premi_catqua where IdPremi = @p0", r["IDPremi"]);
-                    foreach (string s in r["Selezioni"].ToString().Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+                    _opX("delete from gestgaredb.premi_catqua where IdPremi = @p0", riga["IDPremi"]);
+                    foreach (string selezione in riga["Selezioni"].ToString().Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
                     {
-                        string[] cq = s.Split(';');
-                        _opX("insert into gestgaredb.premi_catqua (IdPremi, Categoria, Qualifica) values (@p0, @p1, @p2)", r["IDPremi"], cq[0].Trim(), cq.Length > 1 ? cq[1].Trim() : "");
+                        string[] catQua = selezione.Split(';');
+                        _opX("insert into gestgaredb.premi_catqua (IdPremi, Categoria, Qualifica) values (@p0, @p1, @p2)", riga["IDPremi"], catQua[0].Trim(), catQua.Length > 1 ? catQua[1].Trim() : "");
                     }
                 }
                 return true;
@@ -664,14 +814,17 @@ namespace GestGareC_Controller
         {
             try
             {
-                foreach (string id in dt.Rows.Cast<DataRow>().Select(r => r["IDPremi"].ToString()).Distinct())
-                    _opX("delete from gestgaredb.premi_importi where IdPremi = @p0", id);
+                List<string> premi = new List<string>();
+                for (int i = 0; i < dt.Rows.Count; i++)
+                    if (!premi.Contains(dt.Rows[i]["IDPremi"].ToString())) premi.Add(dt.Rows[i]["IDPremi"].ToString());
+                foreach (string idPremio in premi)
+                    _opX("delete from gestgaredb.premi_importi where IdPremi = @p0", idPremio);
                 int progressivo = 0;
-                foreach (DataRow r in dt.Rows)
+                foreach (DataRow riga in dt.Rows)
                 {
-                    string[] p = r["Premi"].ToString().Split('|');
+                    string[] numeroImporto = riga["Premi"].ToString().Split('|');
                     _opX("insert into gestgaredb.premi_importi (IdPremi, Progressivo, NumeroPremi, ImportoPremio) values (@p0, @p1, @p2, @p3)",
-                        r["IDPremi"], ++progressivo, _opI(p[0]), p.Length > 1 ? _05_Dec(p[1]) : 0);
+                        riga["IDPremi"], ++progressivo, _opI(numeroImporto[0]), numeroImporto.Length > 1 ? _05_Dec(numeroImporto[1]) : 0);
                 }
                 return true;
             }
