@@ -128,8 +128,8 @@ namespace GestGareC_Controller
             {
                 int anno = _opI(dg, "Anno");
                 int gara = _opI(dg, "Gara");
-                DataTable dp = new DataTable();
-                dp.Rows.Add();
+                DataTable programma = new DataTable();
+                programma.Rows.Add();
                 string[] dirette = { "Anno", "Gara", "Specialita", "Denominazione1", "Denominazione2", "Codice_Societa", "Nome_Societa", "CAP", "Localita",
                     "Provincia", "CodiceFiscale", "Logo", "CodiceEvento", "Data_Inizio", "Data_Fine", "Reiscrizione", "Piattelli_Ind", "Piattelli_Squ",
                     "PiattelliSerie", "ElicaSingola", "ElicaDoppietto", "ElicaTripletto", "FlagZeriElica", "ZeriElica", "RegoleFinali", "GaraSG", "BibNumber",
@@ -137,32 +137,32 @@ namespace GestGareC_Controller
                     "QuotaPremio", "Sconto_Soci", "FitascPosiz", "Numero_Zeri", "Massimo_Class_Speciali", "NGruppoSorteggio", "N_Campi" };
                 foreach (string colonna in dirette)
                 {
-                    dp.Columns.Add(colonna, dg.Columns.Contains(colonna) ? dg.Columns[colonna].DataType : typeof(string));
-                    dp.Rows[0][colonna] = _opV(dg, colonna) ?? DBNull.Value;
+                    programma.Columns.Add(colonna, dg.Columns.Contains(colonna) ? dg.Columns[colonna].DataType : typeof(string));
+                    programma.Rows[0][colonna] = _opV(dg, colonna) ?? DBNull.Value;
                 }
-                _opMetti(dp, "Classificazione", _opS(dg, "ClassificazioneGara"));
-                _opMetti(dp, "Tipo_Competizione", _opS(dg, "TipoGara"));
-                _opMetti(dp, "Gara_Scorrere", _opS(dg, "Modalita") == "1" ? "S" : "N");
-                _opMetti(dp, "Sorteggio", _opS(dg, "Modalita") == "2" ? "S" : "N");
+                _opMetti(programma, "Classificazione", _opS(dg, "ClassificazioneGara"));
+                _opMetti(programma, "Tipo_Competizione", _opS(dg, "TipoGara"));
+                _opMetti(programma, "Gara_Scorrere", _opS(dg, "Modalita") == "1" ? "S" : "N");
+                _opMetti(programma, "Sorteggio", _opS(dg, "Modalita") == "2" ? "S" : "N");
                 string modo = _opS(dg, "ModoGara");
-                _opMetti(dp, "Individuale", modo == "I" ? "S" : "N");
-                _opMetti(dp, "Squadre_Non_Prefissate", modo == "S" ? "S" : "N");
-                _opMetti(dp, "Squadre_Prefissate", modo == "P" ? "S" : "N");
-                _opMetti(dp, "MixedTeam", modo == "X" ? 1 : 0);
+                _opMetti(programma, "Individuale", modo == "I" ? "S" : "N");
+                _opMetti(programma, "Squadre_Non_Prefissate", modo == "S" ? "S" : "N");
+                _opMetti(programma, "Squadre_Prefissate", modo == "P" ? "S" : "N");
+                _opMetti(programma, "MixedTeam", modo == "X" ? 1 : 0);
                 // Opzioni: stesso ordine di arrayOpzioni della pagina
                 string[] opzioni = { "Isc_2Giorno", "PartGio", "Reintegro", "Premi_Netti", "FlagReiClass", "MatPom", "ShootingData", "MakeaBreak" };
                 for (int i = 0; i < opzioni.Length; i++)
                 {
                     string scelta = _opS(dg, "Opzioni" + i, "N");
-                    _opMetti(dp, opzioni[i], i >= 6 ? (object)(scelta == "S" ? 1 : 0) : scelta);
+                    _opMetti(programma, opzioni[i], i >= 6 ? (object)(scelta == "S" ? 1 : 0) : scelta);
                 }
                 string[] fitasc = { "Fitasc", "StatinoFitasc", "NomiBattPC", "TriplettoPC", "DoppiettoPC" };
-                for (int i = 0; i < fitasc.Length; i++) _opMetti(dp, fitasc[i], _opI(dg, "Fitasc" + i));
-                _opMetti(dp, "ClassificaPresunta", _opS(dg, "OpzTipoGara1") == "True" ? "S" : "N");
-                _opMetti(dp, "FUNuova", _opS(dg, "OpzTipoGara2") == "True" ? "S" : "N");
+                for (int i = 0; i < fitasc.Length; i++) _opMetti(programma, fitasc[i], _opI(dg, "Fitasc" + i));
+                _opMetti(programma, "ClassificaPresunta", _opS(dg, "OpzTipoGara1") == "True" ? "S" : "N");
+                _opMetti(programma, "FUNuova", _opS(dg, "OpzTipoGara2") == "True" ? "S" : "N");
 
                 DataTable esiste = _opQ("select id from programma where Anno=@p0 and Gara=@p1", anno, gara);
-                int id = _opUpsert("programma", dp, 0, "id", esiste.Rows.Count > 0 ? esiste.Rows[0]["id"] : null);
+                int id = _opUpsert("programma", programma, 0, "id", esiste.Rows.Count > 0 ? esiste.Rows[0]["id"] : null);
 
                 // giorni con le serie
                 _opX("delete from programma_giorni where IdProgramma=@p0", id);
