@@ -443,7 +443,7 @@ else
                     
                     
                     if (glo.centralinaAttiva) {
-                        if (glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(glo.idgara, glo.idgara, glo.giorniDiGara, giornidigara, dtgara.Rows[0]["Serie"].ToString(), ref nuovaBatteria);
+                        if (glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(glo.idgara, glo.gara, glo.giorniDiGara, giornidigara, dtgara.Rows[0]["Serie"].ToString(), ref nuovaBatteria);
                     }
                     _controller.EseguiQueryGenerica("DELETE FROM EVENTI WHERE ID=" + dtEventi.Rows[i]["id"].ToString());
                 }

@@ -354,8 +354,6 @@ namespace GestGareC_View
                     string strerr = "";
                     if (MainWindow.glo.centralinaAttiva)
                     {
-                        // The competition id is passed both as the first and the second argument
-                        // here, and in the other save and delete paths as well.
                         if (MainWindow.glo.centralinaInUso == "EP") multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.gara, MainWindow.glo.giorniDiGara, ns, tSerie.Text, ref strerr);
                     }
                     string serie = tSerie.Text;
