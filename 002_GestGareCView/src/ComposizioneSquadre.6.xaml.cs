@@ -788,5 +788,16 @@ namespace GestGareC_View
             ss++;
             return ss;
         }
+#if DOPPIONE // stesso metodo compilato in ComposizioneSquadre.5.xaml.cs
+        /// <summary>
+        /// Doubles backslashes before escaping quotes, as needed by MySQL-style string literals.
+        /// Null becomes an empty literal.
+        /// </summary>
+        private static string EscapeSql(string value)
+        {
+            if (value == null) return "";
+            return value.Replace("\\", "\\\\").Replace("'", "\\'");
+        }
+#endif
     }
 }

@@ -401,6 +401,18 @@ namespace GestGareC_View
         internal Button bMemorizza = new Button();
         internal Button bCancellaGara = new Button();
 
+#if DOPPIONE // costruttore compilato in Programma.2.xaml.cs
+        /// <summary>
+        /// The constructor only wires handlers. Every control used here is created by its field
+        /// initializer, and those run before this body, so each subscription attaches to those
+        /// exact instances. If a field is later given a new control, the new one gets no handlers.
+        /// </summary>
+        public Programma()
+        {
+            CollegaEventi();
+        }
+#endif
+
         /// <summary>
         /// Every subscription uses +=, so this method must run once per instance. A second call
         /// would attach each handler again, and every event would then run its handler twice.

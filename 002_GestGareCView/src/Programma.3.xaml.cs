@@ -32,6 +32,26 @@ namespace GestGareC_View
 
     public partial class Programma : Page, Interface1
     {
+#if DOPPIONE // stesse classi compilate in Programma.15.xaml.cs
+        public class Item
+        {
+            public string Description { get; set; }
+
+            public bool IsSelected { get; set; }
+        }
+
+        public class MyItem
+        {
+            public string Nome { get; set; }
+            public bool IsSelected { get; set; }
+        }
+
+        public class Elemento
+        {
+            public string Nome { get; set; }
+        }
+#endif
+
         /// <summary>
         /// Returns the trimmed text as an invariant-culture integer literal, or the SQL keyword
         /// NULL when it does not parse, so only digits or NULL reach the concatenated queries.

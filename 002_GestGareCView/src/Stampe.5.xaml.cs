@@ -515,6 +515,16 @@ namespace GestGareC_View
             }
         }
 
+#if DOPPIONE // stesso metodo compilato in Stampe.3.xaml.cs
+        /// <summary>
+        /// Backslashes are doubled first, so the backslashes added before quotes are not doubled
+        /// again. A null value becomes an empty string.
+        /// </summary>
+        private static string EscapeSqlString(string value)
+        {
+            return (value ?? "").Replace("\\", "\\\\").Replace("'", "\\'");
+        }
+#endif
 
         private void cSelezioneCampi_DropDownClosed(object sender, EventArgs e)
         {

@@ -584,5 +584,16 @@ namespace GestGareC_View
             abc.ShowDialog();
         }
 
+#if DOPPIONE // stesso metodo compilato in Stampe.6.xaml.cs
+        /// <summary>
+        /// Backslashes are doubled first and then quotes are backslash-escaped, for string literals
+        /// that use backslash escapes. Reversing the order would double the backslashes added for
+        /// quotes. A null value throws.
+        /// </summary>
+        private static string EscapeSqlText(string value)
+        {
+            return value.Replace("\\", "\\\\").Replace("'", "\\'");
+        }
+#endif
     }
 }

@@ -146,6 +146,10 @@ namespace GestGareC_View
 
         public partial class ClassificheSpeciali : INotifyPropertyChanged
         {
+#if DOPPIONE // stesso campo compilato in Iscrizioni.2.cs
+            private bool _isSelected;
+#endif
+
             public string Nome { get; set; }
         }
     }
