@@ -17,42 +17,37 @@ namespace GestGare.Tests
         public static readonly int Anno = DateTime.Now.Year;
         public static readonly string Oggi = DateTime.Now.ToString("yyyy-MM-dd");
 
-        public static void Sql(string sql) => Assert.True(UserController.EseguiQueryGenerica_VS(sql), sql);
-        public static DataTable Query(string sql) => UserController.EseguiQuery_VS(sql);
-        public static string Valore(string sql) => Query(sql).Rows[0][0].ToString();
-
         // programma + two shooters (Progressivo 1, 2; squad "SQ<gara>", category EC) + squads on field campo:
         // one per series, Batteria = batteria + series - 1, the first with flag_stato 1. Returns the programma id.
         public static int Crea(int gara, int campo, int batteria, int serie, string codiceSocieta = "")
         {
-            string g = Anno + " and Gara = " + gara;
-            Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = " + g + ")");
+            Db.Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = @p0 and Gara = @p1)", Anno, gara);
             foreach (var t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" })
-                Sql("delete from " + t + " where Anno = " + g);
-            Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Codice_Societa, Data_Inizio, Data_Fine, Annullata, Gara_Scorrere, Tipo_Competizione, Piattelli_Ind, PiattelliSerie, N_Campi, SequenzaCampiClass, OrariOnLine) values ("
-                + Anno + ", " + gara + ", 'GARA " + gara + "', 'FO', '" + codiceSocieta + "', '" + Oggi + "', '" + Oggi + "', 0, 'N', 'N', 50, 25, 1, 0, 1)");
-            int id = Convert.ToInt32(Valore("select id from programma where Anno = " + g));
+                Db.Sql("delete from " + t + " where Anno = @p0 and Gara = @p1", Anno, gara);
+            Db.Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Codice_Societa, Data_Inizio, Data_Fine, Annullata, Gara_Scorrere, Tipo_Competizione, Piattelli_Ind, PiattelliSerie, N_Campi, SequenzaCampiClass, OrariOnLine) values "
+                + "(@p0, @p1, @p2, 'FO', @p3, @p4, @p4, 0, 'N', 'N', 50, 25, 1, 0, 1)", Anno, gara, "GARA " + gara, codiceSocieta, Oggi);
+            int id = Convert.ToInt32(Db.Valore("select id from programma where Anno = @p0 and Gara = @p1", Anno, gara));
             for (int p = 1; p <= 2; p++)
-                Sql("insert into iscrizioni (IdGara, Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione, BibNumber) values ("
-                    + id + ", " + Anno + ", " + gara + ", " + p + ", 0, 'TIRATORE " + p + "', 'T" + p + "', 'EC', 'M', 'SQ" + gara + "', 'A', 'ITA', " + p + ")");
+                Db.Sql("insert into iscrizioni (IdGara, Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione, BibNumber) values "
+                    + "(@p0, @p1, @p2, @p3, 0, @p4, @p5, 'EC', 'M', @p6, 'A', 'ITA', @p3)", id, Anno, gara, p, "TIRATORE " + p, "T" + p, "SQ" + gara);
             for (int s = 1; s <= serie; s++)
             {
-                Sql("insert into batterie (idgara, Anno, Gara, giorno, Campo, CampoFisico, Batteria, Squadra, Serie, orario, data, matpom, flag_stato, consuntivata, Stato) values ("
-                    + id + ", " + Anno + ", " + gara + ", 1, " + campo + ", " + campo + ", " + (batteria + s - 1) + ", 1, '" + s + "', '09:00', '" + Oggi + "', 'M', " + (s == 1 ? 1 : 0) + ", 0, 1)");
-                string idb = Valore("select max(ID) from batterie where Anno = " + g);
+                Db.Sql("insert into batterie (idgara, Anno, Gara, giorno, Campo, CampoFisico, Batteria, Squadra, Serie, orario, data, matpom, flag_stato, consuntivata, Stato) values "
+                    + "(@p0, @p1, @p2, 1, @p3, @p3, @p4, 1, @p5, '09:00', @p6, 'M', @p7, 0, 1)", id, Anno, gara, campo, batteria + s - 1, s.ToString(), Oggi, s == 1 ? 1 : 0);
+                string idb = Db.Valore("select max(ID) from batterie where Anno = @p0 and Gara = @p1", Anno, gara);
                 for (int p = 1; p <= 2; p++)
-                    Sql("insert into batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, Piattelli1, Piattelli2, buoni, zeri) values ("
-                        + idb + ", " + p + ", " + p + ", 0, " + p + ", '', '', 0, 0)");
+                    Db.Sql("insert into batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, Piattelli1, Piattelli2, buoni, zeri) values "
+                        + "(@p0, @p1, @p1, 0, @p1, '', '', 0, 0)", idb, p);
             }
             return id;
         }
 
         public static DataRow Posizione(int gara, int batteria, int posizione) =>
-            Query("select p.* from batterie_posizione p join batterie b on b.ID = p.idBatteria where b.Anno = " + Anno + " and b.Gara = " + gara
-                + " and b.Batteria = " + batteria + " and p.Posizione = " + posizione).Rows[0];
+            Db.Query("select p.* from batterie_posizione p join batterie b on b.ID = p.idBatteria where b.Anno = @p0 and b.Gara = @p1"
+                + " and b.Batteria = @p2 and p.Posizione = @p3", Anno, gara, batteria, posizione).Rows[0];
 
         public static DataRow Batteria(int gara, int batteria) =>
-            Query("select * from batterie where Anno = " + Anno + " and Gara = " + gara + " and Batteria = " + batteria).Rows[0];
+            Db.Query("select * from batterie where Anno = @p0 and Gara = @p1 and Batteria = @p2", Anno, gara, batteria).Rows[0];
 
         public static void Attendi(Func<bool> condizione, int secondi, string cosa)
         {
@@ -82,11 +77,11 @@ namespace GestGare.Tests
             Assert.True(fatto.WaitOne(10000), "dispatcher");
         }
 
-        public static void Impostazioni(string colonne)
+        public static void Impostazioni(string colonne, params object[] valori)
         {
-            if (Valore("select count(*) from impostazioni_interfacce") == "0")
-                Sql("insert into impostazioni_interfacce (TOTALECAMPI) values (0)");
-            Sql("update impostazioni_interfacce set " + colonne);
+            if (Db.Valore("select count(*) from impostazioni_interfacce") == "0")
+                Db.Sql("insert into impostazioni_interfacce (TOTALECAMPI) values (0)");
+            Db.Sql("update impostazioni_interfacce set " + colonne, valori);
         }
     }
 
@@ -142,7 +137,7 @@ namespace GestGare.Tests
         {
             CentralinaElfipa el = null;
             Directory.CreateDirectory("C:/Gestgare25/DigRecDati");
-            GaraDiOggi.Impostazioni("ELFIPAPORTASERIALE = '" + u.Porta + "', ELFIPAFREQUENZA = 100, ELFIPABATTERIE = 1");
+            GaraDiOggi.Impostazioni("ELFIPAPORTASERIALE = @p0, ELFIPAFREQUENZA = 100, ELFIPABATTERIE = 1", u.Porta);
             string errore = "x";
             GaraDiOggi.SuDispatcher(() => { el = new CentralinaElfipa(); el.startElfipa(ref errore); });
             Assert.Equal("", errore);
@@ -223,8 +218,8 @@ namespace GestGare.Tests
         static void AvviaEP(Multipull mp)
         {
             GaraDiOggi.Impostazioni("SERVEREP = '127.0.0.1', MULTIPULLFREQUENZA = 200");
-            GaraDiOggi.Sql("delete from ep0001.NOMI where N_CAMPO = " + CampoEP);
-            GaraDiOggi.Sql("delete from ep0001.RISULTATI where N_CAMPO = " + CampoEP);
+            Db.Sql("delete from ep0001.NOMI where N_CAMPO = @p0", CampoEP);
+            Db.Sql("delete from ep0001.RISULTATI where N_CAMPO = @p0", CampoEP);
             string errore = "";
             GaraDiOggi.SuDispatcher(() => mp.startMultipull(ref errore));
             Assert.Equal("", errore);
@@ -237,14 +232,14 @@ namespace GestGare.Tests
         }
 
         static void Risultato(int gara, int batteria, int posizione, string piattelli) =>
-            GaraDiOggi.Sql("replace into ep0001.RISULTATI (N_CAMPO, BATTERIA, POSIZIONE, GARA, GIORNO, SERIE, Pettorale, Piattelli, FLAG) values ("
-                + CampoEP + ", " + batteria + ", " + posizione + ", " + gara + ", 1, '1', " + posizione + ", '" + piattelli + "', '1')");
+            Db.Sql("replace into ep0001.RISULTATI (N_CAMPO, BATTERIA, POSIZIONE, GARA, GIORNO, SERIE, Pettorale, Piattelli, FLAG) values "
+                + "(@p0, @p1, @p2, @p3, 1, '1', @p2, @p4, '1')", CampoEP, batteria, posizione, gara, piattelli);
 
         [Fact]
         public void Multipull_invia_squadre_e_progressivi_a_NOMI()
         {
             int id = GaraDiOggi.Crea(9513, CampoEP, 801, 2);
-            GaraDiOggi.Sql("update batterie_posizione p join batterie b on b.ID = p.idBatteria set p.buoni = 20 + p.Posizione + b.Batteria - 801 where b.Anno = " + GaraDiOggi.Anno + " and b.Gara = 9513");
+            Db.Sql("update batterie_posizione p join batterie b on b.ID = p.idBatteria set p.buoni = 20 + p.Posizione + b.Batteria - 801 where b.Anno = @p0 and b.Gara = 9513", GaraDiOggi.Anno);
             var mp = new Multipull();
             AvviaEP(mp);
             try
@@ -252,12 +247,12 @@ namespace GestGare.Tests
                 string msg = "";
                 Assert.True(mp.inviaBatterieMultipull(id, CampoEP, 0, ref msg));
                 Assert.Equal("", msg);
-                var n = GaraDiOggi.Query("select * from ep0001.NOMI where N_CAMPO = " + CampoEP + " order by BATTERIA");
+                var n = Db.Query("select * from ep0001.NOMI where N_CAMPO = @p0 order by BATTERIA", CampoEP);
                 Assert.Equal(2, n.Rows.Count);
                 Assert.Equal(("TIRATORE 1", "2", "EC", "1", "25", "2"), (n.Rows[0]["NOME1"].ToString(), n.Rows[0]["PETTORALE2"].ToString(), n.Rows[0]["NAZ1"].ToString(), n.Rows[0]["FLAG"].ToString(), n.Rows[0]["N_PIATTELLI"].ToString(), n.Rows[1]["SERIE"].ToString()));
 
                 Assert.True(mp.inviaRisultatoMultipull(id, 9513, 1, 1, "2", ref msg));
-                var q = GaraDiOggi.Query("select QUA1, QUA2 from ep0001.NOMI where N_CAMPO = " + CampoEP + " and BATTERIA = 802").Rows[0];
+                var q = Db.Query("select QUA1, QUA2 from ep0001.NOMI where N_CAMPO = @p0 and BATTERIA = 802", CampoEP).Rows[0];
                 Assert.Equal(("43", "45"), (q[0].ToString(), q[1].ToString()));
             }
             finally { FermaEP(mp); }
@@ -286,7 +281,7 @@ namespace GestGare.Tests
                 GaraDiOggi.Attendi(() => GaraDiOggi.Batteria(9514, 811)["flag_stato"].ToString() == "2", 20, "squadra chiusa");
                 Assert.Equal("1", GaraDiOggi.Batteria(9514, 811)["consuntivata"].ToString());
                 Assert.Equal("1", GaraDiOggi.Batteria(9514, 812)["flag_stato"].ToString());
-                Assert.Equal("2", GaraDiOggi.Valore("select count(*) from ep0001.RISULTATI where N_CAMPO = " + CampoEP + " and FLAG = '0'"));
+                Assert.Equal("2", Db.Valore("select count(*) from ep0001.RISULTATI where N_CAMPO = @p0 and FLAG = '0'", CampoEP));
                 Assert.Equal("24", GaraDiOggi.Posizione(9514, 811, 1)["buoni"].ToString());
             }
             finally { FermaEP(mp); }

@@ -13,54 +13,49 @@ namespace GestGare.Tests
     {
         public readonly UserController c = new UserController();
 
-        public void Sql(string sql)
-        {
-            if (!UserController.EseguiQueryGenerica_VS(sql)) throw new Exception(sql);
-        }
-
         // progBuoni: coppie (reiscrizione*10 + progressivo, buoni)
         void Risultati(int gara, string serie, string descrizione, params int[] progBuoni)
         {
-            string sql = "insert into batterie (idgara, Anno, Gara, Serie, Descrizione, Campo, giorno) values (0, 2091, '" + gara + "', '" + serie + "', '" + descrizione + "', 1, 1);" +
-                "insert into batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, buoni) values ";
+            Db.Sql("insert into batterie (idgara, Anno, Gara, Serie, Descrizione, Campo, giorno) values (0, 2091, @p0, @p1, @p2, 1, 1)", gara, serie, descrizione);
             for (int i = 0; i < progBuoni.Length; i += 2)
-                sql += (i > 0 ? "," : "") + "(LAST_INSERT_ID(), " + i + ", " + progBuoni[i] % 10 + ", " + progBuoni[i] / 10 + ", " + (100 + progBuoni[i]) + ", " + progBuoni[i + 1] + ")";
-            Sql(sql);
+                Db.Sql("insert into batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, buoni) select max(ID), @p0, @p1, @p2, @p3, @p4 from batterie where Anno = 2091",
+                    i, progBuoni[i] % 10, progBuoni[i] / 10, 100 + progBuoni[i], progBuoni[i + 1]);
         }
 
         public GaraDiProva()
         {
-            Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = 2091)");
-            Sql("delete from iscrizioni_classifichespeciali where idIscrizioni in (select id from iscrizioni where Anno = 2091)");
-            Sql("delete from gruppi_catqua where idgruppi in (select id from gruppi where Anno = 2091)");
-            Sql("delete from premi_catqua where IdPremi in (select id from premi where Anno = 2091)");
-            Sql("delete from premi_importi where IdPremi in (select id from premi where Anno = 2091)");
-            Sql("delete from premi_serie where IdPremio in (select id from premi where Anno = 2091)");
-            Sql("delete from programma_campi where idprogramma in (select id from programma where Anno = 2091)");
-            foreach (string t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" }) Sql("delete from " + t + " where Anno = 2091");
-            Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
-            Sql("insert into programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2091, 1, 'FO', 'GARA PROVA', '2091-05-01', '2091-05-01', 25, 75, '0')");
+            Db.Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = 2091)");
+            Db.Sql("delete from iscrizioni_classifichespeciali where idIscrizioni in (select id from iscrizioni where Anno = 2091)");
+            Db.Sql("delete from gruppi_catqua where idgruppi in (select id from gruppi where Anno = 2091)");
+            Db.Sql("delete from premi_catqua where IdPremi in (select id from premi where Anno = 2091)");
+            Db.Sql("delete from premi_importi where IdPremi in (select id from premi where Anno = 2091)");
+            Db.Sql("delete from premi_serie where IdPremio in (select id from premi where Anno = 2091)");
+            Db.Sql("delete from programma_campi where idprogramma in (select id from programma where Anno = 2091)");
+            foreach (string t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" }) Db.Sql("delete from " + t + " where Anno = 2091");
+            Db.Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
+            Db.Sql("insert into programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2091, 1, 'FO', 'GARA PROVA', '2091-05-01', '2091-05-01', 25, 75, '0')");
             string[] nomi = { "ROSSI MARIO", "BIANCHI LUCA", "VERDI ANNA", "NERI PAOLO", "GIALLI UGO" };
             string[] cat = { "A", "A", "B", "B", "C" }, squadra = { "TEAM1", "TEAM1", "TEAM2", "TEAM2", "" };
             for (int p = 1; p <= 5; p++)
-                Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione) values (2091, 1, " + p + ", 0, '" + nomi[p - 1] + "', 'T" + p + "', '" + cat[p - 1] + "', '', '" + squadra[p - 1] + "', '1', 'ITA')");
-            Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 1, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
+                Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione) values (2091, 1, @p0, 0, @p1, @p2, @p3, '', @p4, '1', 'ITA')",
+                    p, nomi[p - 1], "T" + p, cat[p - 1], squadra[p - 1]);
+            Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 1, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
             Risultati(1, "1", "", 1, 24, 2, 25, 3, 25, 4, 20, 5, 23, 11, 20);
             Risultati(1, "2", "", 1, 23, 2, 25, 3, 25, 4, 25, 5, 23);
             Risultati(1, "3", "", 1, 25, 2, 22, 3, 20, 4, 25, 5, 23);
-            Sql("update batterie set Campo = 2 where Anno = 2091 and Serie = '3'");
-            Sql("insert into programma_campi (Campo, idprogramma, Sequenza) select 1, id, 1 from programma where Anno = 2091 and Gara = 1 union all select 2, id, 2 from programma where Anno = 2091 and Gara = 1");
+            Db.Sql("update batterie set Campo = 2 where Anno = 2091 and Serie = '3'");
+            Db.Sql("insert into programma_campi (Campo, idprogramma, Sequenza) select 1, id, 1 from programma where Anno = 2091 and Gara = 1 union all select 2, id, 2 from programma where Anno = 2091 and Gara = 1");
             Risultati(1, "B", "", 1, 1, 2, 2);
             Risultati(1, "F", "", 3, 20, 5, 24);
             Risultati(1, "T", "COPPA", 1, 20, 4, 22);
             Risultati(1, "I", "", 3, 4, 4, 10);                                   // finale ISSF del gruppo 1: P4 eliminato al primo passo
             Risultati(1, "J", "", 3, 5);
-            Sql("update batterie set GRUPPO = 1 where Anno = 2091 and Serie in ('I', 'J')");
-            Sql("insert into gruppi (Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (2091, 1, 1, 'CAT B', 'N', 'S'); insert into gruppi_catqua values (LAST_INSERT_ID(), 'B', '')");
-            Sql("insert into iscrizioni_classifichespeciali (classifica_speciale, idIscrizioni) select 'VET', id from iscrizioni where Anno = 2091 and Progressivo = 5");
+            Db.Sql("update batterie set GRUPPO = 1 where Anno = 2091 and Serie in ('I', 'J')");
+            Db.Sql("insert into gruppi (Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (2091, 1, 1, 'CAT B', 'N', 'S'); insert into gruppi_catqua values (LAST_INSERT_ID(), 'B', '')");
+            Db.Sql("insert into iscrizioni_classifichespeciali (classifica_speciale, idIscrizioni) select 'VET', id from iscrizioni where Anno = 2091 and Progressivo = 5");
             // seconda gara (reiscritti in classifica): P3 migliora (75), P1 peggiora (70, reiscrizione 71)
-            Sql("insert into programma (Anno, Gara, FlagReiClass) values (2091, 2, 'S')");
-            Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 2, 1, 0, 'ROSSI MARIO', 'T1', 'A', ''), (2091, 2, 2, 0, 'VERDI ANNA', 'T3', 'B', ''), (2091, 2, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
+            Db.Sql("insert into programma (Anno, Gara, FlagReiClass) values (2091, 2, 'S')");
+            Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 2, 1, 0, 'ROSSI MARIO', 'T1', 'A', ''), (2091, 2, 2, 0, 'VERDI ANNA', 'T3', 'B', ''), (2091, 2, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
             Risultati(2, "1", "", 1, 70, 2, 75, 11, 71);
             // premi: gruppo 1 (cat A e B, 100 e 50 lordi, ritenuta 20%), 4 (solo serie 3), riservati 2 (A|B, esclude i premiati) e 3 (C)
             DataTable p1 = Premio(1, 2, "N", 0);
@@ -74,10 +69,10 @@ namespace GestGare.Tests
             string[] sel = { "A;|B;|", "A;|B;|", "C;|", "A;|B;|" };
             for (int g = 1; g <= 4; g++)
             {
-                string id = UserController.EseguiQuery_VS("select id from premi where Anno = 2091 and Gara = 1 and Gruppo = " + g).Rows[0][0].ToString();
+                string id = Db.Valore("select id from premi where Anno = 2091 and Gara = 1 and Gruppo = @p0", g);
                 cq.Rows.Add(id, sel[g - 1]);
                 if (g == 1) { imp.Rows.Add(id, "1|100,00"); imp.Rows.Add(id, "1|50"); }
-                if (g == 4) Sql("insert into premi_serie values (" + id + ", '3')");
+                if (g == 4) Db.Sql("insert into premi_serie values (@p0, '3')", id);
             }
             Assert.True(c._01C_ScriviCatQuaPremio(cq));
             Assert.True(c._01C_ScriviImportiPremio(imp));
@@ -158,17 +153,17 @@ namespace GestGare.Tests
         [Fact]
         public void Squadre_incomplete_e_piu_gare_stessa_data()   // gara 2097/1 e 2097/2, stesso giorno
         {
-            g.Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = 2097)");
-            foreach (string t in new[] { "batterie", "iscrizioni", "criterisquadre", "programma" }) g.Sql("delete from " + t + " where Anno = 2097");
-            g.Sql("insert into criterisquadre (Anno, Gara, N_Componenti, AccettaNumeroInferiore) values (2097, 1, 3, FALSE)");
-            g.Sql("insert into programma (Anno, Gara, Data_Inizio) values (2097, 1, '2097-01-01'), (2097, 2, '2097-01-01')");
-            g.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Squadra, Cat_Squadra, Criteri_Squadra) select 2097, 1, p, 0, 'X', concat('X', p), " +
+            Db.Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = 2097)");
+            foreach (string t in new[] { "batterie", "iscrizioni", "criterisquadre", "programma" }) Db.Sql("delete from " + t + " where Anno = 2097");
+            Db.Sql("insert into criterisquadre (Anno, Gara, N_Componenti, AccettaNumeroInferiore) values (2097, 1, 3, FALSE)");
+            Db.Sql("insert into programma (Anno, Gara, Data_Inizio) values (2097, 1, '2097-01-01'), (2097, 2, '2097-01-01')");
+            Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Squadra, Cat_Squadra, Criteri_Squadra) select 2097, 1, p, 0, 'X', concat('X', p), " +
                 "if(p < 4, 'S1', 'S2'), '1', (select max(id) from criterisquadre) from (select 1 p union select 2 union select 3 union select 4) n union all select 2097, 2, 1, 0, 'X', 'X1', '', '', ''");
-            g.Sql("insert into batterie (idgara, Anno, Gara, Serie) values (0, 2097, 1, '1'); insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) values " +
+            Db.Sql("insert into batterie (idgara, Anno, Gara, Serie) values (0, 2097, 1, '1'); insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) values " +
                 "(LAST_INSERT_ID(), 1, 0, 20), (LAST_INSERT_ID(), 2, 0, 20), (LAST_INSERT_ID(), 3, 0, 20), (LAST_INSERT_ID(), 4, 0, 25); insert into batterie (idgara, Anno, Gara, Serie) values (0, 2097, 2, '1');" +
                 "insert into batterie_posizione (idBatteria, Progressivo, reiscrizione, buoni) values (LAST_INSERT_ID(), 1, 0, 24)");
             Assert.Equal("S1", Ordine(UserController._05_ClassificheSquadra_VS(2097, 1, true, "1", "1", ""), "Squadra").Trim(','));   // S2 ha 1 tiratore su 3
-            g.Sql("update criterisquadre set AccettaNumeroInferiore = TRUE where Anno = 2097");
+            Db.Sql("update criterisquadre set AccettaNumeroInferiore = TRUE where Anno = 2097");
             Assert.Equal("S1,,S2", Ordine(UserController._05_ClassificheSquadra_VS(2097, 1, true, "1", "1", ""), "Squadra").Trim(','));
             DataRow x1 = g.c._10_ClassificaPiùGare(new PiuGareImpostazioni { gare = new[] { "2097-1", "2097-2" }, numerogare = "2", serie = "1", stessadata = true }).Rows[1];
             Assert.Equal(new object[] { "X1", "24", "-20" }, new[] { x1["Tessera"], x1["Totale"], x1["2097-1"] });   // dello stesso giorno conta la migliore

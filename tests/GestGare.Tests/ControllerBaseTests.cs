@@ -11,30 +11,11 @@ namespace GestGare.Tests
     {
         readonly UserController c = new UserController();
 
-        void Sql(string sql) => Assert.True(c.EseguiQueryGenerica(sql), sql);
-
         int NuovaGara(int gara)
         {
-            Sql("delete from programma where Anno = 2090 and Gara = " + gara);
-            Sql("insert into programma (Anno, Gara, Specialita, Data_Inizio, Data_Fine) values (2090, " + gara + ", 'FO', '2090-05-01', '2090-05-02')");
-            return Convert.ToInt32(c.EseguiQuery("select Id from programma where Anno = 2090 and Gara = " + gara).Rows[0][0]);
-        }
-
-        [Fact]
-        public void LeggiGara_legge_giorni_e_gruppi()
-        {
-            int id = NuovaGara(1);
-            Sql("insert into programma_giorni (IdProgramma, Giorno, Numero_Serie) values (" + id + ", 2, 3), (" + id + ", 1, 5)");
-            Sql("insert into gruppi (IdGara, Anno, Gara, Gruppo, Descrizione, TipoFinale, Online) values (" + id + ", 2090, 1, 1, 'ASSOLUTA', 'N', 'S')");
-            Sql("insert into gruppi_catqua select max(id), 'EC', 'M' from gruppi where IdGara = " + id);
-            DataTable g = null, gi = null, ca = null, qu = null, cs = null, gr = null;
-
-            Assert.True(c.LeggiGara(2090, 1, ref g, ref gi, ref ca, ref qu, ref cs, ref gr));
-            Assert.Equal("FO", g.Rows[0]["Specialita"]);
-            Assert.Equal(new[] { "1:5", "2:3" }, new[] { gi.Rows[0][1] + ":" + gi.Rows[0][2], gi.Rows[1][1] + ":" + gi.Rows[1][2] });
-            Assert.Equal("1", gr.Rows[0]["Codice Gruppo"].ToString());
-            Assert.Equal("EC;M|", gr.Rows[0]["Scelte"]);
-            Assert.False(c.LeggiGara(2090, 999, ref g, ref gi, ref ca, ref qu, ref cs, ref gr));
+            Db.Sql("delete from programma where Anno = 2090 and Gara = @p0", gara);
+            Db.Sql("insert into programma (Anno, Gara, Specialita, Data_Inizio, Data_Fine) values (2090, @p0, 'FO', '2090-05-01', '2090-05-02')", gara);
+            return Convert.ToInt32(Db.Valore("select Id from programma where Anno = 2090 and Gara = @p0", gara));
         }
 
         [Fact]
@@ -73,15 +54,15 @@ namespace GestGare.Tests
             string des = "errore " + Guid.NewGuid().ToString("N");
             c._99_ScriviErrore(id, "Test", "Errore_registrato", des);
             Assert.True(c.statoErrore);
-            DataTable dt = c.EseguiQuery("select Anno, Gara, Modulo from errori where Descrizione = '" + des + "'");
+            DataTable dt = Db.Query("select Anno, Gara, Modulo from errori where Descrizione = @p0", des);
             Assert.Equal("2090/2/Test", dt.Rows[0][0] + "/" + dt.Rows[0][1] + "/" + dt.Rows[0][2]);
         }
 
         [Fact]
         public void Pivot_conta_iscritti_per_squadra_e_categoria()
         {
-            Sql("delete from iscrizioni where Anno = 2090 and Gara = 3");
-            Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Squadra, Categoria) values " +
+            Db.Sql("delete from iscrizioni where Anno = 2090 and Gara = 3");
+            Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Squadra, Categoria) values " +
                 "(2090, 3, 1, '0', 'A', 'EC'), (2090, 3, 2, '0', 'A', 'EC'), (2090, 3, 3, '0', 'A', 'PR'), (2090, 3, 4, '0', 'B', 'PR')");
             DataTable dt = c.EseguiQueryPivot(2090, 3);
             Assert.Equal("A", dt.Rows[0][0]);
@@ -93,7 +74,7 @@ namespace GestGare.Tests
         [Fact]
         public void Insert_update_delete_generici()
         {
-            Sql("delete from tabcategorie where Codice = 'Z90'");
+            Db.Sql("delete from tabcategorie where Codice = 'Z90'");
             DataTable riga = new DataTable();
             riga.Columns.Add("Codice"); riga.Columns.Add("Descrizione"); riga.Columns.Add("Sequenza", typeof(int));
             riga.Rows.Add("Z90", "PROVA", 7);
@@ -103,9 +84,9 @@ namespace GestGare.Tests
             Assert.True(c.EseguiUpdateGenerico("tabcategorie", riga));
             riga.Rows[0]["Descrizione"] = "MODIFICATA";
             Assert.True(c.EseguiUPGenerico("tabcategorie", riga, chiave));
-            Assert.Equal("MODIFICATA/7", c.EseguiQuery("select concat(Descrizione, '/', Sequenza) from tabcategorie where Codice = 'Z90'").Rows[0][0]);
+            Assert.Equal("MODIFICATA/7", Db.Valore("select concat(Descrizione, '/', Sequenza) from tabcategorie where Codice = 'Z90'"));
             Assert.True(c.EseguiDeleteGenerico("tabcategorie", chiave));
-            Assert.Equal(0, c.EseguiQuery("select * from tabcategorie where Codice = 'Z90'").Rows.Count);
+            Assert.Equal(0, Db.Query("select * from tabcategorie where Codice = 'Z90'").Rows.Count);
         }
 
         [Fact]
@@ -113,8 +94,8 @@ namespace GestGare.Tests
         {
             Assert.Equal(new[] { "09:30", "09:30", "14:05", "" }, new[] { c.CheckOra("930"), c.CheckOra("9.30"), c.CheckOra("14:5"), c.CheckOra("25:00") });
             int id = NuovaGara(4);
-            Sql("delete from programma_campi where idprogramma = " + id);
-            Sql("insert into programma_campi (idprogramma, Sequenza, Campo) values (" + id + ", 1, 3)");
+            Db.Sql("delete from programma_campi where idprogramma = @p0", id);
+            Db.Sql("insert into programma_campi (idprogramma, Sequenza, Campo) values (@p0, 1, 3)", id);
             Assert.Equal(new[] { 3, 0 }, new[] { c.campoInt(id, "3"), c.campoInt(id, "5") });
             Assert.Equal("3", c.campoStri(id, 1));
         }

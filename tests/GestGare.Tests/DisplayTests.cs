@@ -1,7 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 using GestGare25_VS;
 using GestGare25_VS.Class;
@@ -11,7 +9,7 @@ using Xunit;
 namespace GestGare.Tests
 {
     // Display program (issue 7): the three full-screen WinForms boards of 004 on monitor 1 (Xvfb),
-    // with visgare settings and gestgaredb data of Anno 2094. GESTGARE_SHOTS=<folder> saves a screenshot of each.
+    // with visgare settings and gestgaredb data of Anno 2094.
     public class DisplayTests
     {
         static DisplayTests()
@@ -25,34 +23,34 @@ namespace GestGare.Tests
                 clsINI.lstListaScreen.Add(new clsINI.ListaScreen { ID = i++, WIDTH = s.Bounds.Width, HEIGHT = s.Bounds.Height });
         }
 
-        static void Sql(string sql) => Assert.True(UserController.EseguiQueryGenerica_VS(sql), sql);
-
         // A competition of Anno 2094 running today, with its entries; the old data of that Gara goes first.
         static void GaraDiOggi(int gara, params string[] nomi)
         {
-            Sql("delete a from gestgaredb.batterie_posizione a join gestgaredb.batterie b on b.ID = a.idBatteria where b.Anno = 2094 and b.Gara = " + gara);
-            foreach (string t in new[] { "batterie", "programma", "iscrizioni" }) Sql("delete from gestgaredb." + t + " where Anno = 2094 and Gara = " + gara);
-            Sql("insert into gestgaredb.programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2094, " + gara + ", 'FO', 'GRAN PREMIO 2094', CURDATE(), CURDATE(), 25, 50, 0)");
+            Db.Sql("delete a from gestgaredb.batterie_posizione a join gestgaredb.batterie b on b.ID = a.idBatteria where b.Anno = 2094 and b.Gara = @p0", gara);
+            foreach (string t in new[] { "batterie", "programma", "iscrizioni" }) Db.Sql("delete from gestgaredb." + t + " where Anno = 2094 and Gara = @p0", gara);
+            Db.Sql("insert into gestgaredb.programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2094, @p0, 'FO', 'GRAN PREMIO 2094', CURDATE(), CURDATE(), 25, 50, 0)", gara);
             for (int p = 1; p <= nomi.Length; p++)
-                Sql("insert into gestgaredb.iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Categoria, Qualifica, Nazione) values (2094, " + gara + ", " + p + ", 0, '" + nomi[p - 1] + "', 'A', '', 'ITA')");
+                Db.Sql("insert into gestgaredb.iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Categoria, Qualifica, Nazione) values (2094, @p0, @p1, 0, @p2, 'A', '', 'ITA')", gara, p, nomi[p - 1]);
         }
 
-        // One squad of the competition on a field; shooters by entry number, with bib 10 + number.
-        static void Batteria(int gara, int campo, string serie, string data, params int[] progBuoni)
+        // One squad of the competition on a field (data: a date or DBNull); shooters by entry number, with bib 10 + number.
+        static void Batteria(int gara, int campo, string serie, object data, params int[] progBuoni)
         {
-            Sql("insert into gestgaredb.batterie (Anno, Gara, giorno, Campo, Batteria, Squadra, Serie, data) values (2094, " + gara + ", 1, " + campo + ", 3, 7, '" + serie + "', " + data + ")");
+            Db.Sql("insert into gestgaredb.batterie (Anno, Gara, giorno, Campo, Batteria, Squadra, Serie, data) values (2094, @p0, 1, @p1, 3, 7, @p2, @p3)", gara, campo, serie, data);
             for (int i = 0; i < progBuoni.Length; i += 2)
-                Sql("insert into gestgaredb.batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, buoni) select ID, " + (i / 2 + 1) + ", " + progBuoni[i] + ", 0, " + (10 + progBuoni[i]) + ", " + progBuoni[i + 1] + " from gestgaredb.batterie where Anno = 2094 and Gara = " + gara + " and Serie = '" + serie + "'");
+                Db.Sql("insert into gestgaredb.batterie_posizione (idBatteria, Posizione, Progressivo, reiscrizione, pettorale, buoni) select ID, @p0, @p1, 0, @p2, @p3 from gestgaredb.batterie where Anno = 2094 and Gara = @p4 and Serie = @p5",
+                    i / 2 + 1, progBuoni[i], 10 + progBuoni[i], progBuoni[i + 1], gara, serie);
         }
 
-        // Colours of a setup: text yellow on black, title on blue ("A;R;G;B;" as SetupClassifica writes them).
+        // Colours of a setup: text yellow (@p0) on black (@p2), title on blue (@p1) ("A;R;G;B;" as SetupClassifica writes them).
+        static readonly object[] ColoriGiallo = { "255;255;255;0;", "255;0;0;128;", "255;0;0;0;" };
         static string Colori(params string[] oggetti) => string.Join(", ", Array.ConvertAll(oggetti,
-            c => "COLORE_" + c + "_T = '255;255;255;0;', COLORE_" + c + "_S = '" + (c == "TITOLO" ? "255;0;0;128;" : "255;0;0;0;") + "'"));
+            c => "COLORE_" + c + "_T = @p0, COLORE_" + c + "_S = " + (c == "TITOLO" ? "@p1" : "@p2")));
 
         static string Testo(Form f, string nome) => f.Controls.Find(nome, true)[0].Text;
 
         // As MainWindow.VisualizzaTutto opens a board: on the monitor's whole screen; then lets it run.
-        static void Mostra(Form f, int ms, string foto)
+        static void Mostra(Form f, int ms)
         {
             f.StartPosition = FormStartPosition.Manual;
             f.Bounds = Screen.AllScreens[0].Bounds;
@@ -60,31 +58,24 @@ namespace GestGare.Tests
             var t = Stopwatch.StartNew();
             while (t.ElapsedMilliseconds < ms) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
             Assert.Equal(Screen.AllScreens[0].Bounds, f.Bounds);
-            string cartella = Environment.GetEnvironmentVariable("GESTGARE_SHOTS");
-            if (cartella == null) return;
-            using (var bmp = new Bitmap(f.Width, f.Height))
-            {
-                using (var g = Graphics.FromImage(bmp)) g.CopyFromScreen(f.Left, f.Top, 0, 0, bmp.Size);
-                bmp.Save(Path.Combine(cartella, foto + ".png"));
-            }
         }
 
         [Fact]
         public void Messaggistica_mostra_a_turno_i_messaggi_del_monitor()
         {
-            Sql("delete from visgare.MESSAGGISTICA where MONITOR = 1");
-            Sql("delete from visgare.TAB_CONFIGURAZIONE_MESSAGGISTICA where ID in (2094, 2095)");
-            Sql("delete from visgare.SETUP_MESSAGGISTICA where ID in (2094, 2095)");
-            Sql("insert into visgare.TAB_CONFIGURAZIONE_MESSAGGISTICA (ID, DESCRIZIONE) values (2094, 'BENVENUTI'), (2095, 'PREMIAZIONI')");
-            Sql("insert into visgare.SETUP_MESSAGGISTICA (ID, ID_TAB_CONFIGURAZIONE_MESSAGGISTICA, TESTO) values (2094, 2094, 'Gran Premio 2094: buona gara a tutti'), (2095, 2095, 'Premiazioni alle ore 18 in club house')");
-            Sql("insert into visgare.MESSAGGISTICA (ID_SETUP_MESSAGGISTICA, MONITOR, FREQUENZA) values (2094, 1, '1500'), (2095, 1, '1500')");
+            Db.Sql("delete from visgare.MESSAGGISTICA where MONITOR = 1");
+            Db.Sql("delete from visgare.TAB_CONFIGURAZIONE_MESSAGGISTICA where ID in (2094, 2095)");
+            Db.Sql("delete from visgare.SETUP_MESSAGGISTICA where ID in (2094, 2095)");
+            Db.Sql("insert into visgare.TAB_CONFIGURAZIONE_MESSAGGISTICA (ID, DESCRIZIONE) values (2094, 'BENVENUTI'), (2095, 'PREMIAZIONI')");
+            Db.Sql("insert into visgare.SETUP_MESSAGGISTICA (ID, ID_TAB_CONFIGURAZIONE_MESSAGGISTICA, TESTO) values (2094, 2094, 'Gran Premio 2094: buona gara a tutti'), (2095, 2095, 'Premiazioni alle ore 18 in club house')");
+            Db.Sql("insert into visgare.MESSAGGISTICA (ID_SETUP_MESSAGGISTICA, MONITOR, FREQUENZA) values (2094, 1, '1500'), (2095, 1, '1500')");
 
             using (var f = new FormVisMessaggistica(1))
             {
-                Mostra(f, 700, "messaggistica");
+                Mostra(f, 700);
                 Assert.Equal("BENVENUTI", Testo(f, "txtTitle"));
                 Assert.Equal("Gran Premio 2094: buona gara a tutti", Testo(f, "lblMessaggio"));
-                Mostra(f, 1500, "messaggistica2");
+                Mostra(f, 1500);
                 Assert.Equal("Premiazioni alle ore 18 in club house", Testo(f, "lblMessaggio"));
             }
         }
@@ -92,17 +83,17 @@ namespace GestGare.Tests
         [Fact]
         public void OrdiniTiro_mostra_le_batterie_di_oggi_del_campo()
         {
-            Sql("delete from visgare.ORDINE_TIRO where MONITOR = 1");
-            Sql("delete from visgare.SETUP_ORDINE_TIRO where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
-            Sql("insert into visgare.SETUP_ORDINE_TIRO (ID_TAB_CONFIGURAZIONE_ORDINE_TIRO, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, BATT_INI, BATT_FIN) values (2094, 'Arial', 'True', 'SI', 20, 1, 999)");
-            Sql("update visgare.SETUP_ORDINE_TIRO set " + Colori("TITOLO", "TESTATA", "CAMPO", "TESTATA_BATT", "TESTATA_SQUADRA", "TESTATA_SERIE", "PETTORALE", "NOMINATIVO", "CATEGORIA") + " where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
-            Sql("insert into visgare.ORDINE_TIRO (DATA_BATTERIE, ID_SETUP_ORDINE_TIRO, MONITOR, BATVISMON, BATVID, SIZE_FONT, BATC1, BATC2) values (CURDATE(), 2094, 1, '2', '1', 'M', 29, 0)");
+            Db.Sql("delete from visgare.ORDINE_TIRO where MONITOR = 1");
+            Db.Sql("delete from visgare.SETUP_ORDINE_TIRO where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
+            Db.Sql("insert into visgare.SETUP_ORDINE_TIRO (ID_TAB_CONFIGURAZIONE_ORDINE_TIRO, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, BATT_INI, BATT_FIN) values (2094, 'Arial', 'True', 'SI', 20, 1, 999)");
+            Db.Sql("update visgare.SETUP_ORDINE_TIRO set " + Colori("TITOLO", "TESTATA", "CAMPO", "TESTATA_BATT", "TESTATA_SQUADRA", "TESTATA_SERIE", "PETTORALE", "NOMINATIVO", "CATEGORIA") + " where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094", ColoriGiallo);
+            Db.Sql("insert into visgare.ORDINE_TIRO (DATA_BATTERIE, ID_SETUP_ORDINE_TIRO, MONITOR, BATVISMON, BATVID, SIZE_FONT, BATC1, BATC2) values (CURDATE(), 2094, 1, '2', '1', 'M', 29, 0)");
             GaraDiOggi(1, "ROSSI MARIO", "BIANCHI LUCA");
-            Sql("update gestgaredb.iscrizioni set Nazione = 'SMR' where Anno = 2094 and Gara = 1 and Progressivo = 2");
-            Batteria(1, 29, "A", "CURDATE()", 1, 0, 2, 0);
+            Db.Sql("update gestgaredb.iscrizioni set Nazione = 'SMR' where Anno = 2094 and Gara = 1 and Progressivo = 2");
+            Batteria(1, 29, "A", DateTime.Today, 1, 0, 2, 0);
             using (var f = new FormVisOrdiniTiro(1))
             {
-                Mostra(f, 1000, "ordinitiro");
+                Mostra(f, 1000);
                 Assert.StartsWith("ORDINE DI TIRO", Testo(f, "txtTitle"));
                 Assert.Equal("FO     CAMPO 29", Testo(f, "txtTitle1"));
                 var g = (DataGridView)f.Controls.Find("dGridV1", true)[0];
@@ -119,20 +110,20 @@ namespace GestGare.Tests
         public void Classifica_mostra_la_classifica_della_gara_di_oggi()
         {
             GaraDiOggi(2, "ROSSI MARIO", "BIANCHI LUCA", "VERDI ANNA");
-            Batteria(2, 28, "1", "NULL", 1, 23, 2, 25, 3, 21);
-            Batteria(2, 28, "2", "NULL", 1, 24, 2, 20, 3, 25);
-            Sql("delete from visgare.GRUPPI where MONITOR = 1");
-            Sql("insert into visgare.GRUPPI (GRUPPO, SPECIALITA, GARA, ORDINE, DATA, MONITOR, Descrizione, ID_SETUP_CLASSIFICA, SIZE_FONT) values ('GENERALE I', 'FOSSA OLIMPICA', 2, 1, '2094-06-01', 1, 'GENERALE INDIVIDUALE', 2094, 'P')");
-            Sql("delete from visgare.SETUP_CLASSIFICA where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
-            Sql("insert into visgare.SETUP_CLASSIFICA (ID_TAB_CONFIGURAZIONE_CLASSIFICA, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, RITARDO_SCO) values (2094, 'Arial', 'True', 'SI', 10, 2000)");
-            Sql("update visgare.SETUP_CLASSIFICA set " + Colori("TITOLO", "TESTATA", "TESTATA_CLASS", "SPECIALITA", "POSIZIONE", "PETTORALE", "NOMINATIVO", "CATEGORIA", "TOTALI", "SERIE", "PETTORALE_PREMIO") + " where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
+            Batteria(2, 28, "1", DBNull.Value, 1, 23, 2, 25, 3, 21);
+            Batteria(2, 28, "2", DBNull.Value, 1, 24, 2, 20, 3, 25);
+            Db.Sql("delete from visgare.GRUPPI where MONITOR = 1");
+            Db.Sql("insert into visgare.GRUPPI (GRUPPO, SPECIALITA, GARA, ORDINE, DATA, MONITOR, Descrizione, ID_SETUP_CLASSIFICA, SIZE_FONT) values ('GENERALE I', 'FOSSA OLIMPICA', 2, 1, '2094-06-01', 1, 'GENERALE INDIVIDUALE', 2094, 'P')");
+            Db.Sql("delete from visgare.SETUP_CLASSIFICA where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
+            Db.Sql("insert into visgare.SETUP_CLASSIFICA (ID_TAB_CONFIGURAZIONE_CLASSIFICA, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, RITARDO_SCO) values (2094, 'Arial', 'True', 'SI', 10, 2000)");
+            Db.Sql("update visgare.SETUP_CLASSIFICA set " + Colori("TITOLO", "TESTATA", "TESTATA_CLASS", "SPECIALITA", "POSIZIONE", "PETTORALE", "NOMINATIVO", "CATEGORIA", "TOTALI", "SERIE", "PETTORALE_PREMIO") + " where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094", ColoriGiallo);
 
             using (var f = new FormVisClassifica(1))
             {
                 var g = (DataGridView)f.Controls.Find("dataGridView1", true)[0];
                 // Load makes the scrolling list 300000 px tall; X11/libgdiplus paint at most 32767 px.
                 f.Load += (o, e) => g.Height = 30000;
-                Mostra(f, 3500, "classifica");
+                Mostra(f, 3500);
                 var righe = new System.Collections.Generic.List<string>();
                 foreach (DataGridViewRow r in g.Rows) righe.Add(r.Cells[1].Value + " " + r.Cells[3].Value + " " + r.Cells[5].Value + " " + r.Cells[6].Value + " " + r.Cells[7].Value);
                 Assert.Contains("1 (ITA) ROSSI MARIO 47 23 24", righe);

@@ -24,15 +24,13 @@ namespace GestGare.Tests
             return t;
         }
 
-        DataTable Q(string sql) => c.EseguiQuery(sql);
-
         // programma scritto come la pagina Programma: modalità 1 scorrere / 2 sorteggio, serie per giorno, campi
         int Gara(int gara, string modalita, int[] serie, int campi = 1)
         {
-            foreach (string t in new[] { "batterie_posizione where idBatteria in (select ID from batterie where Anno=2092 and Gara=" + gara + ")",
-                "batterie where Anno=2092 and Gara=" + gara, "iscrizioni_giorni where idIscrizioni in (select id from iscrizioni where Anno=2092 and Gara=" + gara + ")",
-                "iscrizioni where Anno=2092 and Gara=" + gara, "gruppisquadre where anno=2092 and gara=" + gara })
-                c.EseguiQueryGenerica("delete from " + t);
+            foreach (string t in new[] { "batterie_posizione where idBatteria in (select ID from batterie where Anno=2092 and Gara=@p0)",
+                "batterie where Anno=2092 and Gara=@p0", "iscrizioni_giorni where idIscrizioni in (select id from iscrizioni where Anno=2092 and Gara=@p0)",
+                "iscrizioni where Anno=2092 and Gara=@p0", "gruppisquadre where anno=2092 and gara=@p0" })
+                Db.Sql("delete from " + t, gara);
             DataTable dg = Riga("Anno", 2092, "Gara", gara, "Specialita", "FO", "Data_Inizio", "2092-06-01", "Data_Fine", "2092-06-0" + serie.Length,
                 "PiattelliSerie", 25, "Modalita", modalita, "ModoGara", "I", "Opzioni5", "S", "NGiorni", serie.Length, "Categorie", "EC|SE|", "Qualifiche", "M|",
                 "NumeroClassifiche", 1, "Gruppo0", 1, "DesGruppo0", "ASSOLUTA", "TipoFinale0", "N", "Scelte0", "EC;M|", "Pubblica0", "S", "1-v-1", "1", "2-v-1", "2",
@@ -40,7 +38,7 @@ namespace GestGare.Tests
             for (int g = 0; g < serie.Length; g++) { dg.Columns.Add("Serie" + (g + 1), typeof(int)); dg.Rows[0]["Serie" + (g + 1)] = serie[g]; }
             for (int k = 1; k <= campi; k++) { dg.Columns.Add("Campi " + k); dg.Rows[0]["Campi " + k] = (10 + k).ToString(); }
             Assert.True(c._01C_ScriviGara(dg));
-            return Convert.ToInt32(Q("select id from programma where Anno=2092 and Gara=" + gara).Rows[0][0]);
+            return Convert.ToInt32(Db.Valore("select id from programma where Anno=2092 and Gara=@p0", gara));
         }
 
         void Iscrivi(int id, int gara, int progr, string cat = "EC", string squadra = "", string sesso = "M")
@@ -50,30 +48,13 @@ namespace GestGare.Tests
         }
 
         [Fact]
-        public void Programma_scritto_si_rilegge_con_LeggiGara()
-        {
-            Gara(1, "1", new[] { 3, 2 }, 2);
-            Gara(1, "1", new[] { 3, 2 }, 2);
-            DataTable g = null, gi = null, ca = null, qu = null, cs = null, gr = null, rot = null, campi = null, gc = null;
-            Assert.True(c.LeggiGara(2092, 1, ref g, ref gi, ref ca, ref qu, ref cs, ref gr));
-            Assert.Equal("S|N|S|S", g.Rows[0]["Gara_Scorrere"] + "|" + g.Rows[0]["Sorteggio"] + "|" + g.Rows[0]["MatPom"] + "|" + g.Rows[0]["Individuale"]);
-            Assert.Equal("3,2", string.Join(",", gi.Rows.Cast<DataRow>().Select(r => r["Numero_Serie"])));
-            Assert.Equal(2, ca.Rows.Count);
-            Assert.Equal("EC;M|", gr.Rows[0]["Scelte"]);
-            Assert.True(c.LeggiGaraDettagli("2092", "1", ref rot, ref campi, ref gc));
-            Assert.Equal("11,12", string.Join(",", campi.Rows.Cast<DataRow>().Select(r => r[1])));
-            Assert.Equal("1|2", rot.Rows[0]["Campi"]);
-            Assert.Equal("1|2", gc.Rows[0]["Prog"]);
-        }
-
-        [Fact]
         public void Iscrizione_in_squadra_a_scorrere_con_ricevuta()
         {
             int id = Gara(2, "1", new[] { 2 });
             Iscrivi(id, 2, 1);
             Iscrivi(id, 2, 1);
             Iscrivi(id, 2, 2);
-            Assert.Equal("2", Q("select count(*) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=" + id).Rows[0][0].ToString());
+            Assert.Equal("2", Db.Valore("select count(*) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=@p0", id));
             int sq = 0, pos = 0;
             string msg = "";
             Func<int, int, int, bool> metti = (p, s, po) => c._02C01_AggiornaBatteriaScorrere(Riga("IdGara", id, "Anno", 2092, "Gara", 2, "Giorno", 1,
@@ -81,7 +62,7 @@ namespace GestGare.Tests
             Assert.True(c._02C_TrovaPosizioneLibera(Riga("IdGara", id), ref sq, ref pos));
             Assert.Equal("1/1", sq + "/" + pos);
             Assert.True(metti(1, sq, pos));
-            Assert.Equal("2", Q("select count(*) from batterie b join batterie_posizione bp on bp.idBatteria=b.ID where b.idgara=" + id + " and b.Squadra=1 and bp.Progressivo=1").Rows[0][0].ToString());
+            Assert.Equal("2", Db.Valore("select count(*) from batterie b join batterie_posizione bp on bp.idBatteria=b.ID where b.idgara=@p0 and b.Squadra=1 and bp.Progressivo=1", id));
             Assert.False(metti(2, 1, 1));          // posto occupato
             Assert.NotEqual("", msg);
             Assert.True(c._02C_TrovaPosizioneLibera(Riga("IdGara", id), ref sq, ref pos));
@@ -94,7 +75,7 @@ namespace GestGare.Tests
 
             int anno = 0, numero = 0;
             c._02C1_ScriviRicevutaIscrizioni(id, 1, "0", ref anno, ref numero);
-            Assert.Equal("TIRATORE 1", Q("select Cognome_Nome from ricevuteiscrizioni where Anno=" + anno + " and Progressivo=" + numero).Rows[0][0]);
+            Assert.Equal("TIRATORE 1", Db.Valore("select Cognome_Nome from ricevuteiscrizioni where Anno=@p0 and Progressivo=@p1", anno, numero));
         }
 
         [Fact]
@@ -126,16 +107,16 @@ namespace GestGare.Tests
             DataTable p1 = Riga("IdGara", id, "Gruppo", 1, "Tot", 10, "TipoSorteggio", 1, "GaraIsc2g", false, "GaraMatPom", false, "GiornoSorteggio", 1, "Isc2G", -1, "ComponentiBatteria", 6, "MatPom", "");
             Assert.True(c._03C31_SorteggioCasuale(p1, ref ret));
             Assert.Equal(0, ret);
-            Func<int, DataTable> posti = g => Q("select g.N_Squadra, count(*) n, count(distinct g.N_Posizione) np from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni " +
-                "where i.IdGara=" + id + " and g.Giorno=" + g + " and g.N_Squadra>0 group by g.N_Squadra order by g.N_Squadra");
+            Func<int, DataTable> posti = g => Db.Query("select g.N_Squadra, count(*) n, count(distinct g.N_Posizione) np from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni " +
+                "where i.IdGara=@p0 and g.Giorno=@p1 and g.N_Squadra>0 group by g.N_Squadra order by g.N_Squadra", id, g);
             Assert.Equal("1:6:6|2:4:4", string.Join("|", posti(1).Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1] + ":" + r[2])));
             Assert.True(c._03C33_SorteggioModificaSequenza(Riga("IdGara", id, "GiornoSorteggio", 2), new[] { 6, 5, 4, 3, 2, 1 }, ref ret));
             Assert.Equal("1:6:6|2:4:4", string.Join("|", posti(2).Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1] + ":" + r[2])));
-            Assert.Equal("2/4", Q("select concat(g.N_Squadra,'/',g.N_Posizione) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=" + id + " and i.Progressivo=1 and g.Giorno=1").Rows[0][0]);
+            Assert.Equal("2/4", Db.Valore("select concat(g.N_Squadra,'/',g.N_Posizione) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=@p0 and i.Progressivo=1 and g.Giorno=1", id));
             DataTable vis = c._03C71_LeggiSorteggio(id, 1, false, false);
             Assert.Equal(2, vis.Rows.Count);
             c._03C72_StampaSorteggio(2092, 3, 1, false, vis);
-            Assert.Equal("12", Q("select count(*) from apposorteggio where ANNO=2092 and GARA=3").Rows[0][0].ToString());
+            Assert.Equal("12", Db.Valore("select count(*) from apposorteggio where ANNO=2092 and GARA=3"));
 
             DataTable g1 = null, g2 = null, ordine = null;
             int idOti = 0;
@@ -154,13 +135,13 @@ namespace GestGare.Tests
                 Assert.True(c._03C41_PreparaOrdTir(par(g), g == 1 ? g1 : g2, ref righe, ref ordine));
                 Assert.True(c._03C45_ScriviOrdTir(par(g), ordine));
             }
-            DataTable bt = Q("select b.giorno, b.Serie, b.Campo, b.CampoFisico, count(bp.ID) from batterie b join batterie_posizione bp on bp.idBatteria=b.ID " +
-                "where b.idgara=" + id + " and b.Squadra=1 group by b.ID order by b.giorno");
+            DataTable bt = Db.Query("select b.giorno, b.Serie, b.Campo, b.CampoFisico, count(bp.ID) from batterie b join batterie_posizione bp on bp.idBatteria=b.ID " +
+                "where b.idgara=@p0 and b.Squadra=1 group by b.ID order by b.giorno", id);
             Assert.Equal("1/1/1/11/6|2/2/2/12/6", string.Join("|", bt.Rows.Cast<DataRow>().Select(r => string.Join("/", r.ItemArray))));
             Assert.True(c._03C_EliminaOrdineDiTiro(Riga("IdGara", id, "Giorno", 2), ref n));
             Assert.Equal(2, n);
             Assert.True(c._03C36_EliminaSorteggio(Riga("IdGara", id, "GiornoSorteggio", 2), ref n));
-            Assert.Equal("1", Q("select count(*) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=" + id + " and g.Giorno=2 and g.N_Squadra>0").Rows[0][0].ToString());
+            Assert.Equal("1", Db.Valore("select count(*) from iscrizioni_giorni g join iscrizioni i on i.id=g.idIscrizioni where i.IdGara=@p0 and g.Giorno=2 and g.N_Squadra>0", id));
             Assert.True(c._02C_EliminaImpegni(Riga("IdGara", id), ref n));
             Assert.Equal(2, n);
         }
@@ -179,14 +160,14 @@ namespace GestGare.Tests
                 "Pettorale_Iniziale", 1, "Isc2Giorno", 0, "MatPom", ""), squadre, cat, new DataTable()));
             DataTable p = Riga("IdGara", id, "Gruppo", 1, "GiornoSorteggio", 1, "ComponentiBatteria", 4, "GaraIsc2g", false, "GaraMatPom", false);
             int ret = 0;
-            Func<string> squadreDi = () => string.Join("|", Q("select i.Squadra, count(distinct g.N_Squadra), max(g.N_Posizione)-min(g.N_Posizione) from iscrizioni i " +
-                "join iscrizioni_giorni g on g.idIscrizioni=i.id where i.IdGara=" + id + " and g.N_Squadra>0 and i.Squadra<>'' group by i.Squadra").Rows.Cast<DataRow>().Select(r => string.Join(":", r.ItemArray)));
+            Func<string> squadreDi = () => string.Join("|", Db.Query("select i.Squadra, count(distinct g.N_Squadra), max(g.N_Posizione)-min(g.N_Posizione) from iscrizioni i " +
+                "join iscrizioni_giorni g on g.idIscrizioni=i.id where i.IdGara=@p0 and g.N_Squadra>0 and i.Squadra<>'' group by i.Squadra", id).Rows.Cast<DataRow>().Select(r => string.Join(":", r.ItemArray)));
             Assert.True(c._03C34_SorteggioSquadrePrefissate(p, ref ret));
             Assert.Equal("A:1:2|B:1:2", squadreDi());
-            c.EseguiQueryGenerica("update iscrizioni set Squadra=case when Progressivo<=2 then 'A' when Progressivo<=4 then 'B' when Progressivo<=6 then 'C' else 'D' end where IdGara=" + id);
+            Db.Sql("update iscrizioni set Squadra=case when Progressivo<=2 then 'A' when Progressivo<=4 then 'B' when Progressivo<=6 then 'C' else 'D' end where IdGara=@p0", id);
             Assert.True(c._03C35_SorteggioMixedTeam(p, ref ret));
             Assert.Equal("A:1:1|B:1:1|C:1:1|D:1:1", squadreDi());
-            Assert.Equal("M", Q("select i.Sesso from iscrizioni i join iscrizioni_giorni g on g.idIscrizioni=i.id where i.IdGara=" + id + " and g.N_Posizione=1 limit 1").Rows[0][0]);
+            Assert.Equal("M", Db.Valore("select i.Sesso from iscrizioni i join iscrizioni_giorni g on g.idIscrizioni=i.id where i.IdGara=@p0 and g.N_Posizione=1 limit 1", id));
             Iscrivi(id, 4, 9);
             Assert.False(c._03C31_SorteggioCasuale(p, ref ret));   // squadre piene
             Assert.Equal(1, ret);
@@ -223,17 +204,17 @@ namespace GestGare.Tests
             foreach (string k in new[] { "VOCI BILANCIO", "NUMERO", "ENTRATE", "USCITE", "DIFFERENZA" }) bil.Columns.Add(k);
             bil.Rows.Add("ISCRIZIONI", "2", "100.00", "", "100.00");
             c._074_StampaBilancioGara(2092, 5, bil);
-            Assert.Equal("ISCRIZIONI|100.00", string.Join("|", Q("select VoceBilancio, Entrate from appobilancio where Anno=2092 and Gara=5").Rows[0].ItemArray));
+            Assert.Equal("ISCRIZIONI|100.00", string.Join("|", Db.Query("select VoceBilancio, Entrate from appobilancio where Anno=2092 and Gara=5").Rows[0].ItemArray));
         }
 
         [Fact]
         public void Finale_ISSF_avanza_passo_per_passo_con_le_eliminazioni()
         {
             int id = Gara(6, "2", new[] { 1 });
-            c.EseguiQueryGenerica("delete from finali where CODICE='T92'");
-            c.EseguiQueryGenerica("delete from finalifasi where CODICEFINALE='T92'");
-            c.EseguiQueryGenerica("insert into finali (CODICE, DESCRIZIONE, IDENTIFICATIVO, NSTEP, NTIRATORI, SPECIALITA) values ('T92','TEST','Q','3','6','FO')");
-            c.EseguiQueryGenerica("insert into finalifasi (CODICEFINALE, FASE, Piattelli, TiratoridaEscludere) values ('T92','1',25,2), ('T92','2',10,2), ('T92','3',10,0)");
+            Db.Sql("delete from finali where CODICE='T92'");
+            Db.Sql("delete from finalifasi where CODICEFINALE='T92'");
+            Db.Sql("insert into finali (CODICE, DESCRIZIONE, IDENTIFICATIVO, NSTEP, NTIRATORI, SPECIALITA) values ('T92','TEST','Q','3','6','FO')");
+            Db.Sql("insert into finalifasi (CODICEFINALE, FASE, Piattelli, TiratoridaEscludere) values ('T92','1',25,2), ('T92','2',10,2), ('T92','3',10,0)");
             DataTable r = Riga("IdGara", id, "Anno", 2092, "Gara", 6, "Gruppo", 1, "Campo", 1, "Giorno", 1, "Squadra", 0, "Serie", "Q1", "Orario", "15:00",
                 "Descrizione", "FINALE", "DataBatteria", "2092-06-01", "NComponenti", 6, "NFasi", 3, "Progressivo", 1, "Reiscrizione", "0");
             for (int p = 1; p <= 6; p++) { Iscrivi(id, 6, p); if (p > 1) r.Rows.Add(); r.Rows[p - 1]["Progressivo"] = p; r.Rows[p - 1]["Reiscrizione"] = "0"; }

@@ -1,0 +1,47 @@
+using System.Data;
+using GestGareC_Controller;
+using MySql.Data.MySqlClient;
+
+namespace GestGare.Tests
+{
+    // The tests' own SQL: values go in as parameters @p0, @p1, ... on the controller's connection
+    // (GestGareCMySQL.ini beside the tests), or on the connection string given to Query.
+    static class Db
+    {
+        static MySqlCommand Comando(string sql, MySqlConnection connessione, object[] valori)
+        {
+            MySqlCommand comando = new MySqlCommand(sql, connessione);
+            for (int i = 0; i < valori.Length; i++) comando.Parameters.AddWithValue("@p" + i, valori[i]);
+            return comando;
+        }
+
+        public static void Sql(string sql, params object[] valori)
+        {
+            using (MySqlConnection connessione = new MySqlConnection(UserController.glo.connectionString))
+            {
+                connessione.Open();
+                Comando(sql, connessione, valori).ExecuteNonQuery();
+            }
+        }
+
+        public static DataTable QuerySu(string stringaConnessione, string sql, params object[] valori)
+        {
+            using (MySqlConnection connessione = new MySqlConnection(stringaConnessione))
+            {
+                DataTable tabella = new DataTable();
+                new MySqlDataAdapter(Comando(sql, connessione, valori)).Fill(tabella);
+                return tabella;
+            }
+        }
+
+        public static DataTable Query(string sql, params object[] valori)
+        {
+            return QuerySu(UserController.glo.connectionString, sql, valori);
+        }
+
+        public static string Valore(string sql, params object[] valori)
+        {
+            return Query(sql, valori).Rows[0][0].ToString();
+        }
+    }
+}
