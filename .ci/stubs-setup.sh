@@ -1,5 +1,5 @@
 #!/bin/bash
-# Stand-ins of the servers and devices outside this machine (see README.live.md), set up on the local machine.
+# Stand-ins of outside servers and devices, set up on this machine (README.md, "Live service and scoring-unit drivers").
 # Run as root after .ci/setup-db.sh; idempotent.
 #  - live server (005 GestGare25Live): the host name the service names points here (hosts file); its login
 #    (root / YOUR_PASSWORD, as the service's connection string names them) works over TCP; local_infile on;
@@ -24,7 +24,7 @@ for h in localhost 127.0.0.1 %; do
   GRANT ALL PRIVILEGES ON ep0001.* TO 'MPGG'@'$h'; GRANT SELECT ON gestgaredb.* TO 'MPGG'@'$h';"
 done
 mysql < "$here/stubs/ep/ep0001.sql"
-# With no interface settings yet, the drivers' settings point at the stand-ins (README.live.md).
+# With no interface settings yet, the drivers' settings point at the stand-ins (README.md, "Live service and scoring-unit drivers").
 mysql -e "INSERT INTO gestgaredb.impostazioni_interfacce (ELFIPAPORTASERIALE, ELFIPAFREQUENZA, ELFIPABATTERIE, SERVEREP, MULTIPULLFREQUENZA)
   SELECT '/tmp/ttyElfipaCtl', 100, 10, '127.0.0.1', 500 FROM DUAL WHERE NOT EXISTS (SELECT * FROM gestgaredb.impostazioni_interfacce)" 2>/dev/null || true
 # The live database is named after the club code (TA02 -> TAXX, as the service maps it).
