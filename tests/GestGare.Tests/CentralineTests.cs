@@ -278,10 +278,11 @@ namespace GestGare.Tests
                 Assert.Equal("1", GaraDiOggi.Batteria(9514, 811)["flag_stato"].ToString());
 
                 Risultato(9514, 811, 2, new string('0', 25));
-                GaraDiOggi.Attendi(() => GaraDiOggi.Batteria(9514, 811)["flag_stato"].ToString() == "2", 20, "squadra chiusa");
+                // the driver resets the unit's rows (FLAG 0) last, after closing the squad and opening the next
+                GaraDiOggi.Attendi(() => Db.Valore("select count(*) from ep0001.RISULTATI where N_CAMPO = @p0 and FLAG = '0'", CampoEP) == "2", 20, "squadra chiusa");
+                Assert.Equal("2", GaraDiOggi.Batteria(9514, 811)["flag_stato"].ToString());
                 Assert.Equal("1", GaraDiOggi.Batteria(9514, 811)["consuntivata"].ToString());
                 Assert.Equal("1", GaraDiOggi.Batteria(9514, 812)["flag_stato"].ToString());
-                Assert.Equal("2", Db.Valore("select count(*) from ep0001.RISULTATI where N_CAMPO = @p0 and FLAG = '0'", CampoEP));
                 Assert.Equal("24", GaraDiOggi.Posizione(9514, 811, 1)["buoni"].ToString());
             }
             finally { FermaEP(mp); }
