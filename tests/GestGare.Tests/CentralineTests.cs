@@ -22,8 +22,8 @@ namespace GestGare.Tests
         public static int Crea(int gara, int campo, int batteria, int serie, string codiceSocieta = "")
         {
             Db.Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = @p0 and Gara = @p1)", Anno, gara);
-            foreach (var t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" })
-                Db.Sql("delete from " + t + " where Anno = @p0 and Gara = @p1", Anno, gara);
+            foreach (var tabella in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" })
+                Db.Sql("delete from " + tabella + " where Anno = @p0 and Gara = @p1", Anno, gara);
             Db.Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Codice_Societa, Data_Inizio, Data_Fine, Annullata, Gara_Scorrere, Tipo_Competizione, Piattelli_Ind, PiattelliSerie, N_Campi, SequenzaCampiClass, OrariOnLine) values "
                 + "(@p0, @p1, @p2, 'FO', @p3, @p4, @p4, 0, 'N', 'N', 50, 25, 1, 0, 1)", Anno, gara, "GARA " + gara, codiceSocieta, Oggi);
             int id = Convert.ToInt32(Db.Valore("select id from programma where Anno = @p0 and Gara = @p1", Anno, gara));
@@ -63,11 +63,11 @@ namespace GestGare.Tests
         // (one loop per process: Mono's Dispatcher.Run runs one frame at a time).
         static readonly Lazy<Dispatcher> dispatcher = new Lazy<Dispatcher>(() =>
         {
-            Dispatcher d = null;
+            Dispatcher delThread = null;
             var pronto = new ManualResetEvent(false);
-            new Thread(() => { d = Dispatcher.CurrentDispatcher; pronto.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
+            new Thread(() => { delThread = Dispatcher.CurrentDispatcher; pronto.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
             pronto.WaitOne();
-            return d;
+            return delThread;
         });
 
         public static void SuDispatcher(Action azione)
@@ -88,7 +88,9 @@ namespace GestGare.Tests
     // Scoring-unit drivers of the controller against their stand-ins (issue 9); Gara 9511+ of the current year.
     public class CentralineTests
     {
-        const int Campo = 14, Campo2 = 15, CampoEP = 13;
+        const int Campo = 14;
+        const int Campo2 = 15;
+        const int CampoEP = 13;
 
         // --- Elfipa: serial line on a pty pair (socat), the test plays the unit on the other end ---
 
@@ -133,11 +135,11 @@ namespace GestGare.Tests
         }
 
         // the driver's timers belong to the thread that makes it: made on the dispatcher thread, as on the UI thread
-        static CentralinaElfipa AvviaElfipa(Unita u)
+        static CentralinaElfipa AvviaElfipa(Unita unita)
         {
             CentralinaElfipa el = null;
             Directory.CreateDirectory("C:/Gestgare25/DigRecDati");
-            GaraDiOggi.Impostazioni("ELFIPAPORTASERIALE = @p0, ELFIPAFREQUENZA = 100, ELFIPABATTERIE = 1", u.Porta);
+            GaraDiOggi.Impostazioni("ELFIPAPORTASERIALE = @p0, ELFIPAFREQUENZA = 100, ELFIPABATTERIE = 1", unita.Porta);
             string errore = "x";
             GaraDiOggi.SuDispatcher(() => { el = new CentralinaElfipa(); el.startElfipa(ref errore); });
             Assert.Equal("", errore);
@@ -154,19 +156,19 @@ namespace GestGare.Tests
         public void Elfipa_invia_la_squadra_e_registra_le_righe_valide()
         {
             GaraDiOggi.Crea(9511, Campo, 901, 2);
-            using (var u = new Unita())
+            using (var unita = new Unita())
             {
-                var el = AvviaElfipa(u);
+                var el = AvviaElfipa(unita);
                 try
                 {
-                    GaraDiOggi.Attendi(() => u.Contiene("\u000e1BAT. 901 SQ.   1   S. 1"), 10, "squadra inviata");
-                    GaraDiOggi.Attendi(() => u.Contiene("\u000e2      1 TIRATORE 1"), 5, "tiratori inviati");
+                    GaraDiOggi.Attendi(() => unita.Contiene("\u000e1BAT. 901 SQ.   1   S. 1"), 10, "squadra inviata");
+                    GaraDiOggi.Attendi(() => unita.Contiene("\u000e2      1 TIRATORE 1"), 5, "tiratori inviati");
 
-                    u.Scrivi(L66(Campo, 2, "\u009f\u00a0\u009c"));
-                    u.Scrivi(L66(Campo, 3, "\u009fA"));
+                    unita.Scrivi(L66(Campo, 2, "\u009f\u00a0\u009c"));
+                    unita.Scrivi(L66(Campo, 3, "\u009fA"));
                     GaraDiOggi.Attendi(() => GaraDiOggi.Posizione(9511, 901, 1)["buoni"].ToString() == "3", 5, "riga 2 registrata");
-                    var p1 = GaraDiOggi.Posizione(9511, 901, 1);
-                    Assert.Equal(("101", "  1", 1), (p1["Piattelli1"].ToString().TrimEnd(), p1["Piattelli2"].ToString().TrimEnd(), Convert.ToInt32(p1["zeri"])));
+                    var posizione1 = GaraDiOggi.Posizione(9511, 901, 1);
+                    Assert.Equal(("101", "  1", 1), (posizione1["Piattelli1"].ToString().TrimEnd(), posizione1["Piattelli2"].ToString().TrimEnd(), Convert.ToInt32(posizione1["zeri"])));
                     Thread.Sleep(500);
                     Assert.Equal("0", GaraDiOggi.Posizione(9511, 901, 2)["buoni"].ToString());
                 }
@@ -178,23 +180,23 @@ namespace GestGare.Tests
         public void Elfipa_chiude_la_squadra_solo_su_G_poi_F_e_invia_la_successiva()
         {
             GaraDiOggi.Crea(9512, Campo2, 911, 2);
-            using (var u = new Unita())
+            using (var unita = new Unita())
             {
-                var el = AvviaElfipa(u);
+                var el = AvviaElfipa(unita);
                 try
                 {
-                    u.Scrivi(L66(Campo2, 2, "\u009f\u009f"));
-                    u.Scrivi(((char)Campo2) + "8FFFFFFFF".PadRight(65));
+                    unita.Scrivi(L66(Campo2, 2, "\u009f\u009f"));
+                    unita.Scrivi(((char)Campo2) + "8FFFFFFFF".PadRight(65));
                     Thread.Sleep(500);
                     Assert.Equal("1", GaraDiOggi.Batteria(9512, 911)["flag_stato"].ToString());
 
-                    u.Scrivi(((char)Campo2) + "8FFFFFFFG".PadRight(65));
-                    u.Scrivi(((char)Campo2) + "8FFFFFFFF".PadRight(65));
+                    unita.Scrivi(((char)Campo2) + "8FFFFFFFG".PadRight(65));
+                    unita.Scrivi(((char)Campo2) + "8FFFFFFFF".PadRight(65));
                     GaraDiOggi.Attendi(() => GaraDiOggi.Batteria(9512, 911)["flag_stato"].ToString() == "2", 5, "squadra chiusa");
                     Assert.Equal("1", GaraDiOggi.Batteria(9512, 911)["consuntivata"].ToString());
                     Assert.Equal("11" + new string('0', 23), GaraDiOggi.Posizione(9512, 911, 1)["Piattelli1"].ToString());
                     Assert.Equal("1", GaraDiOggi.Batteria(9512, 912)["flag_stato"].ToString());
-                    GaraDiOggi.Attendi(() => u.Contiene("\u000f1BAT. 912"), 5, "squadra successiva inviata");
+                    GaraDiOggi.Attendi(() => unita.Contiene("\u000f1BAT. 912"), 5, "squadra successiva inviata");
                 }
                 finally { FermaElfipa(el); }
             }
@@ -247,13 +249,13 @@ namespace GestGare.Tests
                 string msg = "";
                 Assert.True(mp.inviaBatterieMultipull(id, CampoEP, 0, ref msg));
                 Assert.Equal("", msg);
-                var n = Db.Query("select * from ep0001.NOMI where N_CAMPO = @p0 order by BATTERIA", CampoEP);
-                Assert.Equal(2, n.Rows.Count);
-                Assert.Equal(("TIRATORE 1", "2", "EC", "1", "25", "2"), (n.Rows[0]["NOME1"].ToString(), n.Rows[0]["PETTORALE2"].ToString(), n.Rows[0]["NAZ1"].ToString(), n.Rows[0]["FLAG"].ToString(), n.Rows[0]["N_PIATTELLI"].ToString(), n.Rows[1]["SERIE"].ToString()));
+                var nomi = Db.Query("select * from ep0001.NOMI where N_CAMPO = @p0 order by BATTERIA", CampoEP);
+                Assert.Equal(2, nomi.Rows.Count);
+                Assert.Equal(("TIRATORE 1", "2", "EC", "1", "25", "2"), (nomi.Rows[0]["NOME1"].ToString(), nomi.Rows[0]["PETTORALE2"].ToString(), nomi.Rows[0]["NAZ1"].ToString(), nomi.Rows[0]["FLAG"].ToString(), nomi.Rows[0]["N_PIATTELLI"].ToString(), nomi.Rows[1]["SERIE"].ToString()));
 
                 Assert.True(mp.inviaRisultatoMultipull(id, 9513, 1, 1, "2", ref msg));
-                var q = Db.Query("select QUA1, QUA2 from ep0001.NOMI where N_CAMPO = @p0 and BATTERIA = 802", CampoEP).Rows[0];
-                Assert.Equal(("43", "45"), (q[0].ToString(), q[1].ToString()));
+                var totali = Db.Query("select QUA1, QUA2 from ep0001.NOMI where N_CAMPO = @p0 and BATTERIA = 802", CampoEP).Rows[0];
+                Assert.Equal(("43", "45"), (totali[0].ToString(), totali[1].ToString()));
             }
             finally { FermaEP(mp); }
         }
@@ -269,8 +271,8 @@ namespace GestGare.Tests
                 Risultato(9514, 811, 1, "1101" + new string('2', 21));
                 Risultato(9514, 811, 2, "0" + new string('2', 24));
                 GaraDiOggi.Attendi(() => GaraDiOggi.Posizione(9514, 811, 1)["buoni"].ToString() == "3", 5, "risultato letto");
-                var p = GaraDiOggi.Posizione(9514, 811, 1);
-                Assert.Equal(("1101" + new string(' ', 21), "1"), (p["Piattelli1"].ToString(), p["zeri"].ToString()));
+                var posizione1 = GaraDiOggi.Posizione(9514, 811, 1);
+                Assert.Equal(("1101" + new string(' ', 21), "1"), (posizione1["Piattelli1"].ToString(), posizione1["zeri"].ToString()));
 
                 // one position still shooting: the squad stays open past the closing wait
                 Risultato(9514, 811, 1, new string('1', 24) + "0");

@@ -11,7 +11,7 @@ namespace GestGare.Tests
     // Serie 1-3 da 25 (P1 ha anche una reiscrizione da 20, fuori classifica): P1 24,23,25=72 B:1 | P2 25,25,22=72 B:2 | P3 25,25,20=70 F:20 | P4 20,25,25=70 | P5 23,23,23=69 F:24
     public class GaraDiProva
     {
-        public readonly UserController c = new UserController();
+        public readonly UserController controller = new UserController();
 
         // progBuoni: coppie (reiscrizione*10 + progressivo, buoni)
         void Risultati(int gara, string serie, string descrizione, params int[] progBuoni)
@@ -31,14 +31,15 @@ namespace GestGare.Tests
             Db.Sql("delete from premi_importi where IdPremi in (select id from premi where Anno = 2091)");
             Db.Sql("delete from premi_serie where IdPremio in (select id from premi where Anno = 2091)");
             Db.Sql("delete from programma_campi where idprogramma in (select id from programma where Anno = 2091)");
-            foreach (string t in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" }) Db.Sql("delete from " + t + " where Anno = 2091");
+            foreach (string tabella in new[] { "batterie", "iscrizioni", "gruppi", "premi", "programma" }) Db.Sql("delete from " + tabella + " where Anno = 2091");
             Db.Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
             Db.Sql("insert into programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2091, 1, 'FO', 'GARA PROVA', '2091-05-01', '2091-05-01', 25, 75, '0')");
             string[] nomi = { "ROSSI MARIO", "BIANCHI LUCA", "VERDI ANNA", "NERI PAOLO", "GIALLI UGO" };
-            string[] cat = { "A", "A", "B", "B", "C" }, squadra = { "TEAM1", "TEAM1", "TEAM2", "TEAM2", "" };
+            string[] categorie = { "A", "A", "B", "B", "C" };
+            string[] squadre = { "TEAM1", "TEAM1", "TEAM2", "TEAM2", "" };
             for (int p = 1; p <= 5; p++)
                 Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione) values (2091, 1, @p0, 0, @p1, @p2, @p3, '', @p4, '1', 'ITA')",
-                    p, nomi[p - 1], "T" + p, cat[p - 1], squadra[p - 1]);
+                    p, nomi[p - 1], "T" + p, categorie[p - 1], squadre[p - 1]);
             Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 1, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
             Risultati(1, "1", "", 1, 24, 2, 25, 3, 25, 4, 20, 5, 23, 11, 20);
             Risultati(1, "2", "", 1, 23, 2, 25, 3, 25, 4, 25, 5, 23);
@@ -58,24 +59,25 @@ namespace GestGare.Tests
             Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 2, 1, 0, 'ROSSI MARIO', 'T1', 'A', ''), (2091, 2, 2, 0, 'VERDI ANNA', 'T3', 'B', ''), (2091, 2, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
             Risultati(2, "1", "", 1, 70, 2, 75, 11, 71);
             // premi: gruppo 1 (cat A e B, 100 e 50 lordi, ritenuta 20%), 4 (solo serie 3), riservati 2 (A|B, esclude i premiati) e 3 (C)
-            DataTable p1 = Premio(1, 2, "N", 0);
-            p1.Rows.Add(DBNull.Value, 2091, 1, 2, 1, "RISERVATO A B", 10, 20, 0, "N", "S", 0, "", "", "", "S", 9);
-            p1.Rows.Add(DBNull.Value, 2091, 1, 3, 1, "RISERVATO C", 10, 20, 0, "N", "N", 0, "", "", "", "S", 9);
-            p1.Rows.Add(DBNull.Value, 2091, 1, 4, 1, "SERIE 3", 10, 20, 0, "N", "N", 0, "N", "", "E", "N", 0);
-            Assert.True(c._01C_ScriviPremi(p1));
-            DataTable cq = new DataTable(), imp = new DataTable();
-            cq.Columns.Add("IDPremi"); cq.Columns.Add("Selezioni");
-            imp.Columns.Add("IDPremi"); imp.Columns.Add("Premi");
-            string[] sel = { "A;|B;|", "A;|B;|", "C;|", "A;|B;|" };
+            DataTable premi = Premio(1, 2, "N", 0);
+            premi.Rows.Add(DBNull.Value, 2091, 1, 2, 1, "RISERVATO A B", 10, 20, 0, "N", "S", 0, "", "", "", "S", 9);
+            premi.Rows.Add(DBNull.Value, 2091, 1, 3, 1, "RISERVATO C", 10, 20, 0, "N", "N", 0, "", "", "", "S", 9);
+            premi.Rows.Add(DBNull.Value, 2091, 1, 4, 1, "SERIE 3", 10, 20, 0, "N", "N", 0, "N", "", "E", "N", 0);
+            Assert.True(controller._01C_ScriviPremi(premi));
+            DataTable catQua = new DataTable();
+            DataTable importi = new DataTable();
+            catQua.Columns.Add("IDPremi"); catQua.Columns.Add("Selezioni");
+            importi.Columns.Add("IDPremi"); importi.Columns.Add("Premi");
+            string[] selezioni = { "A;|B;|", "A;|B;|", "C;|", "A;|B;|" };
             for (int g = 1; g <= 4; g++)
             {
                 string id = Db.Valore("select id from premi where Anno = 2091 and Gara = 1 and Gruppo = @p0", g);
-                cq.Rows.Add(id, sel[g - 1]);
-                if (g == 1) { imp.Rows.Add(id, "1|100,00"); imp.Rows.Add(id, "1|50"); }
+                catQua.Rows.Add(id, selezioni[g - 1]);
+                if (g == 1) { importi.Rows.Add(id, "1|100,00"); importi.Rows.Add(id, "1|50"); }
                 if (g == 4) Db.Sql("insert into premi_serie values (@p0, '3')", id);
             }
-            Assert.True(c._01C_ScriviCatQuaPremio(cq));
-            Assert.True(c._01C_ScriviImportiPremio(imp));
+            Assert.True(controller._01C_ScriviCatQuaPremio(catQua));
+            Assert.True(controller._01C_ScriviImportiPremio(importi));
         }
 
         static DataTable Premio(int gruppo, int numero, string riservato, int gruppoRiservato)
@@ -90,71 +92,73 @@ namespace GestGare.Tests
 
     public class ClassificheTests : IClassFixture<GaraDiProva>
     {
-        readonly GaraDiProva g;
-        public ClassificheTests(GaraDiProva g) { this.g = g; }
+        readonly UserController controller;
+        public ClassificheTests(GaraDiProva gara) { controller = gara.controller; }
 
-        static string Ordine(DataTable t, string col = "Progressivo") => string.Join(",", t.Rows.Cast<DataRow>().Select(r => r[col].ToString()));
+        static string Ordine(DataTable classifica, string colonna = "Progressivo") => Db.Righe(classifica, ",", "", colonna);
 
         [Fact]
         public void Individuale_ordina_per_totale_spareggio_e_finale()
         {
-            DataTable q = g.c._05_Classifica(2091, 1, 0, "1", "3", 0, "", false, "T", false, -1);
-            Assert.Equal("2,1,4,3,5", Ordine(q));   // 72 con shoot-off 2 prima di 72 con 1; a 70 decide l'ultima serie
-            DataTable f = g.c._05_Classifica(2091, 1, 0, "1", "3");
-            Assert.Equal("5,3,2,1,4", Ordine(f));   // i finalisti per totale finale
-            Assert.Equal(new[] { "93", "24", "69" }, new[] { f.Rows[0]["TotaleFinale"], f.Rows[0]["SerieF"], f.Rows[0]["TotaleQualifica"] });
-            Assert.Equal("Progressivo,Reiscrizione,Tiratore,Categoria,Qualifica,Serie1,Serie2,Serie3,SerieA,TotaleQualifica,SerieF,TotaleFinale,ISSF Step 1",
-                string.Join(",", q.Columns.Cast<DataColumn>().Take(13).Select(c => c.ColumnName)));
+            DataTable qualifica = controller._05_Classifica(2091, 1, 0, "1", "3", 0, "", false, "T", false, -1);
+            Assert.Equal("2,1,4,3,5", Ordine(qualifica));   // 72 con shoot-off 2 prima di 72 con 1; a 70 decide l'ultima serie
+            DataTable finale = controller._05_Classifica(2091, 1, 0, "1", "3");
+            Assert.Equal("5,3,2,1,4", Ordine(finale));   // i finalisti per totale finale
+            Assert.Equal(new[] { "93", "24", "69" }, new[] { finale.Rows[0]["TotaleFinale"], finale.Rows[0]["SerieF"], finale.Rows[0]["TotaleQualifica"] });
+            string colonne = qualifica.Columns[0].ColumnName;
+            for (int i = 1; i < 13; i++) colonne += "," + qualifica.Columns[i].ColumnName;
+            Assert.Equal("Progressivo,Reiscrizione,Tiratore,Categoria,Qualifica,Serie1,Serie2,Serie3,SerieA,TotaleQualifica,SerieF,TotaleFinale,ISSF Step 1", colonne);
             // le stampe (003) leggono le voci finali della riga per posizione: dopo Pettorale la classifica ha 6 colonne
             // (Form1.5: 20 voci con Progressivo, Reiscrizione e la vuota finale), la priorità 5 (Form1.7), la speciale 4 (Form1.22)
-            Assert.Equal(6, q.Columns.Count - 1 - q.Columns.IndexOf("Pettorale"));
-            DataTable pr = UserController._05_ClassificaPriorita_VS(2091, 1, 0, "1", "3", 0, "", false), sp = g.c._05_ClassificaSpeciale(2091, 1, "VET", "1", "3", 0);
-            Assert.Equal(new[] { 5, 4 }, new[] { pr.Columns.Count - 1 - pr.Columns.IndexOf("Pettorale"), sp.Columns.Count - 1 - sp.Columns.IndexOf("Pettorale") });
-            Assert.Equal("2", q.Rows[0]["SerieB"]);
-            Assert.Equal(Ordine(f), Ordine(UserController._05_Classifica_VS(2091, 1, 0, "1", "3")));
+            Assert.Equal(6, qualifica.Columns.Count - 1 - qualifica.Columns.IndexOf("Pettorale"));
+            DataTable priorita = UserController._05_ClassificaPriorita_VS(2091, 1, 0, "1", "3", 0, "", false);
+            DataTable speciale = controller._05_ClassificaSpeciale(2091, 1, "VET", "1", "3", 0);
+            Assert.Equal(new[] { 5, 4 }, new[] { priorita.Columns.Count - 1 - priorita.Columns.IndexOf("Pettorale"), speciale.Columns.Count - 1 - speciale.Columns.IndexOf("Pettorale") });
+            Assert.Equal("2", qualifica.Rows[0]["SerieB"]);
+            Assert.Equal(Ordine(finale), Ordine(UserController._05_Classifica_VS(2091, 1, 0, "1", "3")));
         }
 
         [Fact]
         public void Individuale_filtra_gruppo_serie_squadra_e_limite()
         {
-            DataTable f = g.c._05_Classifica(2091, 1, 1, "1", "3");             // la finale F di P3 è del gruppo 0, qui conta l'ISSF
-            Assert.Equal("3,4", Ordine(f));                                     // più passi prima: 9 in due passi davanti a 10 in uno
-            Assert.Equal(new object[] { "4", "9", "9" }, new[] { f.Rows[0]["ISSF Step 1"], f.Rows[0]["ISSF Step 2"], f.Rows[0]["TotaleFinale"] });
-            Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 1, "1", "3", 0, "", false, "T", false, -1)));
-            DataTable s = g.c._05_Classifica(2091, 1, 0, "1", "2", 0, "", false, "T", false, -1);
-            Assert.Equal("2,3,1,5,4", Ordine(s));
-            Assert.Equal("4,3", Ordine(g.c._05_Classifica(2091, 1, 0, "1", "3", 0, "TEAM2 - 1 -", false, "T", false, -1)));
-            Assert.Equal(2, g.c._05_Classifica(2091, 1, 0, "1", "3", 2).Rows.Count);
-            Assert.Equal("0,1,0", Ordine(g.c._05_Classifica(2091, 2, 0, "1", "1"), "Reiscrizione"));   // FlagReiClass S: il reiscritto ha una sua posizione
+            DataTable finale = controller._05_Classifica(2091, 1, 1, "1", "3");   // la finale F di P3 è del gruppo 0, qui conta l'ISSF
+            Assert.Equal("3,4", Ordine(finale));                                // più passi prima: 9 in due passi davanti a 10 in uno
+            Assert.Equal(new object[] { "4", "9", "9" }, new[] { finale.Rows[0]["ISSF Step 1"], finale.Rows[0]["ISSF Step 2"], finale.Rows[0]["TotaleFinale"] });
+            Assert.Equal("4,3", Ordine(controller._05_Classifica(2091, 1, 1, "1", "3", 0, "", false, "T", false, -1)));
+            DataTable dueSerie = controller._05_Classifica(2091, 1, 0, "1", "2", 0, "", false, "T", false, -1);
+            Assert.Equal("2,3,1,5,4", Ordine(dueSerie));
+            Assert.Equal("4,3", Ordine(controller._05_Classifica(2091, 1, 0, "1", "3", 0, "TEAM2 - 1 -", false, "T", false, -1)));
+            Assert.Equal(2, controller._05_Classifica(2091, 1, 0, "1", "3", 2).Rows.Count);
+            Assert.Equal("0,1,0", Ordine(controller._05_Classifica(2091, 2, 0, "1", "1"), "Reiscrizione"));   // FlagReiClass S: il reiscritto ha una sua posizione
         }
 
         [Fact]
         public void Priorita_colonne_per_campo_e_parita_al_primo_campo()
         {
-            DataTable p = UserController._05_ClassificaPriorita_VS(2091, 1, 0, "1", "3", 0, "", false);
-            Assert.Equal("Campo1,Campo2", p.Columns[5].ColumnName + "," + p.Columns[6].ColumnName);
-            Assert.Equal("2,1,3,4,5", Ordine(p));   // a 70 vince il campo 1 (sequenza 1): 50 contro 45
-            Assert.Equal("20", p.Rows[2]["Campo2"]);
+            DataTable priorita = UserController._05_ClassificaPriorita_VS(2091, 1, 0, "1", "3", 0, "", false);
+            Assert.Equal("Campo1,Campo2", priorita.Columns[5].ColumnName + "," + priorita.Columns[6].ColumnName);
+            Assert.Equal("2,1,3,4,5", Ordine(priorita));   // a 70 vince il campo 1 (sequenza 1): 50 contro 45
+            Assert.Equal("20", priorita.Rows[2]["Campo2"]);
         }
 
         [Fact]
         public void Squadre_sommano_i_componenti()
         {
-            DataTable t = g.c._05_ClassificheSquadraNew(2091, 1, true, "1", "3", "");
-            Assert.Equal(",,1,,,2", Ordine(t, "Posizione"));
-            Assert.Equal(new object[] { "TEAM1", "144", "49" }, new[] { t.Rows[2][1], t.Rows[2]["Totale"], t.Rows[2][6] });
-            Assert.Equal("140", t.Rows[5]["Totale"]);
+            DataTable squadre = controller._05_ClassificheSquadraNew(2091, 1, true, "1", "3", "");
+            Assert.Equal(",,1,,,2", Ordine(squadre, "Posizione"));
+            Assert.Equal(new object[] { "TEAM1", "144", "49" }, new[] { squadre.Rows[2][1], squadre.Rows[2]["Totale"], squadre.Rows[2][6] });
+            Assert.Equal("140", squadre.Rows[5]["Totale"]);
             Assert.Equal(0, UserController._05_ClassificheSquadra_VS(2091, 1, false, "1", "3", "9").Rows.Count);
-            DataTable m = g.c._05_ClassificheSquadraMixedTeam(2091, 1, true, "1", "3", "", true);
-            Assert.Equal(new object[] { "1", "144", "144", "3" }, new[] { m.Rows[2]["Posizione"], m.Rows[2]["Totale"], m.Rows[2]["Totale Finale"], m.Rows[2]["Shoot OFF"] });
-            Assert.Equal(new object[] { "0", "72", "2" }, new[] { m.Rows[0]["Shoot IN"], m.Rows[0]["Totale Finale"], m.Rows[0]["Shoot OFF"] });   // MainWindow li scrive come numeri
+            DataTable mixed = controller._05_ClassificheSquadraMixedTeam(2091, 1, true, "1", "3", "", true);
+            Assert.Equal(new object[] { "1", "144", "144", "3" }, new[] { mixed.Rows[2]["Posizione"], mixed.Rows[2]["Totale"], mixed.Rows[2]["Totale Finale"], mixed.Rows[2]["Shoot OFF"] });
+            Assert.Equal(new object[] { "0", "72", "2" }, new[] { mixed.Rows[0]["Shoot IN"], mixed.Rows[0]["Totale Finale"], mixed.Rows[0]["Shoot OFF"] });   // MainWindow li scrive come numeri
         }
 
         [Fact]
         public void Squadre_incomplete_e_piu_gare_stessa_data()   // gara 2097/1 e 2097/2, stesso giorno
         {
             Db.Sql("delete from batterie_posizione where idBatteria in (select ID from batterie where Anno = 2097)");
-            foreach (string t in new[] { "batterie", "iscrizioni", "criterisquadre", "programma" }) Db.Sql("delete from " + t + " where Anno = 2097");
+            foreach (string tabella in new[] { "batterie", "iscrizioni", "criterisquadre", "programma" }) Db.Sql("delete from " + tabella + " where Anno = 2097");
             Db.Sql("insert into criterisquadre (Anno, Gara, N_Componenti, AccettaNumeroInferiore) values (2097, 1, 3, FALSE)");
             Db.Sql("insert into programma (Anno, Gara, Data_Inizio) values (2097, 1, '2097-01-01'), (2097, 2, '2097-01-01')");
             Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Squadra, Cat_Squadra, Criteri_Squadra) select 2097, 1, p, 0, 'X', concat('X', p), " +
@@ -165,55 +169,59 @@ namespace GestGare.Tests
             Assert.Equal("S1", Ordine(UserController._05_ClassificheSquadra_VS(2097, 1, true, "1", "1", ""), "Squadra").Trim(','));   // S2 ha 1 tiratore su 3
             Db.Sql("update criterisquadre set AccettaNumeroInferiore = TRUE where Anno = 2097");
             Assert.Equal("S1,,S2", Ordine(UserController._05_ClassificheSquadra_VS(2097, 1, true, "1", "1", ""), "Squadra").Trim(','));
-            DataRow x1 = g.c._10_ClassificaPiùGare(new PiuGareImpostazioni { gare = new[] { "2097-1", "2097-2" }, numerogare = "2", serie = "1", stessadata = true }).Rows[1];
-            Assert.Equal(new object[] { "X1", "24", "-20" }, new[] { x1["Tessera"], x1["Totale"], x1["2097-1"] });   // dello stesso giorno conta la migliore
+            DataRow tiratoreX1 = controller._10_ClassificaPiùGare(new PiuGareImpostazioni { gare = new[] { "2097-1", "2097-2" }, numerogare = "2", serie = "1", stessadata = true }).Rows[1];
+            Assert.Equal(new object[] { "X1", "24", "-20" }, new[] { tiratoreX1["Tessera"], tiratoreX1["Totale"], tiratoreX1["2097-1"] });   // dello stesso giorno conta la migliore
         }
 
         [Fact]
         public void Speciale_e_trofeo_solo_i_loro_tiratori()
         {
-            Assert.Equal("5", Ordine(g.c._05_ClassificaSpeciale(2091, 1, "VET", "1", "3", 0)));
-            DataTable t = g.c._05_Classifica_trofei(2091, 1, 0, "1", "3", 0, "", "COPPA", false);
-            Assert.Equal("4,1", Ordine(t));
-            Assert.Equal("22", t.Rows[0]["SerieT"]);
+            Assert.Equal("5", Ordine(controller._05_ClassificaSpeciale(2091, 1, "VET", "1", "3", 0)));
+            DataTable trofeo = controller._05_Classifica_trofei(2091, 1, 0, "1", "3", 0, "", "COPPA", false);
+            Assert.Equal("4,1", Ordine(trofeo));
+            Assert.Equal("22", trofeo.Rows[0]["SerieT"]);
         }
 
         [Fact]
         public void Premi_pagano_netto_e_riservati_escludono_i_premiati()
         {
-            DataTable p = g.c._08_premi(2091, 1, 1);
-            Assert.Equal("2,1", Ordine(p));
-            Assert.Equal(new[] { 100m, 80m, 40m }, new[] { p.Rows[0]["Importo Lordo"], p.Rows[0]["Importo Netto"], p.Rows[1]["Importo Netto"] }.Select(Convert.ToDecimal));
-            Assert.Equal(new[] { "Importo Lordo", "Reintegro", "Importo Netto" }, new[] { p.Columns[5].ColumnName, p.Columns[6].ColumnName, p.Columns[7].ColumnName });   // le ricevute leggono [5] [6] [7]
-            Assert.Equal("1", Ordine(g.c._08_premi(2091, 1, 4)));                 // solo la serie 3 (premi_serie): 25 con shoot-off
+            DataTable premi = controller._08_premi(2091, 1, 1);
+            Assert.Equal("2,1", Ordine(premi));
+            Assert.Equal(new[] { 100m, 80m, 40m }, new[] { premi.Rows[0]["Importo Lordo"], premi.Rows[0]["Importo Netto"], premi.Rows[1]["Importo Netto"] }.Select(Convert.ToDecimal));
+            Assert.Equal(new[] { "Importo Lordo", "Reintegro", "Importo Netto" }, new[] { premi.Columns[5].ColumnName, premi.Columns[6].ColumnName, premi.Columns[7].ColumnName });   // le ricevute leggono [5] [6] [7]
+            Assert.Equal("1", Ordine(controller._08_premi(2091, 1, 4)));                 // solo la serie 3 (premi_serie): 25 con shoot-off
             Assert.Equal("4", Ordine(UserController._08_premi_VS(2091, 1, 2)));   // P1 e P2 già premiati nei gruppi 1 e 4
-            DataTable r = g.c._01_CalcolaPremiRiservati(5, "9", 2091, 1);
-            Assert.Equal("4,1", Ordine(r, "NumeroPremi"));                       // 4 iscritti A/B e 1 C su 5 premi
-            Assert.Equal("A;|B;", r.Rows[0]["Selezioni"]);
+            DataTable riservati = controller._01_CalcolaPremiRiservati(5, "9", 2091, 1);
+            Assert.Equal("4,1", Ordine(riservati, "NumeroPremi"));               // 4 iscritti A/B e 1 C su 5 premi
+            Assert.Equal("A;|B;", riservati.Rows[0]["Selezioni"]);
             DataTable errata = new DataTable();
             errata.Columns.Add("Gruppo"); errata.Rows.Add(1);
-            Assert.False(g.c._01C_ScriviPremi(errata));                          // senza Anno/Gara: false, la pagina avvisa
+            Assert.False(controller._01C_ScriviPremi(errata));                          // senza Anno/Gara: false, la pagina avvisa
         }
 
         [Fact]
         public void PiuGare_somma_i_migliori_risultati()
         {
-            PiuGareImpostazioni s = new PiuGareImpostazioni { gare = new[] { "2091-1", "2091-2" }, numerogare = "1", serie = "3" };
-            DataTable t = g.c._10_ClassificaPiùGare(s);
-            Assert.Equal(new object[] { "T3", "75", "-70" }, new[] { t.Rows[0]["Tessera"], t.Rows[0]["Totale"], t.Rows[0]["2091-1"] });
-            s.numerogare = "2";
-            Assert.Equal("145", g.c._10_ClassificaPiùGare(s).Rows[0]["Totale"]);
-            s.primaiscrizione = true;                                            // ROSSI in gara 2: 70 della prima iscrizione, non 71
-            Assert.Equal("70", g.c._10_ClassificaPiùGare(s).Rows.Cast<DataRow>().First(r => r["Tessera"].ToString() == "T1")["2091-2"]);
-            s.primaiscrizione = null;
-            s.esclusigareinferiore = true;                                       // solo chi ha tirato due gare
-            Assert.Equal("T3,T1", Ordine(g.c._10_ClassificaPiùGare(s), "Tessera"));
+            PiuGareImpostazioni impostazioni = new PiuGareImpostazioni { gare = new[] { "2091-1", "2091-2" }, numerogare = "1", serie = "3" };
+            DataTable classifica = controller._10_ClassificaPiùGare(impostazioni);
+            Assert.Equal(new object[] { "T3", "75", "-70" }, new[] { classifica.Rows[0]["Tessera"], classifica.Rows[0]["Totale"], classifica.Rows[0]["2091-1"] });
+            impostazioni.numerogare = "2";
+            Assert.Equal("145", controller._10_ClassificaPiùGare(impostazioni).Rows[0]["Totale"]);
+            impostazioni.primaiscrizione = true;                                 // ROSSI in gara 2: 70 della prima iscrizione, non 71
+            classifica = controller._10_ClassificaPiùGare(impostazioni);
+            int rigaRossi = 0;
+            while (classifica.Rows[rigaRossi]["Tessera"].ToString() != "T1") rigaRossi++;
+            Assert.Equal("70", classifica.Rows[rigaRossi]["2091-2"]);
+            impostazioni.primaiscrizione = null;
+            impostazioni.esclusigareinferiore = true;                            // solo chi ha tirato due gare
+            Assert.Equal("T3,T1", Ordine(controller._10_ClassificaPiùGare(impostazioni), "Tessera"));
         }
 
         [Fact]
         public void Utility_esporta_txt_e_html()
         {
-            string err = "", senza = "";
+            string err = "";
+            string senza = "";
             // Mono (MONO_IOMAP) mappa le "\\" in apertura dei file ma non in Directory.CreateDirectory/File.Exists:
             // le cartelle si preparano (vuote) qui
             if (Directory.Exists("C:/Gestgare25/RisFitav")) Directory.Delete("C:/Gestgare25/RisFitav", true);

@@ -9,7 +9,7 @@ namespace GestGare.Tests
     // Controller base (issue 2) against the local database; data of Anno 2090.
     public class ControllerBaseTests
     {
-        readonly UserController c = new UserController();
+        readonly UserController controller = new UserController();
 
         int NuovaGara(int gara)
         {
@@ -22,29 +22,29 @@ namespace GestGare.Tests
         public void Ini_scritto_si_rilegge()
         {
             string file = "test_base_" + Guid.NewGuid().ToString("N") + ".ini";
-            c.scrivi_ini_File(file, "Generale", "Path", @"C:\GestGare25\GestGareC_Stampe.exe");
-            c.scrivi_ini_File(file, "Generale", "Logo", "logo.png");
-            Assert.Equal(@"C:\GestGare25\GestGareC_Stampe.exe", c.leggi_ini_File(file, "Generale", "Path"));
-            Assert.Equal("", c.leggi_ini_File(file, "Generale", "Manca"));
-            Assert.NotEqual("logo.png", c.leggi_ini_File_no_cry(file, "Generale", "Logo"));
+            controller.scrivi_ini_File(file, "Generale", "Path", @"C:\GestGare25\GestGareC_Stampe.exe");
+            controller.scrivi_ini_File(file, "Generale", "Logo", "logo.png");
+            Assert.Equal(@"C:\GestGare25\GestGareC_Stampe.exe", controller.leggi_ini_File(file, "Generale", "Path"));
+            Assert.Equal("", controller.leggi_ini_File(file, "Generale", "Manca"));
+            Assert.NotEqual("logo.png", controller.leggi_ini_File_no_cry(file, "Generale", "Logo"));
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
         }
 
         [Fact]
         public void Copia_gara_cifrata_e_configurazione_client_si_rileggono()
         {
-            string f = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            File.WriteAllText(f + ".xml", "<Gara Anno=\"2090\">àè</Gara>");
-            c.CriptaFile(f + ".xml", f + ".gg25", "K1");
-            Assert.DoesNotContain("Gara", File.ReadAllText(f + ".gg25"));
-            c.DecriptaFile(f + ".gg25", f + ".out", "K1");
-            Assert.Equal("2090", System.Xml.Linq.XDocument.Load(f + ".out").Root.Attribute("Anno").Value);
-            Assert.Equal("p'wd", c.decripta(c.cripta("p'wd", "K2"), "K2"));
+            string percorso = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            File.WriteAllText(percorso + ".xml", "<Gara Anno=\"2090\">àè</Gara>");
+            controller.CriptaFile(percorso + ".xml", percorso + ".gg25", "K1");
+            Assert.DoesNotContain("Gara", File.ReadAllText(percorso + ".gg25"));
+            controller.DecriptaFile(percorso + ".gg25", percorso + ".out", "K1");
+            Assert.Equal("2090", System.Xml.Linq.XDocument.Load(percorso + ".out").Root.Attribute("Anno").Value);
+            Assert.Equal("p'wd", controller.decripta(controller.cripta("p'wd", "K2"), "K2"));
 
-            c.scrivi_conf("10.0.0.5", f + ".ini");
-            var ini = new GestGareC_Model.IniFile(f + ".ini");
+            controller.scrivi_conf("10.0.0.5", percorso + ".ini");
+            var ini = new GestGareC_Model.IniFile(percorso + ".ini");
             Assert.Equal("10.0.0.5/gestgare", UserController.AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER") + "/" + UserController.AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER"));
-            foreach (string x in Directory.GetFiles(Path.GetTempPath(), Path.GetFileName(f) + ".*")) File.Delete(x);
+            foreach (string creato in Directory.GetFiles(Path.GetTempPath(), Path.GetFileName(percorso) + ".*")) File.Delete(creato);
         }
 
         [Fact]
@@ -52,8 +52,8 @@ namespace GestGare.Tests
         {
             int id = NuovaGara(2);
             string des = "errore " + Guid.NewGuid().ToString("N");
-            c._99_ScriviErrore(id, "Test", "Errore_registrato", des);
-            Assert.True(c.statoErrore);
+            controller._99_ScriviErrore(id, "Test", "Errore_registrato", des);
+            Assert.True(controller.statoErrore);
             DataTable dt = Db.Query("select Anno, Gara, Modulo from errori where Descrizione = @p0", des);
             Assert.Equal("2090/2/Test", dt.Rows[0][0] + "/" + dt.Rows[0][1] + "/" + dt.Rows[0][2]);
         }
@@ -64,7 +64,7 @@ namespace GestGare.Tests
             Db.Sql("delete from iscrizioni where Anno = 2090 and Gara = 3");
             Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Squadra, Categoria) values " +
                 "(2090, 3, 1, '0', 'A', 'EC'), (2090, 3, 2, '0', 'A', 'EC'), (2090, 3, 3, '0', 'A', 'PR'), (2090, 3, 4, '0', 'B', 'PR')");
-            DataTable dt = c.EseguiQueryPivot(2090, 3);
+            DataTable dt = controller.EseguiQueryPivot(2090, 3);
             Assert.Equal("A", dt.Rows[0][0]);
             Assert.Equal(2L, Convert.ToInt64(dt.Rows[0]["EC"]));
             Assert.Equal(1L, Convert.ToInt64(dt.Rows[1]["PR"]));
@@ -81,23 +81,23 @@ namespace GestGare.Tests
             DataTable chiave = new DataTable();
             chiave.Columns.Add("Codice"); chiave.Rows.Add("Z90");
 
-            Assert.True(c.EseguiUpdateGenerico("tabcategorie", riga));
+            Assert.True(controller.EseguiUpdateGenerico("tabcategorie", riga));
             riga.Rows[0]["Descrizione"] = "MODIFICATA";
-            Assert.True(c.EseguiUPGenerico("tabcategorie", riga, chiave));
+            Assert.True(controller.EseguiUPGenerico("tabcategorie", riga, chiave));
             Assert.Equal("MODIFICATA/7", Db.Valore("select concat(Descrizione, '/', Sequenza) from tabcategorie where Codice = 'Z90'"));
-            Assert.True(c.EseguiDeleteGenerico("tabcategorie", chiave));
+            Assert.True(controller.EseguiDeleteGenerico("tabcategorie", chiave));
             Assert.Equal(0, Db.Query("select * from tabcategorie where Codice = 'Z90'").Rows.Count);
         }
 
         [Fact]
         public void Ora_digitata_normalizzata_e_campo_fuori_gara_zero()
         {
-            Assert.Equal(new[] { "09:30", "09:30", "14:05", "" }, new[] { c.CheckOra("930"), c.CheckOra("9.30"), c.CheckOra("14:5"), c.CheckOra("25:00") });
+            Assert.Equal(new[] { "09:30", "09:30", "14:05", "" }, new[] { controller.CheckOra("930"), controller.CheckOra("9.30"), controller.CheckOra("14:5"), controller.CheckOra("25:00") });
             int id = NuovaGara(4);
             Db.Sql("delete from programma_campi where idprogramma = @p0", id);
             Db.Sql("insert into programma_campi (idprogramma, Sequenza, Campo) values (@p0, 1, 3)", id);
-            Assert.Equal(new[] { 3, 0 }, new[] { c.campoInt(id, "3"), c.campoInt(id, "5") });
-            Assert.Equal("3", c.campoStri(id, 1));
+            Assert.Equal(new[] { 3, 0 }, new[] { controller.campoInt(id, "3"), controller.campoInt(id, "5") });
+            Assert.Equal("3", controller.campoStri(id, 1));
         }
     }
 }

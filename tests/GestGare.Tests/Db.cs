@@ -43,5 +43,17 @@ namespace GestGare.Tests
         {
             return Query(sql, valori).Rows[0][0].ToString();
         }
+
+        // the rows of a table joined by separatoreRighe: each its value of colonna, or all its values joined by separatoreValori
+        public static string Righe(DataTable tabella, string separatoreRighe, string separatoreValori, string colonna = null)
+        {
+            string testo = "";
+            for (int i = 0; i < tabella.Rows.Count; i++)
+            {
+                DataRow riga = tabella.Rows[i];
+                testo += (i > 0 ? separatoreRighe : "") + (colonna == null ? string.Join(separatoreValori, riga.ItemArray) : riga[colonna].ToString());
+            }
+            return testo;
+        }
     }
 }

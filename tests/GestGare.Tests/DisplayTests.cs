@@ -19,15 +19,15 @@ namespace GestGare.Tests
             App.dsLingua.Tables.Add(UserController.EseguiQuery_VS("SELECT * FROM visgare.TAB_SETTING_LINGUA order by ID"));
             App.dataViewLingua = App.dsLingua.Tables[0].DefaultView;
             int i = 1;
-            foreach (Screen s in Screen.AllScreens)
-                clsINI.lstListaScreen.Add(new clsINI.ListaScreen { ID = i++, WIDTH = s.Bounds.Width, HEIGHT = s.Bounds.Height });
+            foreach (Screen schermo in Screen.AllScreens)
+                clsINI.lstListaScreen.Add(new clsINI.ListaScreen { ID = i++, WIDTH = schermo.Bounds.Width, HEIGHT = schermo.Bounds.Height });
         }
 
         // A competition of Anno 2094 running today, with its entries; the old data of that Gara goes first.
         static void GaraDiOggi(int gara, params string[] nomi)
         {
             Db.Sql("delete a from gestgaredb.batterie_posizione a join gestgaredb.batterie b on b.ID = a.idBatteria where b.Anno = 2094 and b.Gara = @p0", gara);
-            foreach (string t in new[] { "batterie", "programma", "iscrizioni" }) Db.Sql("delete from gestgaredb." + t + " where Anno = 2094 and Gara = @p0", gara);
+            foreach (string tabella in new[] { "batterie", "programma", "iscrizioni" }) Db.Sql("delete from gestgaredb." + tabella + " where Anno = 2094 and Gara = @p0", gara);
             Db.Sql("insert into gestgaredb.programma (Anno, Gara, Specialita, Denominazione1, Data_Inizio, Data_Fine, PiattelliSerie, Piattelli_Ind, SequenzaCampiClass) values (2094, @p0, 'FO', 'GRAN PREMIO 2094', CURDATE(), CURDATE(), 25, 50, 0)", gara);
             for (int p = 1; p <= nomi.Length; p++)
                 Db.Sql("insert into gestgaredb.iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Categoria, Qualifica, Nazione) values (2094, @p0, @p1, 0, @p2, 'A', '', 'ITA')", gara, p, nomi[p - 1]);
@@ -45,19 +45,19 @@ namespace GestGare.Tests
         // Colours of a setup: text yellow (@p0) on black (@p2), title on blue (@p1) ("A;R;G;B;" as SetupClassifica writes them).
         static readonly object[] ColoriGiallo = { "255;255;255;0;", "255;0;0;128;", "255;0;0;0;" };
         static string Colori(params string[] oggetti) => string.Join(", ", Array.ConvertAll(oggetti,
-            c => "COLORE_" + c + "_T = @p0, COLORE_" + c + "_S = " + (c == "TITOLO" ? "@p1" : "@p2")));
+            oggetto => "COLORE_" + oggetto + "_T = @p0, COLORE_" + oggetto + "_S = " + (oggetto == "TITOLO" ? "@p1" : "@p2")));
 
-        static string Testo(Form f, string nome) => f.Controls.Find(nome, true)[0].Text;
+        static string Testo(Form tabellone, string nome) => tabellone.Controls.Find(nome, true)[0].Text;
 
         // As MainWindow.VisualizzaTutto opens a board: on the monitor's whole screen; then lets it run.
-        static void Mostra(Form f, int ms)
+        static void Mostra(Form tabellone, int ms)
         {
-            f.StartPosition = FormStartPosition.Manual;
-            f.Bounds = Screen.AllScreens[0].Bounds;
-            f.Show();
-            var t = Stopwatch.StartNew();
-            while (t.ElapsedMilliseconds < ms) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-            Assert.Equal(Screen.AllScreens[0].Bounds, f.Bounds);
+            tabellone.StartPosition = FormStartPosition.Manual;
+            tabellone.Bounds = Screen.AllScreens[0].Bounds;
+            tabellone.Show();
+            var cronometro = Stopwatch.StartNew();
+            while (cronometro.ElapsedMilliseconds < ms) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            Assert.Equal(Screen.AllScreens[0].Bounds, tabellone.Bounds);
         }
 
         [Fact]
@@ -70,13 +70,13 @@ namespace GestGare.Tests
             Db.Sql("insert into visgare.SETUP_MESSAGGISTICA (ID, ID_TAB_CONFIGURAZIONE_MESSAGGISTICA, TESTO) values (2094, 2094, 'Gran Premio 2094: buona gara a tutti'), (2095, 2095, 'Premiazioni alle ore 18 in club house')");
             Db.Sql("insert into visgare.MESSAGGISTICA (ID_SETUP_MESSAGGISTICA, MONITOR, FREQUENZA) values (2094, 1, '1500'), (2095, 1, '1500')");
 
-            using (var f = new FormVisMessaggistica(1))
+            using (var tabellone = new FormVisMessaggistica(1))
             {
-                Mostra(f, 700);
-                Assert.Equal("BENVENUTI", Testo(f, "txtTitle"));
-                Assert.Equal("Gran Premio 2094: buona gara a tutti", Testo(f, "lblMessaggio"));
-                Mostra(f, 1500);
-                Assert.Equal("Premiazioni alle ore 18 in club house", Testo(f, "lblMessaggio"));
+                Mostra(tabellone, 700);
+                Assert.Equal("BENVENUTI", Testo(tabellone, "txtTitle"));
+                Assert.Equal("Gran Premio 2094: buona gara a tutti", Testo(tabellone, "lblMessaggio"));
+                Mostra(tabellone, 1500);
+                Assert.Equal("Premiazioni alle ore 18 in club house", Testo(tabellone, "lblMessaggio"));
             }
         }
 
@@ -91,18 +91,18 @@ namespace GestGare.Tests
             GaraDiOggi(1, "ROSSI MARIO", "BIANCHI LUCA");
             Db.Sql("update gestgaredb.iscrizioni set Nazione = 'SMR' where Anno = 2094 and Gara = 1 and Progressivo = 2");
             Batteria(1, 29, "A", DateTime.Today, 1, 0, 2, 0);
-            using (var f = new FormVisOrdiniTiro(1))
+            using (var tabellone = new FormVisOrdiniTiro(1))
             {
-                Mostra(f, 1000);
-                Assert.StartsWith("ORDINE DI TIRO", Testo(f, "txtTitle"));
-                Assert.Equal("FO     CAMPO 29", Testo(f, "txtTitle1"));
-                var g = (DataGridView)f.Controls.Find("dGridV1", true)[0];
-                Assert.Equal(new[] { "Batteria 3", "Squadra 7", "Serie A" }, new[] { g[0, 0].Value + "", g[1, 0].Value + "", g[2, 0].Value + "" });
-                Assert.Equal(new[] { "11", "ROSSI MARIO", "ITA" }, new[] { g[0, 1].Value + "", g[1, 1].Value + "", g[2, 1].Value + "" });
-                Assert.Equal("BIANCHI LUCA", g[1, 2].Value + "");
+                Mostra(tabellone, 1000);
+                Assert.StartsWith("ORDINE DI TIRO", Testo(tabellone, "txtTitle"));
+                Assert.Equal("FO     CAMPO 29", Testo(tabellone, "txtTitle1"));
+                var griglia = (DataGridView)tabellone.Controls.Find("dGridV1", true)[0];
+                Assert.Equal(new[] { "Batteria 3", "Squadra 7", "Serie A" }, new[] { griglia[0, 0].Value + "", griglia[1, 0].Value + "", griglia[2, 0].Value + "" });
+                Assert.Equal(new[] { "11", "ROSSI MARIO", "ITA" }, new[] { griglia[0, 1].Value + "", griglia[1, 1].Value + "", griglia[2, 1].Value + "" });
+                Assert.Equal("BIANCHI LUCA", griglia[1, 2].Value + "");
                 // Esc closes the board
-                typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { new KeyEventArgs(Keys.Escape) });
-                Assert.True(f.IsDisposed);
+                typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(tabellone, new object[] { new KeyEventArgs(Keys.Escape) });
+                Assert.True(tabellone.IsDisposed);
             }
         }
 
@@ -118,14 +118,14 @@ namespace GestGare.Tests
             Db.Sql("insert into visgare.SETUP_CLASSIFICA (ID_TAB_CONFIGURAZIONE_CLASSIFICA, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, RITARDO_SCO) values (2094, 'Arial', 'True', 'SI', 10, 2000)");
             Db.Sql("update visgare.SETUP_CLASSIFICA set " + Colori("TITOLO", "TESTATA", "TESTATA_CLASS", "SPECIALITA", "POSIZIONE", "PETTORALE", "NOMINATIVO", "CATEGORIA", "TOTALI", "SERIE", "PETTORALE_PREMIO") + " where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094", ColoriGiallo);
 
-            using (var f = new FormVisClassifica(1))
+            using (var tabellone = new FormVisClassifica(1))
             {
-                var g = (DataGridView)f.Controls.Find("dataGridView1", true)[0];
+                var griglia = (DataGridView)tabellone.Controls.Find("dataGridView1", true)[0];
                 // Load makes the scrolling list 300000 px tall; X11/libgdiplus paint at most 32767 px.
-                f.Load += (o, e) => g.Height = 30000;
-                Mostra(f, 3500);
+                tabellone.Load += (o, e) => griglia.Height = 30000;
+                Mostra(tabellone, 3500);
                 var righe = new System.Collections.Generic.List<string>();
-                foreach (DataGridViewRow r in g.Rows) righe.Add(r.Cells[1].Value + " " + r.Cells[3].Value + " " + r.Cells[5].Value + " " + r.Cells[6].Value + " " + r.Cells[7].Value);
+                foreach (DataGridViewRow riga in griglia.Rows) righe.Add(riga.Cells[1].Value + " " + riga.Cells[3].Value + " " + riga.Cells[5].Value + " " + riga.Cells[6].Value + " " + riga.Cells[7].Value);
                 Assert.Contains("1 (ITA) ROSSI MARIO 47 23 24", righe);
                 Assert.Contains("2 (ITA) VERDI ANNA 46 21 25", righe);
                 Assert.Contains("3 (ITA) BIANCHI LUCA 45 25 20", righe);

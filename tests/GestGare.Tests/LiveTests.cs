@@ -34,11 +34,11 @@ namespace GestGare.Tests
                 // the live server's stand-in schema, in the database named after the club code
                 string dir = AppDomain.CurrentDomain.BaseDirectory;
                 while (!File.Exists(Path.Combine(dir, "stubs/liveserver/liveserver.sql"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-                using (var c = new MySqlConnection("server=live-server.example;user id=root;password=YOUR_PASSWORD;port=3306"))
+                using (var connessione = new MySqlConnection("server=live-server.example;user id=root;password=YOUR_PASSWORD;port=3306"))
                 {
-                    c.Open();
-                    new MySqlCommand("create database if not exists `" + codice + "`; use `" + codice + "`", c).ExecuteNonQuery();
-                    new MySqlScript(c, File.ReadAllText(Path.Combine(dir, "stubs/liveserver/liveserver.sql"))).Execute();
+                    connessione.Open();
+                    new MySqlCommand("create database if not exists `" + codice + "`; use `" + codice + "`", connessione).ExecuteNonQuery();
+                    new MySqlScript(connessione, File.ReadAllText(Path.Combine(dir, "stubs/liveserver/liveserver.sql"))).Execute();
                 }
                 servizio = new Service1();
                 Chiama("OnStart", new object[] { new string[0] });
@@ -50,8 +50,8 @@ namespace GestGare.Tests
 
         static void Ferma()
         {
-            foreach (string t in new[] { "Timer", "TimerFast", "TimerClassifiche" })
-                ((System.Timers.Timer)typeof(Service1).GetField(t, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(servizio)).Enabled = false;
+            foreach (string timer in new[] { "Timer", "TimerFast", "TimerClassifiche" })
+                ((System.Timers.Timer)typeof(Service1).GetField(timer, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(servizio)).Enabled = false;
         }
 
         static void Timer(string gestore)

@@ -44,10 +44,10 @@ namespace GestGare.Tests
         // Preview: the window opens and its viewer shows the report
         static string Anteprima(string argomento)
         {
-            using (var f = new Form1(argomento))
+            using (var finestra = new Form1(argomento))
             {
-                f.Show();
-                return f.Controls["crptw"].Text;
+                finestra.Show();
+                return finestra.Controls["crptw"].Text;
             }
         }
 
@@ -56,47 +56,47 @@ namespace GestGare.Tests
         [Fact]
         public void Classifica_individuale()
         {
-            string t = Anteprima(Stampa("classifiche", " logo.png||ANT",
+            string testo = Anteprima(Stampa("classifiche", " logo.png||ANT",
                 Riga(2093, 1, 0, 1, "ROSSI MARIO", 1, "EC", 25, 24, 25, 23, "", 97, "", "", "", "", "", "", "", "", 101, "SQ1", "A", "T001", "", "ITA", "", "", "", "")));
-            Assert.Contains("ROSSI MARIO\t1\tEC\t25\t24\t25\t23\t\t\t\t\t\t97", t);
-            Assert.Contains("DescrizioneGruppo = GENERALE", t);
-            Assert.Contains("GRAN PREMIO PROVA\tFOSSA PROVA\t100", t);
+            Assert.Contains("ROSSI MARIO\t1\tEC\t25\t24\t25\t23\t\t\t\t\t\t97", testo);
+            Assert.Contains("DescrizioneGruppo = GENERALE", testo);
+            Assert.Contains("GRAN PREMIO PROVA\tFOSSA PROVA\t100", testo);
         }
 
         [Fact]
         public void Classifica_squadre()
         {
-            string t = Anteprima(Stampa("classificasquadre", "logo.png||ANT|1",
+            string testo = Anteprima(Stampa("classificasquadre", "logo.png||ANT|1",
                 Riga(2093, 1, "A", "TAV PROVA", 1, "ROSSI MARIO", 101, "1EC", 25, 24, 25, 23, 97, "")));
-            Assert.Contains("2093\t1\tA\tTAV PROVA\t1\tROSSI MARIO\t101\t1EC\t25\t24\t25\t23\t\t\t\t\t97", t);
-            Assert.Contains("Lingua = it", t);
+            Assert.Contains("2093\t1\tA\tTAV PROVA\t1\tROSSI MARIO\t101\t1EC\t25\t24\t25\t23\t\t\t\t\t97", testo);
+            Assert.Contains("Lingua = it", testo);
         }
 
         [Fact]
         public void Elenco_iscritti()
         {
-            string t = Anteprima(Stampa("iscrittiservizio", "logo.png|Cognome_Nome|ANT", Riga(2093, 1, "ROSSI MARIO  1 EC  TAV PROVA")));
-            Assert.Contains("2093\t1\tROSSI MARIO  1 EC  TAV PROVA", t);
-            Assert.Contains("FOSSA PROVA", t);
+            string testo = Anteprima(Stampa("iscrittiservizio", "logo.png|Cognome_Nome|ANT", Riga(2093, 1, "ROSSI MARIO  1 EC  TAV PROVA")));
+            Assert.Contains("2093\t1\tROSSI MARIO  1 EC  TAV PROVA", testo);
+            Assert.Contains("FOSSA PROVA", testo);
         }
 
         [Fact]
         public void Start_list()
         {
-            string t = Anteprima(Stampa("startlistoris", "logo.png||ANT|0|2093-05-01",
+            string testo = Anteprima(Stampa("startlistoris", "logo.png||ANT|0|2093-05-01",
                 Riga(2093, 1, "B", 1, 1, 101, "ROSSI MARIO", "ITA", "01/01/1990", 97, "")));
-            Assert.Contains("1\t1\t101\tROSSI MARIO\tITA\t01/01/1990", t);
-            Assert.Contains("Range\t3", t);
+            Assert.Contains("1\t1\t101\tROSSI MARIO\tITA\t01/01/1990", testo);
+            Assert.Contains("Range\t3", testo);
         }
 
         [Fact]
         public void Statino()
         {
             var colpi = Enumerable.Repeat<object>(1, 25);
-            string t = Anteprima(Stampa("statino", "logo.png||ANT",
+            string testo = Anteprima(Stampa("statino", "logo.png||ANT",
                 Riga(new object[] { 2093, 1, "01/05/2093", 3, 1, 1, 1, 1, "ROSSI MARIO", "1EC" }.Concat(colpi).Concat(new object[] { 0, "", 7, "" }).ToArray())));
-            Assert.Contains("ROSSI MARIO\t1EC\t" + string.Join("\t", colpi) + "\t0", t);
-            Assert.Contains("P25 = 25", t);
+            Assert.Contains("ROSSI MARIO\t1EC\t" + string.Join("\t", colpi) + "\t0", testo);
+            Assert.Contains("P25 = 25", testo);
         }
 
         // Entries of 2093/1 (team, draw group, half-day, day) as the Iscrizioni page writes them; returns programma.id
@@ -118,27 +118,27 @@ namespace GestGare.Tests
         public void Riepilogo_squadre()
         {
             Iscritti();
-            string t = Anteprima(Stampa("riepilogosquadre", " logo.png|||ANT"));
-            Assert.Contains("2093\t1\tTAV PROVA\tA\t1\t2", t);
-            Assert.Contains("2093\t1\tTOTALI\t\t\t2", t);
+            string testo = Anteprima(Stampa("riepilogosquadre", " logo.png|||ANT"));
+            Assert.Contains("2093\t1\tTAV PROVA\tA\t1\t2", testo);
+            Assert.Contains("2093\t1\tTOTALI\t\t\t2", testo);
         }
 
         [Fact]
         public void Elenco_iscritti_stampe()
         {
-            string t = Anteprima(Stampa("iscrittioris", "logo.png|Progressivo, Reiscrizione|ANT",
+            string testo = Anteprima(Stampa("iscrittioris", "logo.png|Progressivo, Reiscrizione|ANT",
                 Riga(2093, 1, 1, 0, "ROSSI MARIO", "T001", "1", "EC", "ITA", "TAV PROVA", "A", "TA01", "BERETTA", "FIOCCHI", "A", "M", 0, 101, "mnstmp-2093-1", "")));
-            Assert.Contains("2093\t1\t1\t0\tROSSI MARIO\tT001\t1\tEC\tITA\tTAV PROVA\tA\tTA01\tBERETTA\tFIOCCHI\tA\tM\t0\t101", t);
-            Assert.Contains("GRAN PREMIO PROVA", t);
+            Assert.Contains("2093\t1\t1\t0\tROSSI MARIO\tT001\t1\tEC\tITA\tTAV PROVA\tA\tTA01\tBERETTA\tFIOCCHI\tA\tM\t0\t101", testo);
+            Assert.Contains("GRAN PREMIO PROVA", testo);
         }
 
         [Fact]
         public void Iscritti_mattino_pomeriggio()
         {
             string idGara = Iscritti();
-            string t = Anteprima(Convert.ToBase64String(Encoding.UTF8.GetBytes(idGara + "|iscrittimatpomgio|logo.png||ANT")));
-            Assert.Contains("2093\t1\t1\tM\t1\t0\tROSSI MARIO\tA\t1\tEC\n2093\t1\t1\tM\t\t\t* TOTALE *\t1", t.Replace("\r", ""));
-            Assert.Contains("2093\t1\t1\tP\t2\t0\tBIANCHI LUCA\tA\t1\tEC", t);
+            string testo = Anteprima(Convert.ToBase64String(Encoding.UTF8.GetBytes(idGara + "|iscrittimatpomgio|logo.png||ANT")));
+            Assert.Contains("2093\t1\t1\tM\t1\t0\tROSSI MARIO\tA\t1\tEC\n2093\t1\t1\tM\t\t\t* TOTALE *\t1", testo.Replace("\r", ""));
+            Assert.Contains("2093\t1\t1\tP\t2\t0\tBIANCHI LUCA\tA\t1\tEC", testo);
         }
 
         // A paid prize (gp.xaml.cs): the premi and movimenti rows, the signature file name, then the receipt
@@ -151,10 +151,10 @@ namespace GestGare.Tests
             Sql("insert into gestpremi.premi values (2093, 7, now(), @p0, 'N', 'N', 'N', 'C', 'S', DATE(now()))", "2093-7-S.jpg");
             Sql("insert into gestpremi.movimenti values (2093, 7, 'S', 120, 'N', 150, 30, 0)");
             long id = Sql("insert into stampetestata (Descrizione, TipoFunzione) values (@p0, 'ricevutagestpremi')", "2093-7-S");
-            string t = Anteprima(Convert.ToBase64String(Encoding.UTF8.GetBytes(id + "|ricevutagestpremi|logo.png|firme\\|ANT")));
-            Assert.Contains("T001\tMARIO\tROSSI", t);
-            Assert.Contains("GRAN PREMIO PROVA\t150.00\t120.00\t30.00\t0.00\tC\tC", t);
-            Assert.Contains("Logo2 = firme\\2093-7-S.jpg", t);
+            string testo = Anteprima(Convert.ToBase64String(Encoding.UTF8.GetBytes(id + "|ricevutagestpremi|logo.png|firme\\|ANT")));
+            Assert.Contains("T001\tMARIO\tROSSI", testo);
+            Assert.Contains("GRAN PREMIO PROVA\t150.00\t120.00\t30.00\t0.00\tC\tC", testo);
+            Assert.Contains("Logo2 = firme\\2093-7-S.jpg", testo);
         }
 
         [Theory]
@@ -163,18 +163,18 @@ namespace GestGare.Tests
         [InlineData("3|ricevutaisc|2093|logo.png|STM|Stampante1", "ricevutaisc", "3,logo.png,STM,2093,,,,Stampante1")]
         public void Argomento_per_famiglia(string testo, string layout, string campi)
         {
-            var f = new Form1("");
-            Assert.Equal(layout, f.LeggiArgomento(Convert.ToBase64String(Encoding.UTF8.GetBytes(testo))));
-            Assert.Equal(campi, string.Join(",", f.id, f.logo, f.modostampa, f.anno, f.gara, f.IDversion, f.giorno, f.Stampante));
+            var finestra = new Form1("");
+            Assert.Equal(layout, finestra.LeggiArgomento(Convert.ToBase64String(Encoding.UTF8.GetBytes(testo))));
+            Assert.Equal(campi, string.Join(",", finestra.id, finestra.logo, finestra.modostampa, finestra.anno, finestra.gara, finestra.IDversion, finestra.giorno, finestra.Stampante));
         }
 
         [Fact]
         public void Layout_senza_stampa()
         {
             string arg = Stampa("classificheexcel", " logo.png||ANT|1");
-            var f = new Form1(arg);
-            f.Show();
-            Assert.False(f.Visible);
+            var finestra = new Form1(arg);
+            finestra.Show();
+            Assert.False(finestra.Visible);
             using (var con = new MySqlConnection(Cn))
             {
                 con.Open();
