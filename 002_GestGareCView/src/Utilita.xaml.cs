@@ -112,9 +112,6 @@ namespace GestGareC_View
 
             // PROGRAMMA: the columns the import copies, then fields (Campo1..16), categories, qualifications and
             // series per day (N_Serie_1..3). A field or day the import finds as 0 is not used.
-            comando = new OleDbCommand();
-            comando.Parameters.AddWithValue("Anno", annoArchivio);
-            comando.Parameters.AddWithValue("Gara", garaArchivio);
             colonne = ("GaraOK, Gara_Fitav, Denominazione1, Denominazione2, Specialita, Codice_Societa, Nome_Societa, Localita, Provincia, Regione, " +
                 "Data_Inizio, Data_Fine, Tipo_Competizione, Gara_Scorrere, Individuale, Squadre_Prefissate, Squadre_Non_Prefissate, Sorteggio, " +
                 "Reintegro, Premi_Netti, Maggioranza, Gara_Abbinata1, Gara_Abbinata2, Reiscrizione, Piattelli_Ind, Piattelli_Squ, N_Campi, " +
@@ -127,10 +124,7 @@ namespace GestGareC_View
                 "PartGio, CampoAN, BibNumber, ClassificaPresunta, MixedTeam, MixedTeam_Iscr1, MixedTeam_Rei1, MixedTeam_Iscr2, MixedTeam_Rei2, " +
                 "Training, AnnoTraining, ShootingData, AltraSocieta, Cap, Logo, CodiceFiscale, CodiceEvento, OrariOnLine, FlagFineGara, " +
                 "PinFineGara, Coordinatore, FlagReiClass, Classificazione, Annullata, nGruppoSorteggio, GaraSG").Split(',');
-            for (int i = 0; i < colonne.Length; i++)
-            {
-                comando.Parameters.AddWithValue(colonne[i].Trim(), programma.Rows[0][colonne[i].Trim()]);
-            }
+            comando = comando_access(annoArchivio, garaArchivio, programma.Rows[0], colonne);
             for (int i = 1; i <= 16; i++)
             {
                 comando.Parameters.AddWithValue("Campo" + i, 0);
@@ -169,13 +163,7 @@ namespace GestGareC_View
                 "Importo_Rif_Reintegro, Fucile, Cartucce, Calibro, Importo_Servizio_Campo, Squadra, Cat_Squadra, Data_Nascita").Split(',');
             for (int i = 0; i < iscrizioni.Rows.Count; i++)
             {
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
-                for (int j = 0; j < colonne.Length; j++)
-                {
-                    comando.Parameters.AddWithValue(colonne[j].Trim(), iscrizioni.Rows[i][colonne[j].Trim()]);
-                }
+                comando = comando_access(annoArchivio, garaArchivio, iscrizioni.Rows[i], colonne);
                 // The import reads the qualification "SSS" as none.
                 if (iscrizioni.Rows[i]["Qualifica"].ToString().Trim() == "") comando.Parameters["Qualifica"].Value = "SSS";
                 for (int j = 1; j <= 3; j++)
@@ -199,9 +187,7 @@ namespace GestGareC_View
                 }
                 esegui_insert_access(cn, "iscrizioni", comando);
 
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                comando = comando_access(annoArchivio, garaArchivio, null, null);
                 comando.Parameters.AddWithValue("Progressivo", iscrizioni.Rows[i]["Progressivo"]);
                 comando.Parameters.AddWithValue("Reiscrizione", iscrizioni.Rows[i]["Reiscrizione"].ToString());
                 for (int j = 1; j <= 3; j++)
@@ -241,9 +227,7 @@ namespace GestGareC_View
             for (int i = 0; i < batterie.Rows.Count; i++)
             {
                 if (!int.TryParse(batterie.Rows[i]["Serie"].ToString().Trim(), out int serie)) continue;
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                comando = comando_access(annoArchivio, garaArchivio, null, null);
                 comando.Parameters.AddWithValue("Giorno", batterie.Rows[i]["giorno"]);
                 comando.Parameters.AddWithValue("Campo", batterie.Rows[i]["CampoFisico"]);
                 comando.Parameters.AddWithValue("Batteria", batterie.Rows[i]["Batteria"]);
@@ -271,13 +255,7 @@ namespace GestGareC_View
             colonne = "Gruppo, Descrizione, TipoFinale".Split(',');
             for (int i = 0; i < elenco.Rows.Count; i++)
             {
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
-                for (int j = 0; j < colonne.Length; j++)
-                {
-                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
-                }
+                comando = comando_access(annoArchivio, garaArchivio, elenco.Rows[i], colonne);
                 righe = MainWindow._controller.Seleziona("Select Categoria, Qualifica from gestgaredb.gruppi_catqua where idgruppi = @p0", elenco.Rows[i]["id"]);
                 for (int j = 0; j < righe.Rows.Count && j < 50; j++)
                 {
@@ -292,13 +270,7 @@ namespace GestGareC_View
             colonne = "N_Serie, Giorno, MatPom".Split(',');
             for (int i = 0; i < elenco.Rows.Count; i++)
             {
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
-                for (int j = 0; j < colonne.Length; j++)
-                {
-                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
-                }
+                comando = comando_access(annoArchivio, garaArchivio, elenco.Rows[i], colonne);
                 righe = MainWindow._controller.Seleziona("Select Progressivo, Campo from gestgaredb.sequenzacampi_dett where id_sequenzacampi = @p0 and Progressivo between 1 and 16 order by Progressivo", elenco.Rows[i]["id"]);
                 for (int j = 0; j < righe.Rows.Count; j++)
                 {
@@ -313,13 +285,7 @@ namespace GestGareC_View
             colonne = "Gruppo, Descrizione, Squadra_Iniziale, Pettorale_Iniziale, MatPom, Isc2Giorno".Split(',');
             for (int i = 0; i < elenco.Rows.Count; i++)
             {
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
-                for (int j = 0; j < colonne.Length; j++)
-                {
-                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
-                }
+                comando = comando_access(annoArchivio, garaArchivio, elenco.Rows[i], colonne);
                 righe = MainWindow._controller.Seleziona("Select Categoria, Qualifica from gestgaredb.gruppisquadre_catqua where idgruppisquadre = @p0", elenco.Rows[i]["id"]);
                 for (int j = 0; j < righe.Rows.Count && j < 50; j++)
                 {
@@ -344,13 +310,7 @@ namespace GestGareC_View
             colonne = "N_Componenti, Flag_Inferiore, SoloCategorie, TotMinimoQua, N_Jolly, AccettaNumeroInferiore".Split(',');
             for (int i = 0; i < elenco.Rows.Count; i++)
             {
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
-                for (int j = 0; j < colonne.Length; j++)
-                {
-                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
-                }
+                comando = comando_access(annoArchivio, garaArchivio, elenco.Rows[i], colonne);
                 for (int j = 1; j <= 5; j++)
                 {
                     comando.Parameters.AddWithValue("Minimo" + j, 0);
@@ -379,13 +339,7 @@ namespace GestGareC_View
             colonne = "Gruppo, Numero_Premi, Descrizione, Importo_Lordo, Ritenuta_Acconto, Reintegro, TipoFinale, ClaSpe".Split(',');
             for (int i = 0; i < elenco.Rows.Count; i++)
             {
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
-                for (int j = 0; j < colonne.Length; j++)
-                {
-                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
-                }
+                comando = comando_access(annoArchivio, garaArchivio, elenco.Rows[i], colonne);
                 righe = MainWindow._controller.Seleziona("Select Progressivo, NumeroPremi, ImportoPremio from gestgaredb.premi_importi where IdPremi = @p0 and Progressivo between 1 and 16 order by Progressivo", elenco.Rows[i]["id"]);
                 for (int j = 0; j < righe.Rows.Count; j++)
                 {
@@ -411,9 +365,7 @@ namespace GestGareC_View
                 " where q.Id_SeqImpostata = s.id and c.idprogramma = s.IdGara and c.Sequenza = q.sequenza and s.IdGara = @p0 and q.Grupposequenza between 1 and 5 and q.Progressivo between 1 and 8", idgara);
             if (righe.Rows.Count > 0)
             {
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
+                comando = comando_access(annoArchivio, garaArchivio, null, null);
                 for (int j = 0; j < righe.Rows.Count; j++)
                 {
                     campoSequenza = "Seq" + ((Convert.ToInt32(righe.Rows[j]["Grupposequenza"]) - 1) * 8 + Convert.ToInt32(righe.Rows[j]["Progressivo"]));
@@ -427,13 +379,7 @@ namespace GestGareC_View
             colonne = "Giorno, Composizione_Squadre, Sorteggio, Ordine_Tiro".Split(',');
             for (int i = 0; i < elenco.Rows.Count; i++)
             {
-                comando = new OleDbCommand();
-                comando.Parameters.AddWithValue("Anno", annoArchivio);
-                comando.Parameters.AddWithValue("Gara", garaArchivio);
-                for (int j = 0; j < colonne.Length; j++)
-                {
-                    comando.Parameters.AddWithValue(colonne[j].Trim(), elenco.Rows[i][colonne[j].Trim()]);
-                }
+                comando = comando_access(annoArchivio, garaArchivio, elenco.Rows[i], colonne);
                 esegui_insert_access(cn, "tracking", comando);
             }
             cn.Close();

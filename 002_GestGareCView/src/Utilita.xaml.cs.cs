@@ -314,6 +314,22 @@ namespace GestGareC_View
         }
 
         /// <summary>
+        /// A new command for one row of the GestGare archive: Anno and Gara first, then each of colonne with its
+        /// value in riga (none when riga is null).
+        /// </summary>
+        private OleDbCommand comando_access(string anno, int gara, DataRow riga, string[] colonne)
+        {
+            OleDbCommand cmd = new OleDbCommand();
+            cmd.Parameters.AddWithValue("Anno", anno);
+            cmd.Parameters.AddWithValue("Gara", gara);
+            for (int i = 0; riga != null && i < colonne.Length; i++)
+            {
+                cmd.Parameters.AddWithValue(colonne[i].Trim(), riga[colonne[i].Trim()]);
+            }
+            return cmd;
+        }
+
+        /// <summary>
         /// Inserts one row into tabella on an OLE DB connection: the columns are the names of the command's
         /// parameters and the values their values, in the order they were added (Jet takes the ? placeholders by
         /// position). Errors are shown as by the other overload.
