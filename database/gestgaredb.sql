@@ -137,6 +137,7 @@ CREATE TABLE batteriecommento (
   IDGARA int DEFAULT NULL
 );
 
+-- Programma.12 publishes the squads with on duplicate key: the key of gestgareiol.batterie
 CREATE TABLE batterieonline (
   anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
@@ -154,7 +155,8 @@ CREATE TABLE batterieonline (
   FlagSospesa int DEFAULT 0,
   Orario varchar(8) DEFAULT NULL,
   Des_Gruppo varchar(100) DEFAULT NULL,
-  BattChiusa varchar(50) DEFAULT NULL
+  BattChiusa varchar(50) DEFAULT NULL,
+  PRIMARY KEY (Codice_Societa, anno, Gara, DataCorr, Campo, Batteria)
 );
 
 -- values: id of classificheconfigurazione, the first 8 columns of the ranking, its last column (PiuGare.xaml.cs)
@@ -607,7 +609,7 @@ CREATE TABLE iscrizioni (
   Sesso varchar(20) DEFAULT NULL,
   MatPom char(1) DEFAULT NULL,
   Criteri_Squadra int DEFAULT NULL,
-  GruppoSorteggio char(1) DEFAULT NULL,
+  GruppoSorteggio varchar(20) DEFAULT NULL,
   IndirizzoEmail varchar(100) DEFAULT NULL,
   BibNumber int DEFAULT NULL,
   EscludeReintegro int DEFAULT 0,
@@ -865,6 +867,7 @@ CREATE TABLE programma (
   PRIMARY KEY (id)
 ) ENGINE=MyISAM;
 
+-- Programma.9 saves the online set-up with on duplicate key: one row a competition
 CREATE TABLE programma2 (
   Anno int DEFAULT 0,
   Gara int DEFAULT 0,
@@ -882,7 +885,8 @@ CREATE TABLE programma2 (
   CompetitionCode varchar(50) DEFAULT NULL,
   Acconto decimal(10,2) DEFAULT NULL,
   OraInizioIscrizioni varchar(8) DEFAULT NULL,
-  OraFineIscrizioni varchar(8) DEFAULT NULL
+  OraFineIscrizioni varchar(8) DEFAULT NULL,
+  PRIMARY KEY (Anno, Gara)
 );
 
 CREATE TABLE programma_campi (

@@ -60,19 +60,20 @@ CREATE TABLE tiratoririga_storico (
   Qualifica varchar(20) DEFAULT NULL
 );
 
--- positional insert: AllineaQuariza.xaml.cs
+-- positional insert: AllineaQuariza.xaml.cs; the registry sync's on duplicate key updates the member of the card
 CREATE TABLE tiratoritestata (
   Cognome_Nome varchar(100) DEFAULT NULL,
   Data_Nascita date DEFAULT NULL,
   Sesso varchar(20) DEFAULT NULL,
   Anno int DEFAULT NULL,
-  Tessera varchar(20) DEFAULT NULL,
+  Tessera varchar(20) NOT NULL,
   Societa varchar(50) DEFAULT NULL,
   Anno_Precedente int DEFAULT NULL,
   Tessera_Precedente varchar(20) DEFAULT NULL,
   Societa_Precedente varchar(50) DEFAULT NULL,
   Codice_Fiscale varchar(20) DEFAULT NULL,
-  Nazionalita varchar(20) DEFAULT NULL
+  Nazionalita varchar(20) DEFAULT NULL,
+  PRIMARY KEY (Tessera)
 );
 
 -- the same columns, by year (MainWindow.3.xaml.cs)

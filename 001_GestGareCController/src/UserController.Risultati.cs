@@ -430,7 +430,8 @@ namespace GestGareC_Controller
             }
         }
 
-        /// <summary>Iscritti della gara con i filtri non vuoti; orderBy è una delle scelte della pagina Stampe (vuoto = per progressivo).</summary>
+        /// <summary>Iscritti della gara con i filtri non vuoti ("TUTTE" in categoria e qualifica = tutte, qualifica vuota = senza qualifica);
+        /// orderBy è una delle scelte della pagina Stampe (vuoto = per progressivo).</summary>
         public DataTable _07_ElencoIscritti(int anno, int gara, string cat, string qua, string squadra, string nazione, string fucile, string cartucce, string claSpe, string societa, string orderBy)
         {
             try
@@ -440,7 +441,9 @@ namespace GestGareC_Controller
                 string[] campi = { "Categoria", "Qualifica", "Squadra", "Nazione", "Fucile", "Cartucce", null, "Societa" };
                 object[] valori = { anno, gara, cat, qua, squadra, nazione, fucile, cartucce, claSpe, societa };
                 for (int k = 0; k < campi.Length; k++)
-                    if (!string.IsNullOrEmpty(Convert.ToString(valori[k + 2])))
+                    if (k < 2 && Convert.ToString(valori[k + 2]) == "TUTTE") continue;
+                    else if (k == 1 && Convert.ToString(valori[k + 2]) == "") sql += " and ifnull(i.Qualifica,'')=''";
+                    else if (!string.IsNullOrEmpty(Convert.ToString(valori[k + 2])))
                         sql += campi[k] == null ? " and exists (select 1 from iscrizioni_classifichespeciali c where c.idIscrizioni=i.id and c.classifica_speciale=@p8)"
                             : " and i." + campi[k] + "=@p" + (k + 2);
                 if (string.IsNullOrWhiteSpace(orderBy) || !Regex.IsMatch(orderBy, "^[A-Za-z_, ]+$")) orderBy = "Progressivo, Reiscrizione";

@@ -243,7 +243,10 @@ namespace GestGare.Tests
             Assert.Equal(2, statino.Rows.Count);
             Assert.Equal("2092-06-01|11011|1|4", statino.Rows[0][0] + "|" + statino.Rows[0][8] + "|" + statino.Rows[0][9] + "|" + statino.Rows[0][10]);
             Assert.Equal(2, controller._07_StatinoPerCampo(2092, 5, "11|", "").Rows.Count);
-            Assert.Equal("TIRATORE 2", controller._07_ElencoIscritti(2092, 5, "SE", "", "", "", "", "", "", "", "Cognome_Nome").Rows[0]["Cognome_Nome"]);
+            Db.Sql("update iscrizioni set Qualifica='' where IdGara=@p0 and Progressivo=1", id);
+            Assert.Equal("TIRATORE 1|TIRATORE 2", Db.Righe(controller._07_ElencoIscritti(2092, 5, "TUTTE", "TUTTE", "", "", "", "", "", "", "Cognome_Nome"), "|", "", "Cognome_Nome"));
+            Assert.Equal("TIRATORE 2", Db.Righe(controller._07_ElencoIscritti(2092, 5, "SE", "TUTTE", "", "", "", "", "", "", "Cognome_Nome"), "|", "", "Cognome_Nome"));
+            Assert.Equal("TIRATORE 1", Db.Righe(controller._07_ElencoIscritti(2092, 5, "TUTTE", "", "", "", "", "", "", "", "Cognome_Nome"), "|", "", "Cognome_Nome"));
             Assert.True(controller._06C013_EliminaRisultati(Riga("IdGara", id, "Giorno", 1, "Squadra", sq, "Serie", "1")));
             Assert.Equal(0, controller._07_StatinoPerSquadra(2092, 5, sq, sq, "TUTTE").Rows.Count);
             DataTable bilancio = new DataTable();
