@@ -25,12 +25,14 @@ namespace GestGareC_Controller
             File.WriteAllText(Path.Combine(CartellaLicenza, file), cripta(valore, chiaveLicenza));
         }
 
-        // null se non memorizzato
+        // null se non memorizzato, vuoto o non decifrabile (decripta dà "")
         string CaricaLicenza(string file)
         {
             string percorso = Path.Combine(CartellaLicenza, file);
             if (!File.Exists(percorso)) return null;
-            return decripta(File.ReadAllText(percorso), chiaveLicenza);
+            string valore = decripta(File.ReadAllText(percorso), chiaveLicenza);
+            if (valore == "") return null;
+            return valore;
         }
 
         // codice di licenza di questa installazione: XXXX-XXXX-XXXX-XXXX

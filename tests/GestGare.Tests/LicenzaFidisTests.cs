@@ -24,6 +24,26 @@ namespace GestGare.Tests
         }
 
         [Fact]
+        public void File_di_attivazione_vuoto_non_e_una_licenza()
+        {
+            // the start's auto-generate branch (MainWindow.5) stores GenerateActivationKey's null: the empty file it
+            // leaves must load as no activation key, so the next start asks for the licence again
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "GestGare25", "licenzahs.key");
+            string precedente = File.Exists(file) ? File.ReadAllText(file) : null;
+            try
+            {
+                controller.SaveEncryptedLicenseHS(controller.GenerateActivationKey(controller.GenerateLicenseKey()));
+                Assert.Equal("", File.ReadAllText(file));
+                Assert.Null(controller.LoadEncryptedLicenseHS());
+            }
+            finally
+            {
+                if (precedente == null) File.Delete(file);
+                else File.WriteAllText(file, precedente);
+            }
+        }
+
+        [Fact]
         public void Risposte_federali_lette()
         {
             Assert.Equal("abc", controller.login("{\"token\":\"abc\"}").Token);
