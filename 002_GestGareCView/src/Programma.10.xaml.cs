@@ -602,7 +602,7 @@ namespace GestGareC_View
 
 		private void bDefinisciFinale_Click(object sender, RoutedEventArgs e)
 		{
-			tabMain.SelectedIndex = 7;
+			tabMain.SelectedItem = TabVarie1;
 			TabVarie.SelectedIndex = 1;
 		}
 

@@ -10,8 +10,10 @@ namespace GestGareC_View
     {
         /// <summary>
         /// Mette nella pagina i controlli che Programma.14 crea nel codice, nell'ordine in cui li dichiara:
-        /// ogni scheda (TabItem) va in tabMain, ogni altro controllo nella scheda che lo precede; quelli
-        /// prima di tabMain e i pulsanti Leggi/Memorizza/Cancella gara stanno in testa alla pagina.
+        /// ogni scheda (TabItem) va in tabMain, salvo quelle dei TabControl interni (premi in tab, impostazioni
+        /// online e finali in TabVarie, iscrizioni online in tbIscrizioniOnLine); ogni altro controllo va nella
+        /// scheda che lo precede; quelli prima di tabMain e i pulsanti Leggi/Memorizza/Cancella gara stanno in
+        /// testa alla pagina.
         /// </summary>
         private void ComponiPagina()
         {
@@ -26,7 +28,14 @@ namespace GestGareC_View
                     corrente = new WrapPanel();
                     scheda.Header = scheda.Name = campo.Name;
                     scheda.Content = new ScrollViewer { Content = corrente };
-                    tabMain.Items.Add(scheda);
+                    if (scheda == TabPremi2 || scheda == TabPremiRiservati)
+                        tab.Items.Add(scheda);
+                    else if (scheda == ImpOnLine || scheda == TipiFinali)
+                        TabVarie.Items.Add(scheda);
+                    else if (scheda == TabGenerale || scheda == TabSviluppoBatterie || scheda == TabOperatività)
+                        tbIscrizioniOnLine.Items.Add(scheda);
+                    else
+                        tabMain.Items.Add(scheda);
                 }
                 else if (controllo == bLeggiGara || controllo == bMemorizza || controllo == bCancellaGara || tabMain.Items.Count == 0)
                     testa.Children.Add(controllo);

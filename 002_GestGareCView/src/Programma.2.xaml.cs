@@ -333,6 +333,7 @@ namespace GestGareC_View
             labelRei.Content = (Resource.Importo_Reiscrizione);
 
             TabGruppiClassifiche.Header = (Resource.Gruppi_Classifiche);
+            TabGruppiClassifiche.Tag = "GruppiClassifiche";
             lDefinisciFinale.Text = (Resource.Definisci_Finale);
             lGruppo.Content = (Resource.Gruppo);
             labelPriorita.Content = (Resource.Gruppo_Priorità_Campi);
@@ -403,6 +404,7 @@ namespace GestGareC_View
             bMemoriaSviluppoIOL.Content = (Resource.Memorizza_e_pubblica_online);
 
             TipiFinali.Header = (Resource.Lista_Finali_Disponibili);
+            TipiFinali.Tag = "TipiFinali";
             label_Copy1.Content = (Resource.Messaggio11);
             lNumeroComponenti3.Content = (Resource.Numero_Componenti);
             rbFin1.Content = (Resource.Finale_a_Sommatoria__classifica_con_qualifica___finale_);
