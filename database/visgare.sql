@@ -157,7 +157,7 @@ CREATE TABLE tab_setting_lingua (
 INSERT INTO tab_setting_lingua VALUES
   (1, 'DataGrid', 'ORDINE_TIRO_TITOLO', 'SHOOTING ORDER', 'ORDINE DI TIRO'),
   (2, 'DataGrid', 'ORDINE_TIRO_GRID_TITOLO', 'FIELD', 'CAMPO'),
-  (3, 'DataGrid', 'ORDINE_TIRO_COL1', 'Squad', 'Batteria'),
-  (4, 'DataGrid', 'ORDINE_TIRO_COL2', 'Team', 'Squadra'),
+  (3, 'DataGrid', 'ORDINE_TIRO_COL1', 'Heat', 'Batteria'),
+  (4, 'DataGrid', 'ORDINE_TIRO_COL2', 'Squad', 'Squadra'),
   (5, 'DataGrid', 'ORDINE_TIRO_COL3_1', 'Series ', 'Serie '),
   (6, 'DataGrid', 'ORDINE_TIRO_COL3_2', 'Final ', 'Finale ');

@@ -648,9 +648,8 @@ namespace GestGare25_VS
                         bool Intesta = false;
 
                         // A squad header row is recognised by its middle cell beginning with
-                        // "SQUAD", in any case. This works only while the ORDINE_TIRO_COL2 text
-                        // for the current language starts that way, because LoadTable builds that
-                        // cell as squadralang plus the squad.
+                        // "SQUAD", in any case: LoadTable builds that cell as squadralang plus the
+                        // squad, and both ORDINE_TIRO_COL2 texts (Squad, Squadra) start that way.
                         if (dGridV1[1, ciclo].Value.ToString().Trim().Length >= 5)
                         {
                             if (dGridV1[1, ciclo].Value.ToString().Substring(0, 5).ToUpper() == "SQUAD") Intesta = true;

@@ -481,8 +481,9 @@ namespace GestGare25_VS
         {
             int l_Id = Convert.ToInt32(String.IsNullOrEmpty(cmbTabSupport.Text.ToString()) ? "1" : cmbTabSupport.SelectedValue.ToString());
 
-            // A new setup type also gets its default SETUP_ORDINE_TIRO row (Supporto).
-            bool? dlgRes = new Supporto("TAB_CONFIGURAZIONE_ORDINE_TIRO", lblFiltraNome.Content.ToString()).ShowDialog();
+            // Colours, font and speed of the selected type (SETUP_ORDINE_TIRO); its type button opens Supporto.
+            SetupOrdineTiro wSetupOrdineTiro = new SetupOrdineTiro(l_Id);
+            bool? dlgRes = wSetupOrdineTiro.ShowDialog();
             if (dlgRes != false)
             {
                 InCarica = true;

@@ -80,8 +80,8 @@ namespace GestGare.Tests
             }
         }
 
-        [Fact]
-        public void OrdiniTiro_mostra_le_batterie_di_oggi_del_campo()
+        // Monitor 1 shows field 29 of today with setup 2094: one squad (Batteria 3, Squadra 7) of two shooters.
+        static void OrdineTiroDelCampo29()
         {
             Db.Sql("delete from visgare.ORDINE_TIRO where MONITOR = 1");
             Db.Sql("delete from visgare.SETUP_ORDINE_TIRO where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
@@ -91,6 +91,12 @@ namespace GestGare.Tests
             GaraDiOggi(1, "ROSSI MARIO", "BIANCHI LUCA");
             Db.Sql("update gestgaredb.iscrizioni set Nazione = 'SMR' where Anno = 2094 and Gara = 1 and Progressivo = 2");
             Batteria(1, 29, "A", DateTime.Today, 1, 0, 2, 0);
+        }
+
+        [Fact]
+        public void OrdiniTiro_mostra_le_batterie_di_oggi_del_campo()
+        {
+            OrdineTiroDelCampo29();
             using (var tabellone = new FormVisOrdiniTiro(1))
             {
                 Mostra(tabellone, 1000);
@@ -103,6 +109,29 @@ namespace GestGare.Tests
                 // Esc closes the board
                 typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(tabellone, new object[] { new KeyEventArgs(Keys.Escape) });
                 Assert.True(tabellone.IsDisposed);
+            }
+        }
+
+        // In English (App.iLingua 3) the squad header row still takes the COLORE_TESTATA_SQUADRA colours.
+        [Fact]
+        public void OrdiniTiro_in_inglese_colora_la_testata_della_squadra()
+        {
+            OrdineTiroDelCampo29();
+            Db.Sql("update visgare.SETUP_ORDINE_TIRO set COLORE_TESTATA_SQUADRA_S = '255;0;128;0;' where ID_TAB_CONFIGURAZIONE_ORDINE_TIRO = 2094");
+            App.iLingua = 3;
+            try
+            {
+                using (var tabellone = new FormVisOrdiniTiro(1))
+                {
+                    Mostra(tabellone, 1000);
+                    var griglia = (DataGridView)tabellone.Controls.Find("dGridV1", true)[0];
+                    Assert.Equal("Squad 7", griglia[1, 0].Value + "");
+                    Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 128, 0), griglia[1, 0].Style.BackColor);
+                }
+            }
+            finally
+            {
+                App.iLingua = 4;
             }
         }
 
