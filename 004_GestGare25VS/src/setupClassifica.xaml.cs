@@ -347,7 +347,7 @@ namespace GestGare25_VS
             return childReturn;
         }
 
-        public System.Windows.Controls.DataGridCell GetCell(
+        public static System.Windows.Controls.DataGridCell GetCell(
             int rowIndex, int columnIndex,
             System.Windows.Controls.DataGrid dg)
         {

@@ -14,6 +14,8 @@ using ColorDialog  = System.Windows.Forms.ColorDialog;
 using Cursors      = System.Windows.Input.Cursors;
 using Cursor       = System.Windows.Input.Cursor;
 using Button       = System.Windows.Controls.Button;
+// le righe della griglia dei colori, come in SetupClassifica
+using ElencoOggetti = GestGare25_VS.SetupClassifica.ElencoOggetti;
 
 namespace GestGare25_VS
 {
@@ -271,39 +273,7 @@ namespace GestGare25_VS
             finally { }
         }
 
-        // ── Metodi celle griglia ──────────────────────────────────────────────
-        private static T GetVisualChild<T>(
-            System.Windows.Media.Visual parent)
-            where T : System.Windows.Media.Visual
-        {
-            T childReturn = null;
-            int numVisuals =
-                System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent);
-            for (int i=0; i<numVisuals; i++)
-            {
-                System.Windows.Media.Visual child =
-                    (System.Windows.Media.Visual)
-                    System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
-                childReturn = child as T;
-                if (childReturn==null) childReturn = GetVisualChild<T>(child);
-                if (childReturn!=null) break;
-            }
-            return childReturn;
-        }
-
-        public System.Windows.Controls.DataGridCell GetCell(
-            int rowIndex, int columnIndex,
-            System.Windows.Controls.DataGrid dg)
-        {
-            var row = dg.ItemContainerGenerator.ContainerFromIndex(rowIndex)
-                as System.Windows.Controls.DataGridRow;
-            var presenter =
-                GetVisualChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>(row);
-            var cell = presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex)
-                as System.Windows.Controls.DataGridCell;
-            return cell;
-        }
-
+        // ── Metodi celle griglia (celle da SetupClassifica.GetCell) ───────────
         private void ColoraCelle()
         {
             byte a, r, g, b;
@@ -320,7 +290,7 @@ namespace GestGare25_VS
                 for (int i=0; i<dbGridElenco.Items.Count; i++)
                 {
                     dbGridElenco.ScrollIntoView(dbGridElenco.Items[i]);
-                    var cell = GetCell(i, 2, dbGridElenco);
+                    var cell = SetupClassifica.GetCell(i, 2, dbGridElenco);
                     // A stored value with a separator is parsed as A;R;G;B (with or without the
                     // trailing ';' of Supporto's default row); any other falls back to the
                     // semi-transparent white default.
@@ -341,7 +311,7 @@ namespace GestGare25_VS
                     color=System.Windows.Media.Color.FromArgb(colorA, colorR, colorG, colorB);
                     brush=new System.Windows.Media.SolidColorBrush(color);
                     cell.Background=brush; cell.Foreground=brush;
-                    cell=GetCell(i, 4, dbGridElenco);
+                    cell=SetupClassifica.GetCell(i, 4, dbGridElenco);
                     ColorePartsTesto=((ElencoOggetti)dbGridElenco.Items[i])
                         .COLOR_SFONDO.ToString().Split(';');
                     if (ColorePartsTesto.Length>1)
@@ -766,17 +736,6 @@ namespace GestGare25_VS
                 LoadSetup_OrdineTiro();
                 inCarica=false;
             }
-        }
-
-        // ── ElencoOggetti ─────────────────────────────────────────────────────
-        public class ElencoOggetti
-        {
-            public int    ID             { get; set; }
-            public string OGGETTO        { get; set; }
-            public string TESTO          { get; set; }
-            public string COLOR_TESTO    { get; set; }
-            public string SFONDO         { get; set; }
-            public string COLOR_SFONDO   { get; set; }
         }
     }
 }
