@@ -6,13 +6,29 @@
 #    the live schema (stubs/liveserver/liveserver.sql) loaded into the database named after the club code.
 #  - EP (Multipull) unit: database ep0001 (stubs/ep/ep0001.sql), user MPGG with the code's password.
 #  - Elfipa unit: socat for the pty pair, the modem-line shim (stubs/elfipa/modemshim.c) built to $SHIM.
+#  - federation API, registry export, IP service (stubs/federation) and mail host (stubs/mail): hosts entries for the
+#    names the code calls, a local certificate authority trusted by the system and by Mono, one certificate for
+#    the four names in $CERTS, the federation's database.
 set -e
 here="$(cd "$(dirname "$0")/.." && pwd)"
 SHIM=/usr/local/lib/gestgare/libmodemshim.so
 need=""
-for p in socat gcc python3; do command -v $p >/dev/null || need="$need $p"; done
+CERTS=/etc/gestgare-stubs
+for p in socat gcc python3 curl; do command -v $p >/dev/null || need="$need $p"; done
+for p in python3-pymysql python3-aiosmtpd ca-certificates-mono; do dpkg -s $p >/dev/null 2>&1 || need="$need $p"; done
 if [ -n "$need" ]; then apt-get update -qq && apt-get install -y -qq $need >/dev/null; fi
-grep -q '[[:space:]]live-server\.example' /etc/hosts || echo "127.0.0.1 live-server.example" >> /etc/hosts || echo "stubs-setup: cannot write /etc/hosts" >&2
+for h in live-server.example fidis.fitav.it sif2020.fitav.it checkip.amazonaws.com smtps.aruba.it; do
+  grep -q "[[:space:]]$h\$" /etc/hosts || echo "127.0.0.1 $h" >> /etc/hosts || echo "stubs-setup: cannot write /etc/hosts" >&2
+done
+if [ ! -f $CERTS/server.pem ]; then
+  mkdir -p $CERTS
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=GestGare stand-in CA" -keyout $CERTS/ca-key.pem -out $CERTS/ca.pem 2>/dev/null
+  openssl req -newkey rsa:2048 -nodes -subj "/CN=fidis.fitav.it" -keyout $CERTS/server-key.pem -out $CERTS/server.csr 2>/dev/null
+  printf "subjectAltName=DNS:fidis.fitav.it,DNS:sif2020.fitav.it,DNS:checkip.amazonaws.com,DNS:smtps.aruba.it\nextendedKeyUsage=serverAuth\n" > $CERTS/san.ext
+  openssl x509 -req -in $CERTS/server.csr -days 3650 -CA $CERTS/ca.pem -CAkey $CERTS/ca-key.pem -set_serial 02 -extfile $CERTS/san.ext -out $CERTS/server.pem 2>/dev/null
+  cp $CERTS/ca.pem /usr/local/share/ca-certificates/gestgare-stubs-ca.crt
+  update-ca-certificates >/dev/null 2>&1
+fi
 mkdir -p "$(dirname $SHIM)"
 gcc -shared -fPIC -O2 -o $SHIM "$here/stubs/elfipa/modemshim.c" -ldl
 mysql -e "SET GLOBAL local_infile = 1;
@@ -38,5 +54,10 @@ fi
 mysql < "$here/stubs/remoteserver/remoteserver.sql"
 for h in localhost 127.0.0.1 %; do
   mysql -e "GRANT SELECT, INSERT, UPDATE, DELETE ON gestgareiol.* TO 'gestgare'@'$h'; GRANT SELECT, INSERT ON gestgare25.* TO 'gestgare'@'$h';"
+done
+# The federation's data (stubs/federation/server.py reads and writes it as the user federazione).
+mysql < "$here/stubs/federation/federazione.sql"
+for h in localhost 127.0.0.1; do
+  mysql -e "CREATE USER IF NOT EXISTS 'federazione'@'$h' IDENTIFIED BY 'federazione'; GRANT ALL PRIVILEGES ON federazione.* TO 'federazione'@'$h';"
 done
 true

@@ -509,13 +509,13 @@ namespace GestGareC_View
                                                             asd = dtAsd.Rows[0][0].ToString().Trim();
                                                         }
                                                     }
-                                                    // Category series are read from row z, under the
-                                                    // same keep-only-parseable rule as above.
+                                                    // Category series are read from the team row y, under
+                                                    // the same keep-only-parseable rule as above.
                                                     List<int> lstTeamSeriePt = new List<int>();
                                                     for (int t = 1; t <= Convert.ToInt32(serie); t++)
                                                     {
-                                                        bool tryb = Int32.TryParse(dtClsSq.Rows[z]["Serie" + t.ToString()].ToString().Trim(), out int valoreSerie);
-                                                        if (tryb) lstTeamSeriePt.Add(Convert.ToInt32(dtClsSq.Rows[z]["Serie" + t.ToString()]));
+                                                        bool tryb = Int32.TryParse(dtClsSq.Rows[y]["Serie" + t.ToString()].ToString().Trim(), out int valoreSerie);
+                                                        if (tryb) lstTeamSeriePt.Add(Convert.ToInt32(dtClsSq.Rows[y]["Serie" + t.ToString()]));
                                                     }
 
 
