@@ -7,7 +7,7 @@
 #  - EP (Multipull) unit: database ep0001 (stubs/ep/ep0001.sql), user MPGG with the code's password.
 #  - Elfipa unit: socat for the pty pair, the modem-line shim (stubs/elfipa/modemshim.c) built to $SHIM.
 #  - federation API, registry export, IP service (stubs/federation) and mail host (stubs/mail): hosts entries for the
-#    names the code calls, a local certificate authority trusted by the system and by Mono, one certificate for
+#    names the code calls, setup-db's certificate authority trusted by the system and by Mono, one certificate for
 #    the four names in $CERTS, the federation's database.
 set -e
 here="$(cd "$(dirname "$0")/.." && pwd)"
@@ -20,13 +20,14 @@ if [ -n "$need" ]; then apt-get update -qq && apt-get install -y -qq $need >/dev
 for h in live-server.example fidis.fitav.it sif2020.fitav.it checkip.amazonaws.com smtps.aruba.it; do
   grep -q "[[:space:]]$h\$" /etc/hosts || echo "127.0.0.1 $h" >> /etc/hosts || echo "stubs-setup: cannot write /etc/hosts" >&2
 done
+# The server certificate is signed by the local authority .ci/setup-db.sh made for MariaDB, trusted here by the system and Mono.
+CA=/etc/mysql/gestgare-tls
 if [ ! -f $CERTS/server.pem ]; then
   mkdir -p $CERTS
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=GestGare stand-in CA" -keyout $CERTS/ca-key.pem -out $CERTS/ca.pem 2>/dev/null
   openssl req -newkey rsa:2048 -nodes -subj "/CN=fidis.fitav.it" -keyout $CERTS/server-key.pem -out $CERTS/server.csr 2>/dev/null
   printf "subjectAltName=DNS:fidis.fitav.it,DNS:sif2020.fitav.it,DNS:checkip.amazonaws.com,DNS:smtps.aruba.it\nextendedKeyUsage=serverAuth\n" > $CERTS/san.ext
-  openssl x509 -req -in $CERTS/server.csr -days 3650 -CA $CERTS/ca.pem -CAkey $CERTS/ca-key.pem -set_serial 02 -extfile $CERTS/san.ext -out $CERTS/server.pem 2>/dev/null
-  cp $CERTS/ca.pem /usr/local/share/ca-certificates/gestgare-stubs-ca.crt
+  openssl x509 -req -in $CERTS/server.csr -days 3650 -CA $CA/ca.pem -CAkey $CA/ca-key.pem -set_serial 02 -extfile $CERTS/san.ext -out $CERTS/server.pem 2>/dev/null
+  cp $CA/ca.pem /usr/local/share/ca-certificates/gestgare-ca.crt
   update-ca-certificates >/dev/null 2>&1
 fi
 mkdir -p "$(dirname $SHIM)"

@@ -50,16 +50,10 @@ def data_it(text):
 
 def istante(text):
     """lastUpdate as the main program writes it (yyyy-MM-ddTHH:mm:sszz, zz = hours of the offset) in epoch seconds."""
-    m = re.match(r"^(\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d)([+-]\d\d)?(?::?(\d\d))?$", (text or "").strip())
-    if not m:
+    try:
+        return datetime.datetime.strptime((text or "").strip() + "00", "%Y-%m-%dT%H:%M:%S%z").timestamp()
+    except ValueError:
         return None
-    momento = datetime.datetime.strptime(m.group(1), "%Y-%m-%dT%H:%M:%S")
-    if m.group(2) is None:
-        return momento.timestamp()
-    ore = int(m.group(2))
-    minuti = int(m.group(3) or 0) * (1 if ore >= 0 else -1)
-    zona = datetime.timezone(datetime.timedelta(hours=ore, minutes=minuti))
-    return momento.replace(tzinfo=zona).timestamp()
 
 
 def elenco(testo):

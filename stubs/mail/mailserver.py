@@ -6,29 +6,23 @@
 #  - the login check: AUTH PLAIN/LOGIN succeeds only for a "user password" line of the accounts file beside it
 #    (else 535); sending without logging in is refused (530);
 #  - the handler: each message received is kept whole (attachments included) as one .eml file in the spool folder
-#    (default /var/spool/gestgare-mail, or $GESTGARE_MAIL_SPOOL, or --spool), named by arrival time;
+#    /var/spool/gestgare-mail, named by arrival time;
 #  - the start: a TLS listener with the stand-in certificate (.ci/stubs-setup.sh makes it and points the name here).
-# Start (as root, for port 465):  /usr/bin/python3 stubs/mail/mailserver.py [--host 127.0.0.1] [--port 465]
-#   [--cert /etc/gestgare-stubs/server.pem] [--key /etc/gestgare-stubs/server-key.pem] [--spool DIR] [--accounts FILE]
-import argparse, asyncio, datetime, logging, os, ssl, warnings
+# Start (as root, for port 465):  /usr/bin/python3 stubs/mail/mailserver.py
+import asyncio, datetime, logging, os, ssl, warnings
 from aiosmtpd.smtp import SMTP, AuthResult
 
 # aiosmtpd warns on each connection that AUTH is allowed without STARTTLS; here TLS is on from the first byte.
 warnings.filterwarnings("ignore", "Requiring AUTH while not requiring TLS")
 logging.getLogger("mail.log").setLevel(logging.ERROR)
 
-here = os.path.dirname(os.path.abspath(__file__))
-ap = argparse.ArgumentParser(description="SMTPS stand-in for smtps.aruba.it")
-ap.add_argument("--host", default="127.0.0.1")
-ap.add_argument("--port", type=int, default=465)
-ap.add_argument("--cert", default="/etc/gestgare-stubs/server.pem")
-ap.add_argument("--key", default="/etc/gestgare-stubs/server-key.pem")
-ap.add_argument("--spool", default=os.environ.get("GESTGARE_MAIL_SPOOL", "/var/spool/gestgare-mail"))
-ap.add_argument("--accounts", default=os.path.join(here, "accounts"))
-args = ap.parse_args()
+CERT = "/etc/gestgare-stubs/server.pem"
+KEY = "/etc/gestgare-stubs/server-key.pem"
+SPOOL = "/var/spool/gestgare-mail"
+ACCOUNTS = os.path.join(os.path.dirname(os.path.abspath(__file__)), "accounts")
 
 accounts = {}
-with open(args.accounts, encoding="utf-8") as f:
+with open(ACCOUNTS, encoding="utf-8") as f:
     for line in f:
         if line.strip() and not line.lstrip().startswith("#"):
             user, password = line.split(None, 1)
@@ -45,7 +39,7 @@ def check_login(server, session, envelope, mechanism, auth_data):
 class Spool:
     async def handle_DATA(self, server, session, envelope):
         name = datetime.datetime.now().strftime("%Y%m%d-%H%M%S-%f") + ".eml"
-        with open(os.path.join(args.spool, name), "xb") as f:
+        with open(os.path.join(SPOOL, name), "xb") as f:
             f.write(envelope.original_content)
         print(f"{name}: from {envelope.mail_from} to {', '.join(envelope.rcpt_tos)}, "
               f"{len(envelope.original_content)} bytes", flush=True)
@@ -53,15 +47,15 @@ class Spool:
 
 
 async def main():
-    os.makedirs(args.spool, exist_ok=True)
+    os.makedirs(SPOOL, exist_ok=True)
     context = ssl.create_default_context(ssl.Purpose.CLIENT_AUTH)
-    context.load_cert_chain(args.cert, args.key)
+    context.load_cert_chain(CERT, KEY)
     loop = asyncio.get_running_loop()
     server = await loop.create_server(
         lambda: SMTP(Spool(), hostname="smtps.aruba.it", authenticator=check_login, auth_required=True,
                      auth_require_tls=False, loop=loop),  # TLS is already on from the first byte
-        args.host, args.port, ssl=context)
-    print(f"SMTPS on {args.host}:{args.port}, spool {args.spool}, {len(accounts)} accounts", flush=True)
+        "127.0.0.1", 465, ssl=context)
+    print(f"SMTPS on 127.0.0.1:465, spool {SPOOL}, {len(accounts)} accounts", flush=True)
     await server.serve_forever()
 
 asyncio.run(main())
