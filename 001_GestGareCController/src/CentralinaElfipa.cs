@@ -37,6 +37,9 @@ namespace GestGareC_Controller
         private int timerF = 0;
         public DB _database;
         private bool stoscrivendo = false;
+        private string residuoElfipa = "";
+        private string[] statiPrecedentiCampo = new string[17];
+        private int[] timerFCampo = new int[17];
 
         //----------------------------------------------
         public void startElfipa(ref string Errore)
@@ -135,13 +138,22 @@ namespace GestGareC_Controller
             // The timer is stopped during the read and restarted after it, so reads never overlap
             // and the interval counts from the end of each read.
             timerSeriale.Stop();
-            await leggiElfipa();
-            // Each finished read restarts the squad-send timer while the port is open, including
-            // after that timer's own tick has stopped it.
-            if (seriale.IsOpen) timerAggiornaBatterie.Start();
-
-            timerSeriale.Start();
-            startTimerSeriale = false;
+            try
+            {
+                await leggiElfipa();
+                // Each finished read restarts the squad-send timer while the port is open, including
+                // after that timer's own tick has stopped it.
+                if (seriale.IsOpen) timerAggiornaBatterie.Start();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Errore lettura Elfipa: " + ex.Message);
+            }
+            finally
+            {
+                timerSeriale.Start();
+                startTimerSeriale = false;
+            }
         }
         private async void TimerStati_Tick(object sender, EventArgs e)
         {
@@ -222,7 +234,11 @@ namespace GestGareC_Controller
         private async Task RiconoscimentoElfipa_Logica1(string caraSer)
         {
             DateTime ora1 = DateTime.Now;
+            caraSer = residuoElfipa + caraSer;
+            residuoElfipa = "";
             char[] cSer = caraSer.ToCharArray();
+            int posizioneCarattere = -1;
+            int inizioRiga = 0;
             StringBuilder piattelli1 = new StringBuilder();
             StringBuilder piattelli2 = new StringBuilder();
             int buoni = 0;
@@ -232,14 +248,14 @@ namespace GestGareC_Controller
             int elfRiga = 0;
             string riga66 = "";
             bool letturaInCorso = false;
-            // These parse flags are locals, not the fields of the same name, so every read starts
-            // fresh. Bytes that continue a line from the previous read are ignored until the next
-            // field byte.
+            // These parse flags are locals, not the fields of the same name. An unfinished line at
+            // the end of a read is kept and parsed again from its field byte on the next read.
             int verificaSeSecondoCarattereRiga = 0;
 
             foreach (char c in cSer)
             {
                 int A = (int)c;
+                posizioneCarattere++;
                 // A byte from 1 to 16, seen while no row digit is awaited, starts a new line for
                 // that field, even in the middle of a payload. The next byte must be '1' to ':'
                 // (49 to 58), giving rows 1 to 10. Other bytes are skipped while the digit is
@@ -247,6 +263,7 @@ namespace GestGareC_Controller
                 if (A > 0 & A <= 16 && verificaSeSecondoCarattereRiga == 0)
                 {
                     campoTrovato = A;
+                    inizioRiga = posizioneCarattere;
                     campiCentralina[campoTrovato] = 1;
                     verificaSeSecondoCarattereRiga = 1;
                     letturaInCorso = false; // da metterlo così o riconosce due volte e va fuori posizione (elfRiga)
@@ -337,6 +354,8 @@ namespace GestGareC_Controller
                     }
                 }
             }
+            if (verificaSeSecondoCarattereRiga == 1 || (letturaInCorso && riga66.Length < 66))
+                residuoElfipa = caraSer.Substring(inizioRiga);
             DateTime orario2 = DateTime.Now;
             Console.WriteLine($"Totale Esecuzione: {ora1} - {orario2}");
         }
@@ -535,9 +554,11 @@ namespace GestGareC_Controller
                     else if (elfRiga == 8)
                     {
                         statoElfipa = riga66.Substring(9, 1);
+                        statoPrecedenteElfipa = statiPrecedentiCampo[campoTrovato] ?? "";
+                        timerF = timerFCampo[campoTrovato];
                         int deltaT= Convert.ToInt32(DateTime.Now.TimeOfDay.TotalMilliseconds) - timerF;
                         // A squad closes only on a G line followed by an F line, with more than
-                        // 15000 ms since this instance's last close, timed in milliseconds of the
+                        // 15000 ms since this field's last close, timed in milliseconds of the
                         // day. Example: a close at 36,000,000 (10:00:00) blocks another G to F
                         // change until after 10:00:15.
                         if (statoElfipa == "F" && statoPrecedenteElfipa == "G" && deltaT > 15000)
@@ -583,9 +604,11 @@ namespace GestGareC_Controller
                             // Invia la nuova Batteria alla Centralina Elfipa
                             await InviaBatterieElfipa(idGara, batteria, campoTrovato);
                         }
-                        // The previous state is updated on every row 8 line, so the G must arrive
-                        // on the row 8 line just before the F.
+                        // The previous state is updated on every row 8 line of the field, so the G
+                        // must arrive on that field's row 8 line just before the F.
                         statoPrecedenteElfipa = statoElfipa;
+                        statiPrecedentiCampo[campoTrovato] = statoPrecedenteElfipa;
+                        timerFCampo[campoTrovato] = timerF;
                     }
                 }
                 DateTime ora2 = DateTime.Now;

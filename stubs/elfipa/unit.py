@@ -5,8 +5,8 @@ byte 0x01-0x10, row '1'..'7', then the row text; row 1 carries "BAT.<n>"), and f
 every STEP seconds it adds one plate per occupied position and sends rows 2-7 as 66-byte result lines (bytes 34-58:
 0x9F hit, 0xA0 miss, 0x20 not shot) and a row 8 with state 'G' (byte 9); after 25 plates it sends row 8 'F', which
 closes the squad. Until it is sent the next squad of that field it repeats that closing row 8 (G, then F) every
-REPEAT seconds: the driver keeps one previous state and one 15 s guard for all fields, so a close that comes within
-15 s of the last one is only taken from a later repeat. Usage: unit.py DEVICE [STEP_SECONDS]"""
+REPEAT seconds: the driver keeps a previous state and a 15 s guard for each field, so a close that comes within
+15 s of that field's last one is only taken from a later repeat. Usage: unit.py DEVICE [STEP_SECONDS]"""
 import os, random, select, sys, time
 
 dev = os.open(sys.argv[1], os.O_RDWR | os.O_NOCTTY)
