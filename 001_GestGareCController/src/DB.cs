@@ -86,7 +86,7 @@ namespace GestGareC_Controller
                         value = DT.Rows[0][dc.ColumnName].ToString();
                         if ((dc.DataType.ToString() == "System.Int32"))
                         {
-                            values += value;
+                            values += value.Length == 0 ? "NULL" : value;
                         }
                         else if ((dc.DataType.ToString() == "System.Double") || (dc.DataType.ToString() == "System.Decimal"))
                         {
@@ -95,7 +95,7 @@ namespace GestGareC_Controller
                         else
                         {
                             values += "@Value" + c;
-                            cmd.Parameters.AddWithValue("@Value" + c, value);
+                            cmd.Parameters.AddWithValue("@Value" + c, (dc.DataType == typeof(DateTime) || dc.DataType == typeof(bool)) ? DT.Rows[0][dc.ColumnName] : value);
                         }
                         if (c < tot)
                             values += ", ";
@@ -126,6 +126,7 @@ namespace GestGareC_Controller
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
             }
         }
@@ -188,16 +189,16 @@ namespace GestGareC_Controller
                         value = DT.Rows[0][dc.ColumnName].ToString();
                         if ((dc.DataType.ToString() == "System.Int32"))
                         {
-                            columns += value;
+                            columns += value.Length == 0 ? "NULL" : value;
                         }
-                        else if ((dc.DataType.ToString() == "System.Decimal"))
+                        else if ((dc.DataType.ToString() == "System.Double") || (dc.DataType.ToString() == "System.Decimal"))
                         {
                             columns += value.Replace(",", ".");
                         }
                         else
                         {
                             columns += "@Value" + c;
-                            cmd.Parameters.AddWithValue("@Value" + c, value);
+                            cmd.Parameters.AddWithValue("@Value" + c, (dc.DataType == typeof(DateTime) || dc.DataType == typeof(bool)) ? DT.Rows[0][dc.ColumnName] : value);
                         }
                         if (c < DT.Columns.Count)
                             columns += ", ";
