@@ -887,6 +887,8 @@ namespace GestGareC_Controller
 
                             if (!UserController.EseguiQueryGenerica_VS(sql))
                             {
+                                WriteToFile("Chiusura batteria non riuscita: " + batteria.ToString(), campo.ToString());
+                                return;
                             }
                         
 
