@@ -537,16 +537,19 @@ namespace GestGareC_View
                 {
                     System.Console.WriteLine("Passo da qui");
                 }
-                // ParseExact throws on any date not in dd/MM/yyyy HH:mm:ss. The import then stops
-                // partway, after the tables have already been emptied.
-                DateTime dt = DateTime.ParseExact(ds.Tables[0].Rows[i]["Data_Nascita"].ToString().Trim().Replace("'", "\\'"), "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-                string formattedDate = dt.ToString("yyyy-MM-dd");
+                // Birth dates not in dd/MM/yyyy HH:mm:ss are stored as NULL.
+                DateTime dt;
+                string formattedDate = "";
+                if (DateTime.TryParseExact(ds.Tables[0].Rows[i]["Data_Nascita"].ToString().Trim().Replace("'", "\\'"), "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt))
+                {
+                    formattedDate = dt.ToString("yyyy-MM-dd");
+                }
                 // Access rows without a card number are skipped entirely.
                 if (ds.Tables[0].Rows[i]["Tessera"].ToString().Trim() != "")
                 {
                     // Values go in table column order, with no column list, so the target table's
                     // column order must match this sequence.
-                    queryString = $"insert into quariza.tiratoritestata values ('{EscapeSql(ds.Tables[0].Rows[i]["Cognome_Nome"].ToString().Trim())}' , '{formattedDate}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Sesso"].ToString().Trim())}' , '{EscapeSql(ds.Tables[0].Rows[i]["Anno"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Tessera"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Societa"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Anno_Precedente"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Tessera_Precedente"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Societa_Precedente"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Codice_Fiscale"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Nazionalita"].ToString().Trim())}')";
+                    queryString = $"insert into quariza.tiratoritestata values ('{EscapeSql(ds.Tables[0].Rows[i]["Cognome_Nome"].ToString().Trim())}' , {(formattedDate == "" ? "NULL" : $"'{formattedDate}'")} ,'{EscapeSql(ds.Tables[0].Rows[i]["Sesso"].ToString().Trim())}' , '{EscapeSql(ds.Tables[0].Rows[i]["Anno"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Tessera"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Societa"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Anno_Precedente"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Tessera_Precedente"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Societa_Precedente"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Codice_Fiscale"].ToString().Trim())}' ,'{EscapeSql(ds.Tables[0].Rows[i]["Nazionalita"].ToString().Trim())}')";
 
                     MainWindow._controller.EseguiQuery(queryString);
                     int contatore = 0;
@@ -568,8 +571,8 @@ namespace GestGareC_View
                             {
                                 cat = ds.Tables[0].Rows[i]["Presso"].ToString().Substring(j, 2);
                             }
-                            queryString = $"{queryString} ('{EscapeSql(ds.Tables[0].Rows[i]["Tessera"].ToString())}'," +
-                            $"'{EscapeSql(spec)}', '{EscapeSql(qual)}', '{EscapeSql(cat)}') {(j == ds.Tables[0].Rows[i]["Indirizzo"].ToString().Length - 2 ? "" : " , ")}";
+                            queryString = $"{queryString}{(queryString.EndsWith("values ") ? "" : " , ")} ('{EscapeSql(ds.Tables[0].Rows[i]["Tessera"].ToString())}'," +
+                            $"'{EscapeSql(spec)}', '{EscapeSql(qual)}', '{EscapeSql(cat)}')";
                         }
                         catch (Exception ex)
                         {
@@ -577,7 +580,10 @@ namespace GestGareC_View
                         }
                         contatore++;
                     }
-                    MainWindow._controller.EseguiQuery(queryString);
+                    if (!queryString.EndsWith("values "))
+                    {
+                        MainWindow._controller.EseguiQuery(queryString);
+                    }
                     // The PT specialty comes from its own Cat_PT and Qua_PT columns. It is added
                     // when either of them is filled in.
                     if (ds.Tables[0].Rows[i]["Cat_PT"].ToString().Trim() != "" || ds.Tables[0].Rows[i]["Qua_PT"].ToString().Trim() != "")
