@@ -81,6 +81,11 @@ namespace GestGareC_View
 
             // Esegui la query
             bool ok = MainWindow._controller.EseguiQueryGenerica(sql);
+            if (!ok)
+            {
+                MessageBox.Show("Errore durante il salvataggio dei dati");
+                return;
+            }
 
             this.Close(); // Chiudi la finestra dopo il salvataggio
         }
@@ -116,8 +121,8 @@ namespace GestGareC_View
 
             bConferma.Content = GestGareC_View.Resources.Resource.Conferma;
             popolatipotessera();
-            popolaanagrafica();
             popolanazioni();
+            popolaanagrafica();
         }
 
         void popolanazioni()
@@ -157,7 +162,7 @@ namespace GestGareC_View
                     {
                         for (int i = 0; i < cbNazionalita.Items.Count; i++)
                         {
-                            if (cbNazionalita.Items[i].ToString().Trim().Split('-')[1].Trim() == ts.Rows[0]["Nazionalita"].ToString().Trim())
+                            if (cbNazionalita.Items[i].ToString().Trim().Split('-')[0].Trim() == ts.Rows[0]["Nazionalita"].ToString().Trim())
                             {
                                 cbNazionalita.SelectedIndex = i;
                                 break;
@@ -181,7 +186,7 @@ namespace GestGareC_View
                             tNome.Text = rt1.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ')[rt1.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ').Length - 1];
                             for (int k = 0; k < rt1.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ').Length - 1; k++)
                             {
-                                tCognome.Text = tCognome.Text + rt1.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ')[k];
+                                tCognome.Text = (tCognome.Text + " " + rt1.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ')[k]).Trim();
                             }
                         }
 
@@ -191,7 +196,7 @@ namespace GestGareC_View
                         tNome.Text = rt .Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ')[rt.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ').Length - 1];
                         for (int k = 0; k < rt.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ').Length - 1; k++)
                         {
-                            tCognome.Text = tCognome.Text + rt.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ')[k];
+                            tCognome.Text = (tCognome.Text + " " + rt.Rows[0]["Cognome_Nome"].ToString().Trim().Split(' ')[k]).Trim();
                         }
                         tCF.Text = rt.Rows[0]["Codice_Fiscale"].ToString().Trim();
                         dtDataNascita.SelectedDate = Convert.ToDateTime(rt.Rows[0]["Data_Nascita"].ToString().Trim());
