@@ -16,6 +16,7 @@ namespace GestGareC_View
     public partial class Assistenza : Page
     {
         private UserController _controller; // Controller per la logica dell'applicazione
+        private bool _ultimoInvioRiuscito; // Esito dell'ultimo invio email
 
         public Assistenza()
         {
@@ -44,6 +45,7 @@ namespace GestGareC_View
 
         public void InviaEmailConAllegato(string smtpServer, int smtpPort, string username, string password, string destinatario, string oggetto, string corpo, string percorsoAllegato)
         {
+            _ultimoInvioRiuscito = false;
             try
             {
                 var email = new MimeMessage();
@@ -74,6 +76,7 @@ namespace GestGareC_View
                     client.Authenticate(username, password);
                     client.Send(email);
                     client.Disconnect(true);
+                    _ultimoInvioRiuscito = true;
                 }
             }
             catch (Exception ex)
@@ -106,7 +109,8 @@ namespace GestGareC_View
             messaggio = messaggio + "\n";
             messaggio = messaggio + new System.Windows.Documents.TextRange(editor.Document.ContentStart, editor.Document.ContentEnd).Text;
             InviaEmailConAllegato("smtps.aruba.it", 465, "sender@mail.example", "YOUR_SMTP_PASSWORD", "contact@mail.example", tOggetto.Text, messaggio, file.Content.ToString().Trim());
-            MessageBox.Show("Richiesta inviata, grazie!");
+            if (_ultimoInvioRiuscito)
+                MessageBox.Show("Richiesta inviata, grazie!");
         }
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
