@@ -212,7 +212,7 @@ namespace GestGareC_View
                 {
                     decimal piattelliserie;
                     isnum = decimal.TryParse(gara.Rows[0]["PiattelliSerie"].ToString().Trim(), out piattelliserie);
-                    if (isnum)
+                    if (isnum && piattelliserie != 0)
                     {
                         decimal serie = piattelli / piattelliserie;
                         for (int i = 1; i <= serie; i++)
@@ -1077,6 +1077,7 @@ namespace GestGareC_View
             var nomesquadra = "";
             var stamparigasquadra = "";
             var progrigastampa = 0;
+            if (Classifica == null) return;
             for (int i = 0; i < Classifica.Rows.Count; i++)
             {
                 // A team block is the member rows followed by one row whose Squadra is filled in.
@@ -1129,10 +1130,10 @@ namespace GestGareC_View
                             // The field columns read below run up to the larger of the last
                             // selected series and the number of configured fields. With 6 fields
                             // and "alla serie" 5, fields 1 to 6 are read. Each step uses campi row
-                            // serie-1, so that row must exist.
+                            // serie-1, so the loops stop at the last configured field.
                             if (campi.Rows.Count > massimaserie) massimaserie = campi.Rows.Count;
 
-                            for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie; serie++)
+                            for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie && serie <= campi.Rows.Count; serie++)
                             {
                                 // Priority rankings name their per-field columns "C" plus the
                                 // field code, for example "C3", instead of "Serie3".
@@ -1142,7 +1143,7 @@ namespace GestGareC_View
                             // configured than the last selected series.
                             if (campi.Rows.Count < Convert.ToInt32(cAllaSerieSquadra.Text))
                             {
-                                for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie; serie++)
+                                for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie && serie <= campi.Rows.Count; serie++)
                                 {
                                     stamparigasquadra = stamparigasquadra + Classifica.Rows[x]["CA" + campi.Rows[serie - 1]["Campo"].ToString().Trim()].ToString().Trim() + "|";
                                 }
@@ -1219,6 +1220,7 @@ namespace GestGareC_View
 
         private void bExcelClassifica_Click(object sender, RoutedEventArgs e)
         {
+            if (cGruppo.SelectedIndex < 0) return;
             // Writes one row holding "year-event-group". The report program then reads the ranking
             // itself for the Excel export.
             var sel = "insert into gestgaredb.stampetestata (Descrizione, TipoFunzione) values ('STAMPA CLASSIFICA','classifichesquadra')";
@@ -1269,16 +1271,16 @@ namespace GestGareC_View
                    MainWindow.glo.anno.ToString() + " and gara = " + MainWindow.glo.gara.ToString());
                             DataTable ClassificaQuery = new DataTable();
                             DataTable Classifica = new DataTable();
-                            // The ranking is read again to find the shooter's keys. The grid's
-                            // SelectedIndex is used as a row index, so this run must return the
-                            // rows in the same order as the grid. This call always asks for the
-                            // final ranking.
+                            // The ranking is read again to find the shooter's keys. The row's
+                            // Posizione, numbered in query order, is used as a row index, so this
+                            // run must return the rows in the same order as the grid's query. This
+                            // call uses the same final flag as the grid.
                             if (Programma.Rows[0][0].ToString().Trim() == "0")
                             {
                                 ClassificaQuery = MainWindow._controller._05_Classifica(MainWindow.glo.anno, MainWindow.glo.gara,
                             Convert.ToInt32(cGruppo.Items[cGruppo.SelectedIndex].ToString().Trim().Split('-')[0].Trim()),
                             cDallaSerie.Text, cAllaSerie.Text, 0,
-                            (cbSquadra.SelectedIndex < 0 ? "" : cbSquadra.Items[cbSquadra.SelectedIndex].ToString().Trim()), false, "T", true,-1);
+                            (cbSquadra.SelectedIndex < 0 ? "" : cbSquadra.Items[cbSquadra.SelectedIndex].ToString().Trim()), false, "T", (bool)chFinale.IsChecked,-1);
                             }
                             else
                             {
@@ -1292,9 +1294,10 @@ namespace GestGareC_View
                             // Columns 0 and 1 of the query are the entry number and the re-entry
                             // number, which are not shown in the grid. They are passed with the
                             // bib to the results page through MainWindow statics.
-                            var progressivo = ClassificaQuery.Rows[grid.SelectedIndex][0].ToString().Trim();
-                            var Reiscriozione = ClassificaQuery.Rows[grid.SelectedIndex][1].ToString().Trim();
-                            var Pettorale = ClassificaQuery.Rows[grid.SelectedIndex]["Pettorale"].ToString().Trim();
+                            int indice = Convert.ToInt32(posizione) - 1;
+                            var progressivo = ClassificaQuery.Rows[indice][0].ToString().Trim();
+                            var Reiscriozione = ClassificaQuery.Rows[indice][1].ToString().Trim();
+                            var Pettorale = ClassificaQuery.Rows[indice]["Pettorale"].ToString().Trim();
                             MainWindow.progressivoselezionato = Convert.ToInt32(progressivo);
                             MainWindow.reiscrizioneselezionato = Reiscriozione;
                             MainWindow.pettoraledaclassifica = Pettorale;
@@ -1393,6 +1396,7 @@ namespace GestGareC_View
             // -1.
             Classifica = MainWindow._controller._05_ClassificaSpeciale(MainWindow.glo.anno, MainWindow.glo.gara,
             cGruppoSpeciale.Items[cGruppoSpeciale.SelectedIndex].ToString().Trim().Split('-')[0].Trim(), cDallaSerieSpeciale.Text, cAllaSerieSpeciale.Text, 0);
+            if (Classifica == null) return;
 
             var ClassificaDef = new DataTable();
 
@@ -1800,6 +1804,7 @@ namespace GestGareC_View
             var nomesquadra = "";
             var stamparigasquadra = "";
             var progrigastampa = 0;
+            if (Classifica == null) return;
             // The dialog returned a non-empty string, which is read here as the number of teams to
             // include. Convert.ToInt32 throws if the text is not an integer.
             int remaining = Convert.ToInt32(InputBoxDialog.risultato);
@@ -1847,13 +1852,13 @@ namespace GestGareC_View
                             var massimaserie = Convert.ToInt32(cAllaSerieSquadra.Text);
                             if (campi.Rows.Count > massimaserie) massimaserie = campi.Rows.Count;
 
-                            for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie; serie++)
+                            for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie && serie <= campi.Rows.Count; serie++)
                             {
                                 stamparigasquadra = stamparigasquadra + Classifica.Rows[x]["C" + campi.Rows[serie - 1]["Campo"].ToString().Trim()].ToString().Trim() + "|";
                             }
                             if (campi.Rows.Count < Convert.ToInt32(cAllaSerieSquadra.Text))
                             {
-                                for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie; serie++)
+                                for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie && serie <= campi.Rows.Count; serie++)
                                 {
                                     stamparigasquadra = stamparigasquadra + Classifica.Rows[x]["CA" + campi.Rows[serie - 1]["Campo"].ToString().Trim()].ToString().Trim() + "|";
                                 }
@@ -2167,9 +2172,9 @@ namespace GestGareC_View
                             string nomecol = ClassificaQuery.Columns[i].ColumnName;
                             Classifica.Columns.Add(nomecol);
                         }
-                        // Gruppo is the last column. The comparison and print loops that stop at
-                        // Count - 1 leave it out of the text, because the group number is already
-                        // the third field.
+                        // Gruppo is the last column. The print loop that stops at Count - 1
+                        // leaves it out of the text, because the group number is already the
+                        // third field.
                         Classifica.Columns.Add("Gruppo");
 
                     }
@@ -2256,7 +2261,7 @@ namespace GestGareC_View
                 {
                     var testo = "";
                     testo = lAnno.Content + "|" + lGara.Content + "|" + Classifica.Rows[i]["Gruppo"].ToString().Trim() + "|";
-                    for (int j = 0; j < Classifica.Columns.Count - 1; j++)
+                    for (int j = 0; j < Classifica.Columns.Count; j++)
                     {
                         testo = testo + Classifica.Rows[i][j].ToString().Trim().Replace('|', ' ') + "|";
 
@@ -2293,7 +2298,7 @@ namespace GestGareC_View
                 var versioningriga = "";
                 versioningriga = lAnno.Content + "|" + lGara.Content + "|" + Classifica.Rows[i]["Gruppo"].ToString().Trim() + "|";
                 // Version rows include every column, so they end with the group number twice. The
-                // comparison above builds its text without the last column.
+                // comparison above builds its text the same way.
                 for (int j = 0; j < Classifica.Columns.Count; j++)
                 {
                     versioningriga = versioningriga + Classifica.Rows[i][j].ToString().Trim().Replace('|', ' ') + "|";
