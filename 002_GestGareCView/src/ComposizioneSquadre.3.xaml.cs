@@ -629,9 +629,8 @@ namespace GestGareC_View
                     return false;
                 }
                
-                // Also reached when the controller returns false, so a failed write still reports
-                // true here without a message.
-                return true;
+                // Reached when the controller returns false, so a failed write reports false.
+                return false;
             }
             catch (System.Exception ex)
             {
