@@ -313,8 +313,8 @@ namespace GestGareC_View
                 // progressive box.
                 if (tNome[indice].Text.ToString().Trim() == "") progr = 0;
 
-                // Same name as the last successful write: the row is not written again.
-                if (gloN == tNome[indice].Text.ToString().Trim()) return;
+                // A placement with the same name as the last successful write is not written again.
+                if (progr > 0 && gloN == tNome[indice].Text.ToString().Trim()) return;
 
 
                 // Looks for the same competitor on the same day in any squad/position other than
