@@ -248,7 +248,7 @@ namespace GestGareC_View
                 s = 1;
                 if (giorno > 1)
                 {
-                    s = 0;
+                    s = 1;
                     for (int i = 1; i < giorno; i++) s += MainWindow.glo.serieGiorno[i];
                 }
                 xDatTab.Rows[0]["SerieIniz"] = s;
@@ -415,7 +415,7 @@ namespace GestGareC_View
                 if (giorno > 1)
                 {
                     // s starts at 1 and is not reset, so day 3 with serieGiorno[1]=4 and
-                    // serieGiorno[2]=5 gives 1+4+5=10, one more than _04_SequenzaAutomatica
+                    // serieGiorno[2]=5 gives 1+4+5=10, the same as _04_SequenzaAutomatica
                     // computes for the same day.
                     for (int i = 1; i < giorno; i++) s += MainWindow.glo.serieGiorno[i];
                 }
@@ -745,9 +745,14 @@ namespace GestGareC_View
                 // always runs.
                 if (risultato == 0)    // OK - Scrivo i tiri
                 {
-                    // The save result is ignored, so "MEMORIZZAZIONE OK" is shown even when
-                    // validation inside returns false.
-                    _04_ScriviOrdTir();
+                    // When the save returns false the run stops here, before the success message,
+                    // the display upload and the JSON export.
+                    if (!_04_ScriviOrdTir())
+                    {
+                        lMessaggioOTI.Content = "";
+                        Mouse.OverrideCursor = null;
+                        return;
+                    }
                     lMessaggioOTI.Content = "MEMORIZZAZIONE OK";
                     string ? a1 = "";
                     // invio batterie schermo video
