@@ -329,10 +329,9 @@ namespace GestGareC_View
                         cmp = Convert.ToInt32(DT.Rows[i]["Campo"]);
                         for (int j = 0; j <= riga; j++)
                         {
-                            // The search looks at every row built so far, comment rows included,
-                            // so a squad whose time matches a comment row is written into that
-                            // comment row.
-                            if (DTmo.Rows[j]["Orario"].ToString() == DT.Rows[i]["Orario"].ToString()) nrc = j;
+                            // The search looks only at squad rows (Tipo 1) built so far, so a
+                            // squad whose time matches a comment row gets its own squad row.
+                            if (DTmo.Rows[j]["Tipo"].ToString() == "1" && DTmo.Rows[j]["Orario"].ToString() == DT.Rows[i]["Orario"].ToString()) nrc = j;
                         }
                         if (nrc == -1)
                         {
@@ -370,9 +369,11 @@ namespace GestGareC_View
             int squadra = 0;
             DataView dv = new DataView(DTmo);
             dv.Sort = "Orario";
-            // The sorted copy is used only for display. The write-back in
-            // _0702_scriviMatriceOtiMan indexes DTmo directly, in its own row order.
+            // DTmo is refilled in sorted order, so the write-back in
+            // _0702_scriviMatriceOtiMan indexes the same rows that are displayed.
             DataTable DTor = dv.ToTable();
+            DTmo.Rows.Clear();
+            for (int i = 0; i < DTor.Rows.Count; i++) DTmo.ImportRow(DTor.Rows[i]);
             _0706_ClearCampiOtiMan();
             int pagine = Convert.ToInt32(lPagOtiMan.Content);
             int inizio = (pagine - 1) * numeroRighe;
