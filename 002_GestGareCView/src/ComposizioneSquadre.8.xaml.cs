@@ -49,8 +49,13 @@ namespace GestGareC_View
                 DateTime dataInizio = Convert.ToDateTime(tProgramma.Rows[0]["Data_Inizio"]);
                 DateTime dataFine = Convert.ToDateTime(tProgramma.Rows[0]["Data_Fine"]);
                 OdtApi root = new OdtApi();
-                // Assumes a matching programma2 row exists; with none, Rows[0] throws before any
-                // request is made.
+                // Without a matching programma2 row, a message is shown before any request is
+                // made.
+                if (tCompetition.Rows.Count == 0)
+                {
+                    MessageBox.Show("Codice gara non inserito");
+                    return;
+                }
                 root.competitionCode = tCompetition.Rows[0][0].ToString().Trim();
                 root.so = new List<So>();
                 // Inclusive day loop: a competition running from the 10th to the 12th produces
@@ -94,11 +99,16 @@ namespace GestGareC_View
                     StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
                     try
                     {
-                        // Only a transport failure stops the upload here; an error status from the
-                        // login is still passed on to be parsed as a token response.
+                        // A transport failure or an error status from the login stops the upload
+                        // here.
                         HttpResponseMessage response = await client.PostAsync(url, content);
                         string responseString = await response.Content.ReadAsStringAsync();
                         Console.WriteLine(responseString);
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            MessageBox.Show("Login non riuscito: " + response.StatusCode);
+                            return;
+                        }
                         rr = responseString;
 
                     }
@@ -120,11 +130,22 @@ namespace GestGareC_View
                     // The second call is authorised with the bearer token from the login reply; a
                     // login that returned no token reaches this point anyway.
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ll.Token); StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
-                    // Unlike the login call, this post is not wrapped in a try block, so a network
-                    // error here is not shown in a message box.
-                    HttpResponseMessage response = await client.PostAsync(url, content);
-                    string responseString = await response.Content.ReadAsStringAsync();
-                    MainWindow._controller.WriteToFile(responseString);
+                    // As with the login call, a network error or an error status here is shown in
+                    // a message box.
+                    try
+                    {
+                        HttpResponseMessage response = await client.PostAsync(url, content);
+                        string responseString = await response.Content.ReadAsStringAsync();
+                        MainWindow._controller.WriteToFile(responseString);
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            MessageBox.Show("Invio non riuscito: " + response.StatusCode);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                    }
                 }
             }
         }
@@ -151,6 +172,11 @@ namespace GestGareC_View
                 DateTime dataInizio = Convert.ToDateTime(tProgramma.Rows[0]["Data_Inizio"]);
                 DateTime dataFine = Convert.ToDateTime(tProgramma.Rows[0]["Data_Fine"]);
                 OdtApi root = new OdtApi();
+                if (tCompetition.Rows.Count == 0)
+                {
+                    MessageBox.Show("Codice gara non inserito");
+                    return;
+                }
                 root.competitionCode = tCompetition.Rows[0][0].ToString().Trim();
                 root.so = new List<So>();
                 // Day entries are still produced for every day, so the clearing request covers the
@@ -185,6 +211,11 @@ namespace GestGareC_View
                         HttpResponseMessage response = await client.PostAsync(url, content);
                         string responseString = await response.Content.ReadAsStringAsync();
                         Console.WriteLine(responseString);
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            MessageBox.Show("Login non riuscito: " + response.StatusCode);
+                            return;
+                        }
                         rr = responseString;
                     }
                     catch (Exception ex)
@@ -200,9 +231,20 @@ namespace GestGareC_View
                 {
 
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ll.Token); StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
-                    HttpResponseMessage response = await client.PostAsync(url, content);
-                    string responseString = await response.Content.ReadAsStringAsync();
-                    MainWindow._controller.WriteToFile(responseString);
+                    try
+                    {
+                        HttpResponseMessage response = await client.PostAsync(url, content);
+                        string responseString = await response.Content.ReadAsStringAsync();
+                        MainWindow._controller.WriteToFile(responseString);
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            MessageBox.Show("Invio non riuscito: " + response.StatusCode);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                    }
                 }
             }
 
