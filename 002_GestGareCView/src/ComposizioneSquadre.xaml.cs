@@ -347,12 +347,13 @@ namespace GestGareC_View
             // DTmo holds one firing-order row: time, row type and comment, then four columns per
             // field numbered from 1, e.g. with 2 fields Campo1, CampoA1, Squadra1, Serie1, Campo2,
             // CampoA2, Squadra2, Serie2.
+            DTmo.Clear();
+            DTmo.Columns.Clear();
             DTmo.Columns.Add("Orario", typeof(string));
             DTmo.Columns.Add("Tipo", typeof(int));
             DTmo.Columns.Add("Commento", typeof(string));
-            // Columns are added on every load to the same DataTable instance; a second Loaded
-            // event would try to add names that already exist and DataTable would throw a
-            // DuplicateNameException.
+            // Columns are added on every load to the same DataTable instance; the rows and
+            // columns are cleared first so that a second Loaded event rebuilds them.
             for (int i4 = 1; i4 <= MainWindow.glo.numeroCampi; i4++)
             {
                 DTmo.Columns.Add("Campo" + i4, typeof(int));
