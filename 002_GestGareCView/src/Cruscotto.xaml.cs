@@ -276,16 +276,16 @@ namespace GestGareC_View
 		/// </summary>
 		private void tDenominazioneGara_KeyDown(object sender, KeyEventArgs e)
 		{
-			// The list reloads on every key, and the query reads the text, which may not yet
-			// include the key just pressed.
-			CaricaGare();
+			// The list reloads on every key; the reload is queued so that the query reads the
+			// text after the key just pressed has been applied.
+			Dispatcher.BeginInvoke(new Action(CaricaGare), System.Windows.Threading.DispatcherPriority.Background);
 		}
 
 		private void tDenominazioneGara_PreviewKeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.Key == Key.Back)
 			{
-				CaricaGare();
+				Dispatcher.BeginInvoke(new Action(CaricaGare), System.Windows.Threading.DispatcherPriority.Background);
 			}
 		}
 	}
