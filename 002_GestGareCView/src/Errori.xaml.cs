@@ -53,9 +53,9 @@ namespace GestGareC_View
 
         private void risultati_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Any selection change shows the panel, including the change caused by reloading the
-            // grid, before its fields are refilled on double-click.
-            cv.Visibility = Visibility.Visible;
+            // Any selection change hides the panel, including the change caused by reloading the
+            // grid; it is shown again when its fields are refilled on double-click.
+            cv.Visibility = Visibility.Hidden;
         }
 
         private void button_Click(object sender, RoutedEventArgs e)
@@ -85,6 +85,7 @@ namespace GestGareC_View
                             t2.Text = row.ItemArray[2].ToString().Trim();
                             t3.Text = row.ItemArray[3].ToString().Trim();
                             t4.Text= row.ItemArray[4].ToString().Trim();
+                            cv.Visibility = Visibility.Visible;
 
 
                         }
