@@ -220,7 +220,7 @@ namespace GestGareC_View
 
         private void listCategorie_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            Console.Write(listCategorie.SelectedItem.ToString());
+            Console.Write(listCategorie.SelectedItem?.ToString());
         }
 
         private void listCategorie_Selected(object sender, RoutedEventArgs e)
@@ -259,8 +259,9 @@ namespace GestGareC_View
             dtQualifiche.Rows.Clear();
             dtQualifiche.Columns.Clear();
             dtQualifiche.Columns.Add("Codice");
-            dtQualifiche.Columns.Add("Descrizione");
             dtQualifiche.Columns.Add("Importo", typeof(decimal));
+            dtQualifiche.Columns.Add("Reintegro", typeof(decimal));
+            dtQualifiche.Columns.Add("Descrizione");
             foreach (Elemento el in pippo)
             {
                 if (el.Selezionato == true)
@@ -269,10 +270,11 @@ namespace GestGareC_View
                     // Nome must contain a '-' to split into code and description; without it index
                     // [1] throws.
                     valueRow[0] = el.Nome.Split('-')[0].ToString().Trim();
-                    valueRow[1] = el.Nome.Split('-')[1].ToString().Trim();
+                    valueRow[3] = el.Nome.Split('-')[1].ToString().Trim();
                     // The '.' to ',' swap assumes a comma decimal separator when the string is
                     // converted to the decimal column.
-                    valueRow[2] = this.tImportoIscrizioni.Text.Replace(".",",");
+                    valueRow[1] = this.tImportoIscrizioni.Text.Trim() == "" ? (object)0m : this.tImportoIscrizioni.Text.Replace(".",",");
+                    valueRow[2] = 0;
                     dtQualifiche.Rows.Add(valueRow);
                 }
             }
@@ -724,7 +726,8 @@ namespace GestGareC_View
 
         private void dgCatGruppi_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            // Reads the first selected cell; with no selection, SelectedCells[0] throws.
+            // Reads the first selected cell; with no selection nothing happens.
+            if (dgCatGruppi.SelectedCells.Count == 0) return;
             DataGridCellInfo cell = dgCatGruppi.SelectedCells[0];
             int riga = dgCatGruppi.Items.IndexOf(cell.Item);
             // DisplayIndex is used as the row-view index, which matches only while columns have
