@@ -69,6 +69,10 @@ namespace GestGareC_View
             // reach the concatenated SQL below; anything non-numeric ends the click silently.
             if (!long.TryParse(tGruppoPremio.Text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out gruppoPremio)) return;
             string gruppo = gruppoPremio.ToString(CultureInfo.InvariantCulture);
+            string queryStato = "select Operazione from gestgaredb.premi_consuntivati where idpremio in " +
+                "(select id from gestgaredb.premi where anno = " + MainWindow.glo.anno.ToString() + " and gara = " + MainWindow.glo.gara.ToString() + " and gruppo = " + gruppo + ") order by DataOra DESC";
+            DataTable dtStato = MainWindow._controller.EseguiQuery(queryStato);
+            bConsuntia.Content = (dtStato.Rows.Count > 0 && dtStato.Rows[0][0].ToString().Trim() == "C") ? "Riapri Premio" : "Consuntiva Premio";
             // The button caption doubles as the group's state: "Consuntiva Premio" means the last
             // history entry is not a closing, anything else means reopen. Captions set elsewhere
             // in this class must match this literal exactly.
