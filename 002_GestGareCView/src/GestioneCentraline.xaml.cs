@@ -893,10 +893,16 @@ namespace GestGareC_View
             xBool = int.TryParse(tElfipaBatterie.Text, out x);
             if (x < 10) x = 10;
 
-            // Convert.ToInt32 throws on a non-numeric field count, and nothing here catches it.
+            // A non-numeric field count stops the save and nothing is written.
             // The UPDATE has no WHERE, so it writes every row of IMPOSTAZIONI_INTERFACCE; the
             // settings are treated as a single row.
-            string s = "UPDATE IMPOSTAZIONI_INTERFACCE SET ELFIPAPORTASERIALE='" + SqlText(comboPorteSeriali.Text) + "' , TOTALECAMPI=" + Convert.ToInt32(tElfipaTotaleCampi.Text).ToString() + ", ELFIPAFREQUENZA=" + n.ToString() + ", ELFIPABATTERIE=" + x.ToString();
+            int nTotaleCampi;
+            if (!int.TryParse(tElfipaTotaleCampi.Text, out nTotaleCampi))
+            {
+                MessageBox.Show("Numero campi impianto non valido");
+                return;
+            }
+            string s = "UPDATE IMPOSTAZIONI_INTERFACCE SET ELFIPAPORTASERIALE='" + SqlText(comboPorteSeriali.Text) + "' , TOTALECAMPI=" + nTotaleCampi.ToString() + ", ELFIPAFREQUENZA=" + n.ToString() + ", ELFIPABATTERIE=" + x.ToString();
             xBool = MainWindow._controller.EseguiQueryGenerica(s);
             leggiParametriElfipa();
 
@@ -1042,7 +1048,7 @@ namespace GestGareC_View
         {
             // campiCentralina is read with indexes 1 to campiImpianto, while bCampi is indexed
             // from 0, hence n - 1.
-            for (int n = 1; n <= MainWindow.glo.campiImpianto; n++)
+            for (int n = 1; n <= MainWindow.glo.campiImpianto && n <= bCampi.Length; n++)
             {
 
                 // States: 0 is red, 1 or 2 is green, more than 2 is orange. A negative value
@@ -1316,6 +1322,7 @@ namespace GestGareC_View
             // Scores are read from the Multipull server in tIPEP. Only placed shooters (posizione
             // > 0) in squads from 1 up are read, ordered by field, squad and position.
             DataTable dtp = MainWindow._controller.QueryEP(sq, tIPEP.Text);
+            if (dtp == null) return;
             for (int n = 0; n < dtp.Rows.Count; n++)
             {
                 int nGiornoEP, nCampoEP, nBatteriaEP, nPosizioneEP;
@@ -1423,8 +1430,8 @@ namespace GestGareC_View
 
 
 
-                        // Sorting by POSIZIONE within each squad sets the order in which names are
-                        // picked below.
+                        // Rows are sorted by POSIZIONE within each squad; names are picked below by
+                        // the POSIZIONE value.
                         sq = "SELECT BATTERIA, PETTORALE, POSIZIONE, PIATTELLI FROM RISULTATI WHERE N_CAMPO=" + nCampo.ToString() + " ORDER BY BATTERIA DESC, POSIZIONE";
 
 
@@ -1488,10 +1495,9 @@ namespace GestGareC_View
                                     dt.Rows[y]["Batt"] = nBatteria.ToString();
                                     dt.Rows[y]["Pos"] = nPos.ToString();
                                     dt.Rows[y]["Pett"] = nPett.ToString();
-                                    // Names are taken by the row's place in the POSIZIONE order,
-                                    // not by its POSIZIONE value, and sNomi holds only six
-                                    // entries.
-                                    dt.Rows[y]["Nome"] = sNomi[o];
+                                    // Names are taken by the POSIZIONE value; sNomi holds only six
+                                    // entries, so a higher position gets no name.
+                                    dt.Rows[y]["Nome"] = nPos <= sNomi.Length ? sNomi[nPos - 1] : "";
                                     dt.Rows[y]["Piattelli"] = piatt;
                                     dt.Rows[y]["Totale"] = nTot;
                                     y++;
