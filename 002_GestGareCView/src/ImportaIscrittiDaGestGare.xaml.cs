@@ -71,8 +71,9 @@ namespace GestGareC_View
         {
             decimal numero;
             bool flag;
-            if (string.IsNullOrWhiteSpace(valore)
-                || decimal.TryParse(valore, NumberStyles.Float, CultureInfo.InvariantCulture, out numero)
+            if (string.IsNullOrWhiteSpace(valore))
+                return "NULL";
+            if (decimal.TryParse(valore, NumberStyles.Float, CultureInfo.InvariantCulture, out numero)
                 || bool.TryParse(valore, out flag))
                 return valore;
             return "'" + TestoSql(valore) + "'";
@@ -412,10 +413,12 @@ namespace GestGareC_View
                 if (!ricito)
                 {
                     System.Windows.MessageBox.Show("ERRORE : " + sqlins);
+                    continue;
                 }
 
                 sqlins = "select * from gestgaredb.iscrizioni order by id desc limit 0,1";
                 var dtLastIscrizioni = MainWindow._controller.EseguiQuery(sqlins);
+                if (dtLastIscrizioni.Rows.Count == 0) continue;
 
                 for (int j = 1; j < 10; j++)
                 {
@@ -425,7 +428,6 @@ namespace GestGareC_View
                         ricito = MainWindow._controller.EseguiQueryGenerica(sqlins);
                     }
                 }
-                if (dtLastIscrizioni.Rows.Count == 0) continue;
 
                 for (int j = 1; j <= 3; j++)
                 {
