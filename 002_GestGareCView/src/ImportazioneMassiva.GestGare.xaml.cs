@@ -234,7 +234,7 @@ namespace GestGareC_View
             {
                 sql = "Insert into gestgaredb.gruppi (IdGara, Anno, Gara, Tipo, Gruppo, Descrizione, TipoFinale, Online) values (";
                 sql = sql + dtProgr.Rows[0][0].ToString().Trim() + " , " + tAnno.Text + ", " + gara + " , ";
-                sql = sql + "'C'," + ds4.Tables[0].Rows[i]["Gruppo"].ToString().Trim() + ", '" + ds4.Tables[0].Rows[i]["Descrizione"].ToString().Trim() + "',";
+                sql = sql + "'C'," + ds4.Tables[0].Rows[i]["Gruppo"].ToString().Trim() + ", '" + MainWindow._controller.Safe(ds4.Tables[0].Rows[i]["Descrizione"].ToString().Trim()) + "',";
                 sql = sql + "'" + ds4.Tables[0].Rows[i]["TipoFinale"].ToString().Trim() + "','S')";
                 risposta = MainWindow._controller.EseguiQueryGenerica(sql);
 
@@ -337,7 +337,7 @@ namespace GestGareC_View
                     Tipo, Riservato, GruppoPremioRiservato, NumeroPremiRiservato, Importo_Lordo_Riservati, Giorno)
                     values (" + dtProgr.Rows[0][0].ToString().Trim() + ", " + tAnno.Text + ", " + gara + " , " + ds1.Tables[0].Rows[riga2]["Gruppo"].ToString().Trim() + @",
                     " + ds1.Tables[0].Rows[riga2]["Numero_Premi"].ToString().Trim() + @",  
-                    '" + MainWindow._controller.Safe(ds1.Tables[0].Rows[riga2]["Descrizione"].ToString().Trim()) + "', " + imponibile.ToString() + ", ";
+                    '" + MainWindow._controller.Safe(ds1.Tables[0].Rows[riga2]["Descrizione"].ToString().Trim()) + "', " + imponibile.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ";
 
                 sql = sql + ds1.Tables[0].Rows[riga2]["Ritenuta_Acconto"].ToString().Trim() + ", " + ds1.Tables[0].Rows[riga2]["Reintegro"].ToString().Trim() + @",
                     'N','',0,'" + ds1.Tables[0].Rows[riga2]["TipoFinale"].ToString().Trim() + "', '" + ds1.Tables[0].Rows[riga2]["ClaSpe"].ToString().Trim() + @"',
@@ -422,7 +422,7 @@ namespace GestGareC_View
                         DataTable dtid = MainWindow._controller.EseguiQuery(sql);
 
                         int n_seq = 0;
-                        for (int k = 1 + (nu - 1) * 8; k <= (1 + (nu - 1) * 8 + 8); k++)
+                        for (int k = 1 + (nu - 1) * 8; k < (1 + (nu - 1) * 8 + 8); k++)
                         {
                             if (SI.Tables[0].Rows[riga4]["Seq" + k.ToString()].ToString().Trim() != "")
                             {
@@ -458,13 +458,14 @@ namespace GestGareC_View
                     data = data.Split('/')[2] + "-" + data.Split('/')[1] + "-" + data.Split('/')[0];
                 }
 
-                sql = @"insert into gestgaredb.iscrizioni (idgara, anno, gara, Progressivo, Reiscrizione, Codice, Pettorale_Pre,Cognome_Nome,Tessera, Tipo_Tessera, Categoria, Qualifica, Importo_Iscrizione, Importo_Rif_Reintegro, Fucile, Cartucce, Calibro, Importo_Servizio_Campo, Squadra, Cat_Squadra, Data_Nascita) values (" + dtProgr.Rows[0][0].ToString().Trim() + " , " + tAnno.Text + ", " + gara + ", " + ds3.Tables[0].Rows[riga]["Progressivo"].ToString() + ", " + ds3.Tables[0].Rows[riga]["Reiscrizione"].ToString() + ", " + ((ds3.Tables[0].Rows[riga]["Codice"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Codice"].ToString()) + ", " + ((ds3.Tables[0].Rows[riga]["Pettorale_Pre"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Pettorale_Pre"].ToString()) + ", '" + ds3.Tables[0].Rows[riga]["Cognome_Nome"].ToString().Replace("'", "\\'") + "','" + ds3.Tables[0].Rows[riga]["Tessera"].ToString().Replace("'", "\\'") + "', '" + ds3.Tables[0].Rows[riga]["Tipo_Tessera"].ToString().Replace("'", "\\'") + "', '" + ds3.Tables[0].Rows[riga]["Categoria"].ToString().Replace("'", "\\'") + "', '" + (ds3.Tables[0].Rows[riga]["Qualifica"].ToString() == "SSS" ? "" : ds3.Tables[0].Rows[riga]["Qualifica"].ToString().Replace("'", "\\'")) + "', " + ds3.Tables[0].Rows[riga]["Importo_Iscrizione"].ToString().Replace(",", ".") + ", " + ds3.Tables[0].Rows[riga]["Importo_Rif_Reintegro"].ToString().Replace(",", ".") + ", '" + ds3.Tables[0].Rows[riga]["Fucile"].ToString().Replace("'", "\\'") + "', '" + ds3.Tables[0].Rows[riga]["Cartucce"].ToString().Replace("'", "\\'") + "', " + ((ds3.Tables[0].Rows[riga]["Calibro"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Calibro"].ToString().Replace(",", ".")) + ", " + ((ds3.Tables[0].Rows[riga]["Importo_Servizio_Campo"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Importo_Servizio_Campo"].ToString().Replace(",", ".")) + ", '" + ds3.Tables[0].Rows[riga]["Squadra"].ToString().Replace("'", "\\'") + "', '" + ds3.Tables[0].Rows[riga]["Cat_Squadra"].ToString().Replace("'", "\\'") + "', " + ((ds3.Tables[0].Rows[riga]["Data_Nascita"].ToString().Trim() != "") ? "'" + data + "'" : "null") + ") ";
+                sql = @"insert into gestgaredb.iscrizioni (idgara, anno, gara, Progressivo, Reiscrizione, Codice, Pettorale_Pre,Cognome_Nome,Tessera, Tipo_Tessera, Categoria, Qualifica, Importo_Iscrizione, Importo_Rif_Reintegro, Fucile, Cartucce, Calibro, Importo_Servizio_Campo, Squadra, Cat_Squadra, Data_Nascita) values (" + dtProgr.Rows[0][0].ToString().Trim() + " , " + tAnno.Text + ", " + gara + ", " + ds3.Tables[0].Rows[riga]["Progressivo"].ToString() + ", " + ds3.Tables[0].Rows[riga]["Reiscrizione"].ToString() + ", " + ((ds3.Tables[0].Rows[riga]["Codice"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Codice"].ToString()) + ", " + ((ds3.Tables[0].Rows[riga]["Pettorale_Pre"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Pettorale_Pre"].ToString()) + ", '" + ds3.Tables[0].Rows[riga]["Cognome_Nome"].ToString().Replace("'", "\\'") + "','" + ds3.Tables[0].Rows[riga]["Tessera"].ToString().Replace("'", "\\'") + "', '" + ds3.Tables[0].Rows[riga]["Tipo_Tessera"].ToString().Replace("'", "\\'") + "', '" + ds3.Tables[0].Rows[riga]["Categoria"].ToString().Replace("'", "\\'") + "', '" + (ds3.Tables[0].Rows[riga]["Qualifica"].ToString() == "SSS" ? "" : ds3.Tables[0].Rows[riga]["Qualifica"].ToString().Replace("'", "\\'")) + "', " + ((ds3.Tables[0].Rows[riga]["Importo_Iscrizione"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Importo_Iscrizione"].ToString().Replace(",", ".")) + ", " + ((ds3.Tables[0].Rows[riga]["Importo_Rif_Reintegro"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Importo_Rif_Reintegro"].ToString().Replace(",", ".")) + ", '" + ds3.Tables[0].Rows[riga]["Fucile"].ToString().Replace("'", "\\'") + "', '" + ds3.Tables[0].Rows[riga]["Cartucce"].ToString().Replace("'", "\\'") + "', " + ((ds3.Tables[0].Rows[riga]["Calibro"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Calibro"].ToString().Replace(",", ".")) + ", " + ((ds3.Tables[0].Rows[riga]["Importo_Servizio_Campo"].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Importo_Servizio_Campo"].ToString().Replace(",", ".")) + ", '" + ds3.Tables[0].Rows[riga]["Squadra"].ToString().Replace("'", "\\'") + "', '" + ds3.Tables[0].Rows[riga]["Cat_Squadra"].ToString().Replace("'", "\\'") + "', " + ((ds3.Tables[0].Rows[riga]["Data_Nascita"].ToString().Trim() != "") ? "'" + data + "'" : "null") + ") ";
 
                 risposta = MainWindow._controller.EseguiQueryGenerica(sql);
-                if (!risposta) {   MessageBox.Show("ERRORE : " + sql);  }
+                if (!risposta) {   MessageBox.Show("ERRORE : " + sql); riga++; continue; }
 
                 sql = "select * from gestgaredb.iscrizioni order by id desc limit 0,1";
                 DataTable iscr = MainWindow._controller.EseguiQuery(sql);
+                if (iscr.Rows.Count == 0) { riga++; continue; }
 
                 // prendo ad una ad una le classifiche speciali di squadra
                 for (int i = 1; i < 10; i++)
@@ -479,7 +480,6 @@ namespace GestGareC_View
                 }
 
                 // prendo ad una ad una gli incarichi nei 3 giorni
-                if (iscr.Rows.Count == 0) { riga++; continue; }
 
                 for (int i = 1; i <= 3; i++)
                 {
@@ -487,8 +487,8 @@ namespace GestGareC_View
                     {
                         sql = @"insert into gestgaredb.iscrizioni_giorni (idIscrizioni,Giorno,Specifica,N_Squadra,N_Posizione,Pettorale) values
                                     (" + iscr.Rows[0][0].ToString().Trim() + "," + i.ToString() + " , 'Q'," + ds3.Tables[0].Rows[riga]["N_Squadra" + i.ToString().Trim()].ToString() + " , "
-                                + ds3.Tables[0].Rows[riga]["N_Posizione" + i.ToString().Trim()].ToString() + " , "
-                                + ds3.Tables[0].Rows[riga]["Pettorale" + i.ToString().Trim()].ToString() + ")";
+                                + ((ds3.Tables[0].Rows[riga]["N_Posizione" + i.ToString().Trim()].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["N_Posizione" + i.ToString().Trim()].ToString()) + " , "
+                                + ((ds3.Tables[0].Rows[riga]["Pettorale" + i.ToString().Trim()].ToString() == "") ? "0" : ds3.Tables[0].Rows[riga]["Pettorale" + i.ToString().Trim()].ToString()) + ")";
 
                         risposta = MainWindow._controller.EseguiQueryGenerica(sql);
                     }
@@ -1480,7 +1480,7 @@ namespace GestGareC_View
             DataTable dt10 = MainWindow._controller.EseguiQuery(sql);
             if (dt10.Rows.Count > 0)
             {
-                AdeguaClassificheSpeciali adeg = new AdeguaClassificheSpeciali(DateTime.Now.Year.ToString().Trim(), gara);
+                AdeguaClassificheSpeciali adeg = new AdeguaClassificheSpeciali(tAnno.Text.Trim(), gara);
                 adeg.ShowDialog();
             }
 
