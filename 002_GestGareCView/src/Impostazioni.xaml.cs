@@ -282,6 +282,16 @@ namespace GestGareC_View
                 inglese.IsChecked = true;
             }
 
+            if (dtset.Rows[0]["AbilStampaStatino"].ToString().Trim() != "")
+            {
+                ccAbilStampaStatino.IsChecked = dtset.Rows[0]["AbilStampaStatino"].ToString().Trim() == "S" ? true : false;
+            }
+
+            if (dtset.Rows[0]["FormatoData"].ToString().Trim() != "")
+            {
+                cbFormatoData.Text = dtset.Rows[0]["FormatoData"].ToString().Trim();
+            }
+
         }
 
         private void Lingua_Checked(object sender, RoutedEventArgs e)
@@ -576,6 +586,8 @@ namespace GestGareC_View
                 // The logo is limited to 549 x 398 px. For example 500 x 398 is accepted and 550 x
                 // 300 is rejected. The image is disposed before the path is stored, which releases
                 // the file lock.
+                try
+                {
                 using (System.Drawing.Image img = System.Drawing.Image.FromFile(fileName))
                 using (Bitmap bmp = new Bitmap(120, 120, PixelFormat.Format32bppArgb))
                 {
@@ -585,6 +597,12 @@ namespace GestGareC_View
                                                        " Dimensioni Massime:  549 x 398 px");
                         return;
                     }
+                }
+                }
+                catch (Exception)
+                {
+                    System.Windows.MessageBox.Show("Il formato immagine non è corretto.");
+                    return;
                 }
 
                 tLogo.Text = dlg.FileName;
@@ -689,8 +707,18 @@ namespace GestGareC_View
                 {
                     var content = new System.Net.Http.StringContent(json, System.Text.Encoding.UTF8, "application/json");
 
-                    var response = await client.PostAsync(url, content);
-                    var responseString = await response.Content.ReadAsStringAsync();
+                    System.Net.Http.HttpResponseMessage response;
+                    string responseString;
+                    try
+                    {
+                        response = await client.PostAsync(url, content);
+                        responseString = await response.Content.ReadAsStringAsync();
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                        return;
+                    }
 
                     // Se arriva 400, responseString sarà già il JSON
                     if (response.StatusCode == System.Net.HttpStatusCode.BadRequest)
@@ -827,6 +855,8 @@ namespace GestGareC_View
             {
                 string fileName = dlg.FileName;
 
+                try
+                {
                 using (System.Drawing.Image img = System.Drawing.Image.FromFile(fileName))
                 using (Bitmap bmp = new Bitmap(120, 120, PixelFormat.Format32bppArgb))
                 {
@@ -839,6 +869,12 @@ namespace GestGareC_View
                                                        " La lunghezza immagine è diversa dall'altezza.");
                         return;
                     }
+                }
+                }
+                catch (Exception)
+                {
+                    System.Windows.MessageBox.Show("Il formato immagine non è corretto.");
+                    return;
                 }
 
                 // Crea nome file nuovo: dataora_nomeSorgente nella stessa cartella del sorgente
