@@ -296,7 +296,9 @@ namespace GestGareC_View
                             " and Reiscrizione = '" + _SqlTesto(tReiscrizione.Text) + "'");
 
                         //verifica se non inserendo questo iscritto supero il massimo
-                        if (dt.Rows.Count == 0)
+                        if (dt.Rows.Count == 0 || !string.Equals(dt.Rows[0]["Squadra"].ToString().Trim(), cSquadra.Text.Trim(), StringComparison.OrdinalIgnoreCase)
+                            || !string.Equals(dt.Rows[0]["Cat_Squadra"].ToString().Trim(), tCatSquadra.Text.Trim(), StringComparison.OrdinalIgnoreCase)
+                            || Convert.ToString(dt.Rows[0]["Criteri_Squadra"]).Trim() != cs.ToString())
                         {
                             string getmaxsquadra = "SELECT COUNT(*) FROM ISCRIZIONI WHERE IDGARA=" + MainWindow.glo.idgara.ToString() +
                                 " AND SQUADRA='" + _SqlTesto(cSquadra.Text) + "'  " +
@@ -614,7 +616,7 @@ namespace GestGareC_View
                 if (!importazione) MessageBox.Show("Memorizzazione completata");
 
 
-                svuotaclaspe();
+                if (statinofatto) svuotaclaspe();
                 popolaiscritti();
                 _01_caricaComboSquadre();
                 _01_caricaComboGruppiSorteggio();
