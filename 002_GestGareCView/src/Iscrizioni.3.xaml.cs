@@ -289,7 +289,7 @@ namespace GestGareC_View
             DataTable dati = MainWindow._controller.EseguiQuery($@"select Cognome_Nome 'Tiratore', Tessera,DATE_FORMAT(Data_Nascita,'%d/%m/%Y') 'Data di Nascita', (select Categoria from quariza.tiratoririga b where a.Tessera = b.Tessera and Specialita = '" + sqlEsc(codice_specialita) + "') 'Categoria', \r\n" +
                 @"(select Qualifica from quariza.tiratoririga b where a.Tessera = b.Tessera and Specialita = '" + sqlEsc(codice_specialita) + "' ) 'Qualifica',\r\n" +
                 @"a.Societa 'Codice Soc', b.ragionesociale 'Descrizione Soc', (select d.Regione from quariza.comuni c, quariza.province d where c.Provincia = d.codice and 
-                c.CodiceIstat = b.codiceistat limit 0,1) 'Regione', a.Anno
+                c.CodiceIstat = b.codiceistat limit 0,1) 'Regione', a.Anno, a.Sesso
                 from quariza.tiratoritestata a, quariza.societa b  where Tessera like '%" + sqlEsc(tTessera.Text) + "%' and a.Societa = b.codice order by Cognome_Nome");
             if (dati == null) return;
             dgFiltroTiratori.ItemsSource = dati.DefaultView;
@@ -333,16 +333,16 @@ namespace GestGareC_View
         private void _90_GeneraIscrittiCasuali(int modo, int numero, int nsquadre, int nazioni)
         {
             // The wait cursor is cleared on every exit path below, including the early return and
-            // the IOException handler.
+            // the exception handler.
             System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
             try
             {
                 if (nsquadre == 0) nsquadre = 10;
                 int ns = nsquadre;
                 // From here on, ns is the number of shooters per team and nsquadre is the number
-                // of teams. For example, 50 shooters with ns = 10 gives 5 teams. When numero is
-                // smaller than ns, the division gives 0 and the team arrays are empty.
-                nsquadre = numero / ns;
+                // of teams. For example, 50 shooters with ns = 10 gives 5 teams. The division
+                // rounds up, so a partial last team still gets its own slot.
+                nsquadre = (numero + ns - 1) / ns;
                 string[] Squadre;
                 string[] Categorie_Squadre;
                 Squadre = new string[nsquadre];
@@ -594,7 +594,6 @@ namespace GestGareC_View
                         isc.Rows[0]["EscludeReintegro"] = "0";
                         isc.Columns.Add("Status", typeof(int));
                         isc.Rows[0]["Status"] = 0;
-                        read_gara = MainWindow._controller._02C_ScriviIscrizioni(isc);
                         isc.Columns.Add("IndirizzoEmail", typeof(string));
                         isc.Rows[0]["IndirizzoEmail"] = "";
                         read_gara = MainWindow._controller._02C_ScriviIscrizioni(isc);
@@ -614,7 +613,7 @@ namespace GestGareC_View
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 System.Windows.MessageBox.Show("Operazione completata. In totale ci sono " + count.ToString() + " iscritti");
             }
-            catch (System.IO.IOException ex)
+            catch (Exception ex)
             {
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 System.Windows.MessageBox.Show(ex.Message);
