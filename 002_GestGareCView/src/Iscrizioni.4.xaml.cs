@@ -33,6 +33,12 @@ namespace GestGareC_View
                 // remainder, so 32 still gives 6.
                 if (modo == 2)
                     nsquadre = numero / mSquadre; //NSquadre
+                if (nsquadre == 0)
+                {
+                    System.Windows.Input.Mouse.OverrideCursor = null;
+                    System.Windows.MessageBox.Show("Numero di iscritti inferiore al numero di tiratori per squadra");
+                    return;
+                }
 
                 // Both arrays are sized to the team count, and cpSquadre never goes past it
                 // because the draw loop stops when cpSquadre reaches nsquadre.
@@ -325,7 +331,7 @@ namespace GestGareC_View
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 System.Windows.MessageBox.Show("Operazione completata. In totale ci sono " + iscrtotal.ToString() + " iscritti");
             }
-            catch (IOException ex)
+            catch (Exception ex)
             {
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 MainWindow._controller._99_ScriviErrore(MainWindow.glo.idgara, "Iscrizioni", "_91_GeneraIscrittiCasualiSquadre", ex.Message);
@@ -497,8 +503,8 @@ namespace GestGareC_View
                 // separator.
                 strRiga += "||" + printLimit.ToString().Trim() + "|" + tTxt.Rows[i][13].ToString().Trim().Replace("|", "") + "|";
                 // The row number i is the line order within the print header. Single quotes are
-                // backslash-escaped for the SQL string literal.
-                SQL = " insert into gestgaredb.stamperiga values (" + tResult.Rows[0][0].ToString().Trim() + " , " + i.ToString() + " , '" + strRiga.Replace("'", "\\'") + "')";
+                // backslash-escaped, and backslashes doubled, for the SQL string literal.
+                SQL = " insert into gestgaredb.stamperiga values (" + tResult.Rows[0][0].ToString().Trim() + " , " + i.ToString() + " , '" + sqlEscape(strRiga) + "')";
                 xOk = MainWindow._controller.EseguiQueryGenerica(SQL);
 
             }
