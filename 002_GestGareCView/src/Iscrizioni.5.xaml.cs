@@ -241,10 +241,11 @@ namespace GestGareC_View
 
                             // Only successful writes are counted. The counter is set once, before
                             // the team loop, so the limit applies to the total across all pairs
-                            // and both sexes. The break below leaves only the shooter loop.
+                            // and both sexes. The break below leaves only the shooter loop, and a
+                            // successful write ends the pass, so each team gets one shooter per sex.
                             if (xBool) iSquadra++;
 
-                            if (iSquadra >= maxIscrittiCasuali)
+                            if (xBool || iSquadra >= maxIscrittiCasuali)
                                 break;
                         }
                         else
