@@ -169,6 +169,7 @@ namespace GestGareC_View
             if (_datocodice.Rows.Count == 0)
             {
                 _02_ClearIscritti();
+                leggo = false;
                 MessageBox.Show("Il Tiratore Non Esiste");
             }
             else
@@ -649,11 +650,7 @@ namespace GestGareC_View
                     if (Convert.ToInt32(dati2.Rows[0][0].ToString()) == MainWindow.glo.massimoCompBatteria)
                     {
                         gg1 = 1;
-                        squadra = 0;
-                        // The squad to close is read again from tNSquadra, not from the squadra
-                        // argument; if that field is not numeric, the close request carries squad
-                        // 0.
-                        xBool = int.TryParse(tNSquadra.Text, out squadra);
+                        // The squad to close is the squadra argument that was just filled.
                         dati.Rows.Clear();
                         dati.Columns.Clear();
                         dati.Rows.Add();
