@@ -76,7 +76,10 @@ namespace GestGareC_View
                                                             sql = "select * from gestgaredb.batterie_posizione where IDBatteria = " + dtIdBatteria.Rows[0][0].ToString().Trim() + " and Progressivo = " + dtProg.Rows[0][0].ToString().Trim() + " and Reiscrizione = " + dtProg.Rows[0][1].ToString().Trim();
                                                             var dtEsiste = _controller.EseguiQuery(sql);
                                                             if (dtEsiste.Rows.Count == 0)
+                                                            {
                                                                 sql = "insert into gestgaredb.batterie_posizione (IdBatteria, Posizione,Progressivo, Reiscrizione,Pettorale,Piattelli1,Piattelli2,Buoni,Zeri,Stato,Macchina)\r\n                                          values (" + dtIdBatteria.Rows[0][0].ToString().Trim() + ", " + t2.Rows[j]["Posizione"].ToString() + " , " + dtProg.Rows[0][0].ToString().Trim() + " , " + dtProg.Rows[0][1].ToString().Trim() + ", '" + t2.Rows[j]["BibNo"].ToString() + "' , '" + t2.Rows[j]["Piattelli"].ToString() + "', '', '" + t2.Rows[j]["Buoni"].ToString() + "', null,'','')";
+                                                                _controller.EseguiQuery(sql);
+                                                            }
                                                             else
                                                             {
                                                                 sql = "select ID from gestgaredb.batterie_posizione where Progressivo = " + dtProg.Rows[0][0].ToString().Trim() + " and Reiscrizione = " + dtProg.Rows[0][1].ToString().Trim() + " and IDBatteria in (Select ID from gestgaredb.batterie where anno =  " + t1.Rows[i]["Anno"].ToString().Trim() + " and Gara = " + t1.Rows[i]["Gara"].ToString().Trim() + " and CampoFisico = " + t1.Rows[i]["CampoFisico"].ToString().Trim() + " and \r\n                                            Batteria = " + t1.Rows[i]["Batteria"].ToString().Trim() + " and Serie = '" + t1.Rows[i]["Serie"].ToString().Trim() + "')";
@@ -103,7 +106,10 @@ namespace GestGareC_View
                                                             sql = "select * from gestgaredb.batterie_posizione where IDBatteria = " + dtIdBatteria.Rows[0][0].ToString().Trim() + " and Progressivo = " + dtProg.Rows[0][0].ToString().Trim() + " and Reiscrizione = " + dtProg.Rows[0][1].ToString().Trim();
                                                             var dtEsiste = _controller.EseguiQuery(sql);
                                                             if (dtEsiste.Rows.Count == 0)
+                                                            {
                                                                 sql = "insert into gestgaredb.batterie_posizione \r\n\r\n                                            (IdBatteria, Posizione,Progressivo, Reiscrizione,Pettorale,Piattelli1,Piattelli2,Buoni,Zeri,Stato,Macchina)\r\n                                          values (" + dtIdBatteria.Rows[0][0].ToString().Trim() + ", " + t2.Rows[j]["Posizione"].ToString() + " , " + dtProg.Rows[0][0].ToString().Trim() + " , " + dtProg.Rows[0][1].ToString().Trim() + ", '" + t2.Rows[j]["BibNo"].ToString() + "' , '" + t2.Rows[j]["Piattelli"].ToString() + "', '', '" + t2.Rows[j]["Buoni"].ToString() + "', null,'','')";
+                                                                _controller.EseguiQuery(sql);
+                                                            }
                                                             else
                                                             {
                                                                 sql = "select ID from gestgaredb.batterie_posizione where Progressivo = " + dtProg.Rows[0][0].ToString().Trim() + " and Reiscrizione = " + dtProg.Rows[0][1].ToString().Trim() + " and IDBatteria in (Select ID from gestgaredb.batterie where anno =  " + t1.Rows[i]["Anno"].ToString().Trim() + " and Gara = " + t1.Rows[i]["Gara"].ToString().Trim() + " and CampoFisico = " + t1.Rows[i]["CampoFisico"].ToString().Trim() + "\r\n                                                and Serie = '" + ((tiposerie == "J") ? "B" : "SD") + "' and Consuntivata = 0 )";
@@ -351,7 +357,7 @@ else
                         }
                     }
                     glo.aggiornamentoBatteria = 1;
-                    _controller.EseguiQueryGenerica("UPDATE BATTERIE SET AGGIORNATA=1");
+                    _controller.EseguiQueryGenerica("UPDATE BATTERIE SET AGGIORNATA=1 where data=date(now()) AND FLAG_STATO=2 AND AGGIORNATA=0");
                 }
                     dtBatterie.Dispose();
             }
@@ -377,7 +383,7 @@ else
                     xBool = Int32.TryParse(dtEventi.Rows[i]["campo"].ToString(),out int campo);
                     xBool = Int32.TryParse(dtEventi.Rows[i]["codice"].ToString(), out int batteria);
                     DataTable dtgara = _controller.EseguiQuery("Select * from BATTERIE WHERE IDGARA=" + idGara + " AND CAMPOFISICO=" + campo + " AND BATTERIA=" + batteria);
-                    if (dtgara.Rows.Count == 0) { break; }
+                    if (dtgara.Rows.Count == 0) { _controller.EseguiQueryGenerica("DELETE FROM EVENTI WHERE ID=" + dtEventi.Rows[i]["id"].ToString()); continue; }
                     var conv = new DataTable();
                     conv.Rows.Add();
                     conv.Columns.Add("IdGara", typeof(int));
@@ -423,8 +429,8 @@ else
                                 conv.Rows[pos - 1]["Posizione"] = pos;
                                 conv.Rows[pos - 1]["Progressivo"] = prog;
                                 conv.Rows[pos - 1]["Reiscrizione"] = dtpos.Rows[j]["Reiscrizione"].ToString();
-                                conv.Rows[pos - 1]["Buoni"] = dtpos.Rows[j]["Buoni"].ToString();
-                                conv.Rows[pos - 1]["Zeri"] = dtpos.Rows[j]["Zeri"].ToString();
+                                conv.Rows[pos - 1]["Buoni"] = dtpos.Rows[j]["Buoni"];
+                                conv.Rows[pos - 1]["Zeri"] = dtpos.Rows[j]["Zeri"];
                                 conv.Rows[pos - 1]["Piattelli"] = dtpos.Rows[j]["Piattelli1"].ToString();
                             }
                         }
