@@ -196,7 +196,14 @@ namespace GestGareC_View
             // of this refresh, however long the queries take.
             timer.Stop();
 
-            PopolaGriglie();
+            try
+            {
+                PopolaGriglie();
+            }
+            catch (Exception)
+            {
+
+            }
                                     
             timer.Start();
 
@@ -224,6 +231,7 @@ namespace GestGareC_View
 
             // recupero i campi attuali impostati sulle batterie e sparo la datagridview corrispondente
 
+            bool[] usato = new bool[_numerocampi];
             for (int i = 0; i < parametri.Rows.Count; i++)
             {
                 // Each character of Piattelli1 becomes its own column. For example "101" gives
@@ -268,6 +276,7 @@ namespace GestGareC_View
                 int campo = Convert.ToInt32(parametri.Rows[i]["C"].ToString().Trim());
                 if (campo < 1 || campo > _numerocampi)
                     continue;
+                usato[campo - 1] = true;
 
                 Label label = (Label)_labelsAndGrids[campo * 2 - 2];
                 // Columns 0, 1 and 3 are Anno, Gara and the Campo name, in the order of the query
@@ -362,6 +371,14 @@ namespace GestGareC_View
                         }
                     }
                 }
+            }
+
+            for (int c = 0; c < _numerocampi; c++)
+            {
+                if (usato[c])
+                    continue;
+                ((Label)_labelsAndGrids[c * 2]).Text = "NESSUN DATO";
+                ((DataGridView)_labelsAndGrids[c * 2 + 1]).DataSource = null;
             }
         }
     }
