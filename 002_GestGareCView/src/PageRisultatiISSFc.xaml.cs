@@ -261,12 +261,12 @@ namespace GestGareC_View
                             int prog = progre - 1;
                             if (m > 0)
                             {
-                                for (int qq = 0; qq < 8; qq++)
+                                for (int qq = 0; qq < vnTiratori_c; qq++)
                                 {
                                     // Later series can list shooters at different positions, so
                                     // the shooter is matched by entry number against the
-                                    // first-series layout to find the grid column; only the first
-                                    // 8 slots are searched.
+                                    // first-series layout to find the grid column; every slot
+                                    // of the grid is searched.
                                     if (vPro_c[qq, 0] == Convert.ToInt32(dt1.Rows[l]["Progressivo"])) prog = qq;
                                 }
                                 // Column 2 of vPro_c keeps the position a shooter holds in the
@@ -359,9 +359,14 @@ namespace GestGareC_View
             DataTable dtPerCampoG = new DataTable();
             if (dtPerCampo.Rows.Count > 0)
             {
-                // The field columns come from the first time slot; a later slot with more fields
-                // than that has no column for the extra ones.
+                // The field columns come from the time slot with the most fields; a field that
+                // slot lacks gets its column when another slot uses it.
                 string[] campi = dtPerCampo.Rows[0][1].ToString().Trim().Split(new char[] { '|' });
+                for (int i = 1; i < dtPerCampo.Rows.Count; i++)
+                {
+                    string[] altri = dtPerCampo.Rows[i][1].ToString().Trim().Split(new char[] { '|' });
+                    if (altri.Length > campi.Length) campi = altri;
+                }
 
                 DataTable dtCampi = new DataTable();
                 dtCampi.Columns.Add("Campo");
@@ -372,12 +377,18 @@ namespace GestGareC_View
                 for (int i = 0; i < dtPerCampo.Rows.Count; i++)
                 {
                     string[] campisq = dtPerCampo.Rows[i][2].ToString().Trim().Split(new char[] { '|' });
+                    string[] campiRiga = dtPerCampo.Rows[i][1].ToString().Trim().Split(new char[] { '|' });
+                    for (int j = 0; j < campiRiga.Length; j++)
+                    {
+                        if (!dtCampi.Columns.Contains(campiRiga[j])) dtCampi.Columns.Add(campiRiga[j]);
+                    }
 
                     DataRow dwRow = dtCampi.NewRow();
                     dwRow[0] = dtPerCampo.Rows[i][0].ToString().Trim();
+                    // Each squad goes in the column of its own field.
                     for (int j = 0; j < campisq.Length; j++)
                     {
-                        dwRow[j + 1] = campisq[j];
+                        dwRow[campiRiga[j]] = campisq[j];
                     }
                     dtCampi.Rows.Add(dwRow);
                 }
@@ -402,6 +413,11 @@ namespace GestGareC_View
                     bRes = MainWindow._controller.EseguiQueryGenerica(statement);
 
                 }
+            }
+            else
+            {
+                MainWindow._controller.EseguiQueryGenerica("insert into gestgaredb.stampetestata (Descrizione,TipoFunzione) values('StartList','StartListOris')");
+                dtPerCampoG = MainWindow._controller.EseguiQuery("select id from gestgaredb.stampetestata order by id desc limit 0,1;");
             }
             //Fine Pettorali per il campo
             //inizio ordine batterie
