@@ -47,6 +47,8 @@ namespace GestGareC_View
         private void tabStampe_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
 
+            // Selection changes bubbled up from controls other than a tab control are ignored.
+            if (!(e.OriginalSource is System.Windows.Controls.TabControl)) return;
             // Returns early when the page is not hosted in a MainWindow, since
             // RipristinaTipoStampa is a MainWindow member.
             var mainWindow = System.Windows.Window.GetWindow(this) as MainWindow;
@@ -235,8 +237,8 @@ namespace GestGareC_View
                     {
                         // This is decimal division, so the remainder is kept. With 100/30 = 3.33
                         // the loop below adds series 1 to 3, matching maxserie. With a zero
-                        // divisor it throws DivideByZeroException, which nothing here catches.
-                        decimal num = (numero / numero2);
+                        // divisor num is 0 and no series are added.
+                        decimal num = numero2 != 0 ? (numero / numero2) : 0;
 
                         for (int i = 1; i <= num; i++)
                         {
