@@ -480,7 +480,7 @@ namespace GestGareC_View
             if (cbFuciliCartucce.SelectedIndex < 0) cbFuciliCartucce.SelectedIndex = 0;
             bool? sd = chRisultatoMigliore.IsChecked;
             bool? rcq = chRotturaCatQua.IsChecked;
-            bool? pi = chRisultatoMigliore.IsChecked;
+            bool? pi = chPrimaIscrizione.IsChecked;
             bool? er = chFuoriRegione.IsChecked;
             bool? eg = chGareInferiore.IsChecked;
             bool? pr = chPrimaIscrizione.IsChecked;
@@ -566,6 +566,7 @@ namespace GestGareC_View
 
             // The ranking is kept in the field xxx because CreaColori reads and rewrites it later,
             // after the grid has built its rows.
+            scartati.Clear();
             xxx = MainWindow._controller._10_ClassificaPiùGare(MainWindow.piugare);
 
             for (int i = 0; i < xxx.Rows.Count; i++)
@@ -599,6 +600,7 @@ namespace GestGareC_View
             lMessaggio.Content = "";
         }
         public DataTable xxx = new DataTable();
+        private HashSet<string> scartati = new HashSet<string>();
 
         private void DgClassifica_LoadingRow(object sender, DataGridRowEventArgs e)
         {
@@ -653,6 +655,7 @@ namespace GestGareC_View
                                 if (xxx.Rows[prog][i].ToString().Trim() != Math.Abs(Convert.ToInt32(xxx.Rows[prog][i].ToString().Trim())).ToString().Trim())
                                 {
                                     xxx.Rows[prog][i] = Math.Abs(Convert.ToInt32(xxx.Rows[prog][i].ToString().Trim())).ToString().Trim();
+                                    scartati.Add(prog + "-" + i);
                                 }
                                 else continue;
 
@@ -676,7 +679,11 @@ namespace GestGareC_View
                                     {
                                         // A cell already painted white as discarded is not
                                         // repainted green.
-                                        if (cell.Background != Brushes.White)
+                                        if (scartati.Contains(prog + "-" + i))
+                                        {
+                                            SetCellBackground(dataGridRow1, i, Brushes.White);
+                                        }
+                                        else if (cell.Background != Brushes.White)
                                         {
                                             SetCellBackground(dataGridRow1, i, Brushes.GreenYellow);
                                         }
@@ -706,6 +713,7 @@ namespace GestGareC_View
                                 if (xxx.Rows[prog][i].ToString().Trim() != Math.Abs(Convert.ToInt32(xxx.Rows[prog][i].ToString().Trim())).ToString().Trim())
                                 {
                                     xxx.Rows[prog][i] = Math.Abs(Convert.ToInt32(xxx.Rows[prog][i].ToString().Trim())).ToString().Trim();
+                                    scartati.Add(prog + "-" + i);
                                 }
                                 else continue;
 
@@ -727,7 +735,11 @@ namespace GestGareC_View
                                     DataGridCell cell = (DataGridCell)cellsPresenter.ItemContainerGenerator.ContainerFromIndex(i);
                                     if (cell != null)
                                     {
-                                        if (cell.Background != Brushes.White)
+                                        if (scartati.Contains(prog + "-" + i))
+                                        {
+                                            SetCellBackground(dataGridRow1, i, Brushes.White);
+                                        }
+                                        else if (cell.Background != Brushes.White)
                                         {
                                             SetCellBackground(dataGridRow1, i, Brushes.GreenYellow);
                                         }
