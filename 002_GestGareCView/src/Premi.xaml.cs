@@ -137,6 +137,7 @@ namespace GestGareC_View
             {
                 d = MainWindow._controller._08_premiPriorita(MainWindow.glo.anno, MainWindow.glo.gara, Convert.ToInt32(cGruppo.Items[cGruppo.SelectedIndex].ToString().Trim().Split('-')[0].Trim()));
             }
+            if (d == null) return;
             string gruppo = cGruppo.Items[cGruppo.SelectedIndex].ToString().Trim().Split('-')[0].Trim();
             string descrizione = cGruppo.Items[cGruppo.SelectedIndex].ToString().Trim().Split('-')[1].Trim();
             
@@ -208,6 +209,7 @@ namespace GestGareC_View
                 {
                     d1 = MainWindow._controller._08_premiPriorita(MainWindow.glo.anno, MainWindow.glo.gara, Convert.ToInt32(d.Rows[i]["Gruppo"].ToString().Trim()));
                 }
+                if (d1 == null) continue;
                 string gruppo = d.Rows[i]["Gruppo"].ToString().Trim();
                 string descrizione = d.Rows[i]["Descrizione"].ToString().Trim();
                 for (int j=0; j<d1.Rows.Count; j++)
@@ -312,6 +314,7 @@ namespace GestGareC_View
                 for (int i = 0; i < d1.Rows.Count; i++)
                 {
                     DataTable d0 = MainWindow._controller._08_premi(MainWindow.glo.anno, MainWindow.glo.gara, Convert.ToInt32(d1.Rows[i]["Gruppo"].ToString().Trim()));
+                    if (d0 == null) continue;
                     for (int j = 0; j < d0.Rows.Count; j++)
                     {
                         DataTable d5 = MainWindow._controller.EseguiQuery("select * from gestgaredb.iscrizioni where Anno = " +
@@ -350,6 +353,7 @@ namespace GestGareC_View
                 for (int i = 0; i < d1.Rows.Count; i++)
                 {
                     DataTable d0 = MainWindow._controller._08_premi(MainWindow.glo.anno, MainWindow.glo.gara, Convert.ToInt32(d1.Rows[i]["Gruppo"].ToString().Trim()));
+                    if (d0 == null) continue;
                     for (int j = 0; j < d0.Rows.Count; j++)
                     {
                         cmd = "select * from gestgaredb.ricevutepremi where AnnoGara = " +
