@@ -409,16 +409,16 @@ namespace GestGareC_View
 				}
 				else
 				{
-					// Editing locates the row by its position in dtCriteriDettaglio and uses that
-					// index directly in dtgruppicriteri. The two must list the rows in the same
-					// order. If no row matches, gruppoattuale stays "" and Convert.ToInt32 throws.
+					// Editing locates the row shown in dtCriteriDettaglio and uses its position
+					// in dtgruppicriteri.
+					// If no row matches, gruppoattuale stays "" and Convert.ToInt32 throws.
 					gruppoattuale = "";
 					for (int i = 0; i < dtCriteriDettaglio.Items.Count; i++)
 					{
 						DataRowView row = (DataRowView)dtCriteriDettaglio.Items[i];
 						if (row.Row.ItemArray[0].ToString().Trim() == GruppoCriterioSelezionato)
 						{
-							gruppoattuale = i.ToString().Trim();
+							gruppoattuale = dtgruppicriteri.Rows.IndexOf(row.Row).ToString().Trim();
 						}
 					}
 					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][1] = (object)scelte;
@@ -458,7 +458,7 @@ namespace GestGareC_View
 						DataRowView row = (DataRowView)dtCriteriDettaglio.Items[i];
 						if (row.Row.ItemArray[0].ToString().Trim() == GruppoCriterioSelezionato)
 						{
-							gruppoattuale = i.ToString().Trim();
+							gruppoattuale = dtgruppicriteri.Rows.IndexOf(row.Row).ToString().Trim();
 						}
 					}
 					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][1] = (object)scelte;
@@ -668,6 +668,7 @@ namespace GestGareC_View
 										if (s2[0] == dtGruppiClassificheTabellone.Rows[0].ItemArray[j].ToString().Trim() && dtGruppiClassificheTabellone.Rows[i].ItemArray[0].ToString().Trim() == s2[1])
 										{
 											DataGridRow row = (DataGridRow)dgCatQuaCriteri.ItemContainerGenerator.ContainerFromIndex(i);
+											if (row == null) continue;
 											DataGridCell cell = GetCellIndex(row, j);
 											cell.Background = System.Windows.Media.Brushes.Blue;
 										}
@@ -795,15 +796,18 @@ namespace GestGareC_View
 		}
 		
 		/// <summary>
-		/// Unlike the prize grid, no confirmation is asked. The row index of dtCriteriDettaglio is
-		/// assumed to match dtgruppicriteri.
+		/// Unlike the prize grid, no confirmation is asked. The selected row of dtCriteriDettaglio
+		/// is deleted from dtgruppicriteri.
 		/// </summary>
 		private void dtCriteriDettaglio_PreviewKeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.Key == Key.Delete)
 			{
 				int iRiga = dtCriteriDettaglio.SelectedIndex;
-				dtgruppicriteri.Rows[iRiga].Delete();
+				((DataRowView)dtCriteriDettaglio.Items[iRiga]).Row.Delete();
+				// AcceptChanges drops the row marked deleted, so the save loops over Rows do not
+				// meet it.
+				dtgruppicriteri.AcceptChanges();
 			}
 		}
 
