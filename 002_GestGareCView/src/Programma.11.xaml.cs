@@ -102,8 +102,9 @@ namespace GestGareC_View
         private void bCancellaCriterioPrefissate_Click(object sender, RoutedEventArgs e)
         {
             if (tIdCriterioPrefissate.Text == "") return;
+            if (!int.TryParse(tIdCriterioPrefissate.Text, out int idCriterio)) return;
             string query = "select * from gestgaredb.iscrizioni where anno = " + MainWindow.glo.anno.ToString()
-                + " and gara = " + MainWindow.glo.gara.ToString() + " and Criteri_Squadra = " + tIdCriterioPrefissate.Text +
+                + " and gara = " + MainWindow.glo.gara.ToString() + " and Criteri_Squadra = " + idCriterio.ToString() +
                 " and Squadra <> ''";
             DataTable dt = MainWindow._controller.EseguiQuery(query);
             if (dt.Rows.Count > 0)
@@ -143,7 +144,8 @@ namespace GestGareC_View
 
                 }
 
-                string query = $@"select * from gestgaredb.criterisquadreprefissate where Anno = {tAnno.Text} and Gara = {tGara.Text} and IDCriterio = {tIdCriterioPrefissate.Text} order by Id limit 0,1";
+                if (!int.TryParse(tAnno.Text, out int anno) || !int.TryParse(tGara.Text, out int gara) || !int.TryParse(tIdCriterioPrefissate.Text, out int idCriterio)) return;
+                string query = $@"select * from gestgaredb.criterisquadreprefissate where Anno = {anno} and Gara = {gara} and IDCriterio = {idCriterio} order by Id limit 0,1";
                 DataTable dt = MainWindow._controller.EseguiQuery(query);
                 if (dt.Rows.Count > 0)
                 {
@@ -194,7 +196,7 @@ namespace GestGareC_View
             dtgruppicriteriprefissate.Rows.Clear();
             for (int j = 1; j < dgCatQuaCriteriPrefissate.Items.Count; j++)
             {
-                DataRowView rowView = (DataRowView)dgCatQuaCriteri.Items[j];
+                DataRowView rowView = (DataRowView)dgCatQuaCriteriPrefissate.Items[j];
                 for (int i = 1; i < dgCatQuaCriteriPrefissate.Columns.Count; i++)
                 {
                     DataGridRow row = (DataGridRow)dgCatQuaCriteriPrefissate.ItemContainerGenerator.ContainerFromIndex(j);
@@ -281,7 +283,7 @@ namespace GestGareC_View
                         DataRowView rowView = (DataRowView)dtCriteriDettaglioPrefissate.Items[i];
                         if (rowView.Row.ItemArray[0].ToString().Trim() == GruppoCriterioSelezionato)
                         {
-                            ID = i.ToString().Trim();
+                            ID = dtgruppicriteriprefissate.Rows.IndexOf(rowView.Row).ToString().Trim();
 
                         }
 
@@ -330,7 +332,7 @@ namespace GestGareC_View
                         DataRowView rowView = (DataRowView)dtCriteriDettaglioPrefissate.Items[i];
                         if (rowView.Row.ItemArray[0].ToString().Trim() == GruppoCriterioSelezionato)
                         {
-                            ID = i.ToString().Trim();
+                            ID = dtgruppicriteriprefissate.Rows.IndexOf(rowView.Row).ToString().Trim();
 
                         }
 
@@ -344,7 +346,7 @@ namespace GestGareC_View
             }
             for (int j = 1; j < dgCatQuaCriteriPrefissate.Items.Count; j++)
             {
-                DataRowView rowView = (DataRowView)dgCatQuaCriteri.Items[j];
+                DataRowView rowView = (DataRowView)dgCatQuaCriteriPrefissate.Items[j];
                 for (int i = 1; i < dgCatQuaCriteriPrefissate.Columns.Count; i++)
                 {
                     DataGridRow row = (DataGridRow)dgCatQuaCriteriPrefissate.ItemContainerGenerator.ContainerFromIndex(j);
@@ -366,6 +368,7 @@ namespace GestGareC_View
 
         private void dgCatQuaCriteriPrefissate_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            if (dgCatQuaCriteriPrefissate.SelectedCells.Count == 0) return;
             DataGridCellInfo cell = dgCatQuaCriteriPrefissate.SelectedCells[0];
 
             int rowIndex = dgCatQuaCriteriPrefissate.Items.IndexOf(cell.Item);
@@ -437,8 +440,13 @@ namespace GestGareC_View
             if (e.Key == System.Windows.Input.Key.Delete)
             {
                 int li1 = dtCriteriDettaglioPrefissate.SelectedIndex;
-                if (li1 >= 0 && li1 < dtgruppicriteriprefissate.Rows.Count)
-                    dtgruppicriteriprefissate.Rows[li1].Delete();
+                if (li1 >= 0 && dtCriteriDettaglioPrefissate.SelectedItem is DataRowView rigaSel)
+                {
+                    rigaSel.Row.Delete();
+                    // AcceptChanges drops the row marked deleted, so the save loops over Rows
+                    // do not meet it.
+                    dtgruppicriteriprefissate.AcceptChanges();
+                }
             }
         }
 
