@@ -23,7 +23,7 @@ namespace GestGareC_View
                 return;
             }
                  
-            if (int.TryParse(tDurataSerie.Text, out int durataserie) == false)
+            if (int.TryParse(tDurataSerie.Text, out int durataserie) == false || durataserie <= 0)
             {
                 MessageBox.Show("Durata serie non definita");
                 return;
@@ -476,7 +476,7 @@ namespace GestGareC_View
                         {
                             Categorie[x].IsSelected = false;
                         }
-                        for (int y = 0; y < Qualifiche.Count; y++)
+                        for (int y = 0; y < Qualifiche.Count && xy == Categorie.Count - 1; y++)
                         {
                             Qualifiche[y].IsSelected = false;
                         }
@@ -588,7 +588,7 @@ namespace GestGareC_View
                         locstr = "elenco premi";
 
                         //Pulisco i check
-                        for (int x = 0; x < Categorie.Count; x++)
+                        for (int x = 0; x < Categorie.Count && xy == Qualifiche.Count - 1; x++)
                         {
                             Categorie[x].IsSelected = false;
                         }
