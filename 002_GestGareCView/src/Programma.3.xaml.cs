@@ -177,7 +177,7 @@ namespace GestGareC_View
 
         /// <summary>
         /// The order of arrayOpzioni and arrayFitasc is significant. Validation reads cOpzioni item
-        /// 0 as the daily-participation flag and cFitasc item 0 as the FITASC flag, so moving an
+        /// 1 as the daily-participation flag and cFitasc item 0 as the FITASC flag, so moving an
         /// entry changes what is checked.
         /// </summary>
         private void DefinisceOpzioni()
@@ -303,7 +303,7 @@ namespace GestGareC_View
         /// <summary>
         /// Removes a group of a fixed-team criterion. The internal criterion ID is read from the
         /// first column of the criterisquadreprefissate row for the current global year and
-        /// competition. If that row is missing, Rows[0] throws.
+        /// competition. If that row is missing, nothing is deleted.
         /// </summary>
         private void _01_CancellaGruppoCriterioPrefissate()
         {
@@ -313,6 +313,8 @@ namespace GestGareC_View
             string query = "select * FROM gestgaredb.criterisquadreprefissate where Anno = " + MainWindow.glo.anno.ToString()
                 + " and Gara = " + MainWindow.glo.gara.ToString() + " and IDCriterio = " + SoloNumero(tIdCriterioPrefissate.Text);
             DataTable dt = MainWindow._controller.EseguiQuery(query);
+            if (dt.Rows.Count == 0)
+                return;
 
             string queryElimina = "delete FROM gestgaredb.criterisquadreprefissate_gruppi where IdCriterio = " + SoloNumero(dt.Rows[0][0].ToString())
                 + " and IDTestata = " + SoloNumero(tGruppoCriterioPrefissate.Text);
@@ -490,9 +492,9 @@ namespace GestGareC_View
                 }
 
                 int partgio = 0;
-                // Item 0 of cOpzioni is "Iscritti 2° Giorno", even though partgio is used below as
-                // the daily-participation flag.
-                MyItem item = (MyItem)cOpzioni.Items[0];
+                // Item 1 of cOpzioni is "Partecipazione Giornaliera", used below as the
+                // daily-participation flag.
+                MyItem item = (MyItem)cOpzioni.Items[1];
 
                 if (item.IsSelected)
                     partgio = 1;
@@ -535,6 +537,7 @@ namespace GestGareC_View
 
                 int n = 0;
                 int piaSerie = 0;
+                bool primo = true;
                 // Without the flag, every numeric cell of the day grid is summed. With the flag,
                 // every numeric cell must equal the first value seen on row 0. For example, days 4
                 // and 4 sum to 8, which must match the series total.
@@ -555,9 +558,12 @@ namespace GestGareC_View
                             }
                             else
                             {
-                                if (i == 0)
+                                if (i == 0 && primo)
+                                {
                                     n = piaSerie;
-                                if ((i > 0) & (piaSerie != n))
+                                    primo = false;
+                                }
+                                if (piaSerie != n)
                                 {
                                     System.Windows.MessageBox.Show("Gara a partecipazione giornaliera. Tutti i giorni devono avere lo stesso numero di serie");
                                     return false;
@@ -688,7 +694,7 @@ namespace GestGareC_View
         /// Builds the selection string from the cells coloured blue, skipping the first row and
         /// column. Each selection is "header;rowKey|", where the header comes from row 0 and the
         /// row key from column 0. Only the exact Brushes.Blue instance counts. A row with no
-        /// realised container makes GetCellIndex receive null.
+        /// realised container is brought into view before its cells are read.
         /// </summary>
         private bool _01_ScriviDettaglioPremio(string id)
         {
@@ -699,6 +705,12 @@ namespace GestGareC_View
                 for (int j = 1; j < dgCatQuaPremi.Columns.Count; j++)
                 {
                     DataGridRow row = (DataGridRow)dgCatQuaPremi.ItemContainerGenerator.ContainerFromIndex(i);
+                    if (row == null)
+                    {
+                        dgCatQuaPremi.ScrollIntoView(dgCatQuaPremi.Items[i]);
+                        dgCatQuaPremi.UpdateLayout();
+                        row = (DataGridRow)dgCatQuaPremi.ItemContainerGenerator.ContainerFromIndex(i);
+                    }
                     DataGridCell cell = GetCellIndex(row, j);
                     if (cell.Background == Brushes.Blue)
                     {
@@ -807,16 +819,18 @@ namespace GestGareC_View
 
         private void modogara_DropDownClosed(object sender, EventArgs e)
         {
-            // Only the individual mode (index 0) hides the options panel. Other modes leave it in
-            // its current state and do not show it again.
+            // The individual mode (index 0) hides the options panel and the team modes (index 1
+            // and 2) show it. Other modes leave it in its current state.
             switch (cModogara.SelectedIndex)
             {
                 case 0:
                     opzindsquad.Visibility = Visibility.Hidden;
                     break;
                 case 1:
+                    opzindsquad.Visibility = Visibility.Visible;
                     break;
                 case 2:
+                    opzindsquad.Visibility = Visibility.Visible;
                     break;
             }
         }
