@@ -504,6 +504,7 @@ namespace GestGareC_View
                         xPremioR = Convert.ToInt32(tGruppoPremioR.Text)+1;
                     if (x == 0)
                         xPremioR = Convert.ToInt32(tGruppoPremioR.Text);
+                    xGruppo = Convert.ToInt32(tGruppoPremioRiservato.Text);
                     // questa query la uso per ogni interazione della griglia con gli import dei riservati
                     // devo riservarli sia nel record del riservato (quindi sempre uno) sia nel record di ogni singola cat e qual che vince
                     xSql = "Select  GruppoPremioRiservato from gestgaredb.premi where Anno = " + Convert.ToInt32(tAnno.Text).ToString() + " and Gara = " + Convert.ToInt32(tGara.Text).ToString() + " and GruppoPremioRiservato = " + Convert.ToInt32(tGruppoPremioRiservato.Text).ToString() + " order by Gruppo  desc";
