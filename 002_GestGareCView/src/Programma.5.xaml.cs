@@ -77,6 +77,11 @@ namespace GestGareC_View
                         }
                     }
                 }
+                else
+                {
+                    System.Windows.MessageBox.Show("Numero componenti obbligatorio!");
+                    return false;
+                }
             }
             else
             {
@@ -441,14 +446,14 @@ namespace GestGareC_View
                 for (int riga = 0; riga < dtCategorie.Rows.Count; riga++)
                 {
                     string sql = "Insert into gestgaredb.importiiscrizioni values (" + Anno + ", " + Gara + " , '" + dtCategorie.Rows[riga][0].ToString().Trim() + "' , '' ," +
-                                dtCategorie.Rows[riga][1].ToString().Trim().Replace(",", ".") + "," + (dtCategorie.Rows[riga][2].ToString().Trim().Replace(",", ".") == "" ? "0" : dtCategorie.Rows[riga][2].ToString().Trim().Replace(",", ".")) + ")";
+                                (dtCategorie.Rows[riga][1].ToString().Trim().Replace(",", ".") == "" ? "0" : dtCategorie.Rows[riga][1].ToString().Trim().Replace(",", ".")) + "," + (dtCategorie.Rows[riga][2].ToString().Trim().Replace(",", ".") == "" ? "0" : dtCategorie.Rows[riga][2].ToString().Trim().Replace(",", ".")) + ")";
                     MainWindow._controller.EseguiQuery(sql);
                 }
 
                 for (int riga = 0; riga < dtQualifiche.Rows.Count; riga++)
                 {
                     MainWindow._controller.EseguiQuery("Insert into gestgaredb.importiiscrizioni values (" + Anno + ", " + Gara + " , '' ,'" + dtQualifiche.Rows[riga][0].ToString().Trim() + "' , " +
-                                dtQualifiche.Rows[riga][1].ToString().Trim().Replace(",", ".") + "," + (dtQualifiche.Rows[riga][2].ToString().Trim().Replace(",", ".") == "" ? "0" : dtQualifiche.Rows[riga][2].ToString().Trim().Replace(",", ".")) + ")");
+                                (dtQualifiche.Rows[riga][1].ToString().Trim().Replace(",", ".") == "" ? "0" : dtQualifiche.Rows[riga][1].ToString().Trim().Replace(",", ".")) + "," + (dtQualifiche.Rows[riga][2].ToString().Trim().Replace(",", ".") == "" ? "0" : dtQualifiche.Rows[riga][2].ToString().Trim().Replace(",", ".")) + ")");
                 }
 
                 if (MainWindow.glo.scorrere == 1)
@@ -457,7 +462,7 @@ namespace GestGareC_View
                     {
                         TimeSpan ts = (TimeSpan)(dtdataprecfine - dtdataprecinizio);
                         int Ndays = ts.Days;
-                        str = "SELECT DISTINCT DATA FROM BATTERIE WHERE  Anno = " + Anno + " and Gara = " + Gara + " ORDER BY DATA DESC";
+                        str = "SELECT DISTINCT DATA FROM BATTERIE WHERE  Anno = " + Anno + " and Gara = " + Gara + " ORDER BY DATA " + (Ndays > 0 ? "DESC" : "ASC");
                         DataTable dttemp = MainWindow._controller.EseguiQuery(str);
                         if (dttemp.Rows.Count > 0)
                         {
