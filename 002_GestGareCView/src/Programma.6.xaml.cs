@@ -410,14 +410,16 @@ namespace GestGareC_View
 
 
                     //categorie
-                    if(MainWindow._controller.EseguiQuery("Select Categoria, Importo_Iscrizione 'Importo', Reintegro from importiiscrizioni where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and Categoria <> '' and Categoria is not null").Rows.Count>0)
+                    string qAnno = long.Parse(tAnno.Text.Trim(), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
+                    string qGara = long.Parse(tGara.Text.Trim(), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
+                    if(MainWindow._controller.EseguiQuery("Select Categoria, Importo_Iscrizione 'Importo', Reintegro from importiiscrizioni where Anno = " + qAnno + " and Gara = " + qGara + " and Categoria <> '' and Categoria is not null").Rows.Count>0)
                     {
-                        dtCategorie = MainWindow._controller.EseguiQuery("Select Categoria, Importo_Iscrizione 'Importo', Reintegro from importiiscrizioni where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and Categoria <> '' and Categoria is not null");
+                        dtCategorie = MainWindow._controller.EseguiQuery("Select Categoria, Importo_Iscrizione 'Importo', Reintegro from importiiscrizioni where Anno = " + qAnno + " and Gara = " + qGara + " and Categoria <> '' and Categoria is not null");
                         dgCategorie.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding { Source = dtCategorie });
                     }
-                    if(MainWindow._controller.EseguiQuery("Select Qualifica, Importo_Iscrizione 'Importo', Reintegro from importiiscrizioni where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and Qualifica <> '' and Qualifica is not null").Rows.Count>0)
+                    if(MainWindow._controller.EseguiQuery("Select Qualifica, Importo_Iscrizione 'Importo', Reintegro from importiiscrizioni where Anno = " + qAnno + " and Gara = " + qGara + " and Qualifica <> '' and Qualifica is not null").Rows.Count>0)
                     {
-                        this.dtQualifiche = MainWindow._controller.EseguiQuery("Select Qualifica, Importo_Iscrizione 'Importo', Reintegro from importiiscrizioni where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and Qualifica <> '' and Qualifica is not null");
+                        this.dtQualifiche = MainWindow._controller.EseguiQuery("Select Qualifica, Importo_Iscrizione 'Importo', Reintegro from importiiscrizioni where Anno = " + qAnno + " and Gara = " + qGara + " and Qualifica <> '' and Qualifica is not null");
                         dgQualifiche.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding { Source = this.dtQualifiche });
                     }
 
