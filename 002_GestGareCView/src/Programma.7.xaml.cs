@@ -235,7 +235,7 @@ namespace GestGareC_View
 
                             // The cells are coloured by position in dtGruppiClassificheTabellone,
                             // while the containers come from dgCatGruppi, so the two must list
-                            // rows in the same order. Here row1 is not null-checked.
+                            // rows in the same order. Rows that are not realised are skipped.
                             for (int i = 1; i < dtGruppiClassificheTabellone.Rows.Count; i++)
                             {
                                 for (int j = 1; j < dtGruppiClassificheTabellone.Columns.Count; j++)
@@ -248,8 +248,11 @@ namespace GestGareC_View
                                             && dtGruppiClassificheTabellone.Rows[i].ItemArray[0].ToString().Trim() == combo[1])
                                         {
                                             DataGridRow row1 = (DataGridRow)dgCatGruppi.ItemContainerGenerator.ContainerFromIndex(i);
-                                            DataGridCell cells = GetCellIndex(row1, j);
-                                            cells.Background = Brushes.Blue;
+                                            if (row1 != null)
+                                            {
+                                                DataGridCell cells = GetCellIndex(row1, j);
+                                                cells.Background = Brushes.Blue;
+                                            }
 
                                         }
                                     }
@@ -589,14 +592,14 @@ namespace GestGareC_View
                 int.TryParse(tTotale_Serie.Text, out totserie);
 
                 // The count is checked against the total series only in mode 0. Answering Yes
-                // changes only the text, and the current ccampi is still used to size dtCampi
-                // below.
+                // raises both the text and ccampi, which sizes dtCampi below, to the total series.
                 if ((ccampi < totserie) && cModalita.SelectedIndex == 0)
                 {
                     var result = MessageBox.Show("Numero Campi inferiore a numero serie! Vuoi creare dei campi fittizzi?", "ATTENZIONE!", MessageBoxButton.YesNo, MessageBoxImage.Question);
                     if (result == MessageBoxResult.Yes)
                     {
                         tNumeroCampi.Text = tTotale_Serie.Text;
+                        ccampi = totserie;
                     }
                 }
 
@@ -839,11 +842,13 @@ namespace GestGareC_View
         {
 
             if (!int.TryParse(tNumeroPremi.Text, out int ccampi2)) return;                           // Controllo se è un numero
+            if (dgDettaglioPremio.ItemsSource != null && tNumeroPremi.Tag is int precedente && precedente == ccampi2) return;
+            tNumeroPremi.Tag = ccampi2;
 
             DataTable dt = new DataTable();
             dt.Columns.Add("Numero Premi", typeof(int));
             dt.Columns.Add("Importo Premio", typeof(decimal));
-            // A new empty detail table replaces any prize lines already entered.
+            // A new empty detail table replaces any prize lines already entered when the count changes.
             dgDettaglioPremio.ItemsSource = dt.DefaultView;
 
         }
@@ -879,8 +884,11 @@ namespace GestGareC_View
                                             && dtGruppiClassificheTabellone.Rows[i].ItemArray[0].ToString().Trim() == combo[1])
                                         {
                                             DataGridRow row1 = (DataGridRow)dgCatQuaPremi.ItemContainerGenerator.ContainerFromIndex(i);
-                                            DataGridCell cells = GetCellIndex(row1, j);
-                                            cells.Background = Brushes.Blue;
+                                            if (row1 != null)
+                                            {
+                                                DataGridCell cells = GetCellIndex(row1, j);
+                                                cells.Background = Brushes.Blue;
+                                            }
 
                                         }
                                     }
@@ -902,8 +910,9 @@ namespace GestGareC_View
         private void dgCatQuaPremi_MouseUp(object sender, MouseButtonEventArgs e)
         {
 
-            // This throws when no cell is selected. The header row and column act as toggles for a
+            // Nothing happens when no cell is selected. The header row and column act as toggles for a
             // whole row, a whole column or everything.
+            if (dgCatQuaPremi.SelectedCells.Count == 0) return;
             var cellInfo = dgCatQuaPremi.SelectedCells[0];
             int rowIndex = dgCatQuaPremi.Items.IndexOf(cellInfo.Item);
             int columnIndex = cellInfo.Column.DisplayIndex;
