@@ -21,6 +21,7 @@ namespace GestGareC_View
     {
         private void dgCriteriCategoria_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            if (dgCriteriCategoria.SelectedIndex < 0) return;
             cbCategoria1Criteri.SelectedIndex = -1;
             cbCategoria2Criteri.SelectedIndex = -1;
             for (int item = 0; item < cbCategoria1Criteri.Items.Count; item++)
@@ -105,6 +106,11 @@ namespace GestGareC_View
 
 
             DataTable dt = MainWindow._controller.EseguiQuery(cmd);
+            if (dt.Rows.Count == 0)
+            {
+                MessageBox.Show("La gara non è stata memorizzata");
+                return;
+            }
 
             var tabellaIol = "gestgareiol.gare";
 
