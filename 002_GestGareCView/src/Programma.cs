@@ -52,13 +52,24 @@ namespace GestGareC_View
                 MessageBox.Show("Valore Numero Premi Errato");
                 return false;
             }
-            decimal dAliquota = Convert.ToDecimal(tAliquotaRiservatiNew.Text);
+            if (!decimal.TryParse(tAliquotaRiservatiNew.Text, out decimal dAliquota))
+            {
+                MessageBox.Show("Valore Aliquota Errato");
+                return false;
+            }
 
 
             // Se il campo del gruppo del premio riservato è pieno, devo aggiungere i premi a un premio riservato già esistente
             // Prima, però, devo cancellare i premi precedenti
             if (tGruppoPremioRiservatoNew.Text != "") // sto modificando un riservato già assegnato
             {
+                // Controllo se ci sono premi già assegnati in ricevutepremi, in tal caso non permetto la variazione
+                szQuery = "SELECT * FROM gestgaredb.ricevutepremi where AnnoGara = " + MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + " and Gruppo = " + tGruppoPremioRNew.Text;
+                if (MainWindow._controller.EseguiQuery(szQuery).Rows.Count > 0)
+                {
+                    MessageBox.Show("Sono state già generate le ricevute premi per questo premio. Impossibile continuare");
+                    return false;
+                }
                 szQuery = "delete from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and GruppoPremioRiservato = " + tGruppoPremioRiservatoNew.Text;
                 MainWindow._controller.EseguiQueryGenerica(szQuery);
             }
@@ -301,10 +312,18 @@ namespace GestGareC_View
 
             if (dtCategorie.Rows.Count > 0)
             {
-                szQuery = "SELECT \r\n                    COALESCE(Qualifica, 'Tot') AS Qua,\r\n                    SUM(CASE WHEN Categoria = '1' THEN Conteggio ELSE 0 END) AS `Cat 1`,\r\n                    SUM(CASE WHEN Categoria = '2' THEN Conteggio ELSE 0 END) AS `Cat 2`,\r\n                    SUM(CASE WHEN Categoria = '3' THEN Conteggio ELSE 0 END) AS `Cat 3`,\r\n                    SUM(CASE WHEN Categoria = 'E' THEN Conteggio ELSE 0 END) AS `Cat E`,\r\n                    SUM(Conteggio) AS Tot\r\n                FROM (\r\n                    SELECT \r\n                        IFNULL(Qualifica, '') AS Qualifica, \r\n                        Categoria, \r\n                        COUNT(*) AS Conteggio\r\n                    FROM gestgaredb.iscrizioni\r\n                    WHERE Anno = " + MainWindow.glo.anno.ToString().Trim() + " and Gara = " + MainWindow.glo.gara.ToString() + "\r\n                    GROUP BY Categoria, Qualifica\r\n                ) AS sottoquery\r\n                GROUP BY Qualifica WITH ROLLUP\r\n                ORDER BY\r\n                    -- 1) prima le qualifiche vuote (''), poi le altre\r\n                    CASE \r\n                        WHEN Qualifica = '' THEN 0\r\n                        WHEN Qualifica IS NULL THEN 2   -- la riga del Totale alla fine\r\n                        ELSE 1\r\n                    END,\r\n                    Qualifica;\r\n                "
+                // One column for each category of the competition's entries, its value as a parameter.
+                string colonneCategorie = "";
+                object[] categorie = new object[dtCategorie.Rows.Count];
+                for (int i = 0; i < dtCategorie.Rows.Count; i++)
+                {
+                    categorie[i] = dtCategorie.Rows[i][0].ToString().Trim();
+                    colonneCategorie = colonneCategorie + "\r\n                    SUM(CASE WHEN Categoria = @p" + i + " THEN Conteggio ELSE 0 END) AS `Cat " + categorie[i].ToString().Replace("`", "``") + "`,";
+                }
+                szQuery = "SELECT \r\n                    COALESCE(Qualifica, 'Tot') AS Qua," + colonneCategorie + "\r\n                    SUM(Conteggio) AS Tot\r\n                FROM (\r\n                    SELECT \r\n                        IFNULL(Qualifica, '') AS Qualifica, \r\n                        Categoria, \r\n                        COUNT(*) AS Conteggio\r\n                    FROM gestgaredb.iscrizioni\r\n                    WHERE Anno = " + MainWindow.glo.anno.ToString().Trim() + " and Gara = " + MainWindow.glo.gara.ToString() + "\r\n                    GROUP BY Categoria, Qualifica\r\n                ) AS sottoquery\r\n                GROUP BY Qualifica WITH ROLLUP\r\n                ORDER BY\r\n                    -- 1) prima le qualifiche vuote (''), poi le altre\r\n                    CASE \r\n                        WHEN Qualifica = '' THEN 0\r\n                        WHEN Qualifica IS NULL THEN 2   -- la riga del Totale alla fine\r\n                        ELSE 1\r\n                    END,\r\n                    Qualifica;\r\n                "
                 ;
 
-                DataTable dt = MainWindow._controller.EseguiQuery(szQuery);
+                DataTable dt = MainWindow._controller.Seleziona(szQuery, categorie);
                 if (dt == null) return;
 
                 dgPerCategoriaQualifica.ItemsSource = dt.DefaultView;
@@ -440,9 +459,19 @@ namespace GestGareC_View
 
                     }
                 }
+                else
+                {
+                    System.Windows.MessageBox.Show("Valore Numero Componenti Errato");
+                    return false;
+                }
             }
             else // Eliminare e reinserire
             {
+                if (!int.TryParse(tNumeroComponentiPrefissate.Text, out _) || (tIdCriterioPrefissate.Text != "" && !int.TryParse(tIdCriterioPrefissate.Text, out _)))
+                {
+                    System.Windows.MessageBox.Show("Valore Numero Componenti Errato");
+                    return false;
+                }
 
                 string idIDCriterioPrefissato = "";
                 string szQuery = "";
@@ -466,16 +495,20 @@ namespace GestGareC_View
                     else
                     {
 
+                        string szIDCriterio = "0";
+                        DataTable dtn = MainWindow._controller.EseguiQuery("Select IDCriterio from gestgaredb.criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara + " order by IDCriterio desc limit 0,1");
+                        if (dtn.Rows.Count > 0) szIDCriterio = (Convert.ToInt32(dtn.Rows[0][0].ToString().Trim()) + 1).ToString().Trim();
+
                         szQuery = "insert into gestgaredb.criterisquadreprefissate (Anno, Gara, IDCriterio,N_Componenti, AccettaCategorieInferiori) values (" +
-                            Anno + " , " + Gara + " , " + idIDCriterioPrefissato + ", " + tNumeroComponentiPrefissate.Text +
+                            Anno + " , " + Gara + " , " + szIDCriterio + ", " + tNumeroComponentiPrefissate.Text +
                             ", " + (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + " )";
                         MainWindow._controller.EseguiQueryGenerica(szQuery);
 
                         // Ritorno l'idcriterio appena inserito
-                        DataTable dtgetidcriterio = MainWindow._controller.EseguiQuery("select id from gestgaredb.criterisquadreprefissate order by id desc limit 0,1;");
+                        DataTable dtgetidcriterio = MainWindow._controller.EseguiQuery("select ID from gestgaredb.criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + szIDCriterio);
                         idIDCriterioPrefissato = dtgetidcriterio.Rows[0][0].ToString().Trim();
 
-                        tIdCriterioPrefissate.Text = idIDCriterioPrefissato;
+                        tIdCriterioPrefissate.Text = szIDCriterio;
 
                     }
                     // Scrive la testata per testata in criterisquadreprefissate_testata
