@@ -26,7 +26,7 @@ namespace GestGareC_View
             InitializeComponent();
             // Must run before leggicampi, which reads the selected day from cGiorno.
             leggiSituazione();
-            leggicampi();
+            if (cGiorno.SelectedIndex >= 0) leggicampi();
             popolaorari();
         }
         void leggiSituazione()
