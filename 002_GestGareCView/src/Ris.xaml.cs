@@ -457,7 +457,9 @@ namespace GestGareC_View {
 							dtemp.Columns.Add("Reiscrizione", typeof(System.String));
 							// At the final phase, everyone currently shown in place 1 is gathered
 							// so a shoot-off can be offered for the tie. Place 1 comes from the
-							// ranking run before this save.
+							// ranking recomputed here from the current totals.
+							for (int i = 0; i < vnTiratori_c; i++) _315_totaleRiga(i);
+							_37_CalcolaClassificaISSFc(fase);
 							int xc = -1;
 							for (int i = 0; i < vnTiratori_c; i++) {
 								int pos;
@@ -557,8 +559,8 @@ namespace GestGareC_View {
 				string[] reicorretti = new string[vnTiratori_c];
 				int xppos;
 				// With eight shooters in phase 2, survivors are renumbered 1..n in grid order and
-				// that number becomes their position and bib in the next phase; other sizes keep
-				// the slot stored earlier in vPro_c[i,2].
+				// that number becomes their position and bib in the next phase; other sizes take
+				// their grid position as slot in phase 2 and keep it in vPro_c[i,2].
 				if (fase == 2 && vnTiratori_c == 8) {// solo per ISSF Normale riordino i tiratori passati alle altre fasi
 					int vj = 0;
 					for (int j = 0; j < 8; j++) {
@@ -573,6 +575,7 @@ namespace GestGareC_View {
 					for (int j = 0; j < vnTiratori_c; j++) {
 						progrcorretti[j] = 0;
 						if (risultati[j, 2] == 1) {
+							if (fase == 2) vPro_c[j, 2] = j + 1;
 							progrcorretti[j] = risultati[j, 3];
 							reicorretti[j] = reiscrizioni[j];
 						}
