@@ -24,8 +24,8 @@ namespace GestGareC_View
             // total routines read the same type that was used for this layout.
             MainWindow.glo.gloTipoRis = tipo;
 
-            // y was sized to twice the maximum squad so that it covers both sets of row controls
-            // used by the ISSF layout.
+            // y starts at twice the maximum squad; the layout loop below resets it before reading
+            // it.
             y = new int();
             y = MaxComponentiBatteria * 2;
 
@@ -90,9 +90,8 @@ namespace GestGareC_View
                     {
                         lNumeroZeri.Content = numeroZeri.ToString();
                         lNumeroZeri.Content = numeroZeri;
-                        // y equals MaxComponentiBatteria * 2 here, so this loop covers both sets
-                        // of rows, not just the active members.
-                        for (x = 0; x < y; x++)
+                        // This loop covers only the active members of the squad.
+                        for (x = 0; x < componentiBatteria; x++)
                             tTotBuoni[x].Visibility = Visibility.Visible;
                     }
                     else
@@ -252,8 +251,7 @@ namespace GestGareC_View
                 y2 = x / MaxComponentiBatteria;
 
                 // y is reused here as the running left offset of the row. Its earlier value,
-                // MaxComponentiBatteria * 2, only bounded the tTotBuoni loop in the first switch
-                // branch.
+                // MaxComponentiBatteria * 2, is not read after this point.
                 y = passoOri;
                 // On series J the search button keeps its slot even though that branch hides it,
                 // so J rows are shifted right by the button width like the A/B/U/X/T rows.
@@ -582,14 +580,13 @@ namespace GestGareC_View
             }
 
             // Ind is the ratio of individual targets to targets per series, for example 100 / 25 =
-            // 4. It stays 1 if either value does not parse. A PiattelliSerie value of zero would
-            // throw DivideByZeroException.
+            // 4. It stays 1 if either value does not parse or PiattelliSerie is zero.
             decimal Ind = 1;
             bool x = decimal.TryParse(dtGara.Rows[0]["Piattelli_Ind"].ToString().Trim(), out decimal pInd);
             if (x)
             {
                 x = decimal.TryParse(dtGara.Rows[0]["PiattelliSerie"].ToString().Trim(), out decimal pSer);
-                if (x)
+                if (x && pSer != 0)
                 {
                     Ind = pInd / pSer;
                 }
