@@ -37,10 +37,12 @@ namespace GestGareC_View
             tIdentificativo.Text = valori[0];
 
             //Identifica la fase 
-            if (tipoBatteria == "X")
+            if (gra == "X")
             {
                 //vnFasi_c e vnTiratori_c li calcolo;
                 vnFasi_c = 3;
+                vnTiratori_c = 8;
+                componentiBatteria = 8;
                 // Type "X" (mixed team) has a fixed structure: three phases, with the targets per
                 // phase depending on the speciality. Other types read their phases from the FINALI
                 // and FINALIFASI tables.
@@ -216,7 +218,7 @@ namespace GestGareC_View
                             query1 = "select sum(Batterie_Posizione.buoni) BUONI from Batterie, Batterie_Posizione where batterie.IdGara=" + MainWindow.glo.idgara.ToString() + " AND BATTERIE.ID=BATTERIE_POSIZIONE.IDBATTERIA  AND PROGRESSIVO=" + i.ToString() + " AND REISCRIZIONE='" + dt2.Rows[t]["Reiscrizione"].ToString().Replace("'", "''") + "' AND SERIE>='1' AND SERIE<='9'";
                             DataTable dt3x = MainWindow._controller.EseguiQuery(query1);
                             if (dt3x.Rows.Count > 0)
-                                DT.Rows[t]["Serie"] = Convert.ToInt32(dt3x.Rows[0][0]).ToString();
+                                DT.Rows[t]["Serie"] = (dt3x.Rows[0][0] == DBNull.Value ? 0 : Convert.ToInt32(dt3x.Rows[0][0])).ToString();
                             //Shoot-In
                             query1 = "select BUONI from Batterie, Batterie_Posizione where batterie.IdGara=" + MainWindow.glo.idgara.ToString() + " AND BATTERIE.ID=BATTERIE_POSIZIONE.IDBATTERIA  AND PROGRESSIVO=" + i.ToString() + " AND REISCRIZIONE='" + dt2.Rows[t]["Reiscrizione"].ToString().Replace("'", "''") + "' AND SERIE='A'";
                             dt3x = MainWindow._controller.EseguiQuery(query1);
