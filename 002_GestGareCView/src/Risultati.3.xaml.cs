@@ -294,14 +294,15 @@ namespace GestGareC_View
             int xPiattiSerie = MainWindow.glo.piattelliSerie;
             int xxx = 0;
             // For ISSF rows the number of targets comes from tPiattelli, the current phase length.
-            // If that text does not parse, TryParse sets xPiattiSerie to 0 and nothing is marked.
+            // If that text does not parse, the global count is kept.
             if (xSquadra < componentiBatteria)
             {
                 xBool = Int32.TryParse(tSquadra.Text.ToString(), out xxx);
             }
             else
             {
-                Int32.TryParse(tPiattelli.Text, out xPiattiSerie);
+                if (!Int32.TryParse(tPiattelli.Text, out xPiattiSerie))
+                    xPiattiSerie = MainWindow.glo.piattelliSerie;
                 xBool = Int32.TryParse(tSquadraISSF.Text.ToString(), out xxx);
             }
             if (xxx == 0)
@@ -334,7 +335,8 @@ namespace GestGareC_View
             }
             else
             {
-                Int32.TryParse(tPiattelli.Text, out xPiattiSerie);
+                if (!Int32.TryParse(tPiattelli.Text, out xPiattiSerie))
+                    xPiattiSerie = MainWindow.glo.piattelliSerie;
                 xBool = Int32.TryParse(tSquadraISSF.Text.ToString(), out xxx);
             }
             if (xxx == 0)
@@ -651,7 +653,7 @@ namespace GestGareC_View
                             (lRei[xIdSquadra].Content + "").Replace("'", "''") + "' AND SERIE>='1' AND SERIE<='9'";
                         DataTable dt1 = MainWindow._controller.EseguiQuery(Sql);
                         if (dt1.Rows.Count > 0)
-                            dgIssf.Rows[xIdSquadra - 10]["Serie"] = Convert.ToInt32(dt1.Rows[0][0]).ToString();
+                            dgIssf.Rows[xIdSquadra - 10]["Serie"] = (dt1.Rows[0][0] == DBNull.Value ? 0 : Convert.ToInt32(dt1.Rows[0][0])).ToString();
                         dgISSF.ItemsSource = dgIssf.DefaultView;
 
                     }
