@@ -439,7 +439,7 @@ public partial class Risultati : Page
                     int posi = 0;
                     xBool = int.TryParse(dtr.Row.ItemArray[1].ToString().Trim(), out posi);
                     // Each selected shooter is found by their position in series 'T' of squad
-                    // tSquadraTrofeo. If the query finds no row, ist.Rows[0] throws. An
+                    // tSquadraTrofeo. If the query finds no row, the squad is not created. An
                     // IOException is the only exception caught here.
                     string qry = "Select Progressivo, Reiscrizione" +
                         " from gestgaredb.batterie a, gestgaredb.batterie_posizione b" +
@@ -450,6 +450,11 @@ public partial class Risultati : Page
                         " and Serie = 'T'" +
                         " and Posizione =  " + posi.ToString();
                     DataTable ist = MainWindow._controller.EseguiQuery(qry);
+                    if (ist.Rows.Count == 0)
+                    {
+                        MessageBox.Show("Posizione " + posi.ToString() + " non presente nella serie T");
+                        return;
+                    }
                     dt.Rows[indice - 1]["Progressivo"] = ist.Rows[0][0].ToString().Trim();
                     dt.Rows[indice - 1]["Reiscrizione"] = ist.Rows[0][1].ToString().Trim();
                 }
