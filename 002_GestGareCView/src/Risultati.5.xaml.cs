@@ -38,12 +38,6 @@ namespace GestGareC_View
                 }
                 ncampo = MainWindow._controller.campoInt(MainWindow.glo.idgara, tCampoISSF.Text.ToString());
                 if(ncampo == 0) { MessageBox.Show("Campo non immesso"); return; }
-                //qui calcolo la riga_1_txt dato gara giorno specialita campo seriie  orario ncomponenti
-                righe_txt[0] = DateTime.Now.ToString("dd/MM/yyyy") + ";"
-                    + MainWindow.glo.anno.ToString() + ";" + MainWindow.glo.gara.ToString() + ";"
-                    + MainWindow.glo.specialita.ToString() + ";" + ncampo.ToString() + ";"
-                    + nsquadra.ToString() + ";" + tIdentificativo.Text
-                    + tSerieISSF.Text + ";" + componentiBatteria.ToString();
 
 
                 System.Data.DataTable DT = new System.Data.DataTable();
@@ -121,6 +115,12 @@ namespace GestGareC_View
 
                 if (xBool)
                 {
+                    //qui calcolo la riga_1_txt dato gara giorno specialita campo seriie  orario ncomponenti
+                    righe_txt[0] = DateTime.Now.ToString("dd/MM/yyyy") + ";"
+                        + MainWindow.glo.anno.ToString() + ";" + MainWindow.glo.gara.ToString() + ";"
+                        + MainWindow.glo.specialita.ToString() + ";" + ncampo.ToString() + ";"
+                        + nsquadra.ToString() + ";" + tIdentificativo.Text
+                        + tSerieISSF.Text + ";" + componentiBatteria.ToString();
                     // The file name is built only from year, competition and specialty. Creating
                     // another final squad for the same competition overwrites the earlier file.
                     string percorso = "C:/Gestgare25/" + MainWindow.glo.anno.ToString() + "-" + MainWindow.glo.gara.ToString() + "-" + MainWindow.glo.specialita.ToString() + ".txt";
@@ -585,9 +585,10 @@ namespace GestGareC_View
                 int ns = 0, ip = 0, buo = 0, zer = 0, totalebuoni = 0, campo = 0, giorno = 1, guadagnatore = 0, posizione=0;
                 string strp = "";
                 int piattelliSerie = MainWindow.glo.piattelliSerie;
-                // The piattelli box overrides the global count. If it is not a number, TryParse
-                // sets piattelliSerie to 0 and no targets are read.
+                // The piattelli box overrides the global count. If it is not a number, the
+                // global count is kept.
                 xBool = int.TryParse(tPiattelli.Text, out piattelliSerie);
+                if (!xBool) piattelliSerie = MainWindow.glo.piattelliSerie;
                 xBool = int.TryParse(tSquadraISSF.Text.ToString(), out ns);
                 if (ns == 0)
                 {
