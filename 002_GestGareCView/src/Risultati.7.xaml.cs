@@ -566,8 +566,8 @@ namespace GestGareC_View
 
         private void bCreaSquadraMab_Click(object sender, RoutedEventArgs e)
         {
-            // "hh" is the 12-hour clock, so 14:30 is written as "02:30".
-            if (tOrarioMab.Text.Trim() == "") tOrarioMab.Text = DateTime.Now.ToString("hh:mm");
+            // "HH" is the 24-hour clock, so 14:30 is written as "14:30".
+            if (tOrarioMab.Text.Trim() == "") tOrarioMab.Text = DateTime.Now.ToString("HH:mm");
         }
 
         private void bSquadraIndietroMab_Click(object sender, RoutedEventArgs e)
@@ -718,6 +718,7 @@ namespace GestGareC_View
         private void DGmabRis_KeyDown(object sender, KeyEventArgs e)
         {
             string key = e.Key.ToString();
+            if (DGmabRis.SelectedCells.Count == 0) return;
             var cellInfo = DGmabRis.SelectedCells[0];
         }
 
