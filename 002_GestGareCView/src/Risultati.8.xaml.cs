@@ -80,10 +80,10 @@ namespace GestGareC_View
                     t.Rows[1][posiz + 3] = "Cons.";
                     t.Rows[1][posiz + 4] = "Stato";
 
-                    // rigaTotale is reset for every field but does not count rows already in the
-                    // table. A field with more squads than the fields before it adds extra rows,
+                    // rigaTotale starts from the rows already in the table. A field with more
+                    // squads than the fields before it adds extra rows,
                     // and those rows are empty in the earlier blocks.
-                    rigaTotale = 2;
+                    rigaTotale = t.Rows.Count;
                     DataTable dtx = MainWindow._controller.EseguiQuery("SELECT BATTERIA, SQUADRA, SERIE, CONSUNTIVATA, FLAG_STATO FROM BATTERIE WHERE IDGARA="+MainWindow.glo.idgara.ToString() + " AND CAMPO=" + nCampo.ToString() + " AND GIORNO="+giorno.ToString() + " ORDER BY BATTERIA");
                     if (dtx.Rows.Count > 0)
                     {
@@ -537,9 +537,9 @@ namespace GestGareC_View
 
             xBool = int.TryParse(tTotZeri[posizione].Text, out elTotZeri);
             // Rows at or beyond componentiBatteria use the target count typed in tPiattelli
-            // instead of the per-series setting.
-            if (posizione >= componentiBatteria)
-                int.TryParse(tPiattelli.Text, out modalita);
+            // instead of the per-series setting, which stays when that text is not a number.
+            if (posizione >= componentiBatteria && !int.TryParse(tPiattelli.Text, out modalita))
+                modalita = MainWindow.glo.piattelliSerie;
             for (int i = 0; i < modalita; i++)
             {
                 if (lPiattello[i, posizione].Content == null)
@@ -604,6 +604,7 @@ namespace GestGareC_View
 
         private void dgStato_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            if (dgStato.SelectedCells.Count == 0) return;
             var cell = dgStato.SelectedCells[0];
             int r = dgStato.Items.IndexOf(cell.Item);
 
@@ -614,8 +615,10 @@ namespace GestGareC_View
             if (colx < 1)
                 return;
             string bat = ((DataRowView)cell.Item)[((colx-1)*6)].ToString();
-            // Convert throws if the clicked block's Batt cell is empty, as in the header rows.
-            int batx = Convert.ToInt32(bat);
+            // Nothing happens if the clicked block's Batt cell is not a number, as in the header rows.
+            int batx;
+            if (!int.TryParse(bat, out batx))
+                return;
             if (colx < 1)
                 return;
             DataTable dt = MainWindow._controller.EseguiQuery("SELECT campo FROM PROGRAMMA_CAMPI WHERE IDPROGRAMMA=" + MainWindow.glo.idgara.ToString() + " AND SEQUENZA="+colx.ToString());
