@@ -141,7 +141,7 @@ namespace GestGareC_View {
                         // It is a string comparison on SERIE.
                         query = "select sum(Batterie_Posizione.buoni) BUONI from Batterie, Batterie_Posizione where batterie.IdGara=" + MainWindow.glo.idgara.ToString() + " AND BATTERIE.ID=BATTERIE_POSIZIONE.IDBATTERIA  AND PROGRESSIVO=" + progressivo.ToString() + " AND REISCRIZIONE='" + _30_testoSql(vRei_c[ri]) + "' AND SERIE>='1' AND SERIE<='9'";
                         System.Data.DataTable t2 = MainWindow._controller.EseguiQuery(query);
-                        if (t2.Rows.Count > 0) vQualifica_c[ri] = Convert.ToInt32(t2.Rows[0][0].ToString());
+                        if (t2.Rows.Count > 0) vQualifica_c[ri] = t2.Rows[0][0] == DBNull.Value ? 0 : Convert.ToInt32(t2.Rows[0][0].ToString());
                         query = "select IMPORTO_FINALI from ISCRIZIONI where IdGara=" + MainWindow.glo.idgara.ToString() + " AND PROGRESSIVO=" + progressivo.ToString() + " AND REISCRIZIONE='" + _30_testoSql(vRei_c[ri]) + "'";
                         System.Data.DataTable t3 = MainWindow._controller.EseguiQuery(query);
                         if (t3.Rows.Count > 0) tImporto_c[ri].Text = t3.Rows[0]["Importo_Finali"].ToString().Trim();
@@ -284,10 +284,10 @@ namespace GestGareC_View {
                             ri++;
                             lNomi_c[ri].Content = t1.Rows[ev]["Nominativo"].ToString();
                             xBool = Int32.TryParse(t1.Rows[ev]["Progressivo"].ToString(), out progressivo);
-                            // Progressivo and Reiscrizione are stored by ranking row index ev, not
-                            // by member index ri.
-                            vPro_c[ev, 0] = progressivo;
-                            vRei_c[ev] = t1.Rows[ev]["Reiscrizione"].ToString();
+                            // Progressivo and Reiscrizione are stored by member index ri, the
+                            // same row as the shooter name.
+                            vPro_c[ri, 0] = progressivo;
+                            vRei_c[ri] = t1.Rows[ev]["Reiscrizione"].ToString();
                         }
                     }
                     catch (Exception ee1) {
@@ -675,6 +675,9 @@ namespace GestGareC_View {
             Canvasc.Children.Remove(labelImp);
             Canvasc.Children.Remove(bImporti_c);
             for (int nTiratore = 0; nTiratore < vnTiratori_c; nTiratore++) {
+                if (bCerca_c != null && bCerca_c[nTiratore] != null) {
+                    Canvasc.Children.Remove(bCerca_c[nTiratore]);
+                }
                 if (lNomi_c != null && lNomi_c[nTiratore] != null) {
                     Canvasc.Children.Remove(lNomi_c[nTiratore]);
                 }
@@ -692,6 +695,11 @@ namespace GestGareC_View {
                         Canvasc.Children.Remove(tRisultati_c[nFase, nTiratore]);
                     }
                 }
+            }
+            for (int inn = 0; lNomiTeam_c != null && inn < lNomiTeam_c.Length; inn++) {
+                if (lNomiTeam_c[inn] != null) Canvasc.Children.Remove(lNomiTeam_c[inn]);
+                if (lTotTeam_c != null && lTotTeam_c[inn] != null) Canvasc.Children.Remove(lTotTeam_c[inn]);
+                if (lPosTeam_c != null && lPosTeam_c[inn] != null) Canvasc.Children.Remove(lPosTeam_c[inn]);
             }
             for (int nFase = 0; nFase < vnFasi_c; nFase++) {
                 if (lPiattelli_c != null && lPiattelli_c[nFase] != null) {
