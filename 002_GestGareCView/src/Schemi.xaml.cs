@@ -29,6 +29,7 @@ namespace GestGareC_View
         {
             // Each grid row is saved on its own, as a delete followed by a write; a failure part
             // way through leaves earlier machines saved and later ones untouched.
+            bool tuttoOk = true;
             for (int x=0; x< risultati.Items.Count; x++)
             {
                 var dr = ((System.Data.DataRowView)risultati.Items[x]);
@@ -51,6 +52,7 @@ namespace GestGareC_View
                 // The existing row for this discipline, scheme and machine is deleted first, so
                 // the update call that follows writes one fresh row per machine.
                 bool res = MainWindow._controller.EseguiDeleteGenerico("tabschemi", distabschemi);
+                if (!res) tuttoOk = false;
 
 
                 System.Data.DataTable ptabschemi = new System.Data.DataTable();
@@ -76,10 +78,14 @@ namespace GestGareC_View
                 ptabschemi.Rows.Add(dramanual);
 
                 res = MainWindow._controller.EseguiUpdateGenerico("tabschemi", ptabschemi);
+                if (!res) tuttoOk = false;
                 
             }
-            // The confirmation is shown whatever the returned flags say.
-            MessageBox.Show("Salvataggio completato");
+            // The confirmation is shown only when every returned flag reports success.
+            if (tuttoOk)
+                MessageBox.Show("Salvataggio completato");
+            else
+                MessageBox.Show("Salvataggio non riuscito per una o più macchine");
         }
 
         private void cTabella_SelectionChanged(object sender, SelectionChangedEventArgs e)
