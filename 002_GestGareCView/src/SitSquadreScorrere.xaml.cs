@@ -279,6 +279,11 @@ namespace GestGareC_View
             {
 
                 Console.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:ss:mm"));
+                Array.Clear(SeqSq, 0, SeqSq.Length);
+                Array.Clear(SeqSe, 0, SeqSe.Length);
+                Array.Clear(SeqFl, 0, SeqFl.Length);
+                Array.Clear(SeqOr, 0, SeqOr.Length);
+                Array.Clear(SeqId, 0, SeqId.Length);
                 string sqlcomand = "SELECT (select DISTINCT group_concat(Campo order by RIGHT(CONCAT('000',Campo),2)  SEPARATOR '|')) " +
                                     "FROM gestgaredb.programma_campi, gestgaredb.programma where programma.id=programma_campi.idprogramma and programma.id=" + MainWindow.glo.idgara.ToString();
 
@@ -315,7 +320,7 @@ namespace GestGareC_View
                 int maxX = 0;
                 DataTable dt_sql = new DataTable();
                 int compBatteria = MainWindow.glo.massimoCompBatteria;
-                int[] aSqSeq = new int[5000];
+                int[] aSqSeq = new int[500 * 100];
                 int[,] aSeqCampo = new int[100, 100];
 
 
@@ -369,13 +374,12 @@ namespace GestGareC_View
                     if (!campoLookup.ContainsKey(numCampo))
                         continue;
 
-                    foreach (var coord in campoLookup[numCampo])
+                    for (int i = 0; i < 500; i++)
                     {
-                        int gs = coord.gs;
-                        int pr = coord.pr;
-
-                        for (int i = 0; i < 500; i++)
+                        foreach (var coord in campoLookup[numCampo])
                         {
+                            int gs = coord.gs;
+                            int pr = coord.pr;
                             int baseOffset = (i * maxX) + pr;
 
                             if (aSqSeq[baseOffset] != 0) continue;  // squadra già assegnata
@@ -506,6 +510,11 @@ namespace GestGareC_View
                 DataTable odt1 = new DataTable();
                 int[] CampoSq = new int[sCampi.Length];
                 int NumberofCampi = sCampi.Length;
+                Array.Clear(SeqSq, 0, SeqSq.Length);
+                Array.Clear(SeqSe, 0, SeqSe.Length);
+                Array.Clear(SeqFl, 0, SeqFl.Length);
+                Array.Clear(SeqOr, 0, SeqOr.Length);
+                Array.Clear(SeqId, 0, SeqId.Length);
                 for (int i = 0; i < NumberofCampi; i++)
                 {
                     CampoSq[i] = 0;
@@ -533,7 +542,7 @@ namespace GestGareC_View
                 int maxX = 0;
                 DataTable dt_sql = new DataTable();
                 int compBatteria = MainWindow.glo.massimoCompBatteria;
-                int[] aSqSeq = new int[2500];
+                int[] aSqSeq = new int[500 * 100];
                 int[,] aSeqCampo = new int[100, 100];
 
                 #region cerca i campi da prendere
@@ -763,7 +772,7 @@ namespace GestGareC_View
 
                     int colonnaOrigineIndex = GetColumnIndexByName(sourceColumnName);
                     int colonnaDestinazioneIndex = GetColumnIndexByName(targetColumnName);
-                    if (sourceCellInfo.CellValue.Substring(0, 3) == "Sq " && targetValue.Substring(0, 3) == "Sq ")
+                    if (sourceCellInfo.CellValue.StartsWith("Sq. ") && targetValue.StartsWith("Sq. "))
                     {
 
                         /** Swap celle Sq ?
@@ -879,10 +888,10 @@ namespace GestGareC_View
                         rigaDestinazioneIndex += 3;
                         // è sufficiente salvare il porgressivo e dinamico reiscrizione con i numeri di giornata
                         int a = rigaDestinazioneIndex;
-                        for (int i = rigaOrigineIndex; i >= 0; i++)
+                        for (int i = rigaOrigineIndex; i >= 0; i--)
                         {
                             var itemRow = (DataRowView)odt.Items[i];
-                            if (itemRow.Row.ItemArray[colonnaDestinazioneIndex - 1].ToString().Trim().Substring(0, 6) == "Orario")
+                            if (itemRow.Row.ItemArray[colonnaDestinazioneIndex - 1].ToString().Trim().StartsWith("Orario"))
                             {
                                 a = (rigaOrigineIndex - a);
                                 break;
