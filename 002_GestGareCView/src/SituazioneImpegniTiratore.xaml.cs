@@ -217,7 +217,7 @@ namespace GestGareC_View
 
 
                 // Calcola il numero dei gruppi
-                double nGruppi = (double)(idsquadra - Convert.ToInt32(dt.Rows[0]["squadra_iniziale"].ToString().Trim()) - 1) / (double)dt_campi.Rows.Count;
+                double nGruppi = (double)(idsquadra - Convert.ToInt32(dt.Rows[0]["squadra_iniziale"].ToString().Trim())) / (double)dt_campi.Rows.Count;
                 int gruppisquadre = (int)Math.Ceiling(nGruppi);
                 int sq = Convert.ToInt32(dt.Rows[0]["squadra_iniziale"].ToString().Trim());
                 sql = "SELECT Progressivo, Reiscrizione, Cognome_Nome 'Nominativo', Tessera,Categoria, Qualifica, N_Squadra 'Sq',N_Posizione 'Pos',Pettorale 'Pet' \r\n                FROM gestgaredb.iscrizioni a, gestgaredb.iscrizioni_giorni b where anno = " + MainWindow.glo.anno + " and gara =  " + MainWindow.glo.gara + " and a.id = b.idIscrizioni and a.impegnoManuale = 1 and GiornoIsc = " + this.cGiorno.SelectedIndex + " and (giornoisc + 1) = Giorno ";
@@ -585,9 +585,8 @@ namespace GestGareC_View
 
                         // The moving shooter is found again by squad and position from
                         // tiratoreselezionato, not by id, so the grid must not have changed since
-                        // the selection. The day is not filtered here, so a match on another day
-                        // can be returned first.
-                        string sql1 = $@"select id from gestgaredb.iscrizioni a where anno = {MainWindow.glo.anno} and Gara = {MainWindow.glo.gara} and  id in (select idiscrizioni from gestgaredb.iscrizioni_giorni b where N_Squadra = {parts[0]} and N_Posizione = {parts[1]} and a.id = b.idiscrizioni)";
+                        // the selection. The lookup is limited to the selected day.
+                        string sql1 = $@"select id from gestgaredb.iscrizioni a where anno = {MainWindow.glo.anno} and Gara = {MainWindow.glo.gara} and  id in (select idiscrizioni from gestgaredb.iscrizioni_giorni b where N_Squadra = {parts[0]} and N_Posizione = {parts[1]} and b.Giorno = {(this.cGiorno.SelectedIndex + 1).ToString()} and a.id = b.idiscrizioni)";
                         DataTable iscrizioni = MainWindow._controller.EseguiQuery(sql1);
                         if (iscrizioni.Rows.Count > 0)
                         {
@@ -698,7 +697,7 @@ namespace GestGareC_View
             string[] parts = this.tiratoreselezionato.Split('-');
             MessageBoxResult res = MessageBox.Show("Confermi l'annullamento dell'impegno del " + this.tStatus.Text +"?", "Conferma", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (res == MessageBoxResult.No) return;
-            string sql1 = $@"select id from gestgaredb.iscrizioni a where anno = {MainWindow.glo.anno} and Gara = {MainWindow.glo.gara} and  id in (select idiscrizioni from gestgaredb.iscrizioni_giorni b where N_Squadra = {parts[0]} and N_Posizione = {parts[1]} and a.id = b.idiscrizioni)";
+            string sql1 = $@"select id from gestgaredb.iscrizioni a where anno = {MainWindow.glo.anno} and Gara = {MainWindow.glo.gara} and  id in (select idiscrizioni from gestgaredb.iscrizioni_giorni b where N_Squadra = {parts[0]} and N_Posizione = {parts[1]} and b.Giorno = {(this.cGiorno.SelectedIndex + 1).ToString()} and a.id = b.idiscrizioni)";
             DataTable iscrizioni = MainWindow._controller.EseguiQuery(sql1);
             if (iscrizioni.Rows.Count > 0)
             {
