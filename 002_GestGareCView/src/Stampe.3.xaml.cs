@@ -25,6 +25,7 @@ namespace GestGareC_View
 
             string query = $@"select Orario, group_concat(Campo order by Campo separator '|') 'Campo' ,
             group_concat(Squadra order by Campo separator '|') 'Squadra' 
+            , group_concat(CampoFisico order by Campo separator '|') 'CampoFisico'
             from gestgaredb.batterie where Anno = {MainWindow.glo.anno} and Gara =  {MainWindow.glo.gara} AND DATA = '{MainWindow._controller.Safe(this.cGiorno.Text)}' 
             and   Serie REGEXP '^[0-9]+$'
             group by Orario
@@ -34,7 +35,9 @@ namespace GestGareC_View
 
             //Creo la Stampetestata che servirà per qualsiasi comunicazione ai driver
 
-            DataTable dtSTampetestata = new DataTable();
+            query = "insert into gestgaredb.stampetestata (Descrizione,TipoFunzione) values('StartList','StartListOris')";
+            MainWindow._controller.EseguiQueryGenerica(query);
+            DataTable dtSTampetestata = MainWindow._controller.EseguiQuery("select id from gestgaredb.stampetestata order by id desc limit 0,1;");
 
 
             if (dt.Rows.Count > 0)
@@ -58,18 +61,18 @@ namespace GestGareC_View
                 {
                     string[] squadre = dt.Rows[i][2].ToString().Trim().Split('|');
 
+                    string[] campiFisici = dt.Rows[i][3].ToString().Trim().Split('|');
+
                     DataRow r = stampa.NewRow();
                     r[0] = dt.Rows[i][0].ToString().Trim();
                     for (int j = 0; j < squadre.Length; j++)
                     {
-                        r[j + 1] = squadre[j];
+                        r[campiFisici[j].Trim()] = squadre[j];
                     }
                     stampa.Rows.Add(r);
                 }
 
-                query = "insert into gestgaredb.stampetestata (Descrizione,TipoFunzione) values('StartList','StartListOris')";
-                                bool exit = MainWindow._controller.EseguiQueryGenerica(query);
-                dtSTampetestata = MainWindow._controller.EseguiQuery("select id from gestgaredb.stampetestata order by id desc limit 0,1;");
+                bool exit;
 
                 for (int i = 0; i < stampa.Rows.Count; i++)
                 {
