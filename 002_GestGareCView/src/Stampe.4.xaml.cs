@@ -90,7 +90,7 @@ namespace GestGareC_View
 
                 // Single quotes in the row data are escaped with a backslash as MySQL string
                 // literals expect; the row index i doubles as the line sequence within the header.
-                query = " insert into gestgaredb.stamperiga values (" + dttestata.Rows[0][0].ToString().Trim() + " , " + i.ToString() + " , '" + datiriga.Replace("'", "\\'") + "')";
+                query = " insert into gestgaredb.stamperiga values (" + dttestata.Rows[0][0].ToString().Trim() + " , " + i.ToString() + " , '" + datiriga.Replace("\\", "\\\\").Replace("'", "\\'") + "')";
 
                 risultato = MainWindow._controller.EseguiQueryGenerica(query);
             }
@@ -237,7 +237,7 @@ namespace GestGareC_View
                         query = query + " and orario < '" + prossimoorario + "'";
                     }
                     DataTable commenti = MainWindow._controller.EseguiQuery(query);
-                    if (commenti.Rows.Count>0)
+                    if (commenti.Rows.Count>0 && prossimoorario != "")
                     {
                         DataRow nr1 = dt1.NewRow();
                         // Only the first matching comment is shown for each gap. Column 3 holds
@@ -467,10 +467,12 @@ namespace GestGareC_View
 
             // Trasformo in dictionary per ricerca O(1)
             var batterieIndex = tuttebatterie.AsEnumerable()
-                .ToDictionary(r =>
+                .GroupBy(r =>
                     (r["Campo"].ToString(),
-                     r["Orario"].ToString()),
-                    r => r
+                     r["Orario"].ToString()))
+                .ToDictionary(
+                    g => g.Key,
+                    g => g.First()
                 );
 
             // QUERY UNICA SU TUTTI I POSTI DI TUTTE LE BATTERIE
