@@ -274,12 +274,12 @@ namespace GestGareC_View
                     if (numStampeDecimal < 1)
                         numStampeDecimal = (decimal)1;
 
-                    // Convert.ToInt32 rounds to the nearest integer (ties to even) rather than
-                    // truncating. The block count and the fill loop depend on that rounding.
-                    decimal numStampeDecimalNoRound = numStampeDecimal - Convert.ToInt32(numStampeDecimal);
+                    // The fraction is taken after truncating. Convert.ToInt32 in the fill loop
+                    // rounds to the nearest integer (ties to even).
+                    decimal numStampeDecimalNoRound = numStampeDecimal - Math.Truncate(numStampeDecimal);
                     numStampeDecimalNoRound = numStampeDecimalNoRound * 100;
                     int ultimostampacon3 = Convert.ToInt32(numStampeDecimalNoRound / 16);
-                    int[] arrStampeP = new int[Convert.ToInt32(numStampeDecimal == 0 ? 1 : numStampeDecimal) + ultimostampacon3];
+                    int[] arrStampeP = new int[Convert.ToInt32(Math.Truncate(numStampeDecimal)) + (ultimostampacon3 > 0 ? 1 : 0)];
 
                     // verifico se quelle senza decimali sono tutte tre o no
                     if (numStampeDecimal != Convert.ToInt32(numStampeDecimal))
@@ -370,16 +370,16 @@ namespace GestGareC_View
                                 }
 
                                 // Comments whose time lies strictly between this start time and
-                                // the next one are printed after this row. On the last row there
-                                // is no upper bound. Only the first matching comment is used here,
-                                // and its values are read by column position 3 and 4.
+                                // the next one are printed after this row. Those after the last
+                                // row are printed after the loop. Only the first matching comment
+                                // is used here, and its values are read by column position 3 and 4.
                                 qry = "select * from batteriecommento where anno = " + MainWindow.glo.anno.ToString().Trim() + " and gara = " + MainWindow.glo.gara.ToString().Trim() + " and Giorno = " + (cGiornoODTSequenza.SelectedIndex + 1).ToString() + " and orario > '" + EscapeSqlString(tempoIniziale) + "' ";
                                 if (ordinamento != "")
                                 {
                                     qry += " and orario < '" + EscapeSqlString(ordinamento) + "'";
                                 }
                                 DataTable dtComment = MainWindow._controller.EseguiQuery(qry);
-                                if (dtComment.Rows.Count > 0)
+                                if (dtComment.Rows.Count > 0 && ordinamento != "")
                                 {
                                     riga = MainWindow.glo.anno.ToString().Trim() + "|";
                                     riga += MainWindow.glo.gara.ToString().Trim() + "|";
@@ -636,7 +636,7 @@ namespace GestGareC_View
         {
             int[] array_campi = new int[cSelezioneCampi.Items.Count];
             string campi = costruisci_select(ref array_campi);
-            string newCampi = campi.Replace("Tessera", "(select Tessera_Precedente from quariza.tiratoritestata b where b.Tessera = a.Tessera) as 'Tessera' ");
+            string newCampi = campi.Replace("Tessera, ", "(select Tessera_Precedente from quariza.tiratoritestata b where b.Tessera = a.Tessera) as 'Tessera' , ");
             newCampi = newCampi.Replace("Codice_Tiratore", "Tessera as 'Codice Tiratore'");
 
             string tipoStampa = MainWindow.glo.tipoStampa;
