@@ -167,7 +167,7 @@ namespace GestGareC_View
                 DataRowView riga = (DataRowView)odt.Items[i];
                 DataGridRow row = (DataGridRow)odt.ItemContainerGenerator.ContainerFromIndex(i);
 
-                row.Background = new SolidColorBrush(Colors.LightYellow);
+                if (row != null) row.Background = new SolidColorBrush(Colors.LightYellow);
             }
 
 
@@ -177,8 +177,11 @@ namespace GestGareC_View
                 DataRowView riga = (DataRowView)odt.Items[i];
                 DataGridRow row = (DataGridRow)odt.ItemContainerGenerator.ContainerFromIndex(i);
 
-                row.Background = new SolidColorBrush(Colors.LightSeaGreen);
-                row.Foreground = new SolidColorBrush(Colors.White);
+                if (row != null)
+                {
+                    row.Background = new SolidColorBrush(Colors.LightSeaGreen);
+                    row.Foreground = new SolidColorBrush(Colors.White);
+                }
             }
 
             // righe serie
@@ -188,8 +191,11 @@ namespace GestGareC_View
                 {
                     DataRowView riga = (DataRowView)odt.Items[i];
                     DataGridRow row = (DataGridRow)odt.ItemContainerGenerator.ContainerFromIndex(i);
-                    row.Background = new SolidColorBrush(Colors.LightBlue);
-                    row.Foreground = new SolidColorBrush(Colors.Black);
+                    if (row != null)
+                    {
+                        row.Background = new SolidColorBrush(Colors.LightBlue);
+                        row.Foreground = new SolidColorBrush(Colors.Black);
+                    }
                 }
             }
 
@@ -259,10 +265,10 @@ namespace GestGareC_View
                 {
                     pagine = 1;
                 }
-                // Convert.ToInt32 rounds to nearest, so a fractional count is bumped before the
-                // conversion below. For example, 3.25 is not equal to 3, so it becomes 4.25, and
-                // the conversion gives 4 pages.
-                if (!(Convert.ToInt32(pagine) == pagine)) pagine++;
+                // Convert.ToInt32 rounds to nearest, so a fractional count is raised to the next
+                // whole number before the conversion below. For example, 3.25 is not equal to 3,
+                // so it becomes 4, and the conversion gives 4 pages.
+                if (!(Convert.ToInt32(pagine) == pagine)) pagine = Math.Floor(pagine) + 1;
                 pagine = Convert.ToInt32(pagine);
                 int progr = 0;
                 int pagineTemp = 0;
@@ -666,7 +672,7 @@ namespace GestGareC_View
                     if (isnum)
                     {
                         isnum = decimal.TryParse(dEven.Rows[0]["PiattelliSerie"].ToString().Trim(), out decimal d_SerieTemp);
-                        if (isnum)
+                        if (isnum && d_SerieTemp != 0)
                         {
                             d_Serie = d_Piatt / d_SerieTemp;
                         }
