@@ -290,11 +290,9 @@ namespace GestGareC_View
                 {
                     pages = 1;
                 }
-                // This rounds a fractional page count up. Convert.ToInt32 uses banker's rounding,
-                // so 1.5 first becomes 2 and then 3. Only values with a fraction below .5 land on
-                // the ceiling.
+                // This rounds a fractional page count up to the next whole page.
                 if (Convert.ToInt32(pages) != pages)
-                    pages += 1;
+                    pages = Math.Ceiling(pages);
                 pages = Convert.ToInt32(pages);
                 int count_riga = 0;
                 int start = 0;
