@@ -323,23 +323,20 @@ namespace GestGareC_View
             if (dtprovv.Rows.Count > 0)
             {
                 string Categorie = "";
+                string Colonne = "";
 
                 for (int i = 0; i < dtprovv.Rows.Count; i++)
                 {
                     // formula bene per concatenare e non concatenare!
                     Categorie = Categorie + "SUM(CASE WHEN Categoria = '" + dtprovv.Rows[i][0].ToString().Trim() + "' THEN Conteggio ELSE 0 END) AS 'Cat " + dtprovv.Rows[i][0].ToString().Trim() + "' " + (i == dtprovv.Rows.Count - 1 ? "" : " , ");
+                    Colonne = Colonne + "`Cat " + dtprovv.Rows[i][0].ToString().Trim() + "`" + (i == dtprovv.Rows.Count - 1 ? "" : " , ");
                 }
 
-                // This query lists fixed columns for categories 1, 2, 3 and E; any other category
-                // is counted only in Totale, and the per-category list built just above is not
-                // used here.
+                // This query has one column for each category found for this competition.
                 query = @"
                     SELECT
                         Qualifica,
-                        SUM(CASE WHEN Categoria = '1' THEN Conteggio ELSE 0 END) AS `Cat 1`,
-                        SUM(CASE WHEN Categoria = '2' THEN Conteggio ELSE 0 END) AS `Cat 2`,
-                        SUM(CASE WHEN Categoria = '3' THEN Conteggio ELSE 0 END) AS `Cat 3`,
-                        SUM(CASE WHEN Categoria = 'E' THEN Conteggio ELSE 0 END) AS `Cat E`,
+                        " + Categorie + @",
                         SUM(Conteggio) AS Totale
                     FROM
                     (
@@ -365,10 +362,7 @@ namespace GestGareC_View
                             WHEN Qualifica IS NULL THEN 'TOTALE GENERALE'
                             ELSE Qualifica
                         END AS Qualifica,
-                        `Cat 1`,
-                        `Cat 2`,
-                        `Cat 3`,
-                        `Cat E`,
+                        " + Colonne + @",
                         Totale
                     FROM (
                         " + query + @"
@@ -543,9 +537,9 @@ namespace GestGareC_View
                     Categorie = Categorie + "SUM(CASE WHEN Categoria = '" + dtprovv.Rows[i][0].ToString().Trim() + "' THEN count_per_categoria ELSE 0 END) AS 'Cat " + dtprovv.Rows[i][0].ToString().Trim() + "' " + (i == dtprovv.Rows.Count - 1 ? "" : " , ");
                 }
 
-                // Nationality comes from the shooter record joined on card number. An entrant with
-                // a NULL nationality would look like the rollup row and show the label of the
-                // grand total.
+                // Nationality comes from the shooter record joined on card number. A NULL
+                // nationality is turned into an empty string, so only the rollup row is labelled
+                // as the grand total.
                 query = @"SELECT 
             CASE
                 WHEN Nazionalita IS NULL THEN 'TOTALE GENERALE'
@@ -555,7 +549,7 @@ namespace GestGareC_View
             SUM(count_per_categoria) AS Totali
         FROM (
             SELECT 
-                b.Nazionalita, 
+                IFNULL(b.Nazionalita, '') AS Nazionalita, 
                 a.Categoria, 
                 COUNT(*) AS count_per_categoria
             FROM 
@@ -566,7 +560,7 @@ namespace GestGareC_View
                 AND a.Gara = " + MainWindow.glo.gara.ToString().Trim() + @"
                 AND a.Tessera = b.Tessera 
             GROUP BY 
-                b.Nazionalita, Categoria
+                IFNULL(b.Nazionalita, ''), Categoria
         ) AS subquery
         GROUP BY Nazionalita WITH ROLLUP
         ORDER BY 
