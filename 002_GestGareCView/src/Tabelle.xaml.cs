@@ -332,6 +332,8 @@ namespace GestGareC_View
             }
             // The key lookup decides between insert and update. A code with no match is inserted.
             // Otherwise the row is updated, using colonneD to carry the key.
+            if (tabelle == "")
+                return;
             dtControllo = MainWindow._controller.EseguiQuery("select * from " + tabelle + " where Codice = '" + tCodice.Text.Replace("\\", @"\\").Replace("'", @"\'") + "'");
             if (dtControllo.Rows.Count == 0)
                 MainWindow._controller.EseguiUpdateGenerico(tabelle, risultato);
@@ -412,6 +414,8 @@ namespace GestGareC_View
                                     tDescrizione.MaxLength = 25;
                                     break;
                             }
+                            if (query == "")
+                                return;
                             DataTable comuni = MainWindow._controller.EseguiQuery(query);
                             // Reads the first row of the lookup by key. Columns are read by
                             // position, so the query column order matters.
@@ -500,6 +504,8 @@ namespace GestGareC_View
                     tabelle = "tabcatsquadre";
                     break;
             }
+            if (tabelle == "")
+                return;
             MainWindow._controller.EseguiDeleteGenerico(tabelle, risultato);
             tCodice.IsReadOnly = false;
             MessageBox.Show("Elaborazione completata");
