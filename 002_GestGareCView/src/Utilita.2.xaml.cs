@@ -122,6 +122,12 @@ namespace GestGareC_View
 
                         string sqlPrg = $"INSERT INTO {tableName} ({string.Join(", ", campi)}) VALUES ({string.Join(", ", valori)});";
                         result = MainWindow._controller.EseguiQueryGenerica(sqlPrg);
+                        if (!result)
+                        {
+                            File.Delete(pathBACKUPFile);
+                            MessageBox.Show("Importazione gara non riuscita");
+                            return;
+                        }
 
                         // Ottieni il nuovo ID
                         nuovoIdGara = MainWindow._controller.EseguiQuery("SELECT id from programma order by id desc limit 0,1;").Rows[0][0].ToString().Trim();
