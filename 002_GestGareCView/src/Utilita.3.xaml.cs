@@ -282,7 +282,7 @@ namespace GestGareC_View
 
                         if (competition.Groups != null)
                             groupsText = string.Join(" | ", competition.Groups.Select(g =>
-                                $"{g.GroupIdSIF} - {g.GroupName.Replace('-', ' ')} - {g.Speciality} - {string.Join(",", g.Categories ?? new List<string>())} - {string.Join(",", g.Qualifications ?? new List<string>())} - {g.FinalType}"));
+                                $"{g.GroupIdSIF}\u001F{g.GroupName.Replace('-', ' ')}\u001F{g.Speciality}\u001F{string.Join(",", g.Categories ?? new List<string>())}\u001F{string.Join(",", g.Qualifications ?? new List<string>())}\u001F{g.FinalType}"));
 
                         row["Groups"] = groupsText;
                         switch (competition.composition)
@@ -384,7 +384,7 @@ namespace GestGareC_View
                             string[] split = dataTable.Rows[i]["Groups"].ToString().Trim().Split('|');
                             for (int k = 0; k < split.Length; k++)
                             {
-                                string[] sp = split[k].Split('-');
+                                string[] sp = split[k].Split('\u001F');
                                 string nome = sp[1];
                                 string[] cat = sp[3].Split(',');
                                 string[] qual = sp[4].Split(',');
