@@ -351,13 +351,17 @@ namespace GestGareC_View
                             if (tiratore["ID"] == batteria["IDtiratore" + i.ToString().Trim()])
                             {
                                 pettorale = SoloCifre(tiratore["Npettorale"]);
+                                if (string.IsNullOrEmpty(pettorale)) pettorale = "0";
                                 reiscrizione = SoloCifre(tiratore["Niscrizione"]);
-                                partenza = tiratore["Serie" + sSerie];
+                                partenza = tiratore["Serie" + sSerie] ?? "";
                                 buoni = partenza.Count(f => f == '1');
                                 zeri = partenza.Count(f => f == '0');
                                 break;
                             }
                         }
+
+                        if (string.IsNullOrEmpty(reiscrizione))
+                            continue;
 
                         sQuery = "insert into gestgaredb.batterie_posizione (IdBatteria, Posizione, Progressivo, Reiscrizione, Pettorale, Piattelli1, Piattelli2, Buoni, Zeri, Stato, Macchina) values (";
                         sQuery = sQuery + id_batteria + ", " + i.ToString() + ", " + reiscrizione + " , 0, " + pettorale + ", ";
