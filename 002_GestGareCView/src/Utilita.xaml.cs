@@ -474,7 +474,8 @@ namespace GestGareC_View
                     value.Replace(",", "."),
                     System.Globalization.NumberStyles.Any,
                     System.Globalization.CultureInfo.InvariantCulture,
-                    out decimal dec))
+                    out decimal dec)
+                && dec.ToString(System.Globalization.CultureInfo.InvariantCulture) == value.Replace(",", "."))
                 return dec.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             // Escape MySQL
