@@ -73,7 +73,7 @@ namespace GestGareC_View
         {
             string query = "SELECT Classifica_Speciale FROM gestgaredb.iscrizioni_classifichespeciali a, \r\n" +
                            "                    gestgaredb.iscrizioni b where a.idIscrizioni = b.id  \r\n" +
-                           "                    and Anno = " + DateTime.Now.Year.ToString()  + " and Gara = " + gara + "\r\n" +
+                           "                    and Anno = " + anno  + " and Gara = " + gara + "\r\n" +
                             "                    group by a.Classifica_Speciale";
             DataTable dt = MainWindow._controller.EseguiQuery(query);
             //Mostra nell'elenco
