@@ -64,6 +64,8 @@ namespace GestGareC_View
             {
                 i++;
                 if (i == 1) continue;
+                try
+                {
 
                 if (MainWindow.glo.mixedTeam == 0)
                 {
@@ -138,6 +140,11 @@ namespace GestGareC_View
                     "' , '" + MainWindow._controller.Safe(elementi[0].ToUpper()) + "')";
                     MainWindow._controller.EseguiQueryGenerica(comando);
                     #endregion
+                }
+                }
+                catch (Exception ex)
+                {
+                    MainWindow._controller._99_ScriviErrore(MainWindow.glo.idgara, "Iscrizioni", "bImportaFileToolbar_Click", "Riga " + i.ToString() + ": " + ex.Message);
                 }
             }
             importazione = false;
