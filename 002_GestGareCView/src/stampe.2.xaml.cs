@@ -21,6 +21,7 @@ namespace GestGareC_View
         /// </summary>
         private void bStampaRiepilogoCatQua_Click(object sender, RoutedEventArgs e)
         {
+            string listaColonne = "";
             string wTipoStampa = MainWindow.glo.tipoStampa;  
             string _query = "";
             _query = "select distinct Categoria from gestgaredb.iscrizioni where Categoria <> ''" +
@@ -30,6 +31,7 @@ namespace GestGareC_View
             string listaCategorie = "";
             for (int i = 0; i < _categorie.Rows.Count; i++) 
             {
+                listaColonne = listaColonne + "`Cat " + _categorie.Rows[i][0].ToString().Trim().Replace("`", "``") + "`" + (i == _categorie.Rows.Count - 1 ? "" : " , ");
                 // Each category becomes a pivot column that sums the counts of that category. A
                 // comma is added after every item except the last, so the list can be placed
                 // directly into a SELECT.
@@ -37,16 +39,13 @@ namespace GestGareC_View
                     "' THEN Conteggio ELSE 0 END) AS 'Cat " + QuotaStringa(_categorie.Rows[i][0].ToString().Trim()) + "' " + (i == _categorie.Rows.Count -1 ? "" : " , "); 
             }
 
-            // This inner query pivots on the fixed categories 1, 2, 3 and E. Qualifica is
+            // This inner query pivots on the categories found for this competition. Qualifica is
             // null-coalesced to an empty string, so the only NULL that remains is the one WITH
             // ROLLUP adds for the grand total row.
             _query = @"
                     SELECT
                         Qualifica,
-                        SUM(CASE WHEN Categoria = '1' THEN Conteggio ELSE 0 END) AS `Cat 1`,
-                        SUM(CASE WHEN Categoria = '2' THEN Conteggio ELSE 0 END) AS `Cat 2`,
-                        SUM(CASE WHEN Categoria = '3' THEN Conteggio ELSE 0 END) AS `Cat 3`,
-                        SUM(CASE WHEN Categoria = 'E' THEN Conteggio ELSE 0 END) AS `Cat E`,
+                        " + listaCategorie + @",
                         SUM(Conteggio) AS Totale
                     FROM
                     (
@@ -71,10 +70,7 @@ namespace GestGareC_View
                             WHEN Qualifica IS NULL THEN 'TOTALE GENERALE'
                             ELSE Qualifica
                         END AS Qualifica,
-                        `Cat 1`,
-                        `Cat 2`,
-                        `Cat 3`,
-                        `Cat E`,
+                        " + listaColonne + @",
                         Totale
                     FROM (
                         " + _query +@"
@@ -361,14 +357,14 @@ namespace GestGareC_View
                     "' THEN count_per_categoria ELSE 0 END) AS 'Cat " + QuotaStringa(_categorie.Rows[i][0].ToString().Trim()) + "' " + (i == _categorie.Rows.Count - 1 ? "" : " , ");
             }
 
-            // A shooter with a NULL nationality produces a NULL group, just like the ROLLUP total
-            // row. Both are therefore labelled 'TOTALE GENERALE'.
+            // A NULL nationality is turned into an empty string, so only the ROLLUP total row is
+            // labelled 'TOTALE GENERALE'.
             _query = "SELECT \r\n            CASE\r\n                WHEN Nazionalita IS NULL THEN 'TOTALE GENERALE'\r\n                ELSE Nazionalita\r\n            END AS Nazionalita,\r\n            " + listaCategorie +
                   @",
             SUM(count_per_categoria) AS Totali
         FROM (
             SELECT 
-                b.Nazionalita, 
+                IFNULL(b.Nazionalita, '') AS Nazionalita, 
                 a.Categoria, 
                 COUNT(*) AS count_per_categoria
             FROM 
@@ -379,7 +375,7 @@ namespace GestGareC_View
                 AND a.Gara = " + MainWindow.glo.gara.ToString().Trim() + @"
                 AND a.Tessera = b.Tessera 
             GROUP BY 
-                b.Nazionalita, Categoria
+                IFNULL(b.Nazionalita, ''), Categoria
         ) AS subquery
         GROUP BY Nazionalita WITH ROLLUP
         ORDER BY 
