@@ -12,6 +12,11 @@ namespace GestGareC_Stampe
 {
     public partial class Form1 : Form
     {
+        private static object ValoreCampo(DataRow row, int indice, string valore)
+        {
+            return row.Table.Columns[indice].DataType != typeof(string) && string.IsNullOrWhiteSpace(valore) ? (object)DBNull.Value : valore;
+        }
+
         private void ClassificaSquadrePrioritaFirma()
         {
             string msg = "";
@@ -165,7 +170,7 @@ namespace GestGareC_Stampe
                         // (indexes 0–7).
                         for (int j = 0; j < 8; j++)
                         {
-                            row[j] = stringhe[j];
+                            row[j] = ValoreCampo(row, j, stringhe[j]);
                         }
                         idlic = $"fine primo for";
                         row[1] = gara;
@@ -183,7 +188,7 @@ namespace GestGareC_Stampe
                         // or the index throws.
                         for (int j = 0; j < numeroSerieMax; j++)
                         {
-                            row[ki] = stringhe[8 + j];
+                            row[ki] = ValoreCampo(row, ki, stringhe[8 + j]);
                             ki++;
                         }
 
@@ -195,7 +200,7 @@ namespace GestGareC_Stampe
                         int indiceRow = 16;
                         for (int j = indiceArray; j < stringhe.Length; j++)
                         {
-                            row[indiceRow] = stringhe[j];
+                            row[indiceRow] = ValoreCampo(row, indiceRow, stringhe[j]);
                             indiceRow++;
                             if (indiceRow > 17)
                             {
