@@ -43,7 +43,7 @@ namespace GestGareC_Stampe
                 {
                     connMy.Open();
                     // Rows are ordered by Progressivo because the grouping below assigns slots
-                    // from the row position.
+                    // in row order.
                     a = "select * from gestgaredb.stamperiga where id = '" + MySqlHelper.EscapeString(id ?? "") + "' order by Progressivo";
                     DataTable dtMy = query(a, connMy);
                     // CREATE DATATABLE GARE
@@ -297,6 +297,7 @@ namespace GestGareC_Stampe
                     dt1.Columns.Add("ID", typeof(int));
                     dt1.Columns.Add("OraSerie");
                     //CREO IL DATATABLE DA STAMPARE 
+                    System.Collections.Generic.List<int> slotUsati = new System.Collections.Generic.List<int>();
                     for (int ix = 0; ix < dt.Rows.Count; ix++)
                     {
                         int riga = -1;
@@ -320,7 +321,7 @@ namespace GestGareC_Stampe
                             }
                             if (flag)
                             {
-                                riga = ix;
+                                riga = slotUsati[jx]++;
                                 break;
                             }
                         }
@@ -344,15 +345,13 @@ namespace GestGareC_Stampe
                             // in the same group don't change it.
                             dr1["ID"] = Convert.ToInt32(dt.Rows[ix]["ID"]);
                             dt1.Rows.Add(dr1);
+                            slotUsati.Add(1);
                         }
                         else
                         {
-                            // The slot 1–6 comes from the row's index in dt, not from the dt1 row
-                            // that matched. A group only lands in slots 1..6 in order if its rows
-                            // sit together in dt, in blocks aligned to multiples of six. For
-                            // example, dt index 8 goes to slot 3 and index 12 goes to slot 1,
-                            // which would overwrite an earlier shooter. The order by Progressivo
-                            // in the first query is what keeps this layout.
+                            // The slot 1–6 comes from how many shooters were already placed in
+                            // the dt1 row that matched. The order by Progressivo in the first
+                            // query sets the order of shooters within a group.
                             string i1 = ((riga % 6 + 1)).ToString(); // genero 1,2,3,4,5,6 come appoare a video
                             int indice = dt1.Columns["Posizione_" + i1].Ordinal;
                             for (int ix1 = 7; ix1 <= 36; ix1++)
