@@ -417,6 +417,7 @@ namespace GestGareC_Stampe
                         //Recupero la descrizione delle squadre
                         string squadra = row["Squadra"].ToString().Trim();
                         string serie = row["Serie"].ToString().Trim();
+                        serieCorrente = serie;
 
                         string descrizione = "";
 
