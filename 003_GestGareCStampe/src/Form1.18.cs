@@ -683,6 +683,7 @@ namespace GestGareC_Stampe
                         rigaFinal["Gruppo"] = partGruppo;
                         rigaFinal["Bib No"] = rigaIntermedia["Bib No"];
                         rigaFinal["Name"] = rigaIntermedia["Tiratore"];
+                        rigaFinal["Nat"] = rigaIntermedia["Naz"];
 
                         // Dividi SerieI in 20 colonne
                         string serieI = rigaIntermedia["SerieI"].ToString();
