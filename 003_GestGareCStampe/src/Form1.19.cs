@@ -231,6 +231,7 @@ namespace GestGareC_Stampe
                         newRow["Gruppo"] = gruppo;
                         newRow["Bib No"] = r["Bib No"];
                         newRow["Name"] = r["Tiratore"];
+                        newRow["Nat"] = r["Naz"];
 
                         // Ripartizione splittata per ogni carattere delle serie
 
