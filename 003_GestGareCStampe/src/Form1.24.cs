@@ -188,6 +188,7 @@ namespace GestGareC_Stampe
 
                         nuovaRiga["Bib No"] = riga["Bib No"];
                         nuovaRiga["Name"] = riga["Tiratore"];
+                        nuovaRiga["Nat"] = riga["Naz"];
                       
                         string seriei = riga["SerieI"].ToString();
                         // Each character of the series string becomes one target cell: the first
