@@ -270,6 +270,7 @@ namespace GestGareC_Stampe
                         // Dati base
                         fittizzioRow["Bib No"] = resutlRow["Bib No"];
                         fittizzioRow["Name"] = resutlRow["Tiratore"];
+                        fittizzioRow["Nat"] = resutlRow["Naz"];
 
                         // Serie (conversione diretta stringhe → caratteri)  
                         string SerieIStr = resutlRow["SerieI"].ToString();
