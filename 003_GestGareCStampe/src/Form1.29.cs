@@ -113,9 +113,9 @@ namespace GestGareC_Stampe
                            ORDER BY 
                                     gestgaredb.iscrizioni.Cognome_Nome";
 
-                    // This query has no group filter, unlike the main query. It returns shoot-off
-                    // rows for every group of the year and competition, and a name not already
-                    // seen adds a row to this report.
+                    // This query has no group filter, unlike the main query: shoot-off batteries
+                    // are saved with group 0. It returns shoot-off rows for every group of the
+                    // year and competition; only the shooters of this final take them.
                     DataTable RECSTAMPAPOSIZIONI_B = queryConParametri(S, conn,
                         new MySqlParameter("@anno", AnnoM),
                         new MySqlParameter("@gara", GaraM));
@@ -229,17 +229,12 @@ namespace GestGareC_Stampe
                     foreach (DataRow row in RECSTAMPAPOSIZIONI_B.Rows)
                     {
                         // Here the name is trimmed, but the first pass does not trim it. A name
-                        // with stray spaces would therefore create a second row for the same
-                        // shooter instead of matching the first.
+                        // with stray spaces would therefore not match its shooter, and a name not
+                        // in this final is skipped.
                         string nome = row["Cognome_Nome"].ToString().Trim();
                         if (!concorrenti.ContainsKey(nome))
                         {
-                            DataRow nuovoConcorrente = DT.NewRow();
-                            nuovoConcorrente["Bib No"] = row["Pettorale"].ToString();
-                            nuovoConcorrente["Tiratore"] = nome;
-                            nuovoConcorrente["Naz"] = row["Nazione"].ToString();
-                            DT.Rows.Add(nuovoConcorrente);
-                            concorrenti[nome] = nuovoConcorrente;
+                            continue;
                         }
 
                         DataRow concorrente = concorrenti[nome];
@@ -260,6 +255,7 @@ namespace GestGareC_Stampe
                         newRow["Gruppo"] = GruppoM;
                         newRow["Bib No"] = row["Bib No"];
                         newRow["Name"] = FormattaNomeISSF(row["Tiratore"].ToString());
+                        newRow["Nat"] = row["Naz"];
 
                         string serieJ1 = row["SerieJ1"].ToString();
                         // Each character of Piattelli1 fills one target cell. A string shorter
