@@ -117,7 +117,7 @@ namespace GestGareC_Stampe
                     dtExport.Columns.Add("Total", typeof(int));
                     dtExport.Columns.Add("Shoot-Off");
                     dtExport.Columns.Add("TotaleFittizzio", typeof(int));
-                    dtExport.Columns.Add("QuintaFase5");
+                    dtExport.Columns.Add("QuintaFase5", typeof(int));
                     dtExport.Columns.Add("BuoniSD", typeof(int));
                     dtExport.Columns.Add("QuartaFase1");
                     dtExport.Columns.Add("OrdineQuartaFase1", typeof(int));
