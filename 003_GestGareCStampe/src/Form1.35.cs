@@ -187,7 +187,7 @@ namespace GestGareC_Stampe
 
                         int sommaFinale = dtEvento.AsEnumerable()
                             .Where(x => x["Squadra"].ToString() == squadra)
-                            .Sum(x => x["TotaleFinale"] != DBNull.Value ? Convert.ToInt32(x["TotaleFinale"]) : 0);
+                            .Sum(x => int.TryParse(x["TotaleFinale"]?.ToString().Trim(), out int val) ? val : 0);
 
                         row["TotaleQualifica"] = sommaQualifica;
                         row["TotaleFinale"] = sommaFinale;
