@@ -383,6 +383,9 @@ namespace GestGareC_Stampe
                     // Carica i dati nel report
                     reportAttuale.Database.Tables["DataTable1"].SetDataSource(dt);
 
+                    // Stampa i paralmetri
+                    reportAttuale.SetParameterValue("Lingua", LinguaProgramma);
+
                     // Imposta il report nel CrystalReportViewer
                     crptw.ReportSource = null;
                     crptw.ReportSource = reportAttuale;
