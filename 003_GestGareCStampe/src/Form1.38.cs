@@ -117,6 +117,7 @@ namespace GestGareC_Stampe
 
                         string squadra = Row["Squadra"].ToString().Trim();
                         string serie = Row["Serie"].ToString().Trim();
+                        serieCorrente = serie;
                         string descrizione = "";
                         // A row with no matching batteria gets an empty Descrizione rather than a
                         // missing value. Only the first match is used.
