@@ -461,17 +461,20 @@ namespace GestGare25_VS
                             dataGridViewH[0, 0].Value = dataGridView1[1, NumRow1].Value.ToString();
                         dataGridViewH[1, 0].Value = "CLASSIFICA " + dataGridView1[0, NumRow1].Value.ToString();
                     }
-                    else dataGridViewH[1, 0].Value = "CLASSIFICA NON SETTATA ";
+                    else if (dataGridViewH.RowCount > 0) dataGridViewH[1, 0].Value = "CLASSIFICA NON SETTATA ";
                     // Column 12, or 14 when eight series are shown, is the SF column of the
                     // ranking table. This is the value the title box displays.
-                    if (Par_Vis_8Serie) txtTitle.Text = dataGridView1[14, NumRow1].Value.ToString();
-                    else txtTitle.Text = dataGridView1[12, NumRow1].Value.ToString();
+                    if (dataGridView1.RowCount > 0)
+                    {
+                        if (Par_Vis_8Serie) txtTitle.Text = dataGridView1[14, NumRow1].Value.ToString();
+                        else txtTitle.Text = dataGridView1[12, NumRow1].Value.ToString();
+                    }
                 }
                 else
                 {
                     if (dataGridView1.RowCount > 0)
                         dataGridViewH[1, 0].Value = "CLASSIFICATION " + dataGridView1[0, NumRow1].Value.ToString();
-                    else dataGridViewH[1, 0].Value = "NON-SETTLED CLASSIFICATION ";
+                    else if (dataGridViewH.RowCount > 0) dataGridViewH[1, 0].Value = "NON-SETTLED CLASSIFICATION ";
                 }
                 // Reaching the last row restarts the cycle. The grids are hidden, repositioned to
                 // 0, refilled from the database, laid out again, and scrolling restarts after the
@@ -1073,7 +1076,7 @@ namespace GestGare25_VS
 
                             // Row styling is re-applied to every grid row each time a ranking is
                             // appended. Cost grows with the square of the total row count.
-                            string Spe1 = "";
+                            string Spe1 = null;
                             var Arretrati = 12;
                             for (int k = 0; k < dataGridView1.Rows.Count; k++)
                             {
@@ -1089,7 +1092,7 @@ namespace GestGare25_VS
                                     var Raidenominazione = 15;
                                     if (Par_Vis_8Serie)
                                     {
-                                        Raidenominazione = 16;
+                                        Raidenominazione = 17;
                                     }
                                     // Column 15 is PREMIATO when six series are shown. A "P" there
                                     // switches the bib cell to the award colours.
@@ -1201,7 +1204,7 @@ namespace GestGare25_VS
                                         dataGridView1.Rows[k].Cells[jj].Style = vHdC1_1;
                                     }
                                 }
-                                if (k != dataGridView1.Rows.Count - 1) Spe1 = dataGridView1[0, k + 1].Value.ToString() + dataGridView1[Arretrati, k + 1].Value.ToString();
+                                if (k != dataGridView1.Rows.Count - 1 && dataGridView1[0, k + 1].Value.ToString() != "") Spe1 = dataGridView1[0, k + 1].Value.ToString() + dataGridView1[Arretrati, k + 1].Value.ToString();
                             }
 
                             // Header row captions follow the language and whether the bib column
@@ -1489,7 +1492,7 @@ namespace GestGare25_VS
                                 dataGridView1.Columns[13].Width = HCol - 1;
                             }
 
-                            string Spe1 = "";
+                            string Spe1 = null;
                             var Arretrati = 12;
                             for (int k = 0; k < dataGridView1.Rows.Count; k++)
                             {
@@ -1502,17 +1505,17 @@ namespace GestGare25_VS
                                     vHdC.ForeColor = clsFunction.EstraiColore(Col_Posizione_T);
                                     vHdC.Alignment = DataGridViewContentAlignment.MiddleCenter;
                                     dataGridView1[1, k].Style = vHdC;
-                                    // Column 14 is GARA with six series and column 16 is GARA with
-                                    // eight series. A value there is parsed as a number, and a
-                                    // non-numeric value throws and aborts the rebuild.
-                                    var Raidenominazione = 14;
+                                    // Column 15 is PREMIATO with six series and column 17 is
+                                    // PREMIATO with eight series. A "P" there switches the bib
+                                    // cell to the award colours.
+                                    var Raidenominazione = 15;
                                     if (Par_Vis_8Serie)
                                     {
-                                        Raidenominazione = 16;
+                                        Raidenominazione = 17;
                                     }
                                     if (dataGridView1[Raidenominazione, k].Value.ToString().Trim().Length > 0)
                                     {
-                                        if (Convert.ToInt32(dataGridView1[Raidenominazione, k].Value.ToString()) > 0)
+                                        if (dataGridView1[Raidenominazione, k].Value.ToString() == "P")
                                         {
                                             DataGridViewCellStyle vHdC2 = new DataGridViewCellStyle();
                                             vHdC2.Font = Font_Col;
@@ -1613,7 +1616,7 @@ namespace GestGare25_VS
                                         dataGridView1.Rows[k].Cells[jj].Style = vHdC1_1;
                                     }
                                 }
-                                if (k != dataGridView1.Rows.Count - 1) Spe1 = dataGridView1[0, k + 1].Value.ToString() + dataGridView1[Arretrati, k + 1].Value.ToString();
+                                if (k != dataGridView1.Rows.Count - 1 && dataGridView1[0, k + 1].Value.ToString() != "") Spe1 = dataGridView1[0, k + 1].Value.ToString() + dataGridView1[Arretrati, k + 1].Value.ToString();
                             }
                             if (App.iLingua == 4)
                             {
@@ -1859,7 +1862,7 @@ namespace GestGare25_VS
                             dataGridView1.Columns[13].Width = HCol - 1;
                         }
 
-                        string Spe1 = "";
+                        string Spe1 = null;
                         var Arretrati = 12;
                         for (int k = 0; k < dataGridView1.Rows.Count; k++)
                         {
@@ -1872,14 +1875,14 @@ namespace GestGare25_VS
                                 vHdC.ForeColor = clsFunction.EstraiColore(Col_Posizione_T);
                                 vHdC.Alignment = DataGridViewContentAlignment.MiddleCenter;
                                 dataGridView1[1, k].Style = vHdC;
-                                var Raidenominazione = 14;
+                                var Raidenominazione = 15;
                                 if (Par_Vis_8Serie)
                                 {
-                                    Raidenominazione = 16;
+                                    Raidenominazione = 17;
                                 }
                                 if (dataGridView1[Raidenominazione, k].Value.ToString().Trim().Length > 0)
                                 {
-                                    if (Convert.ToInt32(dataGridView1[Raidenominazione, k].Value.ToString()) > 0)
+                                    if (dataGridView1[Raidenominazione, k].Value.ToString() == "P")
                                     {
                                         DataGridViewCellStyle vHdC2 = new DataGridViewCellStyle();
                                         vHdC2.Font = Font_Col;
@@ -1980,7 +1983,7 @@ namespace GestGare25_VS
                                     dataGridView1.Rows[k].Cells[jj].Style = vHdC1_1;
                                 }
                             }
-                            if (k != dataGridView1.Rows.Count - 1) Spe1 = dataGridView1[0, k + 1].Value.ToString() + dataGridView1[Arretrati, k + 1].Value.ToString();
+                            if (k != dataGridView1.Rows.Count - 1 && dataGridView1[0, k + 1].Value.ToString() != "") Spe1 = dataGridView1[0, k + 1].Value.ToString() + dataGridView1[Arretrati, k + 1].Value.ToString();
                         }
                         if (App.iLingua == 4)
                         {
