@@ -62,6 +62,13 @@ namespace GestGare25_VS
             Load_Ordine_Tiro();
             #endregion
 
+            // Row height comes from the panel height: one twenty-first under 900 px and one
+            // twenty-eighth from 900 px up. For example, 840 px gives 40 px rows and 1008 px gives
+            // 36 px rows.
+            int iLarghFin = panel2.Height;
+			if (iLarghFin < 900) HRiga = iLarghFin / 21;
+			else HRiga = iLarghFin / 28; // Aggiornato per mostrare squadre lunghe
+
             //carica setup in base all'altezza dello schermo visualizzato
             #region LoadSetup_Risoluzione
             LoadSetup_Risoluzione(sFont);
@@ -70,13 +77,6 @@ namespace GestGare25_VS
             // Without a configured number of fields, the grids are not laid out and the timer
             // never starts, so the form stays static.
             if (iBatVisMon <= 0) return;
-
-            // Row height comes from the panel height: one twenty-first under 900 px and one
-            // twenty-eighth from 900 px up. For example, 840 px gives 40 px rows and 1008 px gives
-            // 36 px rows.
-            int iLarghFin = panel2.Height;
-			if (iLarghFin < 900) HRiga = iLarghFin / 21;
-			else HRiga = iLarghFin / 28; // Aggiornato per mostrare squadre lunghe
 
             // HCol widens the heat and nation columns as the font grows. panel2 moves down a
             // little so it sits below the taller title bar. Font_Col must already be set by
@@ -366,7 +366,7 @@ namespace GestGare25_VS
             int GaraG;
             string GiornoG, Disc1G;
             int Disc2G;
-            // The whole load repeats while the first three grids are all empty and the last heat
+            // The whole load repeats while all four grids are empty and the last heat
             // read had a nonzero Gara. GaraG is reset to 0 at the start of every pass, so a pass
             // that reads no heats ends the loop.
             do
@@ -534,7 +534,7 @@ namespace GestGare25_VS
                                             dtMyDataTable[ZCampo].Rows.Add(new object[] { "", "", "" });
                                             posizione = posizione + 1;
                                         }
-                                        while (posizione.ToString().Trim() == tabellaSQL_10.Rows[ciclo_11]["Posizione"].ToString().Trim());
+                                        while (posizione < Convert.ToInt32(String.IsNullOrEmpty(tabellaSQL_10.Rows[ciclo_11]["Posizione"].ToString().Trim()) ? "0" : tabellaSQL_10.Rows[ciclo_11]["Posizione"].ToString().Trim()));
                                     }
 
                                     //** 26.11.2015 Aggiunta caricatura del numero atleta
@@ -892,7 +892,7 @@ namespace GestGare25_VS
 
                 }
             }
-            while (dGridV1.RowCount <= 0 && dGridV2.RowCount <= 0 && dGridV3.RowCount <= 0 && GaraG > 0);
+            while (dGridV1.RowCount <= 0 && dGridV2.RowCount <= 0 && dGridV3.RowCount <= 0 && dGridV4.RowCount <= 0 && GaraG > 0);
 
         }
 
