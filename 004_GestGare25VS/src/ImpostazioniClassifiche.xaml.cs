@@ -445,6 +445,8 @@ namespace GestGare25_VS
             try
             {
                 lstElencoGruppiMonitorTmp.Clear();
+                for (int y = 0; y < lstElencoGruppiMonitor.Count; y++)
+                    lstElencoGruppiMonitor[y].SEL = 0;
 
                 string strQuery = "select * FROM visgare.GRUPPI order by MONITOR,ORDINE";
                 UserController.ConnessioneDB_VS();
