@@ -834,13 +834,27 @@ namespace GestGare25_VS
             txtFilter.Background = Brushes.White;
         }
         //
+        private static string EscapeRowFilterLike(string value)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                if (c == '[' || c == ']' || c == '*' || c == '%')
+                    sb.Append('[').Append(c).Append(']');
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
+        }
+        //
         private void txtFilter_TextChanged(object sender, TextChangedEventArgs e)
         {
             // The view is rebuilt from ds1 on every keystroke, so after LoadTable replaces ds1 the
             // filter works on fresh data. An empty filter gives '%%', which matches all rows.
             this.dataView1 = this.ds1.AsDataView();
-            // Single quotes are doubled so the text stays inside the RowFilter string literal.
-            this.dataView1.RowFilter = string.Format(" DESCRIZIONE LIKE '%{0}%'", this.txtFilter.Text.Replace("'", "''"));
+            // Wildcard and bracket characters are bracketed so they match literally, and single
+            // quotes are doubled so the text stays inside the RowFilter string literal.
+            this.dataView1.RowFilter = string.Format(" DESCRIZIONE LIKE '%{0}%'", EscapeRowFilterLike(this.txtFilter.Text).Replace("'", "''"));
 
             this.dbGrid1.ItemsSource = this.dataView1;
             this.lblCount.Content = this.dbGrid1.Items.Count;
@@ -902,10 +916,10 @@ namespace GestGare25_VS
         private void txtDescizione_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Enter, Tab or PageDown in the description box saves immediately if the text is not
-            // empty.
+            // empty, except for browse-only users (level above 1).
             if ((e.Key.ToString() == "Next") || (e.Key.ToString() == "Tab") || (e.Key.ToString() == "Return"))
             {
-                if (ControllaCampi()) SalvaDati();
+                if (App.USER_LEVEL <= 1 && ControllaCampi()) SalvaDati();
             }
             else if ((e.Key.ToString() == "PageUp") || (e.Key.ToString() == "Prior"))
             {
