@@ -837,6 +837,17 @@ namespace GestGare25_VS
         private void SalvaDati_Setup_OrdineTiro_Default()
         {
             string cmdSQL = "";
+            byte red = 255;
+            byte green = 255;
+            byte blue = 255;
+            byte alpha = 255;
+
+            byte red2 = 255;
+            byte green2 = 0;
+            byte blue2 = 0;
+            byte alpha2 = 0;
+            string coloreT = red.ToString() + ";" + green.ToString() + ";" + blue.ToString() + ";" + alpha.ToString() + ";";
+            string coloreS = red2.ToString() + ";" + green2.ToString() + ";" + blue2.ToString() + ";" + alpha2.ToString() + ";";
 
             GestGareC_Controller.UserController.ConnessioneDB_VS();
 
@@ -850,24 +861,24 @@ namespace GestGare25_VS
                      `FREQUENZA`, `BATT_INI`, `BATT_FIN`, `PRIMA_SERIE`,
                      `CARATTERE_FONT`, `CARATTERE_DIMENSIONE`, `CARATTERE_GRASSETTO`, `CARATTERE_CORSIVO`, `FONT_AUTOMATICO`)
                 VALUES
-                    (ID_TAB, 'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
-                     'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
-                     'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
-                     'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
-                     'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
-                     'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
-                     'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
-                     'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
-                     'colorA_defaultT;colorR_defaultT;colorG_defaultT;colorB_defaultT;',
-                     'colorA_defaultS;colorR_defaultS;colorG_defaultS;colorB_defaultS;',
+                    (" + ID_Tab.ToString() + @", '" + coloreT + @"',
+                     '" + coloreS + @"',
+                     '" + coloreT + @"',
+                     '" + coloreS + @"',
+                     '" + coloreT + @"',
+                     '" + coloreS + @"',
+                     '" + coloreT + @"',
+                     '" + coloreS + @"',
+                     '" + coloreT + @"',
+                     '" + coloreS + @"',
+                     '" + coloreT + @"',
+                     '" + coloreS + @"',
+                     '" + coloreT + @"',
+                     '" + coloreS + @"',
+                     '" + coloreT + @"',
+                     '" + coloreS + @"',
+                     '" + coloreT + @"',
+                     '" + coloreS + @"',
                      20, 1, 999, 'N0',
                      'Arial', 12, 'True', 'False', 'SI');
                 ";
@@ -1024,6 +1035,21 @@ namespace GestGare25_VS
             txtFilter.Background = System.Windows.Media.Brushes.White;
         }
 
+        private static string EscapeLikeValue(string value)
+        {
+            var sb = new System.Text.StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                if (c == '*' || c == '%' || c == '[' || c == ']')
+                    sb.Append('[').Append(c).Append(']');
+                else if (c == '\'')
+                    sb.Append("''");
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
+        }
+
         // Update the filter when it changes
         private void txtFilter_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -1031,7 +1057,7 @@ namespace GestGare25_VS
             // loaded from the database. Quotes are doubled for the RowFilter syntax. For example,
             // d'a becomes DESCRIZIONE LIKE '%d''a%'.
             dataView1 = ds1.Tables[0].DefaultView;
-            dataView1.RowFilter = string.Format(" DESCRIZIONE LIKE '%{0}%'", txtFilter.Text.Replace("'", "''"));
+            dataView1.RowFilter = string.Format(" DESCRIZIONE LIKE '%{0}%'", EscapeLikeValue(txtFilter.Text));
 
             dbGrid1.ItemsSource = dataView1;
             lblCount.Content = dbGrid1.Items.Count;
@@ -1107,10 +1133,10 @@ namespace GestGare25_VS
         private void txtDescizione_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Tab, Enter or PageDown in the description saves right away when the field is filled
-            // in.
+            // in, except for browse-only users (level above 1).
             if (e.Key.ToString() == "Next" || e.Key.ToString() == "Tab" || e.Key.ToString() == "Return")
             {
-                if (ControllaCampi())
+                if (App.USER_LEVEL <= 1 && ControllaCampi())
                     SalvaDati();
             }
             else
