@@ -424,6 +424,8 @@ namespace GestGare25_VS
                     // Screens are read again at display time. If a monitor has been unplugged
                     // since loading, IDSRS can point past the end of the array.
                     sc = Screen.AllScreens;
+                    if (IDSRS >= sc.Length)
+                        continue;
 
                     // The slot is chosen by the list position i, while the target screen comes
                     // from ID. The two agree as long as the list keeps the order it was built in.
@@ -506,6 +508,8 @@ namespace GestGare25_VS
                     int IDSRS = (int.Parse(clsINI.lstListaScreen[i].ID.ToString())) - 1;
                     Screen[] sc;
                     sc = Screen.AllScreens;
+                    if (IDSRS >= sc.Length)
+                        continue;
 
                     switch (i)
                     {
@@ -583,6 +587,8 @@ namespace GestGare25_VS
                     int IDSRS = (int.Parse(clsINI.lstListaScreen[i].ID.ToString())) - 1;
                     Screen[] sc;
                     sc = Screen.AllScreens;
+                    if (IDSRS >= sc.Length)
+                        continue;
 
                     switch (i)
                     {
@@ -674,12 +680,15 @@ namespace GestGare25_VS
         /// <summary>
         /// NumMonitor is zero-based (ID - 1) and serves as both the form slot and the
         /// Screen.AllScreens index. The form receives NumMonitor + 1, which is the monitor's ID
-        /// again. Values outside 0 to 10 match no case and nothing happens.
+        /// again. Values outside 0 to 10 match no case, and a screen no longer connected is
+        /// skipped, so nothing happens.
         /// </summary>
         private void VisualizzaMessaggistica(int NumMonitor)
         {
             Screen[] sc;
             sc = Screen.AllScreens;
+            if (NumMonitor >= sc.Length)
+                return;
             switch (NumMonitor)
             {
                 case 0:
