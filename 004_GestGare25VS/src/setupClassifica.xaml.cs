@@ -870,8 +870,10 @@ namespace GestGare25_VS
                     string.Format(" where ID_TAB_CONFIGURAZIONE_CLASSIFICA='{0}';",
                         cmbTabSupport.SelectedValue);
                 bool esito = GestGareC_Controller.UserController.EseguiQueryGenerica_VS(executeQuery);
-                // This is set as soon as the update call returns without throwing. The returned
-                // esito value does not change it.
+                // This is set only when the update call returns true. A false esito is reported
+                // by the catch below.
+                if (!esito)
+                    throw new Exception(App.iLingua==4 ? "Salvataggio non riuscito" : "Saving failed");
                 inModifica=true;
             }
             catch (Exception ex)
