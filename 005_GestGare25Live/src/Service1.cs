@@ -19,6 +19,7 @@ namespace GestGare25Live
         private Timer TimerFast = new Timer();
         private Timer TimerClassifiche = new Timer();
         private int Interval = 30000;
+        private readonly object lockBatterie = new object();
 
         private IContainer components = null;
 
@@ -142,31 +143,55 @@ namespace GestGare25Live
         private void OnElapsedTime(object source, ElapsedEventArgs e)
         {
             Timer.Enabled = false;
-            programma();
-            righecampo();
-            batteria_testata();
-            Timer.Enabled = true;
+            try
+            {
+                programma();
+                righecampo();
+                lock (lockBatterie)
+                {
+                    batteria_testata();
+                }
+            }
+            finally
+            {
+                Timer.Enabled = true;
+            }
         }
 
         private void Elfipa(object source, ElapsedEventArgs e)
         {
             TimerFast.Enabled = false;
-            realtime();
-            allineabatterie();
-            TimerFast.Enabled = true;
+            try
+            {
+                lock (lockBatterie)
+                {
+                    realtime();
+                    allineabatterie();
+                }
+            }
+            finally
+            {
+                TimerFast.Enabled = true;
+            }
         }
 
         private void Classifiche(object source, ElapsedEventArgs e)
         {
             TimerClassifiche.Enabled = false;
-            iscrizioni();
-            gruppi_classifica();
-            leggi_classifiche();
-            classifiche_squadra();
-            classifiche_speciali();
-            premi();
-            aggiorna_stato_batteria();
-            TimerClassifiche.Enabled = true;
+            try
+            {
+                iscrizioni();
+                gruppi_classifica();
+                leggi_classifiche();
+                classifiche_squadra();
+                classifiche_speciali();
+                premi();
+                aggiorna_stato_batteria();
+            }
+            finally
+            {
+                TimerClassifiche.Enabled = true;
+            }
         }
 
         private void adegua_archivi()
@@ -850,6 +875,7 @@ namespace GestGare25Live
                         File.Delete(file2);
                         File.Delete(file3);
                     }
+                    conn1.Close();
                 }
             }
             catch (Exception ex)
@@ -1478,9 +1504,10 @@ namespace GestGare25Live
         private void realtime()
         {
             string sql = "";
+            MySqlConnection conn1 = null;
             try
             {
-                MySqlConnection conn1 = new MySqlConnection(stringaconnessionemysql);
+                conn1 = new MySqlConnection(stringaconnessionemysql);
                 conn1.Open();
                 sql = @"SELECT Anno, Gara
                  from gestgaredb.programma a where
@@ -1567,6 +1594,11 @@ namespace GestGare25Live
             }
             catch (Exception ex)
             { WriteToFile("Realtime: " + ex.Message); }
+            finally
+            {
+                if (conn1 != null)
+                    conn1.Close();
+            }
         }
 
         private void allineabatterie()
@@ -1653,9 +1685,11 @@ namespace GestGare25Live
                             eseguiquerymysql(conn1, sql1);
                             if (sql != "replace into " + codicelicenza + ".risultatiriga values ")
                             {
-                                eseguiquerymysql(conn1, sql);
-                                sql = "update gestgaredb.batterie set Stato = '0' where ID = " + DataBatterie.Rows[t]["ID"].ToString().Trim();
-                                UserController.EseguiQueryGenerica_VS(sql);
+                                if (eseguiquerymysql(conn1, sql))
+                                {
+                                    sql = "update gestgaredb.batterie set Stato = '0' where ID = " + DataBatterie.Rows[t]["ID"].ToString().Trim();
+                                    UserController.EseguiQueryGenerica_VS(sql);
+                                }
                             }
                         }
                     }
@@ -1754,9 +1788,11 @@ namespace GestGare25Live
                             eseguiquerymysql(conn1, sql1);
                             if (sql != "replace into " + codicelicenza + ".risultatiriga values ")
                             {
-                                eseguiquerymysql(conn1, sql);
-                                sql = "update gestgaredb.batterie set Stato = '0' where ID = " + DataBatterie.Rows[t]["ID"].ToString().Trim();
-                                UserController.EseguiQueryGenerica_VS(sql);
+                                if (eseguiquerymysql(conn1, sql))
+                                {
+                                    sql = "update gestgaredb.batterie set Stato = '0' where ID = " + DataBatterie.Rows[t]["ID"].ToString().Trim();
+                                    UserController.EseguiQueryGenerica_VS(sql);
+                                }
                             }
                         }
                     }
@@ -1784,7 +1820,7 @@ namespace GestGare25Live
             }
         }
 
-        private void eseguiquerymysql(MySqlConnection conn1, string sql)
+        private bool eseguiquerymysql(MySqlConnection conn1, string sql)
         {
             try
             {
@@ -1793,10 +1829,12 @@ namespace GestGare25Live
                     myCommand.CommandTimeout = 0;
                     myCommand.ExecuteNonQuery();
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 WriteToFile(ex.Message + " " + sql);
+                return false;
             }
         }
 
