@@ -234,6 +234,7 @@ namespace GestGareC_Stampe
 
                         newRow["Bib No"] = row["Bib No"];
                         newRow["Name"] = FormattaNomeISSF(row["Tiratore"].ToString());
+                        newRow["Nat"] = row["Naz"];
                         //Colonne Prima fase
                         string j1 = row["SerieJ1"].ToString();
                         // Each character of the series string fills one target cell in order.

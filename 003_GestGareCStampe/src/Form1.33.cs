@@ -107,7 +107,7 @@ namespace GestGareC_Stampe
                             // Columns 0..7 are Anno, Gara, CategoriaSquadra, Squadra, Posizione,
                             // Tiratore, Pettorale and Cat.Qua. A field that is not numeric in
                             // Posizione throws here because that column is typed int.
-                            row[z] = fields[z];
+                            row[z] = ValoreCampo(row, z, fields[z]);
                         }
                         programma = "fine primo for";
                         // Overwrites the stored Gara with the value already split out, so every
@@ -119,7 +119,7 @@ namespace GestGareC_Stampe
                         // Serie1..Serie3 and Serie4..Serie8 stay null.
                         for (int z = 0; z < SerieMax; z++)
                         {
-                            row[j] = fields[8 + z];
+                            row[j] = ValoreCampo(row, j, fields[8 + z]);
                             j++;
                         }
                         // Column 16 is TotaleQualifica and 17 is Shoot-Off. The trailing fields
@@ -128,7 +128,7 @@ namespace GestGareC_Stampe
                         int k1 = 16;
                         for (int z = 8 + SerieMax; z < fields.Length; z++)
                         {
-                            row[k1] = fields[z];
+                            row[k1] = ValoreCampo(row, k1, fields[z]);
                             k1++;
                             // Stops once Shoot-Off (index 17) is filled.
                             if (k1 > (17))

@@ -484,7 +484,7 @@ namespace GestGareC_Stampe
                         // position, shooter, bib and category in that order; the conversion to int
                         // for Posizione fails on non-numeric text.
                         for (int k = 0; k < 8; k++)
-                            dr[k] = GenQunpacked[k];
+                            dr[k] = ValoreCampo(dr, k, GenQunpacked[k]);
                         dr[1] = gara;
                         int kMax = Convert.ToInt32(pprg.Rows[0]["SerieMax"].ToString().Trim());
                         int k2 = 8;
@@ -493,7 +493,7 @@ namespace GestGareC_Stampe
                         // Shoot-Off.
                         for (int k = 0; k < kMax; k++)
                         {
-                            dr[k2] = GenQunpacked[8 + k];
+                            dr[k2] = ValoreCampo(dr, k2, GenQunpacked[8 + k]);
                             k2++;
                         }
                         // After the series, the next two fields go to TotaleQualifica and
@@ -501,7 +501,7 @@ namespace GestGareC_Stampe
                         int kIND = 16;
                         for (int k = 8 + kMax; k < GenQunpacked.Length; k++)
                         {
-                            dr[kIND] = GenQunpacked[k];
+                            dr[kIND] = ValoreCampo(dr, kIND, GenQunpacked[k]);
                             kIND++;
                             if (kIND > 17) break;
                         }

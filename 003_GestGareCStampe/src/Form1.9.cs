@@ -210,7 +210,7 @@ namespace GestGareC_Stampe
                         // column, so a non-numeric value there throws.
                         for (int i = 0; i <= 7; i++)
                         {
-                            riga[i] = items[i];
+                            riga[i] = ValoreCampo(riga, i, items[i]);
                         }
                         s = "fine primo for";
                         riga[1] = gara;
@@ -221,7 +221,7 @@ namespace GestGareC_Stampe
                         int j = 8;
                         for (int i = 0; i < t; i++)
                         {
-                            riga[j] = items[8 + i];
+                            riga[j] = ValoreCampo(riga, j, items[8 + i]);
                             j++;
                         }
 
@@ -231,7 +231,7 @@ namespace GestGareC_Stampe
                         int k = 16;
                         for (int i = (8 + t); i < items.Length; i++)
                         {
-                            riga[k] = items[i];
+                            riga[k] = ValoreCampo(riga, k, items[i]);
                             k++;
                             if (k > 17)
                             {
@@ -527,7 +527,7 @@ namespace GestGareC_Stampe
                         s = "primo for " + l;
                         for (int i = 0; i <= 7; i++)
                         {
-                            riga[i] = items[i];
+                            riga[i] = ValoreCampo(riga, i, items[i]);
                         }
                         s = "fine primo for";
                         riga[1] = gara;
@@ -551,7 +551,7 @@ namespace GestGareC_Stampe
                         int j = 8;
                         for (int i = 0; i < t; i++)
                         {
-                            riga[j] = items[8 + i];
+                            riga[j] = ValoreCampo(riga, j, items[8 + i]);
                             j++;
                         }
 
@@ -560,7 +560,7 @@ namespace GestGareC_Stampe
                         int k = 16;
                         for (int i = (8 + t); i < items.Length; i++)
                         {
-                            riga[k] = items[i];
+                            riga[k] = ValoreCampo(riga, k, items[i]);
                             k++;
                             if (k > 17)
                             {
