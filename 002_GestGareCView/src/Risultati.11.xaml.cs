@@ -22,15 +22,12 @@ namespace GestGareC_View
         /// </summary>
         private void _01_ricalcolaControlliSerie(string tipo)
         {
-            int i = 0, k = 0, spaz = 0;
+            int i = 0, spaz = 0;
             int z = 1;
             int y = MaxComponentiBatteria;
             // Stored globally before anything else so code run later, including
             // _70_CaricaListaTrofei, sees the current series type.
             MainWindow.glo.gloTipoRis = tipo;
-            // k spans twice MaxComponentiBatteria; with a battery maximum of 6, k is 12. It is
-            // used only in the "F"/"S" branch to show the good-count fields.
-            k = MaxComponentiBatteria * 2;
 
             // Clears the previous results first, so no values from the old series stay in fields
             // that are then hidden or shown again.
@@ -76,11 +73,8 @@ namespace GestGareC_View
                         // The second assignment overwrites the string with the integer; the label
                         // shows the same digits either way.
                         this.lNumeroZeri.Content = numeroZeri;
-                        // Runs to k, not componentiBatteria, so this loop needs tTotBuoni to hold
-                        // at least 2 * MaxComponentiBatteria entries or it throws. Good-count
-                        // fields beyond componentiBatteria become visible, and only the later loop
-                        // over rows from componentiBatteria hides the other row controls.
-                        for (i = 0; i < k; i++) tTotBuoni[i].Visibility = Visibility.Visible;
+                        // Only the active members' good-count fields are shown.
+                        for (i = 0; i < componentiBatteria; i++) tTotBuoni[i].Visibility = Visibility.Visible;
                     }
                     else
                     {
