@@ -163,6 +163,10 @@ namespace GestGareC_View
                                 // handler has no try/catch.
                                 tDescrizionePremio.Text = dtCriteriPremi.Rows[0]["Descrizione"].ToString().Trim();
                                 tNumeroPremi.Text = dtCriteriPremi.Rows[0]["Numero_Premi"].ToString().Trim();
+                                // The loaded count is remembered, so leaving the field unchanged
+                                // keeps the loaded prize lines.
+                                int.TryParse(tNumeroPremi.Text, out int numeroPremiCaricati);
+                                tNumeroPremi.Tag = numeroPremiCaricati;
                                 tAliquota.Text = dtCriteriPremi.Rows[0]["Ritenuta_Acconto"].ToString().Trim();
                                 tTotalePremi.Text = dtCriteriPremi.Rows[0]["Importo_Lordo"].ToString().Trim();
                                 // Index 0 is the default; it stays selected when no later item's
@@ -233,6 +237,7 @@ namespace GestGareC_View
 
                                         // Converti l'indice in una riga effettiva
                                         DataGridRow row1 = (DataGridRow)dgCatQuaPremi.ItemContainerGenerator.ContainerFromIndex(rr);
+                                        if (row1 == null) continue;
                                         // Ottieni la cella
                                         DataGridCell cell = GetCellIndex(row1, d);
 
@@ -285,6 +290,7 @@ namespace GestGareC_View
 
                                                 // Converti l'indice in una riga effettiva
                                                 DataGridRow row1 = (DataGridRow)dgCatQuaPremi.ItemContainerGenerator.ContainerFromIndex(rr1);
+                                                if (row1 == null) continue;
                                                 // Ottieni la cella
                                                 DataGridCell cell = GetCellIndex(row1, dd);
 
