@@ -100,7 +100,7 @@ namespace GestGareC_View
                     if (parseSuccess == true)
                     {
                         parseSuccess = Decimal.TryParse(dtPrg.Rows[0]["PiattelliSerie"].ToString().Trim(), out result2);
-                        if (parseSuccess == true)
+                        if (parseSuccess == true && result2 != 0)
                         {
                             // The number of series is targets per shooter divided by targets per
                             // series. For example, 100 / 25 gives "4". If either value fails to

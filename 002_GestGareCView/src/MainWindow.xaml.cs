@@ -214,12 +214,11 @@ namespace GestGareC_View
                     bool ok = decimal.TryParse(tProgramma.Rows[i]["Piattelli_Ind"].ToString().Trim(), out tt);
                     decimal pi;
                     ok = decimal.TryParse(tProgramma.Rows[i]["PiattelliSerie"].ToString().Trim(), out pi);
-                    // This is the number of series. Both fields must parse to nonzero values; a
-                    // failed parse leaves 0, and a zero divisor makes decimal division throw,
-                    // which ends the tick. For example, 125 / 25 = 5 series. A fractional result
+                    // This is the number of series. A failed parse leaves 0, and a zero divisor
+                    // gives 0 series. For example, 125 / 25 = 5 series. A fractional result
                     // such as 5.2 is cast to 5 for the ranking call, and the f <= totalepiattelli
                     // loops below also stop at 5.
-                    decimal totalepiattelli = tt / pi;
+                    decimal totalepiattelli = pi != 0 ? tt / pi : 0;
                     sql = "select * from gestgaredb.gruppi where idgara = " + tProgramma.Rows[i]["id"].ToString().Trim();
                     System.Data.DataTable tGruppo = _controller.EseguiQuery(sql);
                     for (int j = 0; j < tGruppo.Rows.Count; j++)

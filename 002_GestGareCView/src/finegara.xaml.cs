@@ -129,7 +129,7 @@ namespace GestGareC_View
                     decimal serie;
                     ret = decimal.TryParse(Convert.ToString(Convert.ToString(dati.Rows[0]["PiattelliSerie"])), out serie);
 
-                    if (ret)
+                    if (ret && serie != 0)
                     {
                         decimal qserie = pind / serie;
 
