@@ -515,8 +515,11 @@ namespace GestGareC_View
             return "";
         }
 
+        private bool _ultimoInvioRiuscito; // Esito dell'ultimo invio email
+
         public void InviaEmailConAllegato(string smtpServer, int smtpPort, string username, string password, string destinatario, string oggetto, string corpo, string percorsoAllegato)
         {
+            _ultimoInvioRiuscito = false;
             try
             {
                 var message = new MimeMessage();
@@ -551,6 +554,7 @@ namespace GestGareC_View
                     client.Authenticate(username, password);
                     client.Send(message);
                     client.Disconnect(true);
+                    _ultimoInvioRiuscito = true;
                 }
             }
             catch (Exception ex)

@@ -284,7 +284,8 @@ namespace GestGareC_View
                 // Port 465 is the implicit-TLS SMTP port. The .gg25 file is sent as the
                 // attachment.
                 InviaEmailConAllegato("smtps.aruba.it", 465, "copiagara@mittente.example", "SMTP_PASSWORD", tEmail.Text, "Invio copia gara", html, filename + ".gg25");
-                MessageBox.Show("Invio per email effettuato. Grazie. ");
+                if (_ultimoInvioRiuscito)
+                    MessageBox.Show("Invio per email effettuato. Grazie. ");
             }
 
         }
