@@ -201,6 +201,12 @@ namespace GestGareC_View
                                        "VALUES (" + string.Join(", ", fieldValuesProgramma) + ");";
                         
                         rt = MainWindow._controller.EseguiQueryGenerica(insertQueryProgramma);
+                        if (!rt)
+                        {
+                            File.Delete(fileout);
+                            MessageBox.Show("Errore nella duplicazione della gara");
+                            return;
+                        }
                         // The new programma id is taken as the highest id in the table. This holds
                         // only while no other row is inserted between the INSERT and this SELECT.
                         newIDProgramma = MainWindow._controller.EseguiQuery("SELECT id from programma order by id desc limit 0,1;").Rows[0][0].ToString().Trim();
@@ -829,9 +835,9 @@ namespace GestGareC_View
 
         /// <summary>
         /// Turns one XML text value into a SQL literal. Blank or whitespace gives NULL;
-        /// "true"/"false" (any case) gives 1/0; numbers are normalised with a dot (for example
-        /// "3,5" becomes 3.5 and "007" becomes 7); anything else is quoted. For example, O'Neil
-        /// becomes 'O''Neil'.
+        /// "true"/"false" (any case) gives 1/0; numbers are written with a dot (for example
+        /// "3,5" becomes 3.5) when they read back the same; anything else, such as "007", is
+        /// quoted. For example, O'Neil becomes 'O''Neil'.
         /// </summary>
         public static string FormatValue(string value)
         {
@@ -844,7 +850,8 @@ namespace GestGareC_View
             // Each comma becomes a dot before parsing, so "1.234,5" becomes "1.234.5". That fails
             // to parse and is written as a quoted string. NumberStyles.Any also accepts currency
             // symbols, signs and exponents.
-            if (decimal.TryParse(value.Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out decimal decimalVal))
+            if (decimal.TryParse(value.Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out decimal decimalVal)
+                && decimalVal.ToString(CultureInfo.InvariantCulture) == value.Replace(",", "."))
                 return decimalVal.ToString(CultureInfo.InvariantCulture);
 
             // Backslashes are doubled first and then single quotes, so the doubled quotes are not
