@@ -90,6 +90,7 @@ namespace GestGare.Tests
     {
         const int Campo = 14;
         const int Campo2 = 15;
+        const int Campo3 = 16;
         const int CampoEP = 13;
 
         // --- Elfipa: serial line on a pty pair (socat), the test plays the unit on the other end ---
@@ -197,6 +198,24 @@ namespace GestGare.Tests
                     Assert.Equal("11" + new string('0', 23), GaraDiOggi.Posizione(9512, 911, 1)["Piattelli1"].ToString());
                     Assert.Equal("1", GaraDiOggi.Batteria(9512, 912)["flag_stato"].ToString());
                     GaraDiOggi.Attendi(() => unita.Contiene("\u000f1BAT. 912"), 5, "squadra successiva inviata");
+                }
+                finally { FermaElfipa(el); }
+            }
+        }
+
+        [Fact]
+        public void Elfipa_registra_una_riga_arrivata_in_due_letture()
+        {
+            GaraDiOggi.Crea(9515, Campo3, 921, 1);
+            using (var unita = new Unita())
+            {
+                var el = AvviaElfipa(unita);
+                try
+                {
+                    string riga = L66(Campo3, 2, "\u009f\u009f");
+                    unita.Scrivi(riga.Substring(0, 40));
+                    unita.Scrivi(riga.Substring(40));
+                    GaraDiOggi.Attendi(() => GaraDiOggi.Posizione(9515, 921, 1)["buoni"].ToString() == "2", 5, "riga divisa registrata");
                 }
                 finally { FermaElfipa(el); }
             }
