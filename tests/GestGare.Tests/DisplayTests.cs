@@ -135,6 +135,20 @@ namespace GestGare.Tests
             }
         }
 
+        // A squad with an empty slot (positions 1 and 3): one blank row stands for position 2, then the third shooter.
+        [Fact]
+        public void OrdiniTiro_lascia_vuota_la_posizione_mancante()
+        {
+            OrdineTiroDelCampo29();
+            Db.Sql("update gestgaredb.batterie_posizione a join gestgaredb.batterie b on b.ID = a.idBatteria set a.Posizione = 3 where b.Anno = 2094 and b.Gara = 1 and a.Progressivo = 2");
+            using (var tabellone = new FormVisOrdiniTiro(1))
+            {
+                Mostra(tabellone, 1000);
+                var griglia = (DataGridView)tabellone.Controls.Find("dGridV1", true)[0];
+                Assert.Equal(new[] { "11", "", "12" }, new[] { griglia[0, 1].Value + "", griglia[0, 2].Value + "", griglia[0, 3].Value + "" });
+            }
+        }
+
         [Fact]
         public void Classifica_mostra_la_classifica_della_gara_di_oggi()
         {
@@ -158,6 +172,35 @@ namespace GestGare.Tests
                 Assert.Contains("1 (ITA) ROSSI MARIO 47 23 24", righe);
                 Assert.Contains("2 (ITA) VERDI ANNA 46 21 25", righe);
                 Assert.Contains("3 (ITA) BIANCHI LUCA 45 25 20", righe);
+            }
+        }
+
+        // No competition of today for the monitor: the board stays empty and keeps reloading, so a competition that
+        // starts later shows on it.
+        [Fact]
+        public void Classifica_vuota_si_ricarica_e_mostra_la_gara_che_inizia()
+        {
+            GaraDiOggi(4, "GIALLI PAOLO");
+            Batteria(4, 27, "1", DBNull.Value, 1, 22);
+            Db.Sql("update gestgaredb.programma set Data_Inizio = CURDATE() + INTERVAL 1 DAY, Data_Fine = CURDATE() + INTERVAL 1 DAY where Anno = 2094 and Gara = 4");
+            Db.Sql("delete from visgare.GRUPPI where MONITOR = 1");
+            Db.Sql("insert into visgare.GRUPPI (GRUPPO, SPECIALITA, GARA, ORDINE, DATA, MONITOR, Descrizione, ID_SETUP_CLASSIFICA, SIZE_FONT) values ('GENERALE I', 'FOSSA OLIMPICA', 4, 1, '2094-06-01', 1, 'GENERALE INDIVIDUALE', 2094, 'P')");
+            Db.Sql("delete from visgare.SETUP_CLASSIFICA where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
+            Db.Sql("insert into visgare.SETUP_CLASSIFICA (ID_TAB_CONFIGURAZIONE_CLASSIFICA, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, RITARDO_SCO) values (2094, 'Arial', 'True', 'SI', 10, 200)");
+            Db.Sql("update visgare.SETUP_CLASSIFICA set " + Colori("TITOLO", "TESTATA", "TESTATA_CLASS", "SPECIALITA", "POSIZIONE", "PETTORALE", "NOMINATIVO", "CATEGORIA", "TOTALI", "SERIE", "PETTORALE_PREMIO") + " where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094", ColoriGiallo);
+
+            using (var tabellone = new FormVisClassifica(1))
+            {
+                var griglia = (DataGridView)tabellone.Controls.Find("dataGridView1", true)[0];
+                // each reload makes the list 300000 px tall; X11/libgdiplus paint at most 32767 px.
+                griglia.SizeChanged += (o, e) => { if (griglia.Height > 30000) griglia.Height = 30000; };
+                Mostra(tabellone, 1000);
+                Assert.Equal(0, griglia.RowCount);
+                Db.Sql("update gestgaredb.programma set Data_Inizio = CURDATE(), Data_Fine = CURDATE() where Anno = 2094 and Gara = 4");
+                Mostra(tabellone, 2000);
+                var righe = new System.Collections.Generic.List<string>();
+                foreach (DataGridViewRow riga in griglia.Rows) righe.Add(riga.Cells[1].Value + " " + riga.Cells[3].Value + " " + riga.Cells[5].Value);
+                Assert.Contains("1 (ITA) GIALLI PAOLO 22", righe);
             }
         }
     }
