@@ -99,6 +99,24 @@ namespace GestGare.Tests
             Assert.Contains("P25 = 25", testo);
         }
 
+        // Fidasc sheet of 2093/2 (Stampe page rows): a squad's second shooter takes slot 2, whatever his row number
+        [Fact]
+        public void Statino_fidasc_posti()
+        {
+            Sql("delete from programma where Anno = 2093 and Gara = 2; delete from tabspecialita where Codice = 'PC'");
+            Sql("insert into tabspecialita (Codice, Descrizione) values ('PC', 'PERCORSO PROVA')");
+            Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Piattelli_Ind, PiattelliSerie, Data_Inizio, Data_Fine, Nome_Societa, Tipo_Competizione, MakeaBreak) values (2093, 2, 'PERCORSO PROVA', 'PC', 100, 25, '2093-05-01', '2093-05-02', 'TAV PROVA', 'N', 0)");
+            var colpi = Enumerable.Repeat<object>(" ", 25);
+            string testo = Anteprima(Stampa("statino", "logo.png||ANT",
+                Riga(new object[] { 2093, 2, "2093-05-01", 3, 1, 1, 1, 1, "ROSSI MARIO", "1EC" }.Concat(colpi).Concat(new object[] { "", "", "", 1, 101, "" }).ToArray()),
+                Riga(new object[] { 2093, 2, "2093-05-01", 3, 2, 2, 1, 1, "BIANCHI LUCA", "1EC" }.Concat(colpi).Concat(new object[] { "", "", "", 2, 102, "" }).ToArray()),
+                Riga(new object[] { 2093, 2, "2093-05-01", 3, 2, 2, 1, 2, "VERDI PAOLO", "1EC" }.Concat(colpi).Concat(new object[] { "", "", "", 2, 103, "" }).ToArray())));
+            var righe = testo.Replace("\r", "").Split('\n');
+            var colonne = righe.First(r => r.Contains("Tiratore_2")).Split('\t');
+            var squadra2 = righe.First(r => r.Contains("BIANCHI LUCA")).Split('\t');
+            Assert.Equal("VERDI PAOLO", squadra2[Array.IndexOf(colonne, "Tiratore_2")]);
+        }
+
         // Entries of 2093/1 (team, draw group, half-day, day) as the Iscrizioni page writes them; returns programma.id
         static string Iscritti()
         {
