@@ -834,7 +834,7 @@ namespace GestGare25_VS
             txtFilter.Background = Brushes.White;
         }
         //
-        private static string EscapeRowFilterLike(string value)
+        internal static string EscapeRowFilterLike(string value)
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder(value.Length);
             foreach (char c in value)

@@ -1035,29 +1035,15 @@ namespace GestGare25_VS
             txtFilter.Background = System.Windows.Media.Brushes.White;
         }
 
-        private static string EscapeLikeValue(string value)
-        {
-            var sb = new System.Text.StringBuilder(value.Length);
-            foreach (char c in value)
-            {
-                if (c == '*' || c == '%' || c == '[' || c == ']')
-                    sb.Append('[').Append(c).Append(']');
-                else if (c == '\'')
-                    sb.Append("''");
-                else
-                    sb.Append(c);
-            }
-            return sb.ToString();
-        }
-
         // Update the filter when it changes
         private void txtFilter_TextChanged(object sender, TextChangedEventArgs e)
         {
             // The filter always works on the copy held in ds1, so typing never changes the list
-            // loaded from the database. Quotes are doubled for the RowFilter syntax. For example,
+            // loaded from the database. Wildcards and brackets match literally (Supporto's escape)
+            // and quotes are doubled for the RowFilter syntax. For example,
             // d'a becomes DESCRIZIONE LIKE '%d''a%'.
             dataView1 = ds1.Tables[0].DefaultView;
-            dataView1.RowFilter = string.Format(" DESCRIZIONE LIKE '%{0}%'", EscapeLikeValue(txtFilter.Text));
+            dataView1.RowFilter = string.Format(" DESCRIZIONE LIKE '%{0}%'", Supporto.EscapeRowFilterLike(txtFilter.Text).Replace("'", "''"));
 
             dbGrid1.ItemsSource = dataView1;
             lblCount.Content = dbGrid1.Items.Count;

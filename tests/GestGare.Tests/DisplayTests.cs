@@ -149,17 +149,23 @@ namespace GestGare.Tests
             }
         }
 
+        // Monitor 1 shows the general ranking of competition gara (2094), scrolling after ritardoScorrimento ms.
+        private static void ClassificaGeneraleSulMonitor1(int gara, int ritardoScorrimento)
+        {
+            Db.Sql("delete from visgare.GRUPPI where MONITOR = 1");
+            Db.Sql("insert into visgare.GRUPPI (GRUPPO, SPECIALITA, GARA, ORDINE, DATA, MONITOR, Descrizione, ID_SETUP_CLASSIFICA, SIZE_FONT) values ('GENERALE I', 'FOSSA OLIMPICA', @p0, 1, '2094-06-01', 1, 'GENERALE INDIVIDUALE', 2094, 'P')", gara);
+            Db.Sql("delete from visgare.SETUP_CLASSIFICA where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
+            Db.Sql("insert into visgare.SETUP_CLASSIFICA (ID_TAB_CONFIGURAZIONE_CLASSIFICA, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, RITARDO_SCO) values (2094, 'Arial', 'True', 'SI', 10, @p0)", ritardoScorrimento);
+            Db.Sql("update visgare.SETUP_CLASSIFICA set " + Colori("TITOLO", "TESTATA", "TESTATA_CLASS", "SPECIALITA", "POSIZIONE", "PETTORALE", "NOMINATIVO", "CATEGORIA", "TOTALI", "SERIE", "PETTORALE_PREMIO") + " where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094", ColoriGiallo);
+        }
+
         [Fact]
         public void Classifica_mostra_la_classifica_della_gara_di_oggi()
         {
             GaraDiOggi(2, "ROSSI MARIO", "BIANCHI LUCA", "VERDI ANNA");
             Batteria(2, 28, "1", DBNull.Value, 1, 23, 2, 25, 3, 21);
             Batteria(2, 28, "2", DBNull.Value, 1, 24, 2, 20, 3, 25);
-            Db.Sql("delete from visgare.GRUPPI where MONITOR = 1");
-            Db.Sql("insert into visgare.GRUPPI (GRUPPO, SPECIALITA, GARA, ORDINE, DATA, MONITOR, Descrizione, ID_SETUP_CLASSIFICA, SIZE_FONT) values ('GENERALE I', 'FOSSA OLIMPICA', 2, 1, '2094-06-01', 1, 'GENERALE INDIVIDUALE', 2094, 'P')");
-            Db.Sql("delete from visgare.SETUP_CLASSIFICA where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
-            Db.Sql("insert into visgare.SETUP_CLASSIFICA (ID_TAB_CONFIGURAZIONE_CLASSIFICA, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, RITARDO_SCO) values (2094, 'Arial', 'True', 'SI', 10, 2000)");
-            Db.Sql("update visgare.SETUP_CLASSIFICA set " + Colori("TITOLO", "TESTATA", "TESTATA_CLASS", "SPECIALITA", "POSIZIONE", "PETTORALE", "NOMINATIVO", "CATEGORIA", "TOTALI", "SERIE", "PETTORALE_PREMIO") + " where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094", ColoriGiallo);
+            ClassificaGeneraleSulMonitor1(2, 2000);
 
             using (var tabellone = new FormVisClassifica(1))
             {
@@ -183,11 +189,7 @@ namespace GestGare.Tests
             GaraDiOggi(4, "GIALLI PAOLO");
             Batteria(4, 27, "1", DBNull.Value, 1, 22);
             Db.Sql("update gestgaredb.programma set Data_Inizio = CURDATE() + INTERVAL 1 DAY, Data_Fine = CURDATE() + INTERVAL 1 DAY where Anno = 2094 and Gara = 4");
-            Db.Sql("delete from visgare.GRUPPI where MONITOR = 1");
-            Db.Sql("insert into visgare.GRUPPI (GRUPPO, SPECIALITA, GARA, ORDINE, DATA, MONITOR, Descrizione, ID_SETUP_CLASSIFICA, SIZE_FONT) values ('GENERALE I', 'FOSSA OLIMPICA', 4, 1, '2094-06-01', 1, 'GENERALE INDIVIDUALE', 2094, 'P')");
-            Db.Sql("delete from visgare.SETUP_CLASSIFICA where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094");
-            Db.Sql("insert into visgare.SETUP_CLASSIFICA (ID_TAB_CONFIGURAZIONE_CLASSIFICA, CARATTERE_FONT, CARATTERE_GRASSETTO, FONT_AUTOMATICO, FREQUENZA, RITARDO_SCO) values (2094, 'Arial', 'True', 'SI', 10, 200)");
-            Db.Sql("update visgare.SETUP_CLASSIFICA set " + Colori("TITOLO", "TESTATA", "TESTATA_CLASS", "SPECIALITA", "POSIZIONE", "PETTORALE", "NOMINATIVO", "CATEGORIA", "TOTALI", "SERIE", "PETTORALE_PREMIO") + " where ID_TAB_CONFIGURAZIONE_CLASSIFICA = 2094", ColoriGiallo);
+            ClassificaGeneraleSulMonitor1(4, 200);
 
             using (var tabellone = new FormVisClassifica(1))
             {
