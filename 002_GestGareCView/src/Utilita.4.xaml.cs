@@ -34,31 +34,39 @@ namespace GestGareC_View
             String[] partifile = lFileFitav.Content.ToString().Trim().Split('\\');
             String[] partifilerepository = partifile[partifile.Length-1].Split('.');
             string sTipoFile = partifilerepository[0];
-            switch (sTipoFile.Substring(sTipoFile.Length - 2, 2))
+            try
             {
-                case "25":
-                    switch (sTipoFile.Substring(sTipoFile.Length - 4, 2))
-                    {
-                        case "RI": 
-                            GestGare25Utility.Class1.ImportaTXT(lFileFitav.Content.ToString().Trim());
-                            break;
-                        case "RT":
-                            GestGare25Utility.Class1.ImportaTXT_Squadre(lFileFitav.Content.ToString().Trim());
-                            break;
-                        default:
-                            System.Windows.MessageBox.Show("File non valido");
+                switch (sTipoFile.Substring(sTipoFile.Length - 2, 2))
+                {
+                    case "25":
+                        switch (sTipoFile.Substring(sTipoFile.Length - 4, 2))
+                        {
+                            case "RI": 
+                                GestGare25Utility.Class1.ImportaTXT(lFileFitav.Content.ToString().Trim());
                                 break;
-                    }
-                    break;
-                case "RI":
-                    GestGare25Utility.Class1.ImportaTXT(lFileFitav.Content.ToString().Trim());
-                    break;
-                case "RT":
-                    GestGare25Utility.Class1.ImportaTXT_Squadre(lFileFitav.Content.ToString().Trim());
-                    break;
-                default:
-                    System.Windows.MessageBox.Show("File non valido");
-                    break;
+                            case "RT":
+                                GestGare25Utility.Class1.ImportaTXT_Squadre(lFileFitav.Content.ToString().Trim());
+                                break;
+                            default:
+                                System.Windows.MessageBox.Show("File non valido");
+                                    break;
+                        }
+                        break;
+                    case "RI":
+                        GestGare25Utility.Class1.ImportaTXT(lFileFitav.Content.ToString().Trim());
+                        break;
+                    case "RT":
+                        GestGare25Utility.Class1.ImportaTXT_Squadre(lFileFitav.Content.ToString().Trim());
+                        break;
+                    default:
+                        System.Windows.MessageBox.Show("File non valido");
+                        break;
+                }
+            }
+            catch (Exception ee)
+            {
+                System.Windows.MessageBox.Show(ee.Message);
+                return;
             }
 
 

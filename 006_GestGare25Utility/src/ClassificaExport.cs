@@ -119,6 +119,7 @@ namespace GestGare25Utility
                 string cartuccia = "";
                 string id_cartuccia = "";
                 string str_calibro = "";
+                string nazione = "";
 
                 dove_sono = "Inizio il for j. i = " + i.ToString();
                 for (int j = 0; j < dt_iscr.Rows.Count; j++)
@@ -146,6 +147,7 @@ namespace GestGare25Utility
                         }
 
                         str_calibro = dt_iscr.Rows[j]["Calibro"].ToString().Trim();
+                        nazione = dt_iscr.Rows[j]["Nazione"].ToString().Trim();
                         break; // Esce dopo aver trovato la corrispondenza
                     }
                 }
@@ -205,7 +207,7 @@ namespace GestGare25Utility
                 concat = concat + FitPadRight(tesseraOnline, 10) + ";";
                 concat = concat + FitPadRight(cc.Rows[i]["Tiratore"].ToString().Trim().Replace(';', ' '), 35) + ";";
                 dove_sono = "Concateno i dati 6";
-                concat = concat + FitPadRight(dt_iscr.Rows[0]["Nazione"].ToString().Trim().Replace(';', ' '), 3) + ";";
+                concat = concat + FitPadRight(nazione.Replace(';', ' '), 3) + ";";
                 dove_sono = "Concateno i dati 7";
                 concat = concat + FitPadRight(cc.Rows[i]["Categoria"].ToString().Trim().Replace(';', ' '), 1) + ";";
                 dove_sono = "Concateno i dati 8";
@@ -417,6 +419,7 @@ namespace GestGare25Utility
             }
             catch (Exception)
             {
+                throw;
             }
         }
         public static string EsportaTXT_Squadre(int anno, int gara, bool generale, string serie_da, string serie_a, string categoria, ref string errore)
@@ -554,6 +557,7 @@ namespace GestGare25Utility
             for (int x = 0; x < cc.Rows.Count; x++)
             {
                 string fucile = ""; string id_fucile = "";
+                string nazione = "";
                 string cartuccia = ""; string id_cartuccia = "";
                 string calibro = "";
 
@@ -562,6 +566,7 @@ namespace GestGare25Utility
                     if (dt_iscr.Rows[j]["Progressivo"].ToString().Trim() == cc.Rows[x]["Progressivo"].ToString().Trim() &&
                         dt_iscr.Rows[j]["Reiscrizione"].ToString().Trim() == cc.Rows[x]["Reiscrizione"].ToString().Trim())
                     {
+                        nazione = dt_iscr.Rows[j]["Nazione"].ToString().Trim();
                         id_fucile = dt_iscr.Rows[j]["Fucile"].ToString().Trim();
                         if (id_fucile != "")
                         {
@@ -620,7 +625,7 @@ namespace GestGare25Utility
                 concat = concat + FitPadRightWidth(cc.Rows[x]["Squadra"].ToString().Trim().Replace(';', ' '), 15) + ";";
                 concat = concat + FitPadRightWidth(tesseraOnline, 10) + ";";
                 concat = concat + FitPadRightWidth(cc.Rows[x]["Nominativo"].ToString().Trim().Replace(';', ' '), 35) + ";";
-                concat = concat + FitPadRightWidth(dt_iscr.Rows[0]["Nazione"].ToString().Trim().Replace(';', ' '), 3) + ";";
+                concat = concat + FitPadRightWidth(nazione.Replace(';', ' '), 3) + ";";
                 concat = concat + FitPadRightWidth(cc.Rows[x]["Categoria"].ToString().Trim().Replace(';', ' '), 1) + ";";
                 concat = concat + FitPadRightWidth(qualifica, 3) + ";";
 
@@ -757,6 +762,7 @@ namespace GestGare25Utility
             }
             catch (Exception)
             {
+                throw;
             }
         }
         public static string EsportaHTML(int anno, int gara, string serie_da, string serie_a, int limite, string squadra, ref string errore)
@@ -1398,7 +1404,7 @@ namespace GestGare25Utility
 
             for (int x = 0; x < cc.Rows.Count; x++)
             {
-                string fucile = "", id_fucile = "", cartuccia = "", id_cartuccia = "", str_calibro = "";
+                string fucile = "", id_fucile = "", cartuccia = "", id_cartuccia = "", str_calibro = "", cat_squadra_val = "", squadra_val = "";
                 for (int j = 0; j < dt_iscr.Rows.Count; j++)
                 {
                     if (dt_iscr.Rows[j]["Progressivo"].ToString().Trim() == cc.Rows[x]["Progressivo"].ToString().Trim() &&
@@ -1417,12 +1423,11 @@ namespace GestGare25Utility
                             if (cart.Rows.Count > 0) cartuccia = cart.Rows[0][0].ToString().Trim();
                         }
                         str_calibro = dt_iscr.Rows[j]["Calibro"].ToString().Trim();
+                        cat_squadra_val = dt_iscr.Rows[j]["Cat_Squadra"].ToString().Trim();
+                        squadra_val = dt_iscr.Rows[j]["Squadra"].ToString().Trim();
                         break;
                     }
                 }
-
-                string cat_squadra_val = dt_iscr.Rows[x]["Cat_Squadra"].ToString().Trim();
-                string squadra_val = dt_iscr.Rows[x]["Squadra"].ToString().Trim();
 
                 string nominativo = cc.Rows[x]["Nominativo"].ToString().Trim();
                 string totale = cc.Rows[x]["Totale"].ToString().Trim();
