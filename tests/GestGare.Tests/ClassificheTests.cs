@@ -37,9 +37,10 @@ namespace GestGare.Tests
             string[] nomi = { "ROSSI MARIO", "BIANCHI LUCA", "VERDI ANNA", "NERI PAOLO", "GIALLI UGO" };
             string[] categorie = { "A", "A", "B", "B", "C" };
             string[] squadre = { "TEAM1", "TEAM1", "TEAM2", "TEAM2", "" };
+            string[] nazioni = { "ITA", "ITA", "SMR", "ITA", "ITA" };
             for (int p = 1; p <= 5; p++)
-                Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione) values (2091, 1, @p0, 0, @p1, @p2, @p3, '', @p4, '1', 'ITA')",
-                    p, nomi[p - 1], "T" + p, categorie[p - 1], squadre[p - 1]);
+                Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica, Squadra, Cat_Squadra, Nazione) values (2091, 1, @p0, 0, @p1, @p2, @p3, '', @p4, '1', @p5)",
+                    p, nomi[p - 1], "T" + p, categorie[p - 1], squadre[p - 1], nazioni[p - 1]);
             Db.Sql("insert into iscrizioni (Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Tessera, Categoria, Qualifica) values (2091, 1, 1, 1, 'ROSSI MARIO', 'T1', 'A', '')");
             Risultati(1, "1", "", 1, 24, 2, 25, 3, 25, 4, 20, 5, 23, 11, 20);
             Risultati(1, "2", "", 1, 23, 2, 25, 3, 25, 4, 25, 5, 23);
@@ -233,9 +234,11 @@ namespace GestGare.Tests
             Assert.Equal(5 + 2, righe.Length);                                       // generale + gruppo CAT B
             Assert.Equal("GIALLI UGO,VERDI ANNA,BIANCHI LUCA,ROSSI MARIO,NERI PAOLO", string.Join(",", righe.Take(5).Select(r => r.Split(';')[11].Trim())));
             Assert.Equal("069", righe[0].Split(';')[23]);
+            Assert.Equal("ITA,SMR", string.Join(",", righe.Take(2).Select(r => r.Split(';')[12].Trim())));   // la nazione di ciascuno
             righe = File.ReadAllLines(GestGare25Utility.Class1.EsportaTXT_Squadre(2091, 1, true, "1", "3", "", ref err));
             Assert.Equal(4 + 4, righe.Length);                                       // generale + categoria squadra 1
             Assert.Equal("0001;1;TEAM1", string.Join(";", righe[0].Split(';').Skip(9).Take(3).Select(c => c.Trim())));
+            Assert.Equal("SMR", righe.First(r => r.Split(';')[13].Trim() == "VERDI ANNA").Split(';')[14].Trim());
             string html = GestGare25Utility.Class1.EsportaHTML(2091, 1, "1", "3", 0, "", ref err);
             Assert.Equal("", err);
             string testo = File.ReadAllText(html);
