@@ -51,11 +51,8 @@ if [ -n "$code" ]; then
   mysql --database="$code" < "$here/stubs/liveserver/liveserver.sql"
 fi
 # The vendor's remote server (online registrations gestgareiol, licence server gestgare25, which always refuses):
-# reached with the settings of GestGareCMySQL.ini, so the user gestgare works on both databases.
+# reached with the settings of GestGareCMySQL.ini, as setup-db's user gestgare (all privileges).
 mysql < "$here/stubs/remoteserver/remoteserver.sql"
-for h in localhost 127.0.0.1 %; do
-  mysql -e "GRANT SELECT, INSERT, UPDATE, DELETE ON gestgareiol.* TO 'gestgare'@'$h'; GRANT SELECT, INSERT ON gestgare25.* TO 'gestgare'@'$h';"
-done
 # The federation's data (stubs/federation/server.py reads and writes it as the user federazione).
 mysql < "$here/stubs/federation/federazione.sql"
 for h in localhost 127.0.0.1; do

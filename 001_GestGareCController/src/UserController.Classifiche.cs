@@ -753,29 +753,10 @@ namespace GestGareC_Controller
         {
             try
             {
-                List<string> campi = new List<string>();
-                foreach (DataColumn colonna in dt.Columns)
-                    if (colonna.ColumnName.ToUpper() != "IDGARA") campi.Add(colonna.ColumnName);
-                string segnaposti = "";
-                string assegnazioni = "";
-                for (int i = 0; i < campi.Count; i++)
+                for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    segnaposti += "@p" + i + ",";
-                    assegnazioni += (i == 0 ? "" : ",") + campi[i] + " = @p" + i;
-                }
-                foreach (DataRow riga in dt.Rows)
-                {
-                    DataTable esiste = _opQ("select id from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", riga["Anno"], riga["Gara"], riga["Gruppo"]);
-                    List<object> valori = new List<object>();
-                    foreach (string campo in campi) valori.Add(riga[campo] == DBNull.Value ? null : riga[campo]);
-                    valori.Add(riga["IDGara"]);
-                    if (esiste.Rows.Count == 0)
-                        _opX("insert into gestgaredb.premi (" + string.Join(",", campi) + ",IdGara) values (" + segnaposti + "@p" + campi.Count + ")", valori.ToArray());
-                    else
-                    {
-                        valori.Add(esiste.Rows[0]["id"]);
-                        _opX("update gestgaredb.premi set " + assegnazioni + ", IdGara = @p" + campi.Count + " where id = @p" + (campi.Count + 1), valori.ToArray());
-                    }
+                    DataTable esiste = _opQ("select id from gestgaredb.premi where Anno = @p0 and Gara = @p1 and Gruppo = @p2", dt.Rows[i]["Anno"], dt.Rows[i]["Gara"], dt.Rows[i]["Gruppo"]);
+                    _opUpsert("gestgaredb.premi", dt, i, "id", esiste.Rows.Count > 0 ? esiste.Rows[0]["id"] : null);
                 }
                 return true;
             }
@@ -814,11 +795,9 @@ namespace GestGareC_Controller
         {
             try
             {
-                List<string> premi = new List<string>();
+                // prima si tolgono le righe di ogni premio dato, poi si scrivono le nuove
                 for (int i = 0; i < dt.Rows.Count; i++)
-                    if (!premi.Contains(dt.Rows[i]["IDPremi"].ToString())) premi.Add(dt.Rows[i]["IDPremi"].ToString());
-                foreach (string idPremio in premi)
-                    _opX("delete from gestgaredb.premi_importi where IdPremi = @p0", idPremio);
+                    _opX("delete from gestgaredb.premi_importi where IdPremi = @p0", dt.Rows[i]["IDPremi"].ToString());
                 int progressivo = 0;
                 foreach (DataRow riga in dt.Rows)
                 {

@@ -255,8 +255,7 @@ namespace GestGareC_Controller
                 DataTable esistente = _opQ("select id from iscrizioni where Anno=@p0 and Gara=@p1 and Progressivo=@p2 and Reiscrizione=@p3",
                     programma.Rows[0]["Anno"], programma.Rows[0]["Gara"], _opI(iscrizione, "Progressivo"), _opS(iscrizione, "Reiscrizione", "0"));
                 DataTable dati = iscrizione.Copy();
-                if (!dati.Columns.Contains("IdGara")) dati.Columns.Add("IdGara");
-                dati.Rows[0]["IdGara"] = idgara;
+                _opMetti(dati, "IdGara", idgara);
                 int id = _opUpsert("iscrizioni", dati, 0, "id", esistente.Rows.Count > 0 ? esistente.Rows[0]["id"] : null);
                 if (esistente.Rows.Count == 0)
                 {

@@ -439,8 +439,7 @@ namespace GestGareC_Controller
             int idgara = _opI(parametri, "IdGara");
             int giorno = _opI(parametri, "Giorno");
             string matPom = _opMP(parametri);
-            foreach (DataRow ordine in _opQ("select ID from ordinetiro where IdGara=@p0 and Giorno=@p1 and MATPOM=@p2", idgara, giorno, matPom).Rows)
-                _opX("delete from ordinetiro_squadre where IDORDINETIRO=@p0", ordine["ID"]);
+            _opX("delete from ordinetiro_squadre where IDORDINETIRO in (select ID from ordinetiro where IdGara=@p0 and Giorno=@p1 and MATPOM=@p2)", idgara, giorno, matPom);
             _opX("delete from ordinetiro where IdGara=@p0 and Giorno=@p1 and MATPOM=@p2", idgara, giorno, matPom);
             id = _opI(_opQ("select ifnull(max(ID),0)+1 from ordinetiro").Rows[0][0]);
             _opX("insert into ordinetiro (ID, IdGara, Giorno, MATPOM, Ora_Inizio) values (@p0,@p1,@p2,@p3,@p4)", id, idgara, giorno, matPom, _opS(parametri, "OraInizio"));
@@ -684,8 +683,7 @@ namespace GestGareC_Controller
                 // solo le serie di qualificazione: finali e spareggi del giorno restano
                 _opX("delete bp from batterie_posizione bp join batterie b on b.ID=bp.idBatteria where b.idgara=@p0 and b.giorno=@p1 and b.Serie regexp '^[0-9]+$'", idgara, giorno);
                 eliminate = _opX("delete from batterie where idgara=@p0 and giorno=@p1 and Serie regexp '^[0-9]+$'", idgara, giorno);
-                foreach (DataRow ordine in _opQ("select ID from ordinetiro where IdGara=@p0 and Giorno=@p1", idgara, giorno).Rows)
-                    _opX("delete from ordinetiro_squadre where IDORDINETIRO=@p0", ordine["ID"]);
+                _opX("delete from ordinetiro_squadre where IDORDINETIRO in (select ID from ordinetiro where IdGara=@p0 and Giorno=@p1)", idgara, giorno);
                 _opX("delete from ordinetiro where IdGara=@p0 and Giorno=@p1", idgara, giorno);
                 _opX("update tracking set ORDINE_TIRO=0 where IDGARA=@p0 and GIORNO=@p1", idgara, giorno);
                 return true;

@@ -1126,14 +1126,12 @@ namespace GestGareC_View
                             sel = "SELECT * FROM gestgaredb.programma_campi where idprogramma = (select ID from programma where Anno = " +
                                    MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + ") order by RIGHT(CONCAT('00', Campo),2)";
                             var campi = MainWindow._controller.EseguiQuery(sel);
-                            var massimaserie = Convert.ToInt32(cAllaSerieSquadra.Text);
-                            // The field columns read below run up to the larger of the last
-                            // selected series and the number of configured fields. With 6 fields
-                            // and "alla serie" 5, fields 1 to 6 are read. Each step uses campi row
-                            // serie-1, so the loops stop at the last configured field.
-                            if (campi.Rows.Count > massimaserie) massimaserie = campi.Rows.Count;
+                            // The field columns read below run up to the number of configured
+                            // fields. With 6 fields and "alla serie" 5, fields 1 to 6 are read.
+                            // Each step uses campi row serie-1, so the loops stop at the last
+                            // configured field.
 
-                            for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie && serie <= campi.Rows.Count; serie++)
+                            for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= campi.Rows.Count; serie++)
                             {
                                 // Priority rankings name their per-field columns "C" plus the
                                 // field code, for example "C3", instead of "Serie3".
@@ -1143,7 +1141,7 @@ namespace GestGareC_View
                             // configured than the last selected series.
                             if (campi.Rows.Count < Convert.ToInt32(cAllaSerieSquadra.Text))
                             {
-                                for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie && serie <= campi.Rows.Count; serie++)
+                                for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= campi.Rows.Count; serie++)
                                 {
                                     stamparigasquadra = stamparigasquadra + Classifica.Rows[x]["CA" + campi.Rows[serie - 1]["Campo"].ToString().Trim()].ToString().Trim() + "|";
                                 }
@@ -1849,16 +1847,14 @@ namespace GestGareC_View
                             sel = "SELECT * FROM gestgaredb.programma_campi where idprogramma = (select ID from programma where Anno = " +
                                 MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + ") order by RIGHT(CONCAT('00', Campo),2)";
                             var campi = MainWindow._controller.EseguiQuery(sel);
-                            var massimaserie = Convert.ToInt32(cAllaSerieSquadra.Text);
-                            if (campi.Rows.Count > massimaserie) massimaserie = campi.Rows.Count;
 
-                            for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie && serie <= campi.Rows.Count; serie++)
+                            for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= campi.Rows.Count; serie++)
                             {
                                 stamparigasquadra = stamparigasquadra + Classifica.Rows[x]["C" + campi.Rows[serie - 1]["Campo"].ToString().Trim()].ToString().Trim() + "|";
                             }
                             if (campi.Rows.Count < Convert.ToInt32(cAllaSerieSquadra.Text))
                             {
-                                for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= massimaserie && serie <= campi.Rows.Count; serie++)
+                                for (int serie = Convert.ToInt32(cDallaSerieSquadra.Text); serie <= campi.Rows.Count; serie++)
                                 {
                                     stamparigasquadra = stamparigasquadra + Classifica.Rows[x]["CA" + campi.Rows[serie - 1]["Campo"].ToString().Trim()].ToString().Trim() + "|";
                                 }

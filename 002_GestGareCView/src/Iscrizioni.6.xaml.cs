@@ -421,7 +421,7 @@ public partial class Iscrizioni : Page, Interface1
         DataTable? dt = MainWindow._controller.EseguiQuery("select Cognome_Nome 'Tiratore', Tessera,DATE_FORMAT(Data_Nascita,'%d/%m/%Y') 'Data di Nascita', (select Categoria from quariza.tiratoririga b where a.Tessera = b.Tessera and Specialita = '" +
                                                            codice_specialita + "' limit 0,1) 'Categoria', \r\n                (select Qualifica from quariza.tiratoririga b where a.Tessera = b.Tessera and Specialita = '" +
                                                            codice_specialita + "' limit 0,1) 'Qualifica' ,\r\n                a.Societa 'Codice Soc', b.ragionesociale 'Descrizione Soc', (select d.Regione from quariza.comuni c, quariza.province d where c.Provincia = d.codice and \r\n                c.CodiceIstat = b.codiceistat limit 0,1) 'Regione', a.Anno, a.Sesso \r\n                from quariza.tiratoritestata a, quariza.societa b where Cognome_Nome like '" +
-                                                           tCognome_Nome.Text.Replace("\\","\\\\").Replace("'","\\'") + "%' and a.Societa = b.codice and a.Tessera like '%" + tTessera.Text.Replace("\\","\\\\").Replace("'","\\'") + "%' order by Cognome_Nome");
+                                                           sqlEsc(tCognome_Nome.Text) + "%' and a.Societa = b.codice and a.Tessera like '%" + sqlEsc(tTessera.Text) + "%' order by Cognome_Nome");
         if (dt == null) return;
         dgFiltroTiratori.ItemsSource = dt.DefaultView;
     }

@@ -24,11 +24,6 @@ namespace GestGareC_View
             // total routines read the same type that was used for this layout.
             MainWindow.glo.gloTipoRis = tipo;
 
-            // y starts at twice the maximum squad; the layout loop below resets it before reading
-            // it.
-            y = new int();
-            y = MaxComponentiBatteria * 2;
-
             // The previous results are cleared before the layout is rebuilt, so values entered for
             // another series type do not stay in cells that are about to be hidden or moved.
             _01_ClearRisultati();
@@ -250,8 +245,7 @@ namespace GestGareC_View
                 // same horizontal origin.
                 y2 = x / MaxComponentiBatteria;
 
-                // y is reused here as the running left offset of the row. Its earlier value,
-                // MaxComponentiBatteria * 2, is not read after this point.
+                // y is the running left offset of the row.
                 y = passoOri;
                 // On series J the search button keeps its slot even though that branch hides it,
                 // so J rows are shifted right by the button width like the A/B/U/X/T rows.

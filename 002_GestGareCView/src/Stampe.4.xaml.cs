@@ -90,7 +90,7 @@ namespace GestGareC_View
 
                 // Single quotes in the row data are escaped with a backslash as MySQL string
                 // literals expect; the row index i doubles as the line sequence within the header.
-                query = " insert into gestgaredb.stamperiga values (" + dttestata.Rows[0][0].ToString().Trim() + " , " + i.ToString() + " , '" + datiriga.Replace("\\", "\\\\").Replace("'", "\\'") + "')";
+                query = " insert into gestgaredb.stamperiga values (" + dttestata.Rows[0][0].ToString().Trim() + " , " + i.ToString() + " , '" + EscapeSqlString(datiriga) + "')";
 
                 risultato = MainWindow._controller.EseguiQueryGenerica(query);
             }

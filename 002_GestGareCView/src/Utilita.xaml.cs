@@ -139,15 +139,9 @@ namespace GestGareC_View
                 if (comando.Parameters.Contains("Campo" + righe.Rows[i]["Sequenza"])) comando.Parameters["Campo" + righe.Rows[i]["Sequenza"]].Value = righe.Rows[i]["Campo"];
             }
             righe = MainWindow._controller.Seleziona("Select Categoria from gestgaredb.programma_categorie where idProgramma = @p0", idgara);
-            for (int i = 0; i < righe.Rows.Count && i < 10; i++)
-            {
-                comando.Parameters.AddWithValue("Categoria" + (i + 1), righe.Rows[i]["Categoria"]);
-            }
+            parametri_access(comando, "Categoria", righe, "Categoria", 10);
             righe = MainWindow._controller.Seleziona("Select Qualifica from gestgaredb.programma_qualifiche where idprogramma = @p0", idgara);
-            for (int i = 0; i < righe.Rows.Count && i < 10; i++)
-            {
-                comando.Parameters.AddWithValue("Qualifica" + (i + 1), righe.Rows[i]["Qualifica"]);
-            }
+            parametri_access(comando, "Qualifica", righe, "Qualifica", 10);
             righe = MainWindow._controller.Seleziona("Select Giorno, Numero_Serie from gestgaredb.programma_giorni where IdProgramma = @p0", idgara);
             for (int i = 0; i < righe.Rows.Count; i++)
             {
@@ -181,10 +175,7 @@ namespace GestGareC_View
                     comando.Parameters["Pettorale" + righe.Rows[j]["Giorno"]].Value = righe.Rows[j]["Pettorale"];
                 }
                 righe = MainWindow._controller.Seleziona("Select classifica_speciale from gestgaredb.iscrizioni_classifichespeciali where idIscrizioni = @p0", iscrizioni.Rows[i]["id"]);
-                for (int j = 0; j < righe.Rows.Count && j < 9; j++)
-                {
-                    comando.Parameters.AddWithValue("Class_Spec" + (j + 1), righe.Rows[j]["classifica_speciale"]);
-                }
+                parametri_access(comando, "Class_Spec", righe, "classifica_speciale", 9);
                 esegui_insert_access(cn, "iscrizioni", comando);
 
                 comando = comando_access(annoArchivio, garaArchivio, null, null);
@@ -257,11 +248,8 @@ namespace GestGareC_View
             {
                 comando = comando_access(annoArchivio, garaArchivio, elenco.Rows[i], colonne);
                 righe = MainWindow._controller.Seleziona("Select Categoria, Qualifica from gestgaredb.gruppi_catqua where idgruppi = @p0", elenco.Rows[i]["id"]);
-                for (int j = 0; j < righe.Rows.Count && j < 50; j++)
-                {
-                    comando.Parameters.AddWithValue("Cat" + (j + 1), righe.Rows[j]["Categoria"]);
-                    comando.Parameters.AddWithValue("Qua" + (j + 1), righe.Rows[j]["Qualifica"]);
-                }
+                parametri_access(comando, "Cat", righe, "Categoria", 50);
+                parametri_access(comando, "Qua", righe, "Qualifica", 50);
                 esegui_insert_access(cn, "gruppiclassifiche", comando);
             }
 
@@ -287,11 +275,8 @@ namespace GestGareC_View
             {
                 comando = comando_access(annoArchivio, garaArchivio, elenco.Rows[i], colonne);
                 righe = MainWindow._controller.Seleziona("Select Categoria, Qualifica from gestgaredb.gruppisquadre_catqua where idgruppisquadre = @p0", elenco.Rows[i]["id"]);
-                for (int j = 0; j < righe.Rows.Count && j < 50; j++)
-                {
-                    comando.Parameters.AddWithValue("Cat" + (j + 1), righe.Rows[j]["Categoria"]);
-                    comando.Parameters.AddWithValue("Qua" + (j + 1), righe.Rows[j]["Qualifica"]);
-                }
+                parametri_access(comando, "Cat", righe, "Categoria", 50);
+                parametri_access(comando, "Qua", righe, "Qualifica", 50);
                 for (int j = 1; j <= 6; j++)
                 {
                     comando.Parameters.AddWithValue("Squadre_" + j, 0);
@@ -348,10 +333,7 @@ namespace GestGareC_View
                     comando.Parameters.AddWithValue("ImpPre" + righe.Rows[j]["Progressivo"], righe.Rows[j]["ImportoPremio"]);
                 }
                 righe = MainWindow._controller.Seleziona("Select distinct Categoria from gestgaredb.premi_catqua where IdPremi = @p0", elenco.Rows[i]["id"]);
-                for (int j = 0; j < righe.Rows.Count && j < 50; j++)
-                {
-                    comando.Parameters.AddWithValue("Cat" + (j + 1), righe.Rows[j]["Categoria"]);
-                }
+                parametri_access(comando, "Cat", righe, "Categoria", 50);
                 righe = MainWindow._controller.Seleziona("Select distinct Qualifica from gestgaredb.premi_catqua where IdPremi = @p0", elenco.Rows[i]["id"]);
                 for (int j = 0; j < righe.Rows.Count && j < 50; j++)
                 {

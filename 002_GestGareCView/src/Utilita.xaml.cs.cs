@@ -331,6 +331,17 @@ namespace GestGareC_View
         }
 
         /// <summary>
+        /// Adds to cmd the value of colonna in each of the first massimo rows of righe, as prefisso1, prefisso2, ...
+        /// </summary>
+        private void parametri_access(OleDbCommand cmd, string prefisso, DataTable righe, string colonna, int massimo)
+        {
+            for (int i = 0; i < righe.Rows.Count && i < massimo; i++)
+            {
+                cmd.Parameters.AddWithValue(prefisso + (i + 1), righe.Rows[i][colonna]);
+            }
+        }
+
+        /// <summary>
         /// Inserts one row into tabella on an OLE DB connection: the columns are the names of the command's
         /// parameters and the values their values, in the order they were added (Jet takes the ? placeholders by
         /// position). Errors are shown as by the other overload.

@@ -5,6 +5,7 @@ using System.Drawing.Printing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using MySql.Data.MySqlClient;
 
@@ -23,13 +24,7 @@ namespace GestGareC_Stampe
         private void RiepilogoSquadre()
         {
             string sql = "";
-            IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
-            string utente = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
-            string password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
-            string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string sslMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            string stringaConnessione = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;Pwd=" + password + ";" + ((sslMode == "S" || sslMode == "") ? "SslMode=Required;" : "");
+            string stringaConnessione = StringaConnessione();
 
             try
             {
@@ -67,28 +62,7 @@ namespace GestGareC_Stampe
                         squadre.Rows.Add(riga);
                     }
 
-                    RiepilogoSquadreRPT report = new RiepilogoSquadreRPT();
-                    crptw.ReportSource = report;
-                    report.Database.Tables["DataTable1"].SetDataSource(squadre);
-                    report.Subreports[0].SetDataSource(DatiGaraReport(connessione, anno, gara));
-                    report.SetParameterValue("Lingua", LinguaProgramma);
-                    crptw.ReportSource = null;
-                    crptw.ReportSource = report;
-
-                    if (modostampa == "STM")
-                    {
-                        try
-                        {
-                            report.PrintOptions.PrinterName = PrinterSettings.InstalledPrinters.Cast<string>().First(p => new PrinterSettings() { PrinterName = p }.IsDefaultPrinter);
-                            report.PrintOptions.PaperSize = CrystalDecisions.Shared.PaperSize.PaperA4;
-                            report.PrintToPrinter(1, false, 0, 0);
-                        }
-                        catch (Exception errore)
-                        {
-                            MessageBox.Show("Errore durante la stampa: " + errore.Message);
-                        }
-                        Close();
-                    }
+                    MostraReport(new RiepilogoSquadreRPT(), squadre, connessione);
                 }
             }
             catch (Exception ex)
@@ -105,13 +79,7 @@ namespace GestGareC_Stampe
         private void IscrittiOris()
         {
             string sql = "";
-            IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
-            string utente = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
-            string password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
-            string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string sslMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            string stringaConnessione = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;Pwd=" + password + ";" + ((sslMode == "S" || sslMode == "") ? "SslMode=Required;" : "");
+            string stringaConnessione = StringaConnessione();
 
             try
             {
@@ -157,28 +125,8 @@ namespace GestGareC_Stampe
                     SceltaLinguaReport(connessione, anno, gara);
 
                     IscrittiOrisRPT report = new IscrittiOrisRPT();
-                    crptw.ReportSource = report;
-                    report.Database.Tables["DataTable1"].SetDataSource(iscritti);
-                    report.Subreports[0].SetDataSource(DatiGaraReport(connessione, anno, gara));
-                    report.SetParameterValue("Lingua", LinguaProgramma);
-                    crptw.ReportSource = null;
-                    crptw.ReportSource = report;
-
-                    if (modostampa == "STM")
-                    {
-                        try
-                        {
-                            report.PrintOptions.PrinterName = PrinterSettings.InstalledPrinters.Cast<string>().First(p => new PrinterSettings() { PrinterName = p }.IsDefaultPrinter);
-                            report.PrintOptions.PaperSize = CrystalDecisions.Shared.PaperSize.PaperA4;
-                            report.PrintToPrinter(1, false, 0, 0);
-                        }
-                        catch (Exception errore)
-                        {
-                            MessageBox.Show("Errore durante la stampa: " + errore.Message);
-                        }
-                        Close();
-                    }
-                    else if (modostampa == "EXC")
+                    MostraReport(report, iscritti, connessione);
+                    if (modostampa == "EXC")
                     {
                         using (SaveFileDialog salvaFile = new SaveFileDialog())
                         {
@@ -217,13 +165,7 @@ namespace GestGareC_Stampe
         private void IscrittiMatPomGiorno()
         {
             string sql = "";
-            IniFile iniFile = new IniFile("GestGareCMySQL.ini");
-            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
-            string utente = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
-            string password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
-            string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string sslMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
-            string stringaConnessione = "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;Pwd=" + password + ";" + ((sslMode == "S" || sslMode == "") ? "SslMode=Required;" : "");
+            string stringaConnessione = StringaConnessione();
 
             try
             {
@@ -283,34 +225,54 @@ namespace GestGareC_Stampe
                         }
                     }
 
-                    IscrittiMatPomGiornoRPT report = new IscrittiMatPomGiornoRPT();
-                    crptw.ReportSource = report;
-                    report.Database.Tables["DataTable1"].SetDataSource(elenco);
-                    report.Subreports[0].SetDataSource(DatiGaraReport(connessione, anno, gara));
-                    report.SetParameterValue("Lingua", LinguaProgramma);
-                    crptw.ReportSource = null;
-                    crptw.ReportSource = report;
-
-                    if (modostampa == "STM")
-                    {
-                        try
-                        {
-                            report.PrintOptions.PrinterName = PrinterSettings.InstalledPrinters.Cast<string>().First(p => new PrinterSettings() { PrinterName = p }.IsDefaultPrinter);
-                            report.PrintOptions.PaperSize = CrystalDecisions.Shared.PaperSize.PaperA4;
-                            report.PrintToPrinter(1, false, 0, 0);
-                        }
-                        catch (Exception errore)
-                        {
-                            MessageBox.Show("Errore durante la stampa: " + errore.Message);
-                        }
-                        Close();
-                    }
+                    MostraReport(new IscrittiMatPomGiornoRPT(), elenco, connessione);
                 }
             }
             catch (Exception ex)
             {
                 scrivilog(MethodBase.GetCurrentMethod().Name, ex.Message + " " + sql, anno == "" ? "0" : anno, gara == "" ? "0" : gara);
                 MessageBox.Show("Errore durante l'elaborazione della stampa");
+            }
+        }
+
+        /// <summary>The gestgaredb connection string from GestGareCMySQL.ini, as the other handlers build it.</summary>
+        private string StringaConnessione()
+        {
+            IniFile iniFile = new IniFile("GestGareCMySQL.ini");
+            string server = AES_Decrypt(iniFile.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER");
+            string utente = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
+            string password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
+            string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
+            string sslMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
+            return "server=" + server + ";database=gestgaredb;uid=" + utente + ";port=" + porta + ";UseCompression=True;Pwd=" + password + ";" + ((sslMode == "S" || sslMode == "") ? "SslMode=Required;" : "");
+        }
+
+        /// <summary>
+        /// As the other handlers: the report takes its rows, the competition header of anno/gara and the language,
+        /// the viewer shows it; in STM mode it goes to the default printer on A4 and the window closes.
+        /// </summary>
+        private void MostraReport(ReportDocument report, DataTable dati, MySqlConnection connessione)
+        {
+            crptw.ReportSource = report;
+            report.Database.Tables["DataTable1"].SetDataSource(dati);
+            report.Subreports[0].SetDataSource(DatiGaraReport(connessione, anno, gara));
+            report.SetParameterValue("Lingua", LinguaProgramma);
+            crptw.ReportSource = null;
+            crptw.ReportSource = report;
+
+            if (modostampa == "STM")
+            {
+                try
+                {
+                    report.PrintOptions.PrinterName = PrinterSettings.InstalledPrinters.Cast<string>().First(p => new PrinterSettings() { PrinterName = p }.IsDefaultPrinter);
+                    report.PrintOptions.PaperSize = CrystalDecisions.Shared.PaperSize.PaperA4;
+                    report.PrintToPrinter(1, false, 0, 0);
+                }
+                catch (Exception errore)
+                {
+                    MessageBox.Show("Errore durante la stampa: " + errore.Message);
+                }
+                Close();
             }
         }
 

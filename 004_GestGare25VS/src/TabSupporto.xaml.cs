@@ -837,17 +837,6 @@ namespace GestGare25_VS
         private void SalvaDati_Setup_OrdineTiro_Default()
         {
             string cmdSQL = "";
-            byte red = 255;
-            byte green = 255;
-            byte blue = 255;
-            byte alpha = 255;
-
-            byte red2 = 255;
-            byte green2 = 0;
-            byte blue2 = 0;
-            byte alpha2 = 0;
-            string coloreT = red.ToString() + ";" + green.ToString() + ";" + blue.ToString() + ";" + alpha.ToString() + ";";
-            string coloreS = red2.ToString() + ";" + green2.ToString() + ";" + blue2.ToString() + ";" + alpha2.ToString() + ";";
 
             GestGareC_Controller.UserController.ConnessioneDB_VS();
 
@@ -861,24 +850,24 @@ namespace GestGare25_VS
                      `FREQUENZA`, `BATT_INI`, `BATT_FIN`, `PRIMA_SERIE`,
                      `CARATTERE_FONT`, `CARATTERE_DIMENSIONE`, `CARATTERE_GRASSETTO`, `CARATTERE_CORSIVO`, `FONT_AUTOMATICO`)
                 VALUES
-                    (" + ID_Tab.ToString() + @", '" + coloreT + @"',
-                     '" + coloreS + @"',
-                     '" + coloreT + @"',
-                     '" + coloreS + @"',
-                     '" + coloreT + @"',
-                     '" + coloreS + @"',
-                     '" + coloreT + @"',
-                     '" + coloreS + @"',
-                     '" + coloreT + @"',
-                     '" + coloreS + @"',
-                     '" + coloreT + @"',
-                     '" + coloreS + @"',
-                     '" + coloreT + @"',
-                     '" + coloreS + @"',
-                     '" + coloreT + @"',
-                     '" + coloreS + @"',
-                     '" + coloreT + @"',
-                     '" + coloreS + @"',
+                    (" + ID_Tab.ToString() + @", '255;255;255;255;',
+                     '255;0;0;0;',
+                     '255;255;255;255;',
+                     '255;0;0;0;',
+                     '255;255;255;255;',
+                     '255;0;0;0;',
+                     '255;255;255;255;',
+                     '255;0;0;0;',
+                     '255;255;255;255;',
+                     '255;0;0;0;',
+                     '255;255;255;255;',
+                     '255;0;0;0;',
+                     '255;255;255;255;',
+                     '255;0;0;0;',
+                     '255;255;255;255;',
+                     '255;0;0;0;',
+                     '255;255;255;255;',
+                     '255;0;0;0;',
                      20, 1, 999, 'N0',
                      'Arial', 12, 'True', 'False', 'SI');
                 ";

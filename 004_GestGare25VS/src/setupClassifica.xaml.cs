@@ -34,8 +34,8 @@ namespace GestGare25_VS
         /// </summary>
         private bool inModifica = false;
         /// <summary>
-        /// These hold the last parsed or picked colour. ColoraCelle and the double-click handler
-        /// both overwrite them.
+        /// These hold the last picked colour, which the double-click handler writes into the
+        /// clicked row.
         /// </summary>
         private byte colorA =255, colorR =255, colorG =255, colorB =255;
 
@@ -311,7 +311,7 @@ namespace GestGare25_VS
 
                 dbGridElenco.ItemsSource=lstElencoOggetti;
                 dbGridElenco.Items.Refresh();
-                ColoraCelle();
+                ColoraCelle(dbGridElenco);
                 System.Windows.Input.Mouse.OverrideCursor=null;
             }
             catch (Exception ex)
@@ -362,9 +362,13 @@ namespace GestGare25_VS
             return cell;
         }
 
-        private void ColoraCelle()
+        internal static void ColoraCelle(System.Windows.Controls.DataGrid dbGridElenco)
         {
             byte a, r, g, b;
+            byte colorA;
+            byte colorR;
+            byte colorG;
+            byte colorB;
             a=200; r=255; g=255; b=255;
             try
             {
@@ -817,7 +821,7 @@ namespace GestGare25_VS
                         }
                     }
                 }
-                ColoraCelle();
+                ColoraCelle(dbGridElenco);
             }
         }
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Windows.Documents;
-using System.Windows.Input;
-using System.Windows.Media;
 using MySql.Data.MySqlClient;
 
 // Alias necessari per evitare ambiguità
@@ -12,8 +10,6 @@ using MessageBox   = System.Windows.MessageBox;
 using FontDialog   = System.Windows.Forms.FontDialog;
 using ColorDialog  = System.Windows.Forms.ColorDialog;
 using Cursors      = System.Windows.Input.Cursors;
-using Cursor       = System.Windows.Input.Cursor;
-using Button       = System.Windows.Controls.Button;
 // le righe della griglia dei colori, come in SetupClassifica
 using ElencoOggetti = GestGare25_VS.SetupClassifica.ElencoOggetti;
 
@@ -257,7 +253,7 @@ namespace GestGare25_VS
 
                 dbGridElenco.ItemsSource=lstElencoOggetti;
                 dbGridElenco.Items.Refresh();
-                ColoraCelle();
+                SetupClassifica.ColoraCelle(dbGridElenco);
                 System.Windows.Input.Mouse.OverrideCursor=null;
             }
             catch (Exception ex)
@@ -271,74 +267,6 @@ namespace GestGare25_VS
                 return;
             }
             finally { }
-        }
-
-        // ── Metodi celle griglia (celle da SetupClassifica.GetCell) ───────────
-        private void ColoraCelle()
-        {
-            byte a, r, g, b;
-            a=200; r=255; g=255; b=255;
-            try
-            {
-                System.Windows.Media.Color color =
-                    System.Windows.Media.Color.FromArgb(a, r, g, b);
-                System.Windows.Media.SolidColorBrush brush =
-                    new System.Windows.Media.SolidColorBrush(color);
-                if (dbGridElenco.Items.Count>0)
-                    dbGridElenco.ScrollIntoView(dbGridElenco.Items[0]);
-                dbGridElenco.UpdateLayout();
-                for (int i=0; i<dbGridElenco.Items.Count; i++)
-                {
-                    dbGridElenco.ScrollIntoView(dbGridElenco.Items[i]);
-                    var cell = SetupClassifica.GetCell(i, 2, dbGridElenco);
-                    // A stored value with a separator is parsed as A;R;G;B (with or without the
-                    // trailing ';' of Supporto's default row); any other falls back to the
-                    // semi-transparent white default.
-                    string[] ColorePartsTesto =
-                        ((ElencoOggetti)dbGridElenco.Items[i])
-                        .COLOR_TESTO.ToString().Split(';');
-                    if (ColorePartsTesto.Length>1)
-                    {
-                        colorA=Convert.ToByte(ColorePartsTesto[0]);
-                        colorR=Convert.ToByte(ColorePartsTesto[1]);
-                        colorG=Convert.ToByte(ColorePartsTesto[2]);
-                        colorB=Convert.ToByte(ColorePartsTesto[3]);
-                    }
-                    else
-                    {
-                        colorA=a; colorR=r; colorG=g; colorB=b;
-                    }
-                    color=System.Windows.Media.Color.FromArgb(colorA, colorR, colorG, colorB);
-                    brush=new System.Windows.Media.SolidColorBrush(color);
-                    cell.Background=brush; cell.Foreground=brush;
-                    cell=SetupClassifica.GetCell(i, 4, dbGridElenco);
-                    ColorePartsTesto=((ElencoOggetti)dbGridElenco.Items[i])
-                        .COLOR_SFONDO.ToString().Split(';');
-                    if (ColorePartsTesto.Length>1)
-                    {
-                        colorA=Convert.ToByte(ColorePartsTesto[0]);
-                        colorR=Convert.ToByte(ColorePartsTesto[1]);
-                        colorG=Convert.ToByte(ColorePartsTesto[2]);
-                        colorB=Convert.ToByte(ColorePartsTesto[3]);
-                    }
-                    else
-                    {
-                        colorA=a; colorR=r; colorG=g; colorB=b;
-                    }
-                    color=System.Windows.Media.Color.FromArgb(colorA, colorR, colorG, colorB);
-                    brush=new System.Windows.Media.SolidColorBrush(color);
-                    cell.Background=brush; cell.Foreground=brush;
-                }
-            }
-            catch (Exception ex)
-            {
-                System.Windows.Input.Mouse.OverrideCursor=null;
-                MessageBox.Show(ex.Message.ToString(),
-                    "COLORA CELLE",
-                    System.Windows.MessageBoxButton.OK,
-                    System.Windows.MessageBoxImage.Exclamation,
-                    System.Windows.MessageBoxResult.OK);
-            }
         }
 
         /// <summary>
@@ -601,7 +529,7 @@ namespace GestGare25_VS
                                 colorA+";"+colorR+";"+colorG+";"+colorB+";";
                     }
                 }
-                ColoraCelle();
+                SetupClassifica.ColoraCelle(dbGridElenco);
             }
         }
 

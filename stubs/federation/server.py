@@ -14,7 +14,6 @@ import json
 import re
 import secrets
 import ssl
-import sys
 import threading
 import uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -61,8 +60,6 @@ def elenco(testo):
 
 
 class Federazione(BaseHTTPRequestHandler):
-    protocol_version = "HTTP/1.0"
-
     def rispondi(self, stato, corpo, tipo="application/json; charset=utf-8"):
         dati = (corpo if isinstance(corpo, str) else json.dumps(corpo)).encode("utf-8")
         self.send_response(stato)
@@ -76,9 +73,6 @@ class Federazione(BaseHTTPRequestHandler):
         testo = self.rfile.read(lunghezza).decode("utf-8") if lunghezza > 0 else ""
         return json.loads(testo) if testo.strip() != "" else {}
 
-    def host(self):
-        return (self.headers.get("Host") or "").split(":")[0].lower()
-
     def do_GET(self):
         self.servi("GET")
 
@@ -87,7 +81,7 @@ class Federazione(BaseHTTPRequestHandler):
 
     def servi(self, metodo):
         try:
-            host = self.host()
+            host = (self.headers.get("Host") or "").split(":")[0].lower()
             if host.startswith("checkip."):
                 return self.rispondi(200, self.client_address[0], "text/plain; charset=utf-8")
             if host.startswith("sif2020."):
@@ -258,4 +252,4 @@ def main():
 
 
 if __name__ == "__main__":
-    sys.exit(main())
+    main()

@@ -5,7 +5,7 @@ using MySql.Data.MySqlClient;
 namespace GestGare.Tests
 {
     // The tests' own SQL: values go in as parameters @p0, @p1, ... on the controller's connection
-    // (GestGareCMySQL.ini beside the tests), or on the connection string given to Query.
+    // (GestGareCMySQL.ini beside the tests), or on the connection string given to QuerySu.
     static class Db
     {
         static MySqlCommand Comando(string sql, MySqlConnection connessione, object[] valori)
@@ -15,12 +15,15 @@ namespace GestGare.Tests
             return comando;
         }
 
-        public static void Sql(string sql, params object[] valori)
+        // returns the id of the row inserted, if any
+        public static long Sql(string sql, params object[] valori)
         {
             using (MySqlConnection connessione = new MySqlConnection(UserController.glo.connectionString))
             {
                 connessione.Open();
-                Comando(sql, connessione, valori).ExecuteNonQuery();
+                MySqlCommand comando = Comando(sql, connessione, valori);
+                comando.ExecuteNonQuery();
+                return comando.LastInsertedId;
             }
         }
 

@@ -15,29 +15,17 @@ namespace GestGare.Tests
 
         static StampeTests()
         {
-            Sql("delete from programma where Anno = 2093; delete from batterie where Anno = 2093; delete from tabspecialita where Codice = 'F9'");
-            Sql("insert into tabspecialita (Codice, Descrizione) values ('F9', 'FOSSA PROVA')");
-            Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Piattelli_Ind, PiattelliSerie, Data_Inizio, Data_Fine, Nome_Societa, Tipo_Competizione, MakeaBreak) values (2093, 1, 'GRAN PREMIO PROVA', 'F9', 100, 25, '2093-05-01', '2093-05-02', 'TAV PROVA', 'N', 0)");
-            Sql("insert into batterie (Anno, Gara, giorno, data, CampoFisico, Squadra, Serie, Batteria, orario) values (2093, 1, 1, '2093-05-01', 3, 1, '1', 1, '09:00')");
-        }
-
-        static long Sql(string sql, params object[] valori)
-        {
-            using (var con = new MySqlConnection(Cn))
-            {
-                con.Open();
-                var cmd = new MySqlCommand(sql, con);
-                for (int i = 0; i < valori.Length; i++) cmd.Parameters.AddWithValue("@p" + i, valori[i]);
-                cmd.ExecuteNonQuery();
-                return cmd.LastInsertedId;
-            }
+            Db.Sql("delete from programma where Anno = 2093; delete from batterie where Anno = 2093; delete from tabspecialita where Codice = 'F9'");
+            Db.Sql("insert into tabspecialita (Codice, Descrizione) values ('F9', 'FOSSA PROVA')");
+            Db.Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Piattelli_Ind, PiattelliSerie, Data_Inizio, Data_Fine, Nome_Societa, Tipo_Competizione, MakeaBreak) values (2093, 1, 'GRAN PREMIO PROVA', 'F9', 100, 25, '2093-05-01', '2093-05-02', 'TAV PROVA', 'N', 0)");
+            Db.Sql("insert into batterie (Anno, Gara, giorno, data, CampoFisico, Squadra, Serie, Batteria, orario) values (2093, 1, 1, '2093-05-01', 3, 1, '1', 1, '09:00')");
         }
 
         // As the main program: a stampetestata row, the stamperiga rows, then the Base64 argument
         static string Stampa(string layout, string coda, params string[] righe)
         {
-            long id = Sql("insert into stampetestata (Descrizione, TipoFunzione) values ('2093-1', @p0)", layout);
-            for (int i = 0; i < righe.Length; i++) Sql("insert into stamperiga values (@p0, @p1, @p2)", id, i, righe[i]);
+            long id = Db.Sql("insert into stampetestata (Descrizione, TipoFunzione) values ('2093-1', @p0)", layout);
+            for (int i = 0; i < righe.Length; i++) Db.Sql("insert into stamperiga values (@p0, @p1, @p2)", id, i, righe[i]);
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(id + "|" + layout + "|" + coda));
         }
 
@@ -103,9 +91,9 @@ namespace GestGare.Tests
         [Fact]
         public void Statino_fidasc_posti()
         {
-            Sql("delete from programma where Anno = 2093 and Gara = 2; delete from tabspecialita where Codice = 'PC'");
-            Sql("insert into tabspecialita (Codice, Descrizione) values ('PC', 'PERCORSO PROVA')");
-            Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Piattelli_Ind, PiattelliSerie, Data_Inizio, Data_Fine, Nome_Societa, Tipo_Competizione, MakeaBreak) values (2093, 2, 'PERCORSO PROVA', 'PC', 100, 25, '2093-05-01', '2093-05-02', 'TAV PROVA', 'N', 0)");
+            Db.Sql("delete from programma where Anno = 2093 and Gara = 2; delete from tabspecialita where Codice = 'PC'");
+            Db.Sql("insert into tabspecialita (Codice, Descrizione) values ('PC', 'PERCORSO PROVA')");
+            Db.Sql("insert into programma (Anno, Gara, Denominazione1, Specialita, Piattelli_Ind, PiattelliSerie, Data_Inizio, Data_Fine, Nome_Societa, Tipo_Competizione, MakeaBreak) values (2093, 2, 'PERCORSO PROVA', 'PC', 100, 25, '2093-05-01', '2093-05-02', 'TAV PROVA', 'N', 0)");
             var colpi = Enumerable.Repeat<object>(" ", 25);
             string testo = Anteprima(Stampa("statino", "logo.png||ANT",
                 Riga(new object[] { 2093, 2, "2093-05-01", 3, 1, 1, 1, 1, "ROSSI MARIO", "1EC" }.Concat(colpi).Concat(new object[] { "", "", "", 1, 101, "" }).ToArray()),
@@ -120,16 +108,12 @@ namespace GestGare.Tests
         // Entries of 2093/1 (team, draw group, half-day, day) as the Iscrizioni page writes them; returns programma.id
         static string Iscritti()
         {
-            Sql("delete from iscrizioni where Anno = 2093");
+            Db.Sql("delete from iscrizioni where Anno = 2093");
             string inserisci = "insert into iscrizioni (IdGara, Anno, Gara, Progressivo, Reiscrizione, Cognome_Nome, Categoria, Qualifica, Squadra, Cat_Squadra, Criteri_Squadra, GruppoSorteggio, MatPom, GIORNOISC) " +
                 "select id, 2093, 1, @p0, 0, @p1, '1', 'EC', 'TAV PROVA', 'A', 1, 'A', @p2, 0 from programma where Anno = 2093 and Gara = 1";
-            Sql(inserisci, 1, "ROSSI MARIO", "M");
-            Sql(inserisci, 2, "BIANCHI LUCA", "P");
-            using (var con = new MySqlConnection(Cn))
-            {
-                con.Open();
-                return Convert.ToString(new MySqlCommand("select id from programma where Anno = 2093 and Gara = 1", con).ExecuteScalar());
-            }
+            Db.Sql(inserisci, 1, "ROSSI MARIO", "M");
+            Db.Sql(inserisci, 2, "BIANCHI LUCA", "P");
+            return Db.Valore("select id from programma where Anno = 2093 and Gara = 1");
         }
 
         [Fact]
@@ -163,12 +147,12 @@ namespace GestGare.Tests
         [Fact]
         public void Ricevuta_premio_pagato()
         {
-            Sql("delete from ricevutepremi where Anno = 2093; delete from gestpremi.premi where Anno = 2093; delete from gestpremi.movimenti where Anno = 2093");
-            Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
-            Sql("insert into ricevutepremi (Anno, Progressivo, Tipo, Cognome, Nome, Tessera, DataGara, DenominazioneGara, ImportoPremio, Imponibile, Imposta, Reintegro) values (2093, 7, 'S', 'ROSSI', 'MARIO', 'T001', '2093-05-01', 'GRAN PREMIO PROVA', 150, 150, 0, 0)");
-            Sql("insert into gestpremi.premi values (2093, 7, now(), @p0, 'N', 'N', 'N', 'C', 'S', DATE(now()))", "2093-7-S.jpg");
-            Sql("insert into gestpremi.movimenti values (2093, 7, 'S', 120, 'N', 150, 30, 0)");
-            long id = Sql("insert into stampetestata (Descrizione, TipoFunzione) values (@p0, 'ricevutagestpremi')", "2093-7-S");
+            Db.Sql("delete from ricevutepremi where Anno = 2093; delete from gestpremi.premi where Anno = 2093; delete from gestpremi.movimenti where Anno = 2093");
+            Db.Sql("insert ignore into impostazioni (Rec, Codice_Societa, Localita) values (1, 'XX00', 'Prova')");
+            Db.Sql("insert into ricevutepremi (Anno, Progressivo, Tipo, Cognome, Nome, Tessera, DataGara, DenominazioneGara, ImportoPremio, Imponibile, Imposta, Reintegro) values (2093, 7, 'S', 'ROSSI', 'MARIO', 'T001', '2093-05-01', 'GRAN PREMIO PROVA', 150, 150, 0, 0)");
+            Db.Sql("insert into gestpremi.premi values (2093, 7, now(), @p0, 'N', 'N', 'N', 'C', 'S', DATE(now()))", "2093-7-S.jpg");
+            Db.Sql("insert into gestpremi.movimenti values (2093, 7, 'S', 120, 'N', 150, 30, 0)");
+            long id = Db.Sql("insert into stampetestata (Descrizione, TipoFunzione) values (@p0, 'ricevutagestpremi')", "2093-7-S");
             string testo = Anteprima(Convert.ToBase64String(Encoding.UTF8.GetBytes(id + "|ricevutagestpremi|logo.png|firme\\|ANT")));
             Assert.Contains("T001\tMARIO\tROSSI", testo);
             Assert.Contains("GRAN PREMIO PROVA\t150.00\t120.00\t30.00\t0.00\tC\tC", testo);
