@@ -647,7 +647,7 @@ namespace GestGareC_Stampe
             }
         }
 
-#if DOPPIONE // stesso metodo compilato in Form1.16.cs
+#if DOPPIONE // stesso metodo compilato in Form1.StatiniIssf.cs
         private DataTable queryConParametri(string sql, MySql.Data.MySqlClient.MySqlConnection conn, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();

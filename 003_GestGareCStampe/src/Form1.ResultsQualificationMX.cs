@@ -435,7 +435,7 @@ WHERE gestgaredb.iscrizioni.anno = @anno" +
 
         }
 
-#if DOPPIONE // stesso metodo compilato in Form1.18.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsERiepilogoTiratori.cs
         DataTable queryParametrizzata(string sql, MySqlConnection conn, params MySqlParameter[] parametri)
         {
             using (MySqlCommand cmd = new MySqlCommand(sql, conn))

@@ -18,7 +18,7 @@ namespace GestGareC_Stampe
     public partial class Form1 : Form
     {
         #region QUERY CON PARAMETRI
-#if DOPPIONE // stesso metodo compilato in Form1.3.cs
+#if DOPPIONE // stesso metodo compilato in Form1.TimeTable.cs
         private DataTable queryParametri(string sql, MySqlConnection CONNECT, params object[] valori)
         {
             using (MySqlCommand cmd = new MySqlCommand(sql, CONNECT))

@@ -688,7 +688,7 @@ namespace GestGareC_Stampe
         /// Fills a new table from a parameterised query on an already open connection; the caller
         /// owns and closes the connection.
         /// </summary>
-#if DOPPIONE // stesso metodo compilato in Form1.18.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsERiepilogoTiratori.cs
         private DataTable queryParametrizzata(string cmd, MySqlConnection conn, params MySqlParameter[] parametri)
         {
             using (MySqlCommand comando = new MySqlCommand(cmd, conn))

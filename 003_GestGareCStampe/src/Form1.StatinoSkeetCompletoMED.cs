@@ -380,7 +380,7 @@ namespace GestGareC_Stampe
             }
         }
 
-#if DOPPIONE // stesso metodo compilato in Form1.3.cs
+#if DOPPIONE // stesso metodo compilato in Form1.TimeTable.cs
         private DataTable queryParametri(string sql, MySqlConnection con, params object[] valori)
         {
             DataTable risultato = new DataTable();

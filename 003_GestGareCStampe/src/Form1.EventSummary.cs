@@ -597,7 +597,7 @@ namespace GestGareC_Stampe
         }
 
         // Esegue una query con i valori passati come parametri @p0, @p1, ...
-#if DOPPIONE // stesso metodo compilato in Form1.3.cs
+#if DOPPIONE // stesso metodo compilato in Form1.TimeTable.cs
         DataTable queryParametri(string sql, MySql.Data.MySqlClient.MySqlConnection conn, params object[] valori)
         {
             DataTable dt = new DataTable();

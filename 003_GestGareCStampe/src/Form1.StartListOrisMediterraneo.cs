@@ -70,7 +70,7 @@ namespace GestGareC_Stampe
             }
         }
 
-#if DOPPIONE // stesso metodo compilato in Form1.3.cs
+#if DOPPIONE // stesso metodo compilato in Form1.TimeTable.cs
         private System.Data.DataTable queryParametri(string sql, MySqlConnection cnn, params object[] valori)
         {
             System.Data.DataTable risultato = new System.Data.DataTable();

@@ -732,7 +732,7 @@ namespace GestGareC_Stampe
         }
 
         // Esegue una query con parametri (@p0, @p1, ...) e restituisce il risultato
-#if DOPPIONE // stesso metodo compilato in Form1.3.cs
+#if DOPPIONE // stesso metodo compilato in Form1.TimeTable.cs
         private DataTable queryParametri(string comm, MySqlConnection conn, params object[] valori)
         {
             // Parameter names follow the array position: valori[0] is @p0, valori[1] is @p1. The

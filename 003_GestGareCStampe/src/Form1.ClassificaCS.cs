@@ -822,7 +822,7 @@ namespace GestGareC_Stampe
         /// DataTable. An empty result returns a table with no rows, not null. The caller owns the
         /// connection and keeps it open.
         /// </summary>
-#if DOPPIONE // stesso metodo compilato in Form1.31.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsMX8MED.cs
         private DataTable queryParametri(string comando, MySqlConnection conn, params MySqlParameter[] parametri)
         {
             using (MySqlCommand cmd = new MySqlCommand(comando, conn))

@@ -12,7 +12,7 @@ namespace GestGareC_Stampe
 {
     public partial class Form1 : Form
     {
-#if DOPPIONE // stesso metodo compilato in Form1.3.cs
+#if DOPPIONE // stesso metodo compilato in Form1.TimeTable.cs
         private DataTable queryParametri(string strQuery, MySqlConnection sqlConn, params object[] valori)
         {
             using (MySqlCommand cmd = new MySqlCommand(strQuery, sqlConn))

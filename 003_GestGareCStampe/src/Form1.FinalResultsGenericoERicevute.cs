@@ -24,7 +24,7 @@ namespace GestGareC_Stampe
         /// DataTable. The caller keeps ownership of the connection. With no parameters the command
         /// runs as written.
         /// </summary>
-#if DOPPIONE // stesso metodo compilato in Form1.31.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsMX8MED.cs
         private DataTable queryParametri(string sql, MySqlConnection conn, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();

@@ -20,7 +20,7 @@ namespace GestGareC_Stampe
         /// Runs a parameterized query on an already open connection and returns all rows in a new
         /// DataTable. The caller owns the connection and keeps it open.
         /// </summary>
-#if DOPPIONE // stesso metodo compilato in Form1.31.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsMX8MED.cs
         private DataTable queryParametri(string sSql, MySqlConnection con, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();

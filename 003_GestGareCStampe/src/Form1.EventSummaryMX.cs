@@ -488,7 +488,7 @@ namespace GestGareC_Stampe
         }
 
 
-#if DOPPIONE // stesso metodo compilato in Form1.31.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsMX8MED.cs
         private static DataTable queryParametri(string sql, MySqlConnection con, params MySqlParameter[] parametri)
         {
             using (MySqlCommand cmd = new MySqlCommand(sql, con))

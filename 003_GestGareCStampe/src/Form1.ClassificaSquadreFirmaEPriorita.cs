@@ -20,7 +20,7 @@ namespace GestGareC_Stampe
         /// row in a new DataTable. The connection stays open so that one connection can serve
         /// several queries in a row.
         /// </summary>
-#if DOPPIONE // stesso metodo compilato in Form1.18.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsERiepilogoTiratori.cs
         private DataTable queryParametrizzata(string sql, MySqlConnection con, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();

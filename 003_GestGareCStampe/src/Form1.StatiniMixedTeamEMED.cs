@@ -10,7 +10,7 @@ namespace GestGareC_Stampe
     public partial class Form1 : Form
     {
         // Esegue una query parametrizzata (@p0, @p1, ...) e restituisce i dati in un DataTable
-#if DOPPIONE // stesso metodo compilato in Form1.3.cs
+#if DOPPIONE // stesso metodo compilato in Form1.TimeTable.cs
         private DataTable queryParametri(string mSQL, MySql.Data.MySqlClient.MySqlConnection conn, params object[] valori)
         {
             using (MySql.Data.MySqlClient.MySqlCommand cmd = new MySql.Data.MySqlClient.MySqlCommand(mSQL, conn))

@@ -17,7 +17,7 @@ namespace GestGareC_Stampe
 {
     public partial class Form1 : Form
     {
-#if DOPPIONE // stesso metodo compilato in Form1.31.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsMX8MED.cs
         private DataTable queryParametri(string mQry, MySqlConnection connection, params MySqlParameter[] parametri)
         {
             using (MySqlCommand comando = new MySqlCommand(mQry, connection))

@@ -19,7 +19,7 @@ namespace GestGareC_Stampe
         /// If nothing matches, it returns an empty table with the result columns rather than null,
         /// so callers must check Rows.Count before reading Rows[0].
         /// </summary>
-#if DOPPIONE // stesso metodo compilato in Form1.31.cs
+#if DOPPIONE // stesso metodo compilato in Form1.FinalResultsMX8MED.cs
         private DataTable queryParametri(string sqlText, MySqlConnection connection, params MySqlParameter[] parametri)
         {
             DataTable dt = new DataTable();

@@ -13,7 +13,7 @@ namespace GestGareC_Stampe
 {
     public partial class Form1 : Form
     {
-#if DOPPIONE // stesso metodo compilato in Form1.3.cs
+#if DOPPIONE // stesso metodo compilato in Form1.TimeTable.cs
         private DataTable queryParametri(string sql, MySqlConnection conn, params object[] valori)
         {
             DataTable dt = new DataTable();
