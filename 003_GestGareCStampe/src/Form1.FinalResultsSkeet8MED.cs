@@ -640,7 +640,7 @@ namespace GestGareC_Stampe
                 for (int i = 0; i < valori.Length; i++)
                 {
                     // AddWithValue infers the MySQL type from each value's runtime type.
-                    cmd.Parameters.AddWithValue("@p" + i.ToString(), valori[i] ?? (object)DBNull.Value);
+                    cmd.Parameters.AddWithValue("@p" + i.ToString(), valori[i] ?? DBNull.Value);
                 }
                 DataTable dt = new DataTable();
                 using (MySqlDataAdapter da = new MySqlDataAdapter(cmd))

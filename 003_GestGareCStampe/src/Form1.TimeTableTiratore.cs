@@ -571,7 +571,7 @@ namespace GestGareC_Stampe
                     // contiguous when the subreports read them. The heading rows were added before
                     // the data rows of the same IdStampa.
                     dataView1.Sort = "IdStampa ASC";
-                    var sortedTable1 = (DataTable)dataView1.ToTable();
+                    var sortedTable1 = dataView1.ToTable();
                     // Clear keeps the columns, and ImportRow copies each sorted row back with its
                     // values, so the table passed to the report keeps its schema.
                     dt1.Clear();
@@ -580,14 +580,14 @@ namespace GestGareC_Stampe
                     //
                     var dataView2 = dt2.DefaultView;
                     dataView2.Sort = "IdStampa ASC";
-                    var sortedTable2 = (DataTable)dataView2.ToTable();
+                    var sortedTable2 = dataView2.ToTable();
                     dt2.Clear();
                     foreach (DataRow row in sortedTable2.Rows)
                         dt2.ImportRow(row);
                     //
                     var dataView3 = dt3.DefaultView;
                     dataView3.Sort = "IdStampa ASC";
-                    var sortedTable3 = (DataTable)dataView3.ToTable();
+                    var sortedTable3 = dataView3.ToTable();
                     dt3.Clear();
                     foreach (DataRow row in sortedTable3.Rows)
                         dt3.ImportRow(row);
