@@ -52,7 +52,6 @@ namespace GestGareC_Stampe
                     }
                     dt.Columns.Add("TotaleQualifica",typeof(int));
                     dt.Columns.Add("Shoot-Off");
-                    string soc = "";
                     bool sceltaLinguaFatta = false;
 
                     DataTable datiGara = new DataTable();

@@ -18,7 +18,6 @@ namespace GestGareC_Stampe
             string uid = AES_Decrypt(miniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string pwdsql = AES_Decrypt(miniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string porta = AES_Decrypt(miniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string esito = "";
             string ssl = AES_Decrypt(miniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // An SSLMode of "S" or an empty value requires SSL. Any other value adds no SslMode
             // setting and leaves the connector default.

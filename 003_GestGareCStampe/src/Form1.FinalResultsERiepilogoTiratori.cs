@@ -47,7 +47,6 @@ namespace GestGareC_Stampe
             string Utente = Form1.AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string Password = Form1.AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string Porta = Form1.AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string SSLMode = "";
             string enableSSLMode = Form1.AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             String StringaDiConnessione = "server=" + Server + ";database=gestgaredb;uid=" + Utente + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" + ((enableSSLMode == "S" || enableSSLMode == "") ? "SslMode=Required;" : "");
 
@@ -494,7 +493,6 @@ namespace GestGareC_Stampe
             string Utente = Form1.AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string Password = Form1.AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string Porta = Form1.AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string SSLMode = "";
             string enableSSLMode = Form1.AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             String StringaDiConnessione = "server=" + Server + ";database=gestgaredb;uid=" + Utente + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" + ((enableSSLMode == "S" || enableSSLMode == "") ? "SslMode=Required;" : "");
 

@@ -32,7 +32,6 @@ namespace GestGareC_Stampe
             String user = AES_Decrypt(iniFile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             String password = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             String porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string sslMode = "";
             string sslm = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SSL is required when the stored SSLMode value is "S" and also when it decrypts to
             // empty; any other value leaves SslMode out of the connection string.

@@ -24,7 +24,6 @@ namespace GestGareC_Stampe
             string us0 = AES_Decrypt(myIni.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string pwd0 = AES_Decrypt(myIni.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string por0 = AES_Decrypt(myIni.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string percrp = "";
             string SSLMode = AES_Decrypt(myIni.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SSLMode "S" or an empty value adds SslMode=Required. Any other value adds no SslMode
             // clause, so the driver's default applies.

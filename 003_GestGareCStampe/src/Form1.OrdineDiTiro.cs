@@ -37,7 +37,6 @@ namespace GestGareC_Stampe
             string strPassword = AES_Decrypt(objIniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string strPorta = AES_Decrypt(objIniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
 
-            string strStringaConessione = "";
             string sSSLMode = AES_Decrypt(objIniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added when the setting is "S" or empty. Any other value leaves
             // SSL to the connector's default.
@@ -425,7 +424,6 @@ namespace GestGareC_Stampe
             string strPassword = AES_Decrypt(objIniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string strPorta = AES_Decrypt(objIniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
 
-            string strStringaConessione = "";
             string sSSLMode = AES_Decrypt(objIniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added when the setting is "S" or empty. Any other value leaves
             // SSL to the connector's default.

@@ -80,7 +80,6 @@ namespace GestGareC_Stampe
                     subdata2.Columns.Add("Note");
                     DataTable subdata3 = new DataTable();
                     subdata3.Columns.Add("Nome_File");
-                    string mtrFNLString = "";
                     DataTable gara_misto = new DataTable();
                     for (var k = 0; k < dt.Rows.Count; k++)
                     {

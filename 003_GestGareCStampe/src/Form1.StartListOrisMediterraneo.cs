@@ -99,7 +99,6 @@ namespace GestGareC_Stampe
             string user = AES_Decrypt(initile.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string passw = AES_Decrypt(initile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string port = AES_Decrypt(initile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string outpath = "";
             string ssl = AES_Decrypt(initile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionString = "server=" + ip + ";database=gestgaredb;uid=" + user + ";port=" + port + ";UseCompression=True" + ";Pwd=" + passw + ";" + ((ssl == "S" || ssl == "") ? "SslMode=Required;" : "");
 

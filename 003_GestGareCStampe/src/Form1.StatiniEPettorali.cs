@@ -638,7 +638,6 @@ namespace GestGareC_Stampe
             string User = AES_Decrypt(MyStartupPath.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string Password = AES_Decrypt(MyStartupPath.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string Porta = AES_Decrypt(MyStartupPath.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string categoria = "";
             string Ssl = AES_Decrypt(MyStartupPath.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string sConnectionString = "server=" + DataBase + ";database=gestgaredb;uid=" + User + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" +
                                  ((Ssl == "S" || Ssl == "") ? "SslMode=Required;" : "");

@@ -454,7 +454,6 @@ namespace GestGareC_Stampe
                     DataTable schemipedane = this.query(query, conn);
 
                     //Recupero il gioco della squadra dalla tabella batterie ma devo farlo per ogni riga
-                    string serievecchia = "";
                     // Each row's series time is looked up from its own fields, not from the last
                     // row's. LIMIT 1 takes the first match. Rows without a match keep OraSerie
                     // null.

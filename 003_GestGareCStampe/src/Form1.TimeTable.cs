@@ -36,7 +36,6 @@ namespace GestGareC_Stampe
             string paswd = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
 
-            string logsql = "";
             string lc_SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added when the decrypted SSLMode value is "S" or empty, so a
             // missing setting still gets a required TLS connection. Any other value leaves the
@@ -643,7 +642,6 @@ namespace GestGareC_Stampe
             string paswd = AES_Decrypt(iniFile.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string porta = AES_Decrypt(iniFile.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
 
-            string logsql = "";
             string lc_SSLMode = AES_Decrypt(iniFile.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string connectionstring = "server=" + IP + ";database=gestgaredb;uid=" + utente + ";" + "port=" + porta + ";" + "UseCompression=True" + ";" + "Pwd=" + paswd + ";" + ((lc_SSLMode == "S" || lc_SSLMode == "") ? "SslMode=Required;" : "");
 

@@ -25,7 +25,6 @@ namespace GestGareC_Stampe
             string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string separatore = "";
             string sslMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added only when the decrypted setting is "S" or empty. Any other
             // value leaves the driver's default SSL behaviour.
@@ -248,7 +247,6 @@ namespace GestGareC_Stampe
             string utente = AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string password = AES_Decrypt(ini.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string porta = AES_Decrypt(ini.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string separatore = "";
             string sslMode = AES_Decrypt(ini.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string server = "server=" + ip + ";" + "database=gestgaredb;" + "uid=" + utente + ";" + "port=" + porta + ";" + "UseCompression=True;" + "Pwd=" + password + ";" + ((sslMode == "S" || sslMode == "") ? "SslMode=Required;" : "");
             try

@@ -31,7 +31,6 @@ namespace GestGareC_Stampe
             string Utente = AES_Decrypt(MyCfgINI.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string Password = AES_Decrypt(MyCfgINI.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string Porta = AES_Decrypt(MyCfgINI.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string Db = "";
             string SSLM = AES_Decrypt(MyCfgINI.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             // SslMode=Required is added when SSLMode is "S" or empty. Any other value leaves the
             // SSL mode out, so the connector's default applies.
@@ -415,7 +414,6 @@ namespace GestGareC_Stampe
             string Utente = AES_Decrypt(MyCfgINI.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER");
             string Password = AES_Decrypt(MyCfgINI.Read("Password", "Generale"), "AES_KEY_PLACEHOLDER");
             string Porta = AES_Decrypt(MyCfgINI.Read("Porta", "Generale"), "AES_KEY_PLACEHOLDER");
-            string Db = "";
             string SSLM = AES_Decrypt(MyCfgINI.Read("SSLMode", "Generale"), "AES_KEY_PLACEHOLDER");
             string strConn = "server=" + IP + ";database=" + "gestgaredb" + ";uid=" + Utente + ";port=" + Porta + ";UseCompression=True;Pwd=" + Password + ";" + ((SSLM == "S" | SSLM == "") ? "SslMode=Required;" : "");
 
