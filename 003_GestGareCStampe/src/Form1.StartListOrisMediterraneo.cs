@@ -522,8 +522,7 @@ namespace GestGareC_Stampe
                     string fullDateNow = day + " " + now.ToString("dd") + " " + month + " " + now.ToString("yyyy") + " " + now.ToString("HH:mm");
                     
                     // Testo "REVISED" seguito dalla data attuale
-                    string revisedText = "REVISED" + Environment.NewLine;
-                    newRowSecondTable["REVISED"] = revisedText + fullDateNow;
+                    newRowSecondTable["REVISED"] = "REVISED" + Environment.NewLine + fullDateNow;
                     
                     secondTable.Rows.Add(newRowSecondTable);
                     report.Subreports[1].SetDataSource(secondTable);
