@@ -527,26 +527,26 @@ namespace GestGareC_Stampe
                     {
                         gruppoSotto = dtDetails.Rows[0]["Gruppo"].ToString().Trim();
                     }
-                    string MMMMMM = "";
+                    string codiceFase = "";
                     if (gruppoSotto.Equals("Qualification", StringComparison.OrdinalIgnoreCase))
                     {
-                        MMMMMM = "QUAL";
+                        codiceFase = "QUAL";
                     }
                     else if (gruppoSotto.Equals("Final", StringComparison.OrdinalIgnoreCase))
                     {
-                        MMMMMM = "FNL-";
+                        codiceFase = "FNL-";
                     }
                     else
                     {
-                        MMMMMM = "----";
+                        codiceFase = "----";
                     }
-                    string ASDFGHJ = "--------";
+                    string bloccoFisso = "--------";
                     string C73 = "C73";
                     string VERSIONE = "1.0";
                     // The file name is built by plain concatenation of fixed segments. VERSIONE is
                     // appended only to the text printed on the report and is not part of the
                     // suggested PDF name.
-                    string nomeFilePDF = "SHO" + EVC + EJJJJCC + MMMMMM + ASDFGHJ + "_" + C73 + ".pdf";
+                    string nomeFilePDF = "SHO" + EVC + EJJJJCC + codiceFase + bloccoFisso + "_" + C73 + ".pdf";
 
                     DataRow newRow4 = dtpdf.NewRow();
                     newRow4["Nome_File"] = nomeFilePDF + " " + VERSIONE;

@@ -298,13 +298,13 @@ namespace GestGareC_Stampe
                     // Carico il report
                     string serieCorrente = "";
                     bool sceltaLinguaFatta = false;
-                    for (int pippo = 0; pippo < DT0.Rows.Count; pippo++)
+                    for (int riga = 0; riga < DT0.Rows.Count; riga++)
                     {
 
                         // Column 2 of each stamperiga row holds one sheet line as pipe-separated
                         // fields, with year first and competition second. A value with fewer than
                         // two fields throws on index and is handled by the outer catch.
-                        string[] programma1 = DT0.Rows[pippo][2].ToString().Trim().Split('|');
+                        string[] programma1 = DT0.Rows[riga][2].ToString().Trim().Split('|');
                         // anno and gara are overwritten on every row, so the programma, specialty
                         // and station queries after the loop use the values of the last row. If
                         // DT0 is empty they keep whatever values they had before.

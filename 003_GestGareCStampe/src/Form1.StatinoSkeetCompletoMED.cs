@@ -265,8 +265,8 @@ namespace GestGareC_Stampe
                             // SchemaMab is a dash-separated list, for example "3-1-2" giving P1=3,
                             // P2=1, P3=2. Positions past the end of the list are left unset.
                             // Elements beyond the 25th are ignored.
-                            string fffggg = dataTable80.Rows[0]["SchemaMab"].ToString();
-                            string[] pp = fffggg.Split('-');
+                            string schemaMab = dataTable80.Rows[0]["SchemaMab"].ToString();
+                            string[] pp = schemaMab.Split('-');
                             if (pp.Length > 0)
                                 rpt.SetParameterValue("P1", pp[0]);
                             if (pp.Length > 1)
