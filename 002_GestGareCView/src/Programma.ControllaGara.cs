@@ -32,7 +32,7 @@ namespace GestGareC_View
 
     public partial class Programma : Page, Interface1
     {
-#if DOPPIONE // stesse classi compilate in Programma.15.xaml.cs
+#if DOPPIONE // stesse classi compilate in Programma.ClassiDati.cs
         public class Item
         {
             public string Description { get; set; }

@@ -65,7 +65,7 @@ namespace GestGareC_View
         public Programma()
         {
             InitializeComponent();
-            // The controls are created by their field initializers (Programma.14), which run
+            // The controls are created by their field initializers (Programma.Controlli), which run
             // before this body; CollegaEventi wires their handlers once, ComponiPagina places them.
             CollegaEventi();
             ComponiPagina();

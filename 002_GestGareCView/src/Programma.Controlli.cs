@@ -401,7 +401,7 @@ namespace GestGareC_View
         internal Button bMemorizza = new Button();
         internal Button bCancellaGara = new Button();
 
-#if DOPPIONE // costruttore compilato in Programma.2.xaml.cs
+#if DOPPIONE // costruttore compilato in Programma.Inizializzazione.cs
         /// <summary>
         /// The constructor only wires handlers. Every control used here is created by its field
         /// initializer, and those run before this body, so each subscription attaches to those

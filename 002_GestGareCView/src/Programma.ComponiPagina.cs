@@ -9,7 +9,7 @@ namespace GestGareC_View
     public partial class Programma
     {
         /// <summary>
-        /// Mette nella pagina i controlli che Programma.14 crea nel codice, nell'ordine in cui li dichiara:
+        /// Mette nella pagina i controlli che Programma.Controlli crea nel codice, nell'ordine in cui li dichiara:
         /// ogni scheda (TabItem) va in tabMain, salvo quelle dei TabControl interni (premi in tab, impostazioni
         /// online e finali in TabVarie, iscrizioni online in tbIscrizioniOnLine); ogni altro controllo va nella
         /// scheda che lo precede; quelli prima di tabMain e i pulsanti Leggi/Memorizza/Cancella gara stanno in
