@@ -401,10 +401,10 @@ namespace GestGareC_View
 
 					gruppoattuale = (Convert.ToInt32(gruppoattuale) + 1).ToString().Trim();
 					DataRow drv = dtgruppicriteri.NewRow();
-					drv[0] = (object)gruppoattuale;
-					drv[1] = (object)scelte;
-					drv[2] = (object)tMinimoCriteri.Text;
-					drv[3] = (object)tMassimoCriteri.Text;
+					drv[0] = gruppoattuale;
+					drv[1] = scelte;
+					drv[2] = tMinimoCriteri.Text;
+					drv[3] = tMassimoCriteri.Text;
 					dtgruppicriteri.Rows.Add(drv);
 				}
 				else
@@ -421,9 +421,9 @@ namespace GestGareC_View
 							gruppoattuale = dtgruppicriteri.Rows.IndexOf(row.Row).ToString().Trim();
 						}
 					}
-					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][1] = (object)scelte;
-					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][2] = (object)tMinimoCriteri.Text;
-					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][3] = (object)tMassimoCriteri.Text;
+					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][1] = scelte;
+					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][2] = tMinimoCriteri.Text;
+					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][3] = tMassimoCriteri.Text;
 					// AcceptChanges marks the edited rows as unchanged in dtgruppicriteri.
 					dtgruppicriteri.AcceptChanges();
 
@@ -444,10 +444,10 @@ namespace GestGareC_View
 
 					gruppoattuale = (Convert.ToInt32(gruppoattuale) + 1).ToString().Trim();
 					DataRow drv = dtgruppicriteri.NewRow();
-					drv[0] = (object)gruppoattuale;
-					drv[1] = (object)scelte;
-					drv[2] = (object)tMinimoCriteri.Text;
-					drv[3] = (object)tMassimoCriteri.Text;
+					drv[0] = gruppoattuale;
+					drv[1] = scelte;
+					drv[2] = tMinimoCriteri.Text;
+					drv[3] = tMassimoCriteri.Text;
 					dtgruppicriteri.Rows.Add(drv);
 				}
 				else
@@ -461,9 +461,9 @@ namespace GestGareC_View
 							gruppoattuale = dtgruppicriteri.Rows.IndexOf(row.Row).ToString().Trim();
 						}
 					}
-					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][1] = (object)scelte;
-					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][2] = (object)tMinimoCriteri.Text;
-					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][3] = (object)tMassimoCriteri.Text;
+					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][1] = scelte;
+					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][2] = tMinimoCriteri.Text;
+					dtgruppicriteri.Rows[Convert.ToInt32(gruppoattuale)][3] = tMassimoCriteri.Text;
 					dtgruppicriteri.AcceptChanges();
 				}
 			}
@@ -588,10 +588,10 @@ namespace GestGareC_View
 					for (int i = 0; i < dt0.Rows.Count; i++)
 					{
 						DataRow drv = dtgruppicriteri.NewRow();
-						drv[0] = (object)dt0.Rows[i][1].ToString().Trim();
-						drv[1] = (object)(dt0.Rows[i][2].ToString().Trim() + "|");
-						drv[2] = (object)dt0.Rows[i][3].ToString().Trim();
-						drv[3] = (object)dt0.Rows[i][4].ToString().Trim();
+						drv[0] = dt0.Rows[i][1].ToString().Trim();
+						drv[1] = dt0.Rows[i][2].ToString().Trim() + "|";
+						drv[2] = dt0.Rows[i][3].ToString().Trim();
+						drv[3] = dt0.Rows[i][4].ToString().Trim();
 						dtgruppicriteri.Rows.Add(drv);
 					}
 
