@@ -507,7 +507,7 @@ namespace GestGareC_View
                     if (MainWindow.glo.centralinaAttiva)
                     {
                         if (MainWindow.glo.centralinaInUso == "EP")
-                            multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.gara, (int)MainWindow.glo.giorniDiGara, xSorteggioNumeroSquadra, tSerie.Text, ref messaggio);
+                            multipull.inviaRisultatoMultipull(MainWindow.glo.idgara, MainWindow.glo.gara, MainWindow.glo.giorniDiGara, xSorteggioNumeroSquadra, tSerie.Text, ref messaggio);
                     }
                 }
             }
