@@ -806,8 +806,7 @@ namespace GestGareC_View
                 System.Windows.Controls.Primitives.DataGridCellsPresenter presenter = GetVisualChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>(rowContainer);
                 if (presenter != null)
                 {
-                    DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
-                    return cell;
+                    return (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
                 }
             }
             return null;
@@ -821,8 +820,7 @@ namespace GestGareC_View
                 if (columnIndex > -1)
                 {
                     System.Windows.Controls.Primitives.DataGridCellsPresenter presenter = GetVisualChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>(row);
-                    DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex);
-                    return cell;
+                    return (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex);
                 }
             }
             return null;
