@@ -514,8 +514,8 @@ namespace GestGareC_View
                     isParsable = Decimal.TryParse(tPiattelliSerie.Text, out serieGar);
                     if (isParsable)
                     {
-                        Decimal x34 = (piattelliIndiv / serieGar);
-                        if ((int)Math.Round(x34) != x34)
+                        Decimal totaleSerie = (piattelliIndiv / serieGar);
+                        if ((int)Math.Round(totaleSerie) != totaleSerie)
                         {
                             System.Windows.MessageBox.Show("Totale Piattelli errato");
                             tPiattelli_Ind.Text = "";
@@ -525,7 +525,7 @@ namespace GestGareC_View
                         {
                             // The derived series total is written back to the form before the
                             // remaining checks, so it changes even if validation later fails.
-                            tTotale_Serie.Text = x34.ToString().Trim();
+                            tTotale_Serie.Text = totaleSerie.ToString().Trim();
                         }
                     }
                     else

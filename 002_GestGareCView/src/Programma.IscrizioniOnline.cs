@@ -129,31 +129,31 @@ namespace GestGareC_View
 
                     foreach (var item in row.ItemArray)
                     {
-                        bool hhh = false; ;
+                        bool valoreAggiunto = false; ;
 
                         if (item == DBNull.Value)
                         {
                             valori.Add("NULL");
-                            hhh = true;
+                            valoreAggiunto = true;
                         }
                         else if (item is string || item is DateTime)
                         {
                             var v = item.ToString().Replace("'", "''");
                             valori.Add("'" + v + "'");
-                            hhh = true;
+                            valoreAggiunto = true;
                         }
                         else if (item is bool)
                         {
                             valori.Add((bool)item ? "1" : "0");
 
-                            hhh = true;
+                            valoreAggiunto = true;
                         }
                         else
                         {
                             valori.Add(item.ToString().Replace(",", "."));
-                            hhh = true;
+                            valoreAggiunto = true;
                         }
-                        if (!hhh)
+                        if (!valoreAggiunto)
                         {
                             Console.WriteLine("Passo da qui");
                         }
@@ -180,34 +180,34 @@ namespace GestGareC_View
                             continue;
                         }
 
-                        bool hhh = false; ;
+                        bool valoreAggiunto = false; ;
                         ARR2 = ARR2 + dt.Columns[xCnt].ColumnName + " = ";
                         if (item == DBNull.Value)
                         {
                             valori.Add("NULL");
-                            hhh = true;
+                            valoreAggiunto = true;
                             ARR2 = ARR2 + " NULL , ";
                         }
                         else if (item is string || item is DateTime)
                         {
                             var v = item.ToString().Replace("'", "''");
                             valori.Add("'" + v + "'");
-                            hhh = true;
+                            valoreAggiunto = true;
                             ARR2 = ARR2 + "'" + v + "' , ";
                         }
                         else if (item is bool)
                         {
                             valori.Add((bool)item ? "1" : "0");
-                            hhh = true;
+                            valoreAggiunto = true;
                             ARR2 = ARR2 + ((bool)item ? "1" : "0") + " , ";
                         }
                         else
                         {
                             valori.Add(item.ToString().Replace(",", "."));
-                            hhh = true;
+                            valoreAggiunto = true;
                             ARR2 = ARR2 + item.ToString().Replace(",", ".") + " , ";
                         }
-                        if (!hhh)
+                        if (!valoreAggiunto)
                         {
                             Console.WriteLine("Passo da qui");
                         }
