@@ -793,7 +793,7 @@ namespace GestGareC_View
             ss++;
             return ss;
         }
-#if DOPPIONE // stesso metodo compilato in ComposizioneSquadre.5.xaml.cs
+#if DOPPIONE // stesso metodo compilato in ComposizioneSquadre.LeggiOrdineDiTiro.cs
         /// <summary>
         /// Doubles backslashes before escaping quotes, as needed by MySQL-style string literals.
         /// Null becomes an empty literal.

@@ -153,7 +153,7 @@ namespace GestGareC_View
 
         public partial class ClassificheSpeciali : INotifyPropertyChanged
         {
-#if DOPPIONE // stesso campo compilato in Iscrizioni.2.cs
+#if DOPPIONE // stesso campo compilato in Iscrizioni.ClassificheSpeciali.cs
             private bool _isSelected;
 #endif
 
