@@ -555,17 +555,17 @@ namespace GestGareC_View
             {
                 int iii = 0;
                 int pet = 0;
-                int ssiii = 0;
-                int ssfff = 0;
+                int squadraIniziale = 0;
+                int squadraCorrente = 0;
                 // lPosRic is the 1-based slot that the picked shooter fills; 0 means no slot is
                 // pending, so nothing is done.
                 iii = Convert.ToInt32(lPosRic.Content);
 
-                xBool = int.TryParse(lSquadraIniziale.Content.ToString(), out ssiii);
-                xBool = int.TryParse(tSquadra.Text.ToString(), out ssfff);
+                xBool = int.TryParse(lSquadraIniziale.Content.ToString(), out squadraIniziale);
+                xBool = int.TryParse(tSquadra.Text.ToString(), out squadraCorrente);
                 // The bib number assumes six slots per squad. For example, squad 5 with starting
                 // squad 3 in slot 2 gives (5-3)*6+2 = 14.
-                pet = ((ssfff - ssiii) * 6) + iii;
+                pet = ((squadraCorrente - squadraIniziale) * 6) + iii;
 
                 if (iii == 0) return;
                 IInputElement i = e.MouseDevice.DirectlyOver;
@@ -608,33 +608,33 @@ namespace GestGareC_View
                                                 dt1 = MainWindow._controller.EseguiQuery(cerca);
                                                 if (dt1.Rows.Count > 0)
                                                 {
-                                                    int yyy = 0;
+                                                    int indiceRiga = 0;
                                                     int iiii;
                                                     for (iiii = 0; iiii < dt1.Rows.Count; iiii++)
                                                     {
-                                                        yyy = iiii + iii - 1;
-                                                        tIscritto[yyy].Text = dt1.Rows[iiii]["Progressivo"].ToString();
-                                                        tRei[yyy].Text = dt1.Rows[iiii]["reiscrizione"].ToString();
-                                                        tNome[yyy].Text = dt1.Rows[iiii]["cognome_nome"].ToString();
-                                                        int zzz = 0;
+                                                        indiceRiga = iiii + iii - 1;
+                                                        tIscritto[indiceRiga].Text = dt1.Rows[iiii]["Progressivo"].ToString();
+                                                        tRei[indiceRiga].Text = dt1.Rows[iiii]["reiscrizione"].ToString();
+                                                        tNome[indiceRiga].Text = dt1.Rows[iiii]["cognome_nome"].ToString();
+                                                        int esitoControllo = 0;
                                                         // A member that fails the group check clears its
                                                         // slot and stops the loop. Members already placed
                                                         // before it stay written.
-                                                        _01_ControllaImpegnoRiga(yyy, ref zzz);
-                                                        if (zzz > 0)
+                                                        _01_ControllaImpegnoRiga(indiceRiga, ref esitoControllo);
+                                                        if (esitoControllo > 0)
                                                         {
                                                             MessageBox.Show("Il Tiratore non appartiene al gruppo " + lDesGruppo1.Content?.ToString());
-                                                            tIscritto[yyy].Text = "";
-                                                            tRei[yyy].Text = "0";
-                                                            tNome[yyy].Text = "";
-                                                            tNome[yyy].Focus();
+                                                            tIscritto[indiceRiga].Text = "";
+                                                            tRei[indiceRiga].Text = "0";
+                                                            tNome[indiceRiga].Text = "";
+                                                            tNome[indiceRiga].Focus();
                                                             return;
                                                         }
-                                                        lPettorale[yyy].Content = (pet + iiii).ToString();
-                                                        lNazione[yyy].Content = dt1.Rows[iiii]["nazione"].ToString();
-                                                        lCat[yyy].Content = dt1.Rows[iiii]["categoria"].ToString();
-                                                        lQua[yyy].Content = dt1.Rows[iiii]["qualifica"].ToString();
-                                                        _01_ScriviImpegnoRiga(yyy);
+                                                        lPettorale[indiceRiga].Content = (pet + iiii).ToString();
+                                                        lNazione[indiceRiga].Content = dt1.Rows[iiii]["nazione"].ToString();
+                                                        lCat[indiceRiga].Content = dt1.Rows[iiii]["categoria"].ToString();
+                                                        lQua[indiceRiga].Content = dt1.Rows[iiii]["qualifica"].ToString();
+                                                        _01_ScriviImpegnoRiga(indiceRiga);
                                                     }
                                                 }
                                             }
@@ -762,21 +762,21 @@ namespace GestGareC_View
                     else
                     {
                         int pett = 0;
-                        int ssiii = 0;
-                        int ssfff = 0;
+                        int squadraIniziale = 0;
+                        int squadraCorrente = 0;
 
-                        xBool = int.TryParse(lSquadraIniziale.Content.ToString(), out ssiii);
-                        xBool = int.TryParse(tSquadra.Text.ToString(), out ssfff);
+                        xBool = int.TryParse(lSquadraIniziale.Content.ToString(), out squadraIniziale);
+                        xBool = int.TryParse(tSquadra.Text.ToString(), out squadraCorrente);
                         // Same six-per-squad bib formula as the double-click path, with the slot
                         // index here 0-based, hence the +1.
-                        pett = ((ssfff - ssiii) * 6) + indice + 1;
+                        pett = ((squadraCorrente - squadraIniziale) * 6) + indice + 1;
                         int xx2 = 0;
                         xBool = int.TryParse(dt.Rows[0]["Progressivo"].ToString(), out xx2);
                         tIscritto[indice].Text = xx2.ToString();
                         tRei[indice].Text = dt.Rows[0]["reiscrizione"].ToString();
-                        int zzz = 0;
-                        _01_ControllaImpegnoRiga(indice, ref zzz);
-                        if (zzz > 0)
+                        int esitoControllo = 0;
+                        _01_ControllaImpegnoRiga(indice, ref esitoControllo);
+                        if (esitoControllo > 0)
                         {
                             MessageBox.Show("Il Tiratore non appartiene al gruppo " + lDesGruppo1.Content?.ToString());
                             tIscritto[indice].Text = "";

@@ -59,10 +59,10 @@ namespace GestGareC_View
                 {
                     for (int i = 0; i < DT.Rows.Count; i++)
                     {
-                        int ding = Convert.ToInt32(DT.Rows[i]["ordine_tiro"]);
+                        int ordineTiro = Convert.ToInt32(DT.Rows[i]["ordine_tiro"]);
                         // giorno is the row's position in the result plus one, not the Giorno
                         // column value. If no row has ordine_tiro equal to 1, giorno stays at 1.
-                        if (ding == 1) giorno = i + 1;
+                        if (ordineTiro == 1) giorno = i + 1;
                     }
                 }
                 if (giorno < 1) return;

@@ -423,8 +423,8 @@ namespace GestGareC_View
                     }
                 }
 
-                DataTable trt = MainWindow._controller.EseguiQuery(sQuery);
-                int nnnn = 0;
+                DataTable candidati = MainWindow._controller.EseguiQuery(sQuery);
+                int rigaCasuale = 0;
                 int nn = 0;
                 int count = 0;
                 // The new entries continue from the highest existing progressive number. When
@@ -436,7 +436,7 @@ namespace GestGareC_View
                     // reports as the total.
                     count = Convert.ToInt32(tIscritti.Rows[0][0]);
                 }
-                if (trt.Rows.Count == 0)
+                if (candidati.Rows.Count == 0)
                 {
                     System.Windows.Input.Mouse.OverrideCursor = null;
                     System.Windows.MessageBox.Show("Non risultano tiratori con le caratteristiche richieste");
@@ -447,10 +447,10 @@ namespace GestGareC_View
                 // Rows are drawn at random with replacement, so the same shooter can be drawn more
                 // than once. The loop runs at most once per candidate row, so fewer than numero
                 // entries may be created.
-                for (int x = 0; x < trt.Rows.Count; x++)
+                for (int x = 0; x < candidati.Rows.Count; x++)
                 {
-                    nnnn = Rand.Next(0, trt.Rows.Count);
-                    sQuery = "SELECT * FROM ISCRIZIONI WHERE IDGARA=" + MainWindow.glo.idgara.ToString() + " AND TESSERA='" + sqlEsc(trt.Rows[nnnn]["Tessera"]?.ToString()) + "'";
+                    rigaCasuale = Rand.Next(0, candidati.Rows.Count);
+                    sQuery = "SELECT * FROM ISCRIZIONI WHERE IDGARA=" + MainWindow.glo.idgara.ToString() + " AND TESSERA='" + sqlEsc(candidati.Rows[rigaCasuale]["Tessera"]?.ToString()) + "'";
                     DataTable xx = MainWindow._controller.EseguiQuery(sQuery);
                     // Only shooters not yet entered in this competition are written. Draws that
                     // hit an existing entry are counted in Tiratori.
@@ -480,10 +480,10 @@ namespace GestGareC_View
                         isc.Rows[0]["Reiscrizione"] = "0";
 
                         isc.Columns.Add("Cognome_Nome", typeof(string));
-                        isc.Rows[0]["Cognome_Nome"] = trt.Rows[nnnn]["Tiratore"];
+                        isc.Rows[0]["Cognome_Nome"] = candidati.Rows[rigaCasuale]["Tiratore"];
 
                         isc.Columns.Add("Tessera", typeof(string));
-                        isc.Rows[0]["Tessera"] = trt.Rows[nnnn]["Tessera"];
+                        isc.Rows[0]["Tessera"] = candidati.Rows[rigaCasuale]["Tessera"];
 
                         isc.Columns.Add("bibNumber", typeof(int));
                         isc.Rows[0]["bibNumber"] = 0;
@@ -492,12 +492,12 @@ namespace GestGareC_View
                         isc.Rows[0]["Codice_Regione_Tessera"] = "";
 
                         isc.Columns.Add("Categoria", typeof(string));
-                        isc.Rows[0]["Categoria"] = trt.Rows[nnnn]["Categoria"];
+                        isc.Rows[0]["Categoria"] = candidati.Rows[rigaCasuale]["Categoria"];
 
                         isc.Columns.Add("Qualifica", typeof(string));
                         // The shooter's qualification is copied only when a test qualification has
                         // been chosen. Otherwise it is stored as blank.
-                        if (cQualifica_Test.Text != "") isc.Rows[0]["Qualifica"] = trt.Rows[nnnn]["Qualifica"]; else isc.Rows[0]["Qualifica"] = "";
+                        if (cQualifica_Test.Text != "") isc.Rows[0]["Qualifica"] = candidati.Rows[rigaCasuale]["Qualifica"]; else isc.Rows[0]["Qualifica"] = "";
 
                         // When nations are not requested, Nazione keeps its initial empty value
                         // for every entry.
@@ -513,7 +513,7 @@ namespace GestGareC_View
                         isc.Rows[0]["Nazione"] = Nazione;
 
                         isc.Columns.Add("Sesso", typeof(string));
-                        isc.Rows[0]["Sesso"] = trt.Rows[nnnn]["Sesso"];
+                        isc.Rows[0]["Sesso"] = candidati.Rows[rigaCasuale]["Sesso"];
 
                         isc.Columns.Add("Importo_Iscrizione", typeof(decimal));
                         isc.Rows[0]["Importo_Iscrizione"] = 0;
@@ -539,10 +539,10 @@ namespace GestGareC_View
                         isc.Columns.Add("Data_Nascita", typeof(string));
                         // An empty birth date is replaced by a fixed placeholder date, so the
                         // column always holds a value in yyyy-MM-dd form.
-                        isc.Rows[0]["Data_Nascita"] = (trt.Rows[nnnn]["Data_Nascita"].ToString().Trim() == "" ? "1900-01-01" : trt.Rows[nnnn]["Data_Nascita"]);
+                        isc.Rows[0]["Data_Nascita"] = (candidati.Rows[rigaCasuale]["Data_Nascita"].ToString().Trim() == "" ? "1900-01-01" : candidati.Rows[rigaCasuale]["Data_Nascita"]);
 
                         isc.Columns.Add("Societa", typeof(string));
-                        isc.Rows[0]["Societa"] = trt.Rows[nnnn]["Societa"];
+                        isc.Rows[0]["Societa"] = candidati.Rows[rigaCasuale]["Societa"];
 
                         if (modo == 1)
                         {
