@@ -210,7 +210,6 @@ namespace GestGareC_View
                     if (xCont > 0)
                     {
                         xx2 = xMaxBatt;
-                        double vvvv = Convert.ToDouble(xx2) / Convert.ToDouble(xconfPrimoGiorno);
                         if (xGiorno <= xconfPrimoGiorno)
                         {
                             // Even days, with 3 or more days, use rounded share + 1. For example,
