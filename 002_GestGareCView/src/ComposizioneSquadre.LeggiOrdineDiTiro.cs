@@ -232,7 +232,7 @@ namespace GestGareC_View
                                 // example, 20 squads over 3 days gives xCentro=7, so (20-7)/2=6,
                                 // then 6+1+7 = position 14.
                                 xCentro = (int)Math.Round(((double)xx2) / ((double)xconfPrimoGiorno), MidpointRounding.AwayFromZero);
-                                xx1 = ((int)((xx2 - xCentro) / 2)) + 1 + xCentro;
+                                xx1 = ((xx2 - xCentro) / 2) + 1 + xCentro;
                             }
                             // An empty position in the day-1 order falls back to squad 1.
                             if (xOTI[xx1] > 0) squPartenza = xOTI[xx1]; else squPartenza = 1;

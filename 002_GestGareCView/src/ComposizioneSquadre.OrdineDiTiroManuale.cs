@@ -882,7 +882,7 @@ namespace GestGareC_View
             int pressedKey = KeyInterop.VirtualKeyFromKey(e.Key);
             if (pressedKey == KeyInterop.VirtualKeyFromKey(Key.Enter))
             {
-                string testo = (string)tNome[buttonIndex].Text.ToString().Trim();
+                string testo = tNome[buttonIndex].Text.ToString().Trim();
                 _01_cercaTiratore(buttonIndex);
                 // Focus moves to the next name box only if one exists below massimoCompBatteria
                 // and is visible.

@@ -533,7 +533,7 @@ namespace GestGareC_View
                 DateTime d;
                 // The birth date is accepted only in dd/MM/yyyy form. Any other text leaves the
                 // date picker unchanged.
-                if (DateTime.TryParseExact((string)Data_Nascita, "dd/MM/yyyy", null, DateTimeStyles.None, out d))
+                if (DateTime.TryParseExact(Data_Nascita, "dd/MM/yyyy", null, DateTimeStyles.None, out d))
                 {
                     dtpDataNascita.SelectedDate = d;
                 }
