@@ -407,7 +407,6 @@ namespace GestGareC_View
         /// </summary>
         private void _01_TrovaPosizioneLiberaScorrere()
         {
-            bool err = true;
             int sq = 0;
             int pos = 0;
             DataTable dati = new DataTable();
@@ -415,8 +414,7 @@ namespace GestGareC_View
             dati.Columns.Add("IdGara", typeof(Int32));
             dati.Rows[0]["IdGara"] = idProgramma;
 
-            err = MainWindow._controller._02C_TrovaPosizioneLibera(dati, ref sq, ref pos);
-            if (err)
+            if (MainWindow._controller._02C_TrovaPosizioneLibera(dati, ref sq, ref pos))
             {
                 tNSquadra.Text = sq.ToString();
                 tNPosizione.Text = pos.ToString();
@@ -482,7 +480,6 @@ namespace GestGareC_View
             bool xBool = true;
             int sq = 0;
             int pos = 0;
-            int ogg = oggi;
             messaggio = "";
             squaStatino = 0;
             xBool = int.TryParse(tNSquadra.Text, out sq);
