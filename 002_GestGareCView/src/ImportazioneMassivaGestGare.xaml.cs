@@ -91,7 +91,7 @@ namespace GestGareC_View
 
             string gara = MainWindow._controller.CercaUltimaGara(
                           
-                Convert.ToString( tAnno.Text)
+                tAnno.Text
                 
                 
                 );
