@@ -32,7 +32,6 @@ namespace GestGareC_View
 
                 DataTable Tab1, Tab2;
 
-                int Limite = MainWindow.glo.massimoCompBatteria;
 
                 _01_ClearImpegni();
 
@@ -421,7 +420,6 @@ namespace GestGareC_View
             }
                 
             
-            string matPom = "N";
 
             MainWindow._controller._92_CalcolaGruppoTiratore(MainWindow.glo.idgara, xpr, tRei[indice].Text.ToString(), giorno, ref CgruppoTIro, gesGiorno, lMatPom.Content.ToString(), ref ret);
 

@@ -293,7 +293,6 @@ namespace GestGareC_View
                 int cmp = 0;
                 string strsql = "";
                 string orario = "";
-                string orario1 = "";
                 string commento = "";
                 int[] ordine = new int[150];
                 string[] ordine1 = new string[150];
@@ -417,7 +416,6 @@ namespace GestGareC_View
         {
             string testo = "";
             int squadra = 0;
-            int iStampa = 0;
             int pagine = Convert.ToInt32(lPagOtiMan.Content);
             int inizio = (pagine - 1) * numeroRighe;
             for (int i = 0; i < numeroRighe; i++)
@@ -512,7 +510,6 @@ namespace GestGareC_View
             int commento = 0;
             int squ=0;
             string ora = "";
-            string oraminima = "00:00";
             for (int r = 0; r < numeroRighe; r++)
             {
                 dato = 0;
@@ -771,7 +768,6 @@ namespace GestGareC_View
         /// </summary>
         private void CreaColori()
         {
-            int sq = 0;
             string riferimento = "";
             for (int i = 0; i < dgVisSort.Items.Count; i++)
             {

@@ -235,7 +235,6 @@ namespace GestGareC_View
                                 sdq.Rows[0]["GiornoIsc"] = 1;
                             }
 
-                            int bLoadedData = 0;
 
                             xBool = MainWindow._controller._02C_ScriviIscrizioni(sdq);
 

@@ -71,7 +71,6 @@ namespace GestGareC_View
 
             dgRiepilogoIOL.ItemsSource = dtRiepilogoIOL.DefaultView;
             lTotaleIscrittiIOL.Content = dtIscrittiIOL.Rows.Count.ToString().Trim();
-            DataTable ds = new DataTable();
             // GiornoIsc values outside 0-2 show an empty day label but are still counted.
             strComando = "SELECT IF(GiornoIsc = 0, 'Giorno 1', IF(GiornoIsc = 1, 'Giorno 2', IF(GiornoIsc = 2, 'Giorno 3',''))) 'Giorno', Categoria,Qualifica, count(*) 'Totale Iscritti'\r\n                FROM\r\n                gestgareiol.iscrizioni a where Anno = " + MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + " and Societa_Gara = '" + SqlTesto(MainWindow.glo.codiceSocieta) + "'\r\n                group by GiornoIsc, Categoria,Qualifica\r\n                order by GiornoIsc, Categoria,Qualifica";
             dgRiepilogoIOLxCatQua.ItemsSource = MainWindow._controller.EseguiQueryRemoto(strComando).DefaultView;
