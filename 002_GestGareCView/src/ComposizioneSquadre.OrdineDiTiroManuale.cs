@@ -99,9 +99,8 @@ namespace GestGareC_View
 		private void cGiornoOT_TextChanged(object sender, TextChangedEventArgs e)
 		{
 			ComboBox ct=(ComboBox)sender;
-			string champoTesto=cGiornoOT.Text;
 			int gio=0;
-			xBool=int.TryParse(champoTesto,out gio);
+			xBool=int.TryParse(cGiornoOT.Text,out gio);
 			// Text that does not parse gives 0, and _04_CalcolaSquadraPartenza returns 1 for that.
 			tSquadraPartenza.Text=_04_CalcolaSquadraPartenza(gio).ToString();
 		}
