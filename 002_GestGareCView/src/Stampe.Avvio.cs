@@ -17,7 +17,7 @@ using System.Net.Http;
 namespace GestGareC_View
 {
     /// <summary>
-    /// Logica di interazione per Page_Stampe.xaml
+    /// Logica di interazione per Stampe.xaml
     /// </summary>
     public partial class Stampe : System.Windows.Controls.Page
     {

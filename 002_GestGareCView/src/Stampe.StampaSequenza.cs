@@ -515,7 +515,7 @@ namespace GestGareC_View
             }
         }
 
-#if DOPPIONE // stesso metodo compilato in Stampe.3.xaml.cs
+#if DOPPIONE // stesso metodo compilato in Stampe.StampaStartList.cs
         /// <summary>
         /// Backslashes are doubled first, so the backslashes added before quotes are not doubled
         /// again. A null value becomes an empty string.

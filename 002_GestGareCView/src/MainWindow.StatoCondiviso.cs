@@ -7,7 +7,7 @@ using GestGareC_Model;
 namespace GestGareC_View
 {
     /// <summary>
-    /// Moduli abilitati dalla licenza (MainWindow.5): GestGare, GestPremi, Live, VC e iscrizioni online.
+    /// Moduli abilitati dalla licenza (MainWindow.WindowLoaded.cs): GestGare, GestPremi, Live, VC e iscrizioni online.
     /// </summary>
     public class LicenzeModuli
     {

@@ -582,7 +582,7 @@ namespace GestGareC_View
             abc.ShowDialog();
         }
 
-#if DOPPIONE // stesso metodo compilato in Stampe.6.xaml.cs
+#if DOPPIONE // stesso metodo compilato in Stampe.OrdineDiTiro.cs
         /// <summary>
         /// Backslashes are doubled first and then quotes are backslash-escaped, for string literals
         /// that use backslash escapes. Reversing the order would double the backslashes added for
