@@ -17,11 +17,10 @@ using Microsoft.Win32;
 using System.Windows.Media.Animation;
 using System.IO.Packaging;
 using Colors = System.Windows.Media.Colors;
-using __Original = System.Windows.Controls.Page;
 
 namespace GestGareC_View
 {
-    public partial class Stampe : __Original
+    public partial class Stampe : Page
     {
         /// <summary>
         /// Row object for a selectable list; a new instance starts unselected because Selezionato
