@@ -162,7 +162,7 @@ namespace GestGareC_View
 			try
 			{
 				string data;
-				data = Convert.ToString(((DataRowView)e.Row.DataContext).Row.ItemArray[4].ToString());
+				data = ((DataRowView)e.Row.DataContext).Row.ItemArray[4].ToString();
 
 				// Turns the dd/mm/yyyy start date from column 4 into yyyy-mm-dd so that parsing
 				// does not depend on culture. A row with a malformed date is skipped by the empty

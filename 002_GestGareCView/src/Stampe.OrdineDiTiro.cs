@@ -284,7 +284,7 @@ namespace GestGareC_View
                     for (int i = startpage; i < odt.Columns.Count && i < endpage; i += 5)
                     {
                         DataRowView row = (DataRowView)odt.Items[0];
-                        string nomegruppo = (string)row.Row.ItemArray[i + 1].ToString().Trim();
+                        string nomegruppo = row.Row.ItemArray[i + 1].ToString().Trim();
                         // This takes the second word of the group name, so each header in row 0
                         // must contain a space. Otherwise the index throws, and the outer catch
                         // shows the message and stops the printout.
@@ -332,7 +332,7 @@ namespace GestGareC_View
                                     for (int i = startpage; i < odt.Columns.Count && i < endpage; i += 5)
                                     {
                                         DataRowView row = (DataRowView)odt.Items[0];
-                                        string nomegruppo = (string)row.Row.ItemArray[i + 1].ToString().Trim();
+                                        string nomegruppo = row.Row.ItemArray[i + 1].ToString().Trim();
                                         string nomegruppotemp = nomegruppo.Split(new char[] { ' ' })[1];
 
                                         DataRowView rowsq = (DataRowView)odt.Items[x]; //Squadre
