@@ -152,7 +152,7 @@ namespace GestGareC_View
                     // [4,3,2]. With 11 fields, 2.75 gives 3, so the result is [4,4,3].
                     decimal numStampeDecimal = (decimal)numStampe / 4;
                     if (numStampeDecimal < 1)
-                        numStampeDecimal = (decimal)1;
+                        numStampeDecimal = 1;
 
                     decimal numStampeDecimalNoRound = numStampeDecimal - Math.Truncate(numStampeDecimal);
                     numStampeDecimalNoRound = numStampeDecimalNoRound * 100;
@@ -272,7 +272,7 @@ namespace GestGareC_View
                     int numStampe = colonne / 3;
                     decimal numStampeDecimal = (decimal)numStampe / 6;
                     if (numStampeDecimal < 1)
-                        numStampeDecimal = (decimal)1;
+                        numStampeDecimal = 1;
 
                     // The fraction is taken after truncating. Convert.ToInt32 in the fill loop
                     // rounds to the nearest integer (ties to even).
