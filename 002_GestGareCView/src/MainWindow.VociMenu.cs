@@ -472,8 +472,7 @@ namespace GestGareC_View
             }
 
             // If the presenter is still missing after the template is applied, this line throws.
-            var cell = presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
-            return cell;
+            return presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
         }
 
         /// <summary>

@@ -1294,8 +1294,7 @@ namespace GestGareC_View {
 							int numCampoOrig;
 							bool success = int.TryParse(campofisico0, out numCampoOrig);
 							if (!success) {
-								var hhh = campofisico0[0];
-								campofisico0 = hhh.ToString();
+								campofisico0 = campofisico0[0].ToString();
 							}
 							row1 = (DataRowView)odt.Items[0];
 							var campofisico1 = row1.Row.ItemArray[cellaDestinazioneCol].ToString().Trim();
@@ -1303,8 +1302,7 @@ namespace GestGareC_View {
 							int numCampoDest;
 							success = int.TryParse(campofisico1, out numCampoDest);
 							if (!success) {
-								var hhh = campofisico1[0];
-								campofisico1 = hhh.ToString();
+								campofisico1 = campofisico1[0].ToString();
 							}
 							if (sqBatDste != sqBatOrig) {
 								MessageBox.Show("Prego, selezionare la stessa serie");
@@ -1783,8 +1781,7 @@ namespace GestGareC_View {
 							int numCampoOrig;
 							bool success = int.TryParse(campofisico0, out numCampoOrig);
 							if (!success) {
-								var hhh = campofisico0[0];
-								campofisico0 = hhh.ToString();
+								campofisico0 = campofisico0[0].ToString();
 							}
 							row1 = (DataRowView)odt.Items[0];
 							var campofisico1 = row1.Row.ItemArray[cellaDestinazioneCol].ToString().Trim();
@@ -1792,8 +1789,7 @@ namespace GestGareC_View {
 							int numCampoDest;
 							success = int.TryParse(campofisico1, out numCampoDest);
 							if (!success) {
-								var hhh = campofisico1[0];
-								campofisico1 = hhh.ToString();
+								campofisico1 = campofisico1[0].ToString();
 							}
 							if (sqBatDste != sqBatOrig) {
 								MessageBox.Show("Prego, selezionare la stessa serie");
