@@ -107,8 +107,7 @@ namespace GestGareC_View
                     // Chiamata al backend
 
                     HttpResponseMessage response = await client.PostAsync(url, content);
-                    string responseString = await response.Content.ReadAsStringAsync();
-                    rr = responseString;
+                    rr = await response.Content.ReadAsStringAsync();
                 }
                 catch (Exception ex)
                 {

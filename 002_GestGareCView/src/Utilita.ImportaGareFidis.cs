@@ -205,9 +205,7 @@ namespace GestGareC_View
                 try
                 {
                     var response = await client.PostAsync(url, content);
-                    var responseString = await response.Content.ReadAsStringAsync();
-
-                    rr = responseString;
+                    rr = await response.Content.ReadAsStringAsync();
                 }
                 catch (Exception ex)
                 {

@@ -646,8 +646,7 @@ namespace GestGareC_View
                     try
                     {
                         HttpResponseMessage response = await client.PostAsync(url, content);
-                        string result = await response.Content.ReadAsStringAsync();
-                        resapi = result;
+                        resapi = await response.Content.ReadAsStringAsync();
                     }
                     catch (Exception ex)
                     {
