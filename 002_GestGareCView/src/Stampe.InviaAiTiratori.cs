@@ -316,7 +316,7 @@ namespace GestGareC_View
                         batterie_id += cpf + "-";
                         last = campo;
                     }
-                    int xxx = 0;
+                    int contaDettagli = 0;
                     // The grid is read in blocks of 9 rows per squad: a first row holding the
                     // squad name, a battery row, and the competitor rows that follow.
                     for (int riga = 2; riga < odt.Items.Count; riga += (9))
@@ -334,9 +334,9 @@ namespace GestGareC_View
                                 DataRowView rbattery = (DataRowView)odt.Items[riga + 1];
                                 detail += batterie_id + "|";
                                 detail2 = detail;
-                                xxx++;
-                                Console.WriteLine("I = " + xxx.ToString());
-                                if (xxx == 21)
+                                contaDettagli++;
+                                Console.WriteLine("I = " + contaDettagli.ToString());
+                                if (contaDettagli == 21)
                                 {
                                     Console.WriteLine("Passo da qui");
                                 }
