@@ -127,7 +127,7 @@ CREATE TABLE batterie_posizione_log (
   Serie varchar(5) DEFAULT NULL
 );
 
--- select * is read by position: 3 = orario, 4 = text (Stampe.4.xaml.cs)
+-- select * is read by position: 3 = orario, 4 = text (Stampe.VisualizzaSequenza.cs)
 CREATE TABLE batteriecommento (
   anno int DEFAULT NULL,
   gara int DEFAULT NULL,
@@ -137,7 +137,7 @@ CREATE TABLE batteriecommento (
   IDGARA int DEFAULT NULL
 );
 
--- Programma.12 publishes the squads with on duplicate key: the key of gestgareiol.batterie
+-- Programma.PremiRiservati publishes the squads with on duplicate key: the key of gestgareiol.batterie
 CREATE TABLE batterieonline (
   anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
@@ -361,7 +361,7 @@ CREATE TABLE criteri_catqua_testata (
   Descrizione varchar(100) DEFAULT NULL
 );
 
--- the flags are written as TRUE/FALSE and read back with Convert.ToBoolean (Programma.5/6.xaml.cs)
+-- the flags are written as TRUE/FALSE and read back with Convert.ToBoolean (Programma.ScriviGara.cs, Programma.LeggiGara.cs)
 CREATE TABLE criterisquadre (
   id int NOT NULL AUTO_INCREMENT,
   Anno int DEFAULT NULL,
@@ -469,7 +469,7 @@ CREATE TABLE gruppi_catqua (
   Qualifica varchar(20) DEFAULT NULL
 );
 
--- id = group id of the federation (Utilita.3.xaml.cs)
+-- id = group id of the federation (Utilita.ImportaGareFidis.cs)
 CREATE TABLE gruppi_id_fitav (
   id varchar(50) DEFAULT NULL,
   Anno int DEFAULT NULL,
@@ -867,7 +867,7 @@ CREATE TABLE programma (
   PRIMARY KEY (id)
 ) ENGINE=MyISAM;
 
--- Programma.9 saves the online set-up with on duplicate key: one row a competition
+-- Programma.IscrizioniOnline saves the online set-up with on duplicate key: one row a competition
 CREATE TABLE programma2 (
   Anno int DEFAULT 0,
   Gara int DEFAULT 0,

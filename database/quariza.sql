@@ -76,7 +76,7 @@ CREATE TABLE tiratoritestata (
   PRIMARY KEY (Tessera)
 );
 
--- the same columns, by year (MainWindow.3.xaml.cs)
+-- the same columns, by year (MainWindow.Quariza.cs)
 CREATE TABLE tiratoritestata_storico (
   Cognome_Nome varchar(100) DEFAULT NULL,
   Data_Nascita date DEFAULT NULL,

@@ -2,14 +2,14 @@
 
 namespace GestGareC_View
 {
-    /// <summary>Sostituto di MessageBox: i file ne usano solo i tipi dei pulsanti (alias in Risultati.3).</summary>
+    /// <summary>Sostituto di MessageBox: i file ne usano solo i tipi dei pulsanti (alias in Risultati.Piattelli).</summary>
     public static class WpfMessageBox
     {
         public enum StandardButton { OK, Cancel, Yes, No }
         public enum MessageBoxButton { OK, OKCancel, YesNo, YesNoCancel }
     }
 
-    /// <summary>Destinazione di un "using static" (Programma.2): nessun membro è usato.</summary>
+    /// <summary>Destinazione di un "using static" (Programma.Inizializzazione): nessun membro è usato.</summary>
     public static class Pagina_iniziale1_11Gare { }
 }
 

@@ -48,7 +48,7 @@ namespace GestGareC_View
         /// <summary>
         /// "Esporta vs GestGare": writes the competition chosen on the page (tAnno/tGara) into the archive of the old
         /// GestGare, C:\GestGare\GestGare.mdb, in the tables and columns that the import from GestGare reads back
-        /// (ImportaIscrittiDaGestGare, ImportazioneMassiva.GestGare): programma, iscrizioni, risultati, batterie, gruppiclassifiche,
+        /// (ImportaIscrittiDaGestGare, ImportazioneMassivaGestGare): programma, iscrizioni, risultati, batterie, gruppiclassifiche,
         /// SequenzaCampi, gruppisquadre, CriteriSquadre, premi, SeqImpostata and tracking.
         /// In the archive it takes the year and number in tAnnoGG/tGaraGG when both are given, else its own; a
         /// year and number the archive already holds are not written again.

@@ -12,8 +12,8 @@ using MySql.Data.MySqlClient;
 namespace GestGareC_Stampe
 {
     // Handlers of three layouts the main program sends and no first-commit handler prints: riepilogosquadre
-    // (Stampe.6 bStampaRiepilogoSquadre_Click), iscrittioris (Stampe bStampaIscrittiExt_Click) and
-    // iscrittimatpomgio (Iscrizioni.6 bStampaMatPom_Click), written in the form of the other handlers.
+    // (Stampe.OrdineDiTiro bStampaRiepilogoSquadre_Click), iscrittioris (Stampe bStampaIscrittiExt_Click) and
+    // iscrittimatpomgio (Iscrizioni.DownloadCloud bStampaMatPom_Click), written in the form of the other handlers.
     public partial class Form1 : Form
     {
         /// <summary>

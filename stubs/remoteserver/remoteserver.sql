@@ -1,10 +1,10 @@
 -- Stand-in for the vendor's remote server (UserController.ConnessioneDBRemota, EseguiQueryRemoto,
 -- EseguiQueryGenericaRemoto), loaded on this machine's MariaDB by .ci/stubs-setup.sh; the main program reaches it
 -- with the settings of GestGareCMySQL.ini. Two databases:
---  - gestgareiol: the online-registration (IOL) tables the main program reads and writes (Programma.8/.9/.12,
---    Iscrizioni.cs, Iscrizioni.6), columns as its SQL fixes them (positional VALUES, ON DUPLICATE KEY keys). No rows:
---    competitions come from Programma.9/.12, entries from the web form (an INSERT into iscrizioni stands for it).
---  - gestgare25: the licence server (MainWindow.5). It always refuses: the club of this installation
+--  - gestgareiol: the online-registration (IOL) tables the main program reads and writes (Programma.ElencoPremi, Programma.IscrizioniOnline, Programma.PremiRiservati,
+--    Iscrizioni.cs, Iscrizioni.DownloadCloud), columns as its SQL fixes them (positional VALUES, ON DUPLICATE KEY keys). No rows:
+--    competitions come from Programma.IscrizioniOnline, Programma.PremiRiservati, entries from the web form (an INSERT into iscrizioni stands for it).
+--  - gestgare25: the licence server (MainWindow.WindowLoaded). It always refuses: the club of this installation
 --    (gestgaredb.impostazioni.Codice_Societa) has one licence row that is not active (Attivo 'N') and no module in
 --    licenzeriga, so the program takes its "licence required" path (Licenza window, 15-day trial, expiry); rows
 --    the program writes there are made non-active, modules refused.
@@ -12,7 +12,7 @@
 CREATE DATABASE IF NOT EXISTS gestgareiol;
 CREATE DATABASE IF NOT EXISTS gestgare25;
 
--- Programma.9 bAbilitaIscrizioniOnline_Click: the columns of its select on gestgaredb.programma, then
+-- Programma.IscrizioniOnline bAbilitaIscrizioniOnline_Click: the columns of its select on gestgaredb.programma, then
 -- CategorieN / QualificheN for the categories and qualifications ticked (as many as TABCATEGORIE/TABQUALIFICHE hold).
 CREATE TABLE IF NOT EXISTS gestgareiol.gare (
   Anno int NOT NULL, Gara int NOT NULL, Denominazione1 varchar(100), Denominazione2 varchar(100), Specialita varchar(20),
@@ -30,7 +30,7 @@ CREATE TABLE IF NOT EXISTS gestgareiol.gare (
   Qualifiche5 varchar(20), Qualifiche6 varchar(20), Qualifiche7 varchar(20), Qualifiche8 varchar(20),
   Qualifiche9 varchar(20), Qualifiche10 varchar(20),
   PRIMARY KEY (Codice_Societa, Anno, Gara));
--- Programma.9: positional insert ... ON DUPLICATE KEY UPDATE of the competition's online settings.
+-- Programma.IscrizioniOnline: positional insert ... ON DUPLICATE KEY UPDATE of the competition's online settings.
 CREATE TABLE IF NOT EXISTS gestgareiol.gareintegrazione (
   Codice_Societa varchar(20) NOT NULL, Anno int NOT NULL, Gara int NOT NULL, Pedana int, Chiusura int, Inizio date,
   Fine date, CancMod date, Email varchar(100), Pagamento int, CanalePag1 varchar(100), CanalePag2 varchar(100),
@@ -39,14 +39,14 @@ CREATE TABLE IF NOT EXISTS gestgareiol.gareintegrazione (
   BloccoModificaIscrizioni int, OrarioFineIscrizioni varchar(8), nGruppoSorteggio int, Classificazione varchar(50),
   TiratoriIscritti int,
   PRIMARY KEY (Codice_Societa, Anno, Gara));
--- Programma.12 bMemoriaSviluppoIOL_Click: the squads of a rolling competition published online; on a second
+-- Programma.PremiRiservati bMemoriaSviluppoIOL_Click: the squads of a rolling competition published online; on a second
 -- publication only Orario, Gruppo, Des_Gruppo change.
 CREATE TABLE IF NOT EXISTS gestgareiol.batterie (
   Anno int NOT NULL, Gara int NOT NULL, Codice_Societa varchar(20) NOT NULL, Data_Corr date NOT NULL, Giorno int,
   Orario varchar(8), Gruppo int, Des_Gruppo varchar(100), Campo varchar(50) NOT NULL, Batteria int NOT NULL,
   Impegni int, FlagSospesa int,
   PRIMARY KEY (Codice_Societa, Anno, Gara, Data_Corr, Campo, Batteria));
--- The entries of the web form (Iscrizioni.cs popolaiscrittiiol, Iscrizioni.6 bDownloadCloud_Click, which sets
+-- The entries of the web form (Iscrizioni.cs popolaiscrittiiol, Iscrizioni.DownloadCloud bDownloadCloud_Click, which sets
 -- FlagAgg 'S' once imported).
 CREATE TABLE IF NOT EXISTS gestgareiol.iscrizioni (
   ID int NOT NULL AUTO_INCREMENT, Anno int, Gara int, Societa_Gara varchar(20), Cognome_Nome varchar(100),
@@ -55,14 +55,14 @@ CREATE TABLE IF NOT EXISTS gestgareiol.iscrizioni (
   Giorno_Scorrere int, Ora varchar(8), Campo int, Posizione int, Note varchar(255), FlagAgg char(1), GiornoIsc int,
   MatPom char(1),
   PRIMARY KEY (ID));
--- draw groups: who entered whom (Iscrizioni.cs, Iscrizioni.6)
+-- draw groups: who entered whom (Iscrizioni.cs, Iscrizioni.DownloadCloud)
 CREATE TABLE IF NOT EXISTS gestgareiol.iscrizionegruppisorteggio (
   Anno int, Gara int, Societa varchar(20), TesseraIscritto varchar(20), TesseraIscrittore varchar(20));
--- the shooters' e-mail given on the web form (Iscrizioni.6)
+-- the shooters' e-mail given on the web form (Iscrizioni.DownloadCloud)
 CREATE TABLE IF NOT EXISTS gestgareiol.iscrizioniparziali (
   Tessera varchar(20), email varchar(100), flagok int);
 
--- MainWindow.5: licence of each club and device, its modules, the program's starts.
+-- MainWindow.WindowLoaded: licence of each club and device, its modules, the program's starts.
 CREATE TABLE IF NOT EXISTS gestgare25.licenzetestata (
   CodiceSocieta varchar(20), NomeDispositivo varchar(100), DataInserimento datetime, Note varchar(100),
   CodiceLicenza varchar(50), Attivo char(1));

@@ -110,7 +110,7 @@ namespace GestGare.Tests
             for (int i = 1; i < 13; i++) colonne += "," + qualifica.Columns[i].ColumnName;
             Assert.Equal("Progressivo,Reiscrizione,Tiratore,Categoria,Qualifica,Serie1,Serie2,Serie3,SerieA,TotaleQualifica,SerieF,TotaleFinale,ISSF Step 1", colonne);
             // le stampe (003) leggono le voci finali della riga per posizione: dopo Pettorale la classifica ha 6 colonne
-            // (Form1.5: 20 voci con Progressivo, Reiscrizione e la vuota finale), la priorità 5 (Form1.7), la speciale 4 (Form1.22)
+            // (Form1.Classifica: 20 voci con Progressivo, Reiscrizione e la vuota finale), la priorità 5 (Form1.ClassificaPrioritaria), la speciale 4 (Form1.ClassificaSpecialeEBilancioGara)
             Assert.Equal(6, qualifica.Columns.Count - 1 - qualifica.Columns.IndexOf("Pettorale"));
             DataTable priorita = UserController._05_ClassificaPriorita_VS(2091, 1, 0, "1", "3", 0, "", false);
             DataTable speciale = controller._05_ClassificaSpeciale(2091, 1, "VET", "1", "3", 0);

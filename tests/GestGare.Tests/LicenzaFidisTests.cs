@@ -26,7 +26,7 @@ namespace GestGare.Tests
         [Fact]
         public void File_di_attivazione_vuoto_non_e_una_licenza()
         {
-            // the start's auto-generate branch (MainWindow.5) stores GenerateActivationKey's null: the empty file it
+            // the start's auto-generate branch (MainWindow.WindowLoaded) stores GenerateActivationKey's null: the empty file it
             // leaves must load as no activation key, so the next start asks for the licence again
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "GestGare25", "licenzahs.key");
             string precedente = File.Exists(file) ? File.ReadAllText(file) : null;
