@@ -85,7 +85,7 @@ namespace GestGare.Tests
         }
     }
 
-    // Scoring-unit drivers of the controller against their stand-ins (issue 9); Gara 9511+ of the current year.
+    // Scoring-unit drivers of the controller against their stand-ins; Gara 9511+ of the current year.
     public class CentralineTests
     {
         const int Campo = 14;

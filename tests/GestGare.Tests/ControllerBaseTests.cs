@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GestGare.Tests
 {
-    // Controller base (issue 2) against the local database; data of Anno 2090.
+    // Controller base against the local database; data of Anno 2090.
     public class ControllerBaseTests
     {
         readonly UserController controller = new UserController();

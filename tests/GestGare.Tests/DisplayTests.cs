@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GestGare.Tests
 {
-    // Display program (issue 7): the three full-screen WinForms boards of 004 on monitor 1 (Xvfb),
+    // Display program: the three full-screen WinForms boards of 004 on monitor 1 (Xvfb),
     // with visgare settings and gestgaredb data of Anno 2094.
     public class DisplayTests
     {

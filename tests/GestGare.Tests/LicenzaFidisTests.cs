@@ -9,7 +9,7 @@ using Xunit;
 
 namespace GestGare.Tests
 {
-    // Licence members, federation messages and backup (issue 5).
+    // Licence members, federation messages and backup.
     public class LicenzaFidisTests
     {
         readonly UserController controller = new UserController();

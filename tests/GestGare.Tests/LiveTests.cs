@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GestGare.Tests
 {
-    // Live service (issue 8): Service1 started as OnStart starts it, each timer's handler run once, against the local
+    // Live service: Service1 started as OnStart starts it, each timer's handler run once, against the local
     // database and the live server's stand-in (live-server.example, README "Live service and scoring-unit drivers");
     // Gara 9501+ of the current year.
     public class LiveTests

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace GestGare.Tests
 {
-    // Gestione gara (issue 4) sul database locale; dati di Anno 2092.
+    // Gestione gara sul database locale; dati di Anno 2092.
     public class OperazioniTests
     {
         readonly UserController controller = new UserController();

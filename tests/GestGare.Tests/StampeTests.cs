@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GestGare.Tests
 {
-    // Print viewer (issue 6): the rows the main program writes, the argument it passes, Form1's dispatch; Anno 2093.
+    // Print viewer: the rows the main program writes, the argument it passes, Form1's dispatch; Anno 2093.
     public class StampeTests
     {
         static readonly string Cn = UserController.glo.connectionString;
