@@ -367,7 +367,7 @@ namespace GestGareC_Controller
             int ret = 0;
             try
             {
-                int lll = riga66.Length;
+                int lunghezza = riga66.Length;
                 if (elfRiga > 1 && elfRiga < 8)
                 {
                     string sezNomi = riga66.Substring(2, Math.Min(26, riga66.Length - 2));
@@ -644,9 +644,9 @@ namespace GestGareC_Controller
             try
             {
                 string serie = "";
-                string test1 = "";
-                string test2 = "";
-                string test3 = "";
+                string testoBatteria = "";
+                string testoGara = "";
+                string testoSocieta = "";
                 string presenze = "";
                 string tiratore = "";
                 string nome = "";
@@ -689,13 +689,13 @@ namespace GestGareC_Controller
                 DTB.Dispose();
                 string NomeSocieta = "PROVA";
                 serie = "S. " + serie + " ";
-                test1 = "BAT." + glo.RSet(batteria.ToString(), 4) + " SQ." + squadra + "   " + serie + "  ";
-                int xx = test1.Length;
-                test2 = "GARA" + glo.RSet(gara.ToString(), 4) + " " + glo.RSet(specia, 2) + " ";
-                xx = test2.Length;
-                test3 = glo.RSet(NomeSocieta, 26);
-                Stri[1] = ((char)campo).ToString() + "1" + test1 + test2 + test3;
-                xx = Stri[1].Length;
+                testoBatteria = "BAT." + glo.RSet(batteria.ToString(), 4) + " SQ." + squadra + "   " + serie + "  ";
+                int lunghezza = testoBatteria.Length;
+                testoGara = "GARA" + glo.RSet(gara.ToString(), 4) + " " + glo.RSet(specia, 2) + " ";
+                lunghezza = testoGara.Length;
+                testoSocieta = glo.RSet(NomeSocieta, 26);
+                Stri[1] = ((char)campo).ToString() + "1" + testoBatteria + testoGara + testoSocieta;
+                lunghezza = Stri[1].Length;
                 for (int i = 0; i < 6; i++)
                 {
                     Stri[i+2] = ((char)campo).ToString()+(i+2);
@@ -703,12 +703,12 @@ namespace GestGareC_Controller
                     {
                         sql = "SELECT * FROM ISCRIZIONI WHERE IdGara = " + idGara.ToString() + " AND PROGRESSIVO=" + vPro[i].ToString() + " AND REISCRIZIONE='" + MySqlHelper.EscapeString(vRei[i] ?? "") + "'";
 
-                        DataTable abc = _database.EseguiSelect(sql);
-                        if (abc.Rows.Count > 0)
+                        DataTable iscritto = _database.EseguiSelect(sql);
+                        if (iscritto.Rows.Count > 0)
                         {
-                            nome = glo.LSet(abc.Rows[0]["Cognome_Nome"].ToString(), 14);
-                            tiratore = glo.RSet(vPet[i].ToString(), 3) + " " + nome + " " + abc.Rows[0]["categoria"] + glo.RSet(abc.Rows[0]["qualifica"].ToString(), 2) + " ";
-                            xx = tiratore.Length;
+                            nome = glo.LSet(iscritto.Rows[0]["Cognome_Nome"].ToString(), 14);
+                            tiratore = glo.RSet(vPet[i].ToString(), 3) + " " + nome + " " + iscritto.Rows[0]["categoria"] + glo.RSet(iscritto.Rows[0]["qualifica"].ToString(), 2) + " ";
+                            lunghezza = tiratore.Length;
                         }
                         else
                         {
@@ -718,7 +718,7 @@ namespace GestGareC_Controller
                         // characters, the same as Space(23). That gives 2+4+23+3+34 = 66
                         // characters per row.
                         Stri[i + 2] = Stri[i+2] + "    " + tiratore + "  0" + glo.Space(34);
-                        xx = Stri[i + 2].Length;
+                        lunghezza = Stri[i + 2].Length;
                         presenze += "1";
                     }
                     else
@@ -763,9 +763,9 @@ namespace GestGareC_Controller
             try
             {
                 string serie = "";
-                string test1 = "";
-                string test2 = "";
-                string test3 = "";
+                string testoBatteria = "";
+                string testoGara = "";
+                string testoSocieta = "";
                 string presenze = "";
                 string tiratore = "";
                 string nome = "";
@@ -803,13 +803,13 @@ namespace GestGareC_Controller
                 DTB.Dispose();
                 string NomeSocieta = "PROVA";
                 serie = "S. " + serie + " ";
-                test1 = "BAT." + glo.RSet(batteria.ToString(), 4) + " SQ." + squadra + "   " + serie + "  ";
-                int xx = test1.Length;
-                test2 = "GARA" + glo.RSet(gara.ToString(), 4) + " " + glo.RSet(specia, 2) + " ";
-                xx = test2.Length;
-                test3 = glo.RSet(NomeSocieta, 26);
-                Stri[1] = ((char)campo).ToString() + "1" + test1 + test2 + test3;
-                xx = Stri[1].Length;
+                testoBatteria = "BAT." + glo.RSet(batteria.ToString(), 4) + " SQ." + squadra + "   " + serie + "  ";
+                int lunghezza = testoBatteria.Length;
+                testoGara = "GARA" + glo.RSet(gara.ToString(), 4) + " " + glo.RSet(specia, 2) + " ";
+                lunghezza = testoGara.Length;
+                testoSocieta = glo.RSet(NomeSocieta, 26);
+                Stri[1] = ((char)campo).ToString() + "1" + testoBatteria + testoGara + testoSocieta;
+                lunghezza = Stri[1].Length;
                 for (int i = 0; i < 6; i++)
                 {
                     Stri[i + 2] = ((char)campo).ToString() + (i + 2);
@@ -817,19 +817,19 @@ namespace GestGareC_Controller
                     {
                         sql = "SELECT * FROM ISCRIZIONI WHERE IdGara = " + idGara.ToString() + " AND PROGRESSIVO=" + vPro[i].ToString() + " AND REISCRIZIONE='" + MySqlHelper.EscapeString(vRei[i] ?? "") + "'";
 
-                        DataTable abc = _database.EseguiSelect(sql);
-                        if (abc.Rows.Count > 0)
+                        DataTable iscritto = _database.EseguiSelect(sql);
+                        if (iscritto.Rows.Count > 0)
                         {
-                            nome = glo.LSet(abc.Rows[0]["Cognome_Nome"].ToString(), 14);
-                            tiratore = glo.RSet(vPet[i].ToString(), 3) + " " + nome + " " + abc.Rows[0]["categoria"] + glo.RSet(abc.Rows[0]["qualifica"].ToString(), 2) + " ";
-                            xx = tiratore.Length;
+                            nome = glo.LSet(iscritto.Rows[0]["Cognome_Nome"].ToString(), 14);
+                            tiratore = glo.RSet(vPet[i].ToString(), 3) + " " + nome + " " + iscritto.Rows[0]["categoria"] + glo.RSet(iscritto.Rows[0]["qualifica"].ToString(), 2) + " ";
+                            lunghezza = tiratore.Length;
                         }
                         else
                         {
                             tiratore = glo.Space(23);
                         }
                         Stri[i + 2] = Stri[i + 2] + "    " + tiratore + "  0" + glo.Space(34);
-                        xx = Stri[i + 2].Length;
+                        lunghezza = Stri[i + 2].Length;
                         presenze += "1";
                     }
                     else
@@ -869,9 +869,9 @@ namespace GestGareC_Controller
             try
             {
                 string serie = "";
-                string test1 = "";
-                string test2 = "";
-                string test3 = "";
+                string testoBatteria = "";
+                string testoGara = "";
+                string testoSocieta = "";
                 string presenze = "";
                 string tiratore = "";
                 string nome = "";
@@ -893,13 +893,13 @@ namespace GestGareC_Controller
                 {
                     string NomeSocieta = "PROVA";
                     serie = "S. " + DT.Rows[0]["serie"].ToString() + " ";
-                    test1 = "BAT." + glo.RSet(batteria.ToString(), 4) + " SQ." + glo.RSet(DT.Rows[0]["squadra"].ToString(), 4) + "   " + serie + "  ";
-                    int xx = test1.Length;
-                    test2 = "GARA" + glo.RSet(gara.ToString(), 4) + " " + glo.RSet(specia, 2) + " ";
-                    xx = test2.Length;
-                    test3 = glo.RSet(NomeSocieta, 26);
-                    Stri[1] = ((char)campo).ToString() + "1" + test1 + test2 + test3;
-                    xx = Stri[1].Length;
+                    testoBatteria = "BAT." + glo.RSet(batteria.ToString(), 4) + " SQ." + glo.RSet(DT.Rows[0]["squadra"].ToString(), 4) + "   " + serie + "  ";
+                    int lunghezza = testoBatteria.Length;
+                    testoGara = "GARA" + glo.RSet(gara.ToString(), 4) + " " + glo.RSet(specia, 2) + " ";
+                    lunghezza = testoGara.Length;
+                    testoSocieta = glo.RSet(NomeSocieta, 26);
+                    Stri[1] = ((char)campo).ToString() + "1" + testoBatteria + testoGara + testoSocieta;
+                    lunghezza = Stri[1].Length;
                     for (int i = 0; i < DT.Rows.Count; i++)
                     {
                         int pro = 0;
@@ -908,19 +908,19 @@ namespace GestGareC_Controller
                         if (pro > 0)
                         {
                             sql = "SELECT * FROM ISCRIZIONI WHERE IdGara = " + idGara.ToString() + " AND PROGRESSIVO=" + DT.Rows[i]["Progressivo"]?.ToString() + " AND REISCRIZIONE='" + MySqlHelper.EscapeString(DT.Rows[i]["Reiscrizione"]?.ToString() ?? "") + "'";
-                            DataTable abc = _database.EseguiSelect(sql);
-                            if (abc.Rows.Count > 0)
+                            DataTable iscritto = _database.EseguiSelect(sql);
+                            if (iscritto.Rows.Count > 0)
                             {
-                                nome = glo.LSet(abc.Rows[0]["Cognome_Nome"].ToString(), 14);
-                                tiratore = glo.RSet(DT.Rows[i]["pettorale"].ToString(), 3) + " " + nome + " " + abc.Rows[0]["categoria"] + glo.RSet(abc.Rows[0]["qualifica"].ToString(), 2) + " ";
-                                xx = tiratore.Length;
+                                nome = glo.LSet(iscritto.Rows[0]["Cognome_Nome"].ToString(), 14);
+                                tiratore = glo.RSet(DT.Rows[i]["pettorale"].ToString(), 3) + " " + nome + " " + iscritto.Rows[0]["categoria"] + glo.RSet(iscritto.Rows[0]["qualifica"].ToString(), 2) + " ";
+                                lunghezza = tiratore.Length;
                             }
                             else
                             {
                                 tiratore = glo.Space(23);
                             }
                             Stri[i + 2] = Stri[i + 2] + "    " + tiratore + "  0" + glo.Space(34);
-                            xx = Stri[i + 2].Length;
+                            lunghezza = Stri[i + 2].Length;
                             presenze += "1";
                         }
                         else
