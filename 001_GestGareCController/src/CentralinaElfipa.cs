@@ -283,11 +283,10 @@ namespace GestGareC_Controller
                     // ControlloRiga66Async also reads. Only rows 2 to 7 are scored.
                     if (riga66.Length > 34 & riga66.Length <= 34 + 25/* Npiattelli*/ && elfRiga > 1 && elfRiga < 8)
                     {
-                        int cAscii = (int)A;
                         // Each plate column adds one character to both piattelli1 and piattelli2,
                         // so both stay aligned with the columns. Example: codes 159, 156, 161 give
                         // piattelli1 "110", piattelli2 " 10", buoni 3 and zeri 2.
-                        switch (cAscii)
+                        switch (A)
                         {
                             case 159: // piccione vivo
                             case 376: // Elfipa Generica Piccione (su campo non Elfipa)
