@@ -516,19 +516,19 @@ namespace GestGareC_Controller
                     idGara.ToString() + " AND BATTERIE.SQUADRA = " + squadra.ToString() +
                     " AND BATTERIE.SERIE <= '" + NumeroSerie.ToString() + "' ";
 
-                DataTable dB = dbUser.EseguiSelect(sq);
-                if (dB.Rows.Count > 0)
+                DataTable dtPosizioni = dbUser.EseguiSelect(sq);
+                if (dtPosizioni.Rows.Count > 0)
                 {
 
-                    for (int i2 = 0; i2 < dB.Rows.Count; i2++)
+                    for (int i2 = 0; i2 < dtPosizioni.Rows.Count; i2++)
                     {
-                        pos = Convert.ToInt32(dB.Rows[i2]["Posizione"]);
+                        pos = Convert.ToInt32(dtPosizioni.Rows[i2]["Posizione"]);
                         // Positions outside 1 to 6 are ignored.
                         if (pos > 0 && pos <= 6)
-                            arraybuoni[pos - 1] = arraybuoni[pos - 1] + Convert.ToInt32(dB.Rows[i2]["Buoni"]);
+                            arraybuoni[pos - 1] = arraybuoni[pos - 1] + Convert.ToInt32(dtPosizioni.Rows[i2]["Buoni"]);
                     }
                 }
-                dB.Dispose();
+                dtPosizioni.Dispose();
 
                 sq = "UPDATE NOMI SET ";
 
@@ -563,7 +563,7 @@ namespace GestGareC_Controller
             string serie;
 
             string specialita;
-            string ds;
+            string sqlAggiorna;
 
             int posizione = 0;
             string stringa;
@@ -579,7 +579,7 @@ namespace GestGareC_Controller
             // Each subquery must yield at most one programme per GARA with DATA_FINE on or after
             // today. No match gives an empty id, which is skipped below. Only squads not yet
             // consolidated are read.
-            string dtx2 = "SELECT *, " +
+            string sqlRisultati = "SELECT *, " +
     "(select id from gestgaredb.programma p where p.GARA=a.gara AND DATA_FINE>='" + datomultipull + "' and Annullata = 0) 'id', " +
     "(select specialita from gestgaredb.programma p where p.GARA=a.gara AND DATA_FINE>='" + datomultipull + "' and Annullata = 0) 'sp', " +
     "YEAR(NOW()) 'anno' " +
@@ -591,7 +591,7 @@ namespace GestGareC_Controller
     "ORDER BY N_CAMPO, BATTERIA, POSIZIONE";
 
 
-            DataTable dtRIS = dbMultipull.EseguiSelect(dtx2);
+            DataTable dtRIS = dbMultipull.EseguiSelect(sqlRisultati);
 
             if (dtRIS == null)
             {
@@ -643,7 +643,7 @@ namespace GestGareC_Controller
                     // Conto i piattelli pieni e vuoti
                     contaPiattelli0 = dtRIS.Rows[i]["Piattelli"].ToString().Trim().Count(c => c == '0');
                     contaPiattelli1 = dtRIS.Rows[i]["Piattelli"].ToString().Trim().Count(c => c == '1');
-                    ds = "update gestgaredb.batterie_posizione set Piattelli1 = '" +
+                    sqlAggiorna = "update gestgaredb.batterie_posizione set Piattelli1 = '" +
                     MySqlHelper.EscapeString(dtRIS.Rows[i]["Piattelli"].ToString().Substring(0, 25).Replace('2', ' ')) +
                     "', Zeri = " + contaPiattelli0.ToString() + ", \r\n                            Buoni = " + contaPiattelli1.ToString() + 
                         " where IDBatteria in \r\n                            (Select ID FROM gestgaredb.batterie where idgara = " 
@@ -653,7 +653,7 @@ namespace GestGareC_Controller
                                     dtRIS.Rows[i]["Posizione"].ToString();
                     // The database write comes before the history entry is added, so a failed
                     // write leaves no entry and the same row is written again on the next poll.
-                    dbUser.EseguiQueryGenerica(ds);
+                    dbUser.EseguiQueryGenerica(sqlAggiorna);
 
 
                     WriteToFile("=======", campo.ToString());
@@ -688,7 +688,7 @@ namespace GestGareC_Controller
 
 
 
-                        ds = "update gestgaredb.batterie_posizione \r\n                            set Piattelli1 = '" + MySqlHelper.EscapeString(dtRIS.Rows[i]["Piattelli"].ToString().Substring(0, 25).Replace('2', ' ')) +
+                        sqlAggiorna = "update gestgaredb.batterie_posizione \r\n                            set Piattelli1 = '" + MySqlHelper.EscapeString(dtRIS.Rows[i]["Piattelli"].ToString().Substring(0, 25).Replace('2', ' ')) +
                             "', \r\n                            Zeri = " + contaPiattelli0.ToString() +
                             ", \r\n                            Buoni = " + contaPiattelli1.ToString() +
                             " where IDBatteria in \r\n                            (Select ID FROM gestgaredb.batterie where idgara = " + idGara.ToString() + "        and Giorno = " + giorno.ToString() + @"
@@ -697,7 +697,7 @@ namespace GestGareC_Controller
                             dtRIS.Rows[i]["Posizione"].ToString();
 
 
-                        dbUser.EseguiQueryGenerica(ds);
+                        dbUser.EseguiQueryGenerica(sqlAggiorna);
 
                         WriteToFile("=======", campo.ToString());
                         WriteToFile("Batteria: " + batteria.ToString() + ", Serie " + serie + ", Posizione " +
