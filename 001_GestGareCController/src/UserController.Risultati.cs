@@ -527,7 +527,7 @@ namespace GestGareC_Controller
             try
             {
                 stato[0] = glo.centralinaAttiva ? "ELFIPA ATTIVA" : "ELFIPA NON ATTIVA";
-                stato[1] = File.Exists("C:/GestGare25/logelfipa.txt") ? File.ReadLines("C:/GestGare25/logelfipa.txt").LastOrDefault() ?? "" : "";
+                stato[1] = File.Exists(cartellaBase + "logelfipa.txt") ? File.ReadLines(cartellaBase + "logelfipa.txt").LastOrDefault() ?? "" : "";
                 return true;
             }
             catch (Exception ex)
