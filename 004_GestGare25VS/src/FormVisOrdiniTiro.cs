@@ -231,7 +231,7 @@ namespace GestGare25_VS
                     // subtracting a margin: "P" takes off 17, "M" 14, and any other value 10, or
                     // 12 above 60 px. The result is clamped to 10–38 pt. For example, "M" with 40
                     // px gives (40 − 14) × 0.75 = 19.5.
-                    SizeFontRisoluzioneG = ((HRiga-17)) * (float)Convert.ToDecimal(0.75);
+                    SizeFontRisoluzioneG = ((HRiga-17)) * 0.75f;
                     if (SizeFontRisoluzioneG > 38) SizeFontRisoluzioneG = 38;
                     if (SizeFontRisoluzioneG < 10) SizeFontRisoluzioneG = 10;
                     // LoadSetup_Parametri reads SizeFontRisoluzioneG, so the size must be set
@@ -240,7 +240,7 @@ namespace GestGare25_VS
                 }
                 else if (Font == "M")
                 {                    
-                    SizeFontRisoluzioneG = ((HRiga-14)) * (float)Convert.ToDecimal(0.75);
+                    SizeFontRisoluzioneG = ((HRiga-14)) * 0.75f;
 					if (SizeFontRisoluzioneG > 38) SizeFontRisoluzioneG = 38;
 					if (SizeFontRisoluzioneG < 10) SizeFontRisoluzioneG = 10;
 					LoadSetup_Parametri();
@@ -249,9 +249,9 @@ namespace GestGare25_VS
                 else
                 {
                     if (HRiga > 60)
-						SizeFontRisoluzioneG = ((HRiga-12)) * (float)Convert.ToDecimal(0.75);
+						SizeFontRisoluzioneG = ((HRiga-12)) * 0.75f;
 					else
-						SizeFontRisoluzioneG = ((HRiga-10)) * (float)Convert.ToDecimal(0.75);
+						SizeFontRisoluzioneG = ((HRiga-10)) * 0.75f;
 					if (SizeFontRisoluzioneG > 38) SizeFontRisoluzioneG = 38;
 					if (SizeFontRisoluzioneG < 10) SizeFontRisoluzioneG = 10;
 					LoadSetup_Parametri();
