@@ -417,9 +417,8 @@ namespace GestGare25_VS
             {
                 if (clsINI.lstListaScreen[i].ALERT == 1 && Alert1 == 1)
                 {
-                    // ID is already an int, so the round trip through a string yields the same
-                    // number. ID - 1 is the index into Screen.AllScreens.
-                    int IDSRS = (int.Parse(clsINI.lstListaScreen[i].ID.ToString())) - 1;
+                    // ID - 1 is the index into Screen.AllScreens.
+                    int IDSRS = clsINI.lstListaScreen[i].ID - 1;
                     Screen[] sc;
                     // Screens are read again at display time. If a monitor has been unplugged
                     // since loading, IDSRS can point past the end of the array.
@@ -505,7 +504,7 @@ namespace GestGare25_VS
                 else if (clsINI.lstListaScreen[i].ALERT == 2 && Alert2 == 2)
                 {
 
-                    int IDSRS = (int.Parse(clsINI.lstListaScreen[i].ID.ToString())) - 1;
+                    int IDSRS = clsINI.lstListaScreen[i].ID - 1;
                     Screen[] sc;
                     sc = Screen.AllScreens;
                     if (IDSRS >= sc.Length)
@@ -584,7 +583,7 @@ namespace GestGare25_VS
                 else if (clsINI.lstListaScreen[i].ALERT == 3 && Alert3 == 3)
                 {
 
-                    int IDSRS = (int.Parse(clsINI.lstListaScreen[i].ID.ToString())) - 1;
+                    int IDSRS = clsINI.lstListaScreen[i].ID - 1;
                     Screen[] sc;
                     sc = Screen.AllScreens;
                     if (IDSRS >= sc.Length)
