@@ -174,9 +174,9 @@ namespace GestGare25_VS
                     MessageBox.Show("Select the monitor from the list", "Caution", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
                 return;
             }
-            int vv = ((clsINI.ListaScreen)dbGridListMonitor.SelectedItem).ALERT;
+            int stato = ((clsINI.ListaScreen)dbGridListMonitor.SelectedItem).ALERT;
             // ALERT 0 or below means the monitor is excluded, so no window is opened.
-            if (vv <= 0)
+            if (stato <= 0)
             {
                 if (App.iLingua == 4)
                     MessageBox.Show("Il Monitor è Escluso", "Attenzione", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
@@ -185,7 +185,7 @@ namespace GestGare25_VS
                 return;
             }
             // Any other positive status (1 or 2) belongs to a different view.
-            if (vv != 3)
+            if (stato != 3)
             {
                 if (App.iLingua == 4)
                     MessageBox.Show("Il Monitor non è selezionato per la messaggistica", "Attenzione", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
@@ -226,10 +226,10 @@ namespace GestGare25_VS
             {
                 // Do the check only when we have selected an item.
                 int sid = ((clsINI.ListaScreen)dbGridListMonitor.SelectedItem).ID;
-                int aa = ((clsINI.ListaScreen)dbGridListMonitor.SelectedItem).ALERT;
+                int statoAttuale = ((clsINI.ListaScreen)dbGridListMonitor.SelectedItem).ALERT;
                 // The dialog receives the current ALERT, so it can start from the monitor's
                 // present status.
-                StatusMonitor mySpWinW = new StatusMonitor(aa);
+                StatusMonitor mySpWinW = new StatusMonitor(statoAttuale);
                 bool? valueForSetAlert = mySpWinW.ShowDialog();
                 // A null dialog result is treated the same as OK. Only an explicit false discards
                 // the change.
