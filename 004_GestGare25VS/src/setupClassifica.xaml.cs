@@ -837,10 +837,10 @@ namespace GestGare25_VS
         {
             string executeQuery="";
             // A radio group with neither option checked is saved as SI.
-            string str1 = rbDetSquadreNO.IsChecked==true ? "NO" : "SI";
-            string str2 = rbZ8SerieNO.IsChecked==true    ? "NO" : "SI";
-            string str3 = rbGrandezzaFontNO.IsChecked==true ? "NO" : "SI";
-            string str4 = rbVisPettoraleNO.IsChecked==true  ? "NO" : "SI";
+            string sDetSquadre = rbDetSquadreNO.IsChecked==true ? "NO" : "SI";
+            string sVis8Serie = rbZ8SerieNO.IsChecked==true    ? "NO" : "SI";
+            string sFontAutomatico = rbGrandezzaFontNO.IsChecked==true ? "NO" : "SI";
+            string sVisPettorale = rbVisPettoraleNO.IsChecked==true  ? "NO" : "SI";
             try
             {
                 GestGareC_Controller.UserController.ConnessioneDB_VS();
@@ -862,14 +862,14 @@ namespace GestGare25_VS
                     " COLORE_PETTORALE_PREMIO_T='"+lstElencoOggetti[10].COLOR_TESTO+"', COLORE_PETTORALE_PREMIO_S='"+lstElencoOggetti[10].COLOR_SFONDO +"', " +
                     " FREQUENZA='"+(string.IsNullOrEmpty(txtFrequenza.Text)     ? "20" : EscapeSql(txtFrequenza.Text))    +"', " +
                     " RITARDO_SCO='"+(string.IsNullOrEmpty(txtRitardoSco.Text)  ? "0"  : EscapeSql(txtRitardoSco.Text))   +"', " +
-                    " DET_SQUADRE='"+str1+"', VIS_8SERIE='"+str2+"', " +
+                    " DET_SQUADRE='"+sDetSquadre+"', VIS_8SERIE='"+sVis8Serie+"', " +
                     " N_PRIMI='"+(string.IsNullOrEmpty(txtZPrimi.Text)          ? "0"  : EscapeSql(txtZPrimi.Text))       +"', " +
                     " CARATTERE_FONT='"+EscapeSql(FontDefault.Name)+"', " +
                     string.Format(" CARATTERE_DIMENSIONE='{0}', ",
                         FontDefault.Size<10 ? 10 : FontDefault.Size>50 ? 50 : FontDefault.Size) +
                     string.Format(" CARATTERE_GRASSETTO='{0}', CARATTERE_CORSIVO='{1}', ",
                         FontDefault.Bold, FontDefault.Italic) +
-                    " FONT_AUTOMATICO='"+str3+"', VISUALIZZA_PETTORALE='"+str4+"', " +
+                    " FONT_AUTOMATICO='"+sFontAutomatico+"', VISUALIZZA_PETTORALE='"+sVisPettorale+"', " +
                     " MOLTIPLICATORE_VELOCITA='"+(string.IsNullOrEmpty(txtMoltiplicatoreVelocita.Text) ? "1" : EscapeSql(txtMoltiplicatoreVelocita.Text))+"' " +
                     string.Format(" where ID_TAB_CONFIGURAZIONE_CLASSIFICA='{0}';",
                         cmbTabSupport.SelectedValue);
