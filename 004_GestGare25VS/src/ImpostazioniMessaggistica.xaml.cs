@@ -443,7 +443,7 @@ namespace GestGare25_VS
 
                 // The same speed is stored on every inserted row. If the text is not a plain
                 // number with an optional decimal point (invariant culture), it becomes 8000.
-                string vFrequenza = string.IsNullOrEmpty(txtFrequenza.Text.ToString()) ? "8000" : txtFrequenza.Text.ToString();
+                string vFrequenza = string.IsNullOrEmpty(txtFrequenza.Text) ? "8000" : txtFrequenza.Text;
                 if (!decimal.TryParse(vFrequenza, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out _))
                     vFrequenza = "8000";
 

@@ -577,11 +577,11 @@ namespace GestGare25_VS
                         // above doubles them. Both forms must stay consistent with the database's
                         // string syntax.
                         sSQL = "INSERT INTO visgare." + this.sTABELLA + " (`DESCRIZIONE`)" +
-                               "   VALUES('" + this.txtDescizione.Text.ToString().Replace("\\", "\\\\").Replace("'", "\\'") + "')  ";
+                               "   VALUES('" + this.txtDescizione.Text.Replace("\\", "\\\\").Replace("'", "\\'") + "')  ";
                     }
                     else
                     {
-                        sSQL = "UPDATE visgare." + this.sTABELLA + " SET DESCRIZIONE='" + this.txtDescizione.Text.ToString().Replace("\\", "\\\\").Replace("'", "\\'") + "'" +
+                        sSQL = "UPDATE visgare." + this.sTABELLA + " SET DESCRIZIONE='" + this.txtDescizione.Text.Replace("\\", "\\\\").Replace("'", "\\'") + "'" +
                                " where id=" + this.ID_Tab.ToString() + "; ";
                     }
 

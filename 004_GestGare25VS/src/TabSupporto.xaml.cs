@@ -661,7 +661,7 @@ namespace GestGare25_VS
                                 // backslash, while in the LIKE check it is doubled. Both forms are
                                 // read as a literal quote by MySQL.
                                 cmdSQL = "INSERT INTO visgare." + sTABELLA + " (`DESCRIZIONE`) "
-                                        + "  VALUES('" + txtDescizione.Text.ToString().Replace("\\", "\\\\").Replace("'", "\\'")
+                                        + "  VALUES('" + txtDescizione.Text.Replace("\\", "\\\\").Replace("'", "\\'")
                                         + "')  ";
 
                                 // -------------
@@ -688,7 +688,7 @@ namespace GestGare25_VS
                             {
                                 // Codice per Aggiornamento
 
-                                cmdSQL = "UPDATE " + sTABELLA + " SET DESCRIZIONE='" + txtDescizione.Text.ToString().Replace("\\", "\\\\").Replace("'", "\\'")
+                                cmdSQL = "UPDATE " + sTABELLA + " SET DESCRIZIONE='" + txtDescizione.Text.Replace("\\", "\\\\").Replace("'", "\\'")
                                         + "' where id=" + ID_Tab.ToString() + ";";
 
                                 bool state = GestGareC_Controller.UserController.EseguiQueryGenerica_VS(cmdSQL);
