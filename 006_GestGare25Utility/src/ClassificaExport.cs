@@ -1767,14 +1767,13 @@ namespace GestGare25Utility
         private static string RSet0(string input, int totalWidth)
         {
             if (input == null) input = "";
-            string spaces = "";
+            string zeri = "";
             if (input.Length < totalWidth)
             {
                 for (int i = 1; i <= totalWidth - (input.Length); i++)
-                    spaces = spaces + "0";
+                    zeri = zeri + "0";
             }
-            spaces = spaces + input;
-            return spaces;
+            return zeri + input;
         }
         internal static string Blanks(int ncara)
         {
@@ -1794,14 +1793,13 @@ namespace GestGare25Utility
         internal static string ZeroPadLeft(string input, int totalWidth)
         {
             if (input == null) input = "";
-            string spaces = "";
+            string zeri = "";
             if (input.Length < totalWidth)
             {
                 for (int i = 1; i <= totalWidth - (input.Length); i++)
-                    spaces = spaces + "0";
+                    zeri = zeri + "0";
             }
-            spaces = spaces + input;
-            return spaces;
+            return zeri + input;
         }
         internal static string FitPadRight(string input, int totalWidth)
         {
@@ -1827,14 +1825,13 @@ namespace GestGare25Utility
         internal static string ZeroPadLeftWidth(string input, int totalWidth)
         {
             if (input == null) input = "";
-            string spaces = "";
+            string zeri = "";
             if (input.Length < totalWidth)
             {
                 for (int i = 1; i <= totalWidth - (input.Length); i++)
-                    spaces = spaces + "0";
+                    zeri = zeri + "0";
             }
-            spaces = spaces + input;
-            return spaces;
+            return zeri + input;
         }
         internal static string FitPadRightWidth(string input, int totalWidth)
         {
