@@ -2,7 +2,7 @@
 # Stand-ins of outside servers and devices, set up on this machine (README.md, "Live service and scoring-unit drivers").
 # Run as root after .ci/setup-db.sh; idempotent.
 #  - live server (005 GestGare25Live): the host name the service names points here (hosts file); its login
-#    (root / YOUR_PASSWORD, as the service's connection string names them) works over TCP; local_infile on;
+#    (root / YOUR_PASSWORD, as GestGareCMySQL.ini's Live section holds them) works over TCP; local_infile on;
 #    the live schema (stubs/liveserver/liveserver.sql) loaded into the database named after the club code.
 #  - EP (Multipull) unit: database ep0001 (stubs/ep/ep0001.sql), user MPGG with the code's password.
 #  - Elfipa unit: socat for the pty pair, the modem-line shim (stubs/elfipa/modemshim.c) built to $SHIM.

@@ -203,6 +203,11 @@ namespace GestGareC_Controller
             new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)).Write(chiave, AES_Encrypt(valore, chiaveIni), sezione);
         }
 
+        public static string leggi_ini_File_vs(string file, string sezione, string chiave)
+        {
+            return AES_Decrypt(new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)).Read(chiave, sezione), chiaveIni);
+        }
+
         // file GestGareCMySQL.ini (path) per un client che si collega a questo server (ip)
         public void scrivi_conf(string ip, string path)
         {
@@ -211,6 +216,10 @@ namespace GestGareC_Controller
             ini.Write("IP", AES_Encrypt(ip, chiaveIni), "Generale");
             foreach (string chiave in new[] { "Utente", "Password", "Porta", "SSLMode" })
                 ini.Write(chiave, origine.Read(chiave, "Generale"), "Generale");
+            // gli account di posta e FTP che il programma usa anche dal client
+            foreach (string sezione in new[] { "PostaAssistenza", "PostaOrdineDiTiro", "PostaCopiaGara", "FTPAggiornamenti", "FTPRisultati" })
+                foreach (string chiave in new[] { "Utente", "Password" })
+                    ini.Write(chiave, origine.Read(chiave, sezione), sezione);
         }
 
         // percorso di mysqldump

@@ -108,7 +108,7 @@ namespace GestGareC_View
             messaggio = messaggio + "Persona di riferimento: " + tRiferimento.Text + "\n";
             messaggio = messaggio + "\n";
             messaggio = messaggio + new System.Windows.Documents.TextRange(editor.Document.ContentStart, editor.Document.ContentEnd).Text;
-            InviaEmailConAllegato("smtps.aruba.it", 465, "sender@mail.example", "YOUR_SMTP_PASSWORD", "contact@mail.example", tOggetto.Text, messaggio, file.Content.ToString().Trim());
+            InviaEmailConAllegato("smtps.aruba.it", 465, MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "PostaAssistenza", "Utente"), MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "PostaAssistenza", "Password"), "contact@mail.example", tOggetto.Text, messaggio, file.Content.ToString().Trim());
             if (_ultimoInvioRiuscito)
                 MessageBox.Show("Richiesta inviata, grazie!");
         }

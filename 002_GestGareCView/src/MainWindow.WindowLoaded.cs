@@ -361,8 +361,8 @@ namespace GestGareC_View
 
                 string ip = "203.0.113.10";
 
-                string users = "<FTP_USER>";
-                string pwd = "<FTP_PASSWORD>";
+                string users = _controller.leggi_ini_File("GestGareCMySQL.ini", "FTPAggiornamenti", "Utente");
+                string pwd = _controller.leggi_ini_File("GestGareCMySQL.ini", "FTPAggiornamenti", "Password");
 
                 string path = "/GestGare/GestGare25/" + ggC;
 

@@ -68,7 +68,7 @@ namespace GestGareC_View
                         {
                             // gr.Rows[0] requires a programma row for the current anno and gara;
                             // if there is none, this throws.
-                            String risultato = InviaEmailConAllegato("smtps.aruba.it", 465, "mittente@posta.example", "<SMTP_PASSWORD>", cl.Rows[i]["IndirizzoEmail"].ToString().Trim(), "Invio ODT gara " + gr.Rows[0][0].ToString().Trim(), "In allegato ODT gara in oggetto.",p );
+                            String risultato = InviaEmailConAllegato("smtps.aruba.it", 465, MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "PostaOrdineDiTiro", "Utente"), MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "PostaOrdineDiTiro", "Password"), cl.Rows[i]["IndirizzoEmail"].ToString().Trim(), "Invio ODT gara " + gr.Rows[0][0].ToString().Trim(), "In allegato ODT gara in oggetto.",p );
                             DataRow r = appoggio.NewRow();
                             r[0] = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             r[1] = cl.Rows[i]["Cognome_Nome"].ToString().Trim();
@@ -88,7 +88,7 @@ namespace GestGareC_View
                             // Reiscrizione; the file is not checked for existence, so a missing
                             // one shows up as the error text in the Esito column.
                             p = "C:/GestGare25/PDF/" + GestGareC_View.MainWindow.glo.anno.ToString() + "-" + GestGareC_View.MainWindow.glo.gara.ToString() + "-TTT_" + GestGareC_View.MainWindow.glo.anno.ToString() + "_" + GestGareC_View.MainWindow.glo.gara.ToString() + "_" + cl.Rows[i]["Progressivo"].ToString().Trim() + "_" + cl.Rows[i]["Reiscrizione"].ToString().Trim() + ".pdf";
-                            String risultato = InviaEmailConAllegato("smtps.aruba.it", 465, "mittente@posta.example", "<SMTP_PASSWORD>", cl.Rows[i]["IndirizzoEmail"].ToString().Trim(), "Invio ODT gara " + gr.Rows[0][0].ToString().Trim(), "In allegato ODT gara in oggetto.", p);
+                            String risultato = InviaEmailConAllegato("smtps.aruba.it", 465, MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "PostaOrdineDiTiro", "Utente"), MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "PostaOrdineDiTiro", "Password"), cl.Rows[i]["IndirizzoEmail"].ToString().Trim(), "Invio ODT gara " + gr.Rows[0][0].ToString().Trim(), "In allegato ODT gara in oggetto.", p);
                             DataRow r = appoggio.NewRow();
                             r[0] = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             r[1] = cl.Rows[i]["Cognome_Nome"].ToString().Trim();

@@ -283,7 +283,7 @@ namespace GestGareC_View
                 html += "<p>Inviato tramite GestGare25</p>";
                 // Port 465 is the implicit-TLS SMTP port. The .gg25 file is sent as the
                 // attachment.
-                InviaEmailConAllegato("smtps.aruba.it", 465, "copiagara@mittente.example", "SMTP_PASSWORD", tEmail.Text, "Invio copia gara", html, filename + ".gg25");
+                InviaEmailConAllegato("smtps.aruba.it", 465, MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "PostaCopiaGara", "Utente"), MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "PostaCopiaGara", "Password"), tEmail.Text, "Invio copia gara", html, filename + ".gg25");
                 if (_ultimoInvioRiuscito)
                     MessageBox.Show("Invio per email effettuato. Grazie. ");
             }

@@ -170,7 +170,7 @@ namespace GestGareC_View
                     string filename = "ftp://203.0.113.18/" + filename2;
                     var requestDir = (FtpWebRequest)WebRequest.Create(filename);
                     requestDir.Method = "STOR";
-                    requestDir.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+                    requestDir.Credentials = new NetworkCredential(MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "FTPRisultati", "Utente"), MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "FTPRisultati", "Password"));
 
                     byte[] f = File.ReadAllBytes(q);
                     requestDir.ContentLength = f.Length;
@@ -204,7 +204,7 @@ namespace GestGareC_View
                         string filename = "ftp://203.0.113.18/" + filename3;
                         var requestDir = (FtpWebRequest)WebRequest.Create(filename);
                         requestDir.Method = "STOR";
-                        requestDir.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+                        requestDir.Credentials = new NetworkCredential(MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "FTPRisultati", "Utente"), MainWindow._controller.leggi_ini_File("GestGareCMySQL.ini", "FTPRisultati", "Password"));
 
                         byte[] f = File.ReadAllBytes(q1);
                         requestDir.ContentLength = f.Length;

@@ -1328,7 +1328,7 @@ namespace GestGare25Live
                 if (dt.Rows.Count == 0)
                     return;
                 codicelicenza = dt.Rows[0][0].ToString().Trim().ToUpper() == "TA02" ? "TAXX" : dt.Rows[0][0].ToString().Trim();
-                stringaconnessionemysql = "server=live-server.example;database=" + codicelicenza + ";user id=root;password=YOUR_PASSWORD;port=3306;UseCompression=True;allowLoadLocalInfile=True;POOLING=FALSE";
+                stringaconnessionemysql = "server=live-server.example;database=" + codicelicenza + ";user id=" + UserController.leggi_ini_File_vs("GestGareCMySQL.ini", "Live", "Utente") + ";password=" + UserController.leggi_ini_File_vs("GestGareCMySQL.ini", "Live", "Password") + ";port=3306;UseCompression=True;allowLoadLocalInfile=True;POOLING=FALSE";
             }
             catch (Exception ex)
             {
