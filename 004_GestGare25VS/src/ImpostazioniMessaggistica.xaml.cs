@@ -229,8 +229,9 @@ namespace GestGare25_VS
         }
 
         /// <summary>
-        /// After the message setup dialog, the rows are rebuilt from the database. Any selection
-        /// changes that were not saved are lost, because every row starts again at SEL = 0.
+        /// After the message setup dialog, the rows are rebuilt from the database and both grids
+        /// are shown again. Any selection changes that were not saved are lost, because every
+        /// row starts again at SEL = 0.
         /// </summary>
         private void btnSetupMessaggistica_Click(object sender, RoutedEventArgs e)
         {
@@ -238,6 +239,8 @@ namespace GestGare25_VS
             s.ShowDialog();
             LoadTableMessaggi();
             CaricaParametriMonitorDB();
+            dbGrid1.Items.Refresh();
+            VisualizzaParametriMonitor(ID_MONITOR_Selezionato);
         }
 
         #region FUNZIONI
@@ -440,6 +443,9 @@ namespace GestGare25_VS
                 // cancello il contenuto e risalvo i dati sul DB
                 GestGareC_Controller.UserController.ConnessioneDB_VS();
                 bool bRet = GestGareC_Controller.UserController.EseguiQueryGenerica_VS("DELETE FROM visgare.MESSAGGISTICA");
+                // A false result is reported by the catch below.
+                if (!bRet)
+                    throw new Exception(App.iLingua == 4 ? "Salvataggio non riuscito" : "Saving failed");
 
                 // The same speed is stored on every inserted row. If the text is not a plain
                 // number with an optional decimal point (invariant culture), it becomes 8000.
@@ -455,11 +461,13 @@ namespace GestGare25_VS
                         vQuery = vQuery + "  VALUES ('" + lstElencoMessaggiMonitor[i].ID.ToString() + "', '" + lstElencoMessaggiMonitor[i].MONITOR.ToString() + "', '" + vFrequenza + "')  ";
 
                         bRet = GestGareC_Controller.UserController.EseguiQueryGenerica_VS(vQuery);
+                        if (!bRet)
+                            throw new Exception(App.iLingua == 4 ? "Salvataggio non riuscito" : "Saving failed");
                     }
                 }
 
                 System.Windows.MessageBox.Show("Salvataggio Effettuato!", "Informazione", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
-                // This is set only when the loop finishes without an exception. Closing then
+                // This is set only when the delete and every insert succeed. Closing then
                 // returns true as the DialogResult.
                 inModifica = true;
             }
