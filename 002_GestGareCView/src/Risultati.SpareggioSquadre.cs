@@ -578,6 +578,13 @@ namespace GestGareC_View
             var pTipoStampa = MainWindow.glo.tipoStampa;
 
             if (tSpaSquadra.Text.Trim() == "") return;
+            int xSquadra;
+            bool risultato = int.TryParse(tSpaSquadra.Text, out xSquadra);
+            if (!risultato)
+            {
+                MessageBox.Show("Numero Squadra Non Inserito o Squadra non Creata");
+                return;
+            }
 
             string xStrSql = "insert into gestgaredb.stampetestata (Descrizione,TipoFunzione) values('Statino','statino')";
             bool xBool = MainWindow._controller.EseguiQueryGenerica(xStrSql);
@@ -585,7 +592,7 @@ namespace GestGareC_View
 
 
             var DT = MainWindow._controller._07_StatinoPerSquadra(
-                MainWindow.glo.anno, MainWindow.glo.gara, Convert.ToInt32(tSpaSquadra.Text), Convert.ToInt32(tSpaSquadra.Text), tSpaSerie.Text);
+                MainWindow.glo.anno, MainWindow.glo.gara, xSquadra, xSquadra, tSpaSerie.Text);
             string xStringaPosizioni = "";
             string xCommento = "";
             string xPrecSqPart = "";
