@@ -344,6 +344,7 @@ namespace GestGareC_View
                             else
                             {
                                 MessageBox.Show("Impossibile generare la ricevuta premio per il tiratore " + d5.Rows[0]["Cognome_Nome"].ToString().Trim());
+                                return;
                             }
                         }
                     }
