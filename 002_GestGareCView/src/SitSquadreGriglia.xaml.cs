@@ -927,7 +927,7 @@ namespace GestGareC_View {
 						indexriga = indexriga + 3;
 						indexriga1 = indexriga1 + 3;
 						var indexrigabat = indexriga1;
-						for (int i = indexriga; i >= 0; i++) {
+						for (int i = indexriga; i >= 0; i--) {
 							var riga = (DataRowView)odt.Items[i];
 							if (riga.Row.ItemArray[col_vers - 1].ToString().Trim().Substring(0, 2) == "H.") {
 								indexrigabat = indexriga - indexrigabat;
