@@ -801,7 +801,7 @@ namespace GestGareC_View {
 					int indexriga1 = odt.Items.IndexOf(targetRow);
 					int col_orig = GetColumnIndexByName(draggedCellValue);
 					int col_vers = GetColumnIndexByName(targetCellHeader);
-					if (cellInfo.CellValue.Substring(0, 3) == "Sq " && targetCellValue.Substring(0, 3) == "Sq ") {
+					if (cellInfo.CellValue.StartsWith("Sq ") && targetCellValue.StartsWith("Sq ")) {
 						var row1 = (DataRowView)odt.Items[indexriga];
 						var srcserie = row1.Row.ItemArray[col_orig + 1].ToString().Trim();
 						srcserie = (srcserie.Split('.'))[1];
@@ -929,7 +929,7 @@ namespace GestGareC_View {
 						var indexrigabat = indexriga1;
 						for (int i = indexriga; i >= 0; i--) {
 							var riga = (DataRowView)odt.Items[i];
-							if (riga.Row.ItemArray[col_vers - 1].ToString().Trim().Substring(0, 2) == "H.") {
+							if (riga.Row.ItemArray[col_vers - 1].ToString().Trim().StartsWith("H.")) {
 								indexrigabat = indexriga - indexrigabat;
 								break;
 							}
