@@ -1167,7 +1167,7 @@ namespace GestGareC_View {
 
 					if (tStatus.Text == "") {
 						isSq = false;
-						if (GetCellValue(cell).Substring(0, 3) != "Sq.") {
+						if (!GetCellValue(cell).StartsWith("Sq.")) {
 							if (rowIndex < 4) return;
 							if (((columnIndex - 1) % 3) != 0) return;
 							//Selezionata cella di memoria
@@ -1739,7 +1739,7 @@ namespace GestGareC_View {
 							timer.Start();
 						}
 						else {
-							if (GetCellValue(cell).Substring(0, 3) != "Sq.") {
+							if (!GetCellValue(cell).StartsWith("Sq.")) {
 								System.Windows.MessageBox.Show("Seleziona una squadra per il cambio");
 								return;
 							}
