@@ -1,6 +1,7 @@
 using GestGareC_Controller;
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Net.Mail;
 using Microsoft.Win32;
@@ -64,14 +65,14 @@ namespace GestGareC_View
             if (tGruppoPremioRiservatoNew.Text != "") // sto modificando un riservato già assegnato
             {
                 // Controllo se ci sono premi già assegnati in ricevutepremi, in tal caso non permetto la variazione
-                szQuery = "SELECT * FROM gestgaredb.ricevutepremi where AnnoGara = " + MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + " and Gruppo = " + tGruppoPremioRNew.Text;
-                if (MainWindow._controller.EseguiQuery(szQuery).Rows.Count > 0)
+                szQuery = "SELECT * FROM gestgaredb.ricevutepremi where AnnoGara = " + MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + " and Gruppo = @p0";
+                if (MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(tGruppoPremioRNew.Text)).Rows.Count > 0)
                 {
                     MessageBox.Show("Sono state già generate le ricevute premi per questo premio. Impossibile continuare");
                     return false;
                 }
-                szQuery = "delete from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and GruppoPremioRiservato = " + tGruppoPremioRiservatoNew.Text;
-                MainWindow._controller.EseguiQueryGenerica(szQuery);
+                szQuery = "delete from gestgaredb.premi where Anno = @p0 and Gara = @p1 and GruppoPremioRiservato = @p2";
+                MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(tAnno.Text), Convert.ToInt32(tGara.Text), Convert.ToInt32(tGruppoPremioRiservatoNew.Text));
             }
 
             // Per ogni riga di combinazioni catqua nella tabella sottostante
@@ -90,14 +91,14 @@ namespace GestGareC_View
                 if (tGruppoPremioRiservatoNew.Text == "")
                 {
 
-                    szQuery = "Select GruppoPremioRiservato, Gruppo from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " order by GruppoPremioRiservato desc limit 0,1";
-                    DataTable dtgg = MainWindow._controller.EseguiQuery(szQuery);
+                    szQuery = "Select GruppoPremioRiservato, Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 order by GruppoPremioRiservato desc limit 0,1";
+                    DataTable dtgg = MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(tAnno.Text), Convert.ToInt32(tGara.Text));
                     if (dtgg.Rows.Count > 0)
                     {
                         iGruppoR = Convert.ToInt32(dtgg.Rows[0][0].ToString().Trim() == "" ? "0" : dtgg.Rows[0][0].ToString().Trim()) + 1;
                     }
-                    szQuery = "Select  Gruppo from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " order by Gruppo desc limit 0,1";
-                    DataTable dtgp = MainWindow._controller.EseguiQuery(szQuery);
+                    szQuery = "Select  Gruppo from gestgaredb.premi where Anno = @p0 and Gara = @p1 order by Gruppo desc limit 0,1";
+                    DataTable dtgp = MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(tAnno.Text), Convert.ToInt32(tGara.Text));
                     if (dtgp.Rows.Count > 0)
                     {
                         iGruppo = Convert.ToInt32(dtgp.Rows[0][0].ToString().Trim()) + 1;
@@ -109,8 +110,8 @@ namespace GestGareC_View
                     if (i == 0) iGruppo = Convert.ToInt32(tGruppoPremioRNew.Text);
 
                     // Controllo se ci sono premi già assegnati in ricevutepremi, in tal caso non permetto la variazione
-                    szQuery = "SELECT * FROM gestgaredb.ricevutepremi where AnnoGara = " + MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + " and Gruppo = " + tGruppoPremioRNew.Text;
-                    DataTable dtPremiAssegnati = MainWindow._controller.EseguiQuery(szQuery);
+                    szQuery = "SELECT * FROM gestgaredb.ricevutepremi where AnnoGara = " + MainWindow.glo.anno.ToString() + " and Gara = " + MainWindow.glo.gara.ToString() + " and Gruppo = @p0";
+                    DataTable dtPremiAssegnati = MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(tGruppoPremioRNew.Text));
                     if (dtPremiAssegnati.Rows.Count > 0)
                     {
                         MessageBox.Show("Sono state già generate le ricevute premi per questo premio. Impossibile continuare");
@@ -119,8 +120,8 @@ namespace GestGareC_View
 
                     // Problemi utilizzando numero massimo del gruppo premi a causa della cancellazione dei premi riservati. Devo utilizzare il valore dei premi
 
-                    szQuery = "Select  GruppoPremioRiservato from gestgaredb.premi where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + " and GruppoPremioRiservato = " + tGruppoPremioRiservatoNew.Text + " order by Gruppo  desc";
-                    DataTable dtgpp = MainWindow._controller.EseguiQuery(szQuery);
+                    szQuery = "Select  GruppoPremioRiservato from gestgaredb.premi where Anno = @p0 and Gara = @p1 and GruppoPremioRiservato = @p2 order by Gruppo  desc";
+                    DataTable dtgpp = MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(tAnno.Text), Convert.ToInt32(tGara.Text), Convert.ToInt32(tGruppoPremioRiservatoNew.Text));
                     if (dtgpp.Rows.Count > 0)
                     {
                         iGruppoR = Convert.ToInt32(dtgpp.Rows[0][0].ToString().Trim());
@@ -255,11 +256,11 @@ namespace GestGareC_View
 
                 szQuery = "update gestgaredb.premi set Numero_Premi = " + dtPremiRiservati.Rows[i]["NumeroPremi"].ToString().Trim() +
                     "," +
-                    "Importo_Lordo = " + dtPremiRiservati.Rows[i]["NumeroPremi"].ToString().Trim() + " * " + tImportoPremiRiservatiNew.Text.Trim().Replace(",", ".") +
-                    ", Importo_Lordo_Riservati = " + tImportoPremiRiservatiNew.Text.Trim().Replace(",", ".") +
+                    "Importo_Lordo = " + dtPremiRiservati.Rows[i]["NumeroPremi"].ToString().Trim() + " * @p0" +
+                    ", Importo_Lordo_Riservati = @p0" +
                     " where id = " + dtPremiRiservati.Rows[i][0].ToString().Trim();
 
-                MainWindow._controller.EseguiQuery(szQuery);
+                MainWindow._controller.Seleziona(szQuery, decimal.Parse(tImportoPremiRiservatiNew.Text.Trim().Replace(",", "."), CultureInfo.InvariantCulture));
 
 
                 szQuery = "update gestgaredb.premi_importi set NumeroPremi = " + dtPremiRiservati.Rows[i]["NumeroPremi"].ToString().Trim() +
