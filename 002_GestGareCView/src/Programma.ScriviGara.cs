@@ -26,6 +26,18 @@ namespace GestGareC_View
                 System.Windows.MessageBox.Show("Descrizione obbligatoria!");
                 return false;
             }
+            // The numbers typed for the criterion and its groups go to the SQL as the ints their columns take: one that is not a whole number stops the save
+            bool numeriErrati = (tIdCriterio.Text != "" && !int.TryParse(tIdCriterio.Text, out _)) || (tGruppoCriterio.Text != "" && (!int.TryParse(tGruppoCriterio.Text, out _) || !int.TryParse(tNumeroComponenti.Text, out _))) ||
+                (tNumeroMinimoQualifiche.Text != "" && !int.TryParse(tNumeroMinimoQualifiche.Text, out _)) || (tMinimoCriteri.Text != "" && !int.TryParse(tMinimoCriteri.Text, out _)) || (tMassimoCriteri.Text != "" && !int.TryParse(tMassimoCriteri.Text, out _));
+            for (int t = 0; t < dtgruppicriteri.Rows.Count; t++)
+            {
+                if ((dtgruppicriteri.Rows[t][2].ToString() != "" && !int.TryParse(dtgruppicriteri.Rows[t][2].ToString(), out _)) || (dtgruppicriteri.Rows[t][3].ToString() != "" && !int.TryParse(dtgruppicriteri.Rows[t][3].ToString(), out _))) numeriErrati = true;
+            }
+            if (numeriErrati)
+            {
+                System.Windows.MessageBox.Show("Valore numerico errato!");
+                return false;
+            }
             if (tGruppoCriterio.Text == "")
             {
                 int numero;
@@ -38,15 +50,15 @@ namespace GestGareC_View
                     {
                         idCriterio = tIdCriterio.Text;
                         if (tNumeroMinimoQualifiche.Text == "") tNumeroMinimoQualifiche.Text = "0";
-                        sql = "update gestgaredb.criterisquadre set N_Componenti = " + tNumeroComponenti.Text + " , Flag_Inferiore =  " + cbAccettaCategorieInferiori.IsChecked.ToString() + " , SoloCategorie = '" + (cbConsideraQualifica.Text == "" || cbConsideraQualifica.Text == "Si" ? "S" : "N") + "', TotMinimoQua = " + (tNumeroMinimoQualifiche.Text == "" ? "0" : tNumeroMinimoQualifiche.Text) + ", N_Jolly = 0, AccettaNumeroInferiore =  " + cbAccettaNumeroInferiore.IsChecked.ToString() + ", SoloQualifiche = " + cbAccettaQualificheInferiori.IsChecked.ToString() + ", Descrizione = '" + MainWindow._controller.Safe(tDescrizioneGruppoCriterio.Text) + "' where Anno = " + Anno + " and Gara = " + Gara + " and id = " + tIdCriterio.Text + " ";
-                        MainWindow._controller.EseguiQueryGenerica(sql);
-                        sql = "select ID from gestgaredb.criterisquadre where Anno = " + Anno + " and Gara = " + Gara + " and id = " + tIdCriterio.Text;
-                        idCriterio = MainWindow._controller.EseguiQuery(sql).Rows[0]["ID"].ToString().Trim();
+                        sql = "update gestgaredb.criterisquadre set N_Componenti = @p0 , Flag_Inferiore =  " + cbAccettaCategorieInferiori.IsChecked.ToString() + " , SoloCategorie = '" + (cbConsideraQualifica.Text == "" || cbConsideraQualifica.Text == "Si" ? "S" : "N") + "', TotMinimoQua = @p1, N_Jolly = 0, AccettaNumeroInferiore =  " + cbAccettaNumeroInferiore.IsChecked.ToString() + ", SoloQualifiche = " + cbAccettaQualificheInferiori.IsChecked.ToString() + ", Descrizione = @p2 where Anno = @p3 and Gara = @p4 and id = @p5 ";
+                        MainWindow._controller.Seleziona(sql, numero, Convert.ToInt32(tNumeroMinimoQualifiche.Text == "" ? "0" : tNumeroMinimoQualifiche.Text), tDescrizioneGruppoCriterio.Text, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterio.Text));
+                        sql = "select ID from gestgaredb.criterisquadre where Anno = @p0 and Gara = @p1 and id = @p2";
+                        idCriterio = MainWindow._controller.Seleziona(sql, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterio.Text)).Rows[0]["ID"].ToString().Trim();
                     }
                     else
                     {
-                        sql = "insert into gestgaredb.criterisquadre (Anno, Gara, N_Componenti, Flag_Inferiore, SoloCategorie, TotMinimoQua, N_Jolly, AccettaNumeroInferiore, SoloQualifiche, Descrizione) values (" + Anno + " , " + Gara + " , " + tNumeroComponenti.Text + " , " + cbAccettaCategorieInferiori.IsChecked.ToString() + " , '" + (cbConsideraQualifica.Text == "" || cbConsideraQualifica.Text == "Si" ? "S" : "N") + "' , " + (tNumeroMinimoQualifiche.Text == "" ? "0" : tNumeroMinimoQualifiche.Text) + ", 0," + cbAccettaNumeroInferiore.IsChecked.ToString() + ", " + cbAccettaQualificheInferiori.IsChecked.ToString() + ", '" + MainWindow._controller.Safe(tDescrizioneGruppoCriterio.Text) + "')";
-                        MainWindow._controller.EseguiQueryGenerica(sql);
+                        sql = "insert into gestgaredb.criterisquadre (Anno, Gara, N_Componenti, Flag_Inferiore, SoloCategorie, TotMinimoQua, N_Jolly, AccettaNumeroInferiore, SoloQualifiche, Descrizione) values (@p0 , @p1 , @p2 , " + cbAccettaCategorieInferiori.IsChecked.ToString() + " , '" + (cbConsideraQualifica.Text == "" || cbConsideraQualifica.Text == "Si" ? "S" : "N") + "' , @p3, 0," + cbAccettaNumeroInferiore.IsChecked.ToString() + ", " + cbAccettaQualificheInferiori.IsChecked.ToString() + ", @p4)";
+                        MainWindow._controller.Seleziona(sql, Convert.ToInt32(Anno), Convert.ToInt32(Gara), numero, Convert.ToInt32(tNumeroMinimoQualifiche.Text == "" ? "0" : tNumeroMinimoQualifiche.Text), tDescrizioneGruppoCriterio.Text);
                         DataTable dt = MainWindow._controller.EseguiQuery("select id from gestgaredb.criterisquadre order by id desc limit 0,1;");
                         idCriterio = dt.Rows[0][0].ToString().Trim();
                         tIdCriterio.Text = idCriterio;
@@ -54,25 +66,25 @@ namespace GestGareC_View
                     if (tDescrizioneCriterioSquadra.Text.Trim() != "")
                     {
                         int cont = 0;
-                        sql = "select * from gestgaredb.criteri_catqua_testata where IdCriterio = " + idCriterio + " order by IdCriterioTestata DESC limit 0,1";
-                        DataTable dt = MainWindow._controller.EseguiQuery(sql);
+                        sql = "select * from gestgaredb.criteri_catqua_testata where IdCriterio = @p0 order by IdCriterioTestata DESC limit 0,1";
+                        DataTable dt = MainWindow._controller.Seleziona(sql, Convert.ToInt32(idCriterio));
                         string CriterioTestata = "0";
                         if (dt.Rows.Count != 0)
                         {
                             CriterioTestata = (System.Convert.ToInt32(dt.Rows[0]["IdCriterioTestata"].ToString().Trim()) + 1).ToString().Trim();
                         }
-                        sql = "insert into gestgaredb.criteri_catqua_testata values (" + idCriterio + " , " + CriterioTestata + " , " + (tMinimoCriteri.Text == "" ? "0" : tMinimoCriteri.Text) + " , " + (tMassimoCriteri.Text == "" ? tNumeroComponenti.Text : tMassimoCriteri.Text) + " , '" + tDescrizioneCriterioSquadra.Text.Replace("'", "\\'") + "')";
-                        MainWindow._controller.EseguiQueryGenerica(sql);
+                        sql = "insert into gestgaredb.criteri_catqua_testata values (@p0 , @p1 , @p2 , @p3 , @p4)";
+                        MainWindow._controller.Seleziona(sql, Convert.ToInt32(idCriterio), Convert.ToInt32(CriterioTestata), Convert.ToInt32(tMinimoCriteri.Text == "" ? "0" : tMinimoCriteri.Text), Convert.ToInt32(tMassimoCriteri.Text == "" ? tNumeroComponenti.Text : tMassimoCriteri.Text), tDescrizioneCriterioSquadra.Text);
                         for (int t = 0; t < dtgruppicriteri.Rows.Count; t++)
                         {
-                            sql = "insert into gestgaredb.criteri_catqua_gruppi values (" + idCriterio + " , " + CriterioTestata + " ," + dtgruppicriteri.Rows[t][0].ToString() + ", " + (dtgruppicriteri.Rows[t][2].ToString() == "" ? "0" : dtgruppicriteri.Rows[t][2].ToString()) + ", " + (dtgruppicriteri.Rows[t][3].ToString() == "" ? tNumeroComponenti.Text : dtgruppicriteri.Rows[t][3].ToString()) + ")";
-                            MainWindow._controller.EseguiQueryGenerica(sql);
+                            sql = "insert into gestgaredb.criteri_catqua_gruppi values (@p0 , @p1 ,@p2, @p3, @p4)";
+                            MainWindow._controller.Seleziona(sql, Convert.ToInt32(idCriterio), Convert.ToInt32(CriterioTestata), Convert.ToInt32(dtgruppicriteri.Rows[t][0].ToString()), Convert.ToInt32(dtgruppicriteri.Rows[t][2].ToString() == "" ? "0" : dtgruppicriteri.Rows[t][2].ToString()), Convert.ToInt32(dtgruppicriteri.Rows[t][3].ToString() == "" ? tNumeroComponenti.Text : dtgruppicriteri.Rows[t][3].ToString()));
                             string[] s = dtgruppicriteri.Rows[t][1].ToString().Split('|');
                             for (int cont1 = 0; cont1 < s.Length - 1; cont1++)
                             {
                                 string[] z = s[cont1].Split(';');
-                                sql = "insert into gestgaredb.criteri_catqua_righe values (" + idCriterio + " , " + CriterioTestata + " , '" + z[0] + "', '" + z[1] + "', " + dtgruppicriteri.Rows[t][0].ToString() + ")";
-                                MainWindow._controller.EseguiQueryGenerica(sql);
+                                sql = "insert into gestgaredb.criteri_catqua_righe values (@p0 , @p1 , @p2, @p3, @p4)";
+                                MainWindow._controller.Seleziona(sql, Convert.ToInt32(idCriterio), Convert.ToInt32(CriterioTestata), z[0], z[1], Convert.ToInt32(dtgruppicriteri.Rows[t][0].ToString()));
                             }
                         }
                     }
@@ -91,13 +103,13 @@ namespace GestGareC_View
                 {
                     idCriterio = tIdCriterio.Text;
                     if (tNumeroMinimoQualifiche.Text == "") tNumeroMinimoQualifiche.Text = "0";
-                    sql = "update gestgaredb.criterisquadre set N_Componenti = " + tNumeroComponenti.Text + " , Flag_Inferiore =  " + cbAccettaCategorieInferiori.IsChecked.ToString() + " , SoloCategorie = '" + (cbConsideraQualifica.Text == "" || cbConsideraQualifica.Text == "Si" ? "S" : "N") + "', TotMinimoQua = " + (tNumeroMinimoQualifiche.Text == "" ? "0" : tNumeroMinimoQualifiche.Text) + ", N_Jolly = 0, AccettaNumeroInferiore =  " + cbAccettaNumeroInferiore.IsChecked.ToString() + ", Descrizione = '" + MainWindow._controller.Safe(tDescrizioneGruppoCriterio.Text) + "' where Anno = " + Anno + " and Gara = " + Gara + " and ID = " + idCriterio;
-                    MainWindow._controller.EseguiQueryGenerica(sql);
+                    sql = "update gestgaredb.criterisquadre set N_Componenti = @p0 , Flag_Inferiore =  " + cbAccettaCategorieInferiori.IsChecked.ToString() + " , SoloCategorie = '" + (cbConsideraQualifica.Text == "" || cbConsideraQualifica.Text == "Si" ? "S" : "N") + "', TotMinimoQua = @p1, N_Jolly = 0, AccettaNumeroInferiore =  " + cbAccettaNumeroInferiore.IsChecked.ToString() + ", Descrizione = @p2 where Anno = @p3 and Gara = @p4 and ID = @p5";
+                    MainWindow._controller.Seleziona(sql, Convert.ToInt32(tNumeroComponenti.Text), Convert.ToInt32(tNumeroMinimoQualifiche.Text == "" ? "0" : tNumeroMinimoQualifiche.Text), tDescrizioneGruppoCriterio.Text, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(idCriterio));
                 }
                 else
                 {
-                    sql = "insert into gestgaredb.criterisquadre (Anno, Gara, N_Componenti, Flag_Inferiore, SoloCategorie, TotMinimoQua, N_Jolly, AccettaNumeroInferiore) values (" + Anno + " , " + Gara + " , " + tNumeroComponenti.Text + " , " + cbAccettaCategorieInferiori.IsChecked.ToString() + " , '" + (cbConsideraQualifica.Text == "" || cbConsideraQualifica.Text == "Si" ? "S" : "N") + "' , " + (tNumeroMinimoQualifiche.Text == "" ? "0" : tNumeroMinimoQualifiche.Text) + ", 0," + cbAccettaNumeroInferiore.IsChecked.ToString() + ")";
-                    MainWindow._controller.EseguiQueryGenerica(sql);
+                    sql = "insert into gestgaredb.criterisquadre (Anno, Gara, N_Componenti, Flag_Inferiore, SoloCategorie, TotMinimoQua, N_Jolly, AccettaNumeroInferiore) values (@p0 , @p1 , @p2 , " + cbAccettaCategorieInferiori.IsChecked.ToString() + " , '" + (cbConsideraQualifica.Text == "" || cbConsideraQualifica.Text == "Si" ? "S" : "N") + "' , @p3, 0," + cbAccettaNumeroInferiore.IsChecked.ToString() + ")";
+                    MainWindow._controller.Seleziona(sql, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tNumeroComponenti.Text), Convert.ToInt32(tNumeroMinimoQualifiche.Text == "" ? "0" : tNumeroMinimoQualifiche.Text));
                     DataTable dt = MainWindow._controller.EseguiQuery("select id from gestgaredb.criterisquadre order by id desc limit 0,1;");
                     idCriterio = dt.Rows[0][0].ToString().Trim();
                     tIdCriterio.Text = idCriterio;
@@ -105,16 +117,16 @@ namespace GestGareC_View
                 if (tGruppoCriterio.Text != "")
                 {
                     sql = "update gestgaredb.criteri_catqua_testata set " +
-                        " Minimo =  " + (tMinimoCriteri.Text == "" ? "0" : tMinimoCriteri.Text) + " , " +
-                        " Massimo = " + (tMassimoCriteri.Text == "" ? tNumeroComponenti.Text : tMassimoCriteri.Text) + " , " +
-                        " Descrizione = '" + tDescrizioneCriterioSquadra.Text.Replace("'", "\\'") + "'" +
+                        " Minimo =  @p0 , " +
+                        " Massimo = @p1 , " +
+                        " Descrizione = @p2" +
                         " where " +
-                        " IdCriterio  =" + tIdCriterio.Text + " and IdCriterioTestata = " + tGruppoCriterio.Text;
-                    MainWindow._controller.EseguiQueryGenerica(sql);
-                    sql = "delete from gestgaredb.criteri_catqua_gruppi where IdCriterio = " + idCriterio + " and IDCriterioTestata =  " + tGruppoCriterio.Text;
-                    MainWindow._controller.EseguiQueryGenerica(sql);
-                    sql = "delete from gestgaredb.criteri_catqua_righe where IdCriterio = " + idCriterio + " and IDCriterioTestata =  " + tGruppoCriterio.Text;
-                    MainWindow._controller.EseguiQueryGenerica(sql);
+                        " IdCriterio  =@p3 and IdCriterioTestata = @p4";
+                    MainWindow._controller.Seleziona(sql, Convert.ToInt32(tMinimoCriteri.Text == "" ? "0" : tMinimoCriteri.Text), Convert.ToInt32(tMassimoCriteri.Text == "" ? tNumeroComponenti.Text : tMassimoCriteri.Text), tDescrizioneCriterioSquadra.Text, Convert.ToInt32(tIdCriterio.Text), Convert.ToInt32(tGruppoCriterio.Text));
+                    sql = "delete from gestgaredb.criteri_catqua_gruppi where IdCriterio = @p0 and IDCriterioTestata =  @p1";
+                    MainWindow._controller.Seleziona(sql, Convert.ToInt32(idCriterio), Convert.ToInt32(tGruppoCriterio.Text));
+                    sql = "delete from gestgaredb.criteri_catqua_righe where IdCriterio = @p0 and IDCriterioTestata =  @p1";
+                    MainWindow._controller.Seleziona(sql, Convert.ToInt32(idCriterio), Convert.ToInt32(tGruppoCriterio.Text));
 
 
 
@@ -123,18 +135,16 @@ namespace GestGareC_View
                     for (int i = 0; i < dtgruppicriteri.Rows.Count; i++)
                     {
 
-                        sql = "insert into gestgaredb.criteri_catqua_gruppi values (" + idCriterio + " , " + tGruppoCriterio.Text + " ," + dtgruppicriteri.Rows[i][0].ToString() + ", "
-                           + (dtgruppicriteri.Rows[i][2].ToString() == "" ? "0" : dtgruppicriteri.Rows[i][2].ToString()) + ", "
-                           + (dtgruppicriteri.Rows[i][3].ToString() == "" ? tNumeroComponenti.Text : dtgruppicriteri.Rows[i][3].ToString()) + ")";
+                        sql = "insert into gestgaredb.criteri_catqua_gruppi values (@p0 , @p1 ,@p2, @p3, @p4)";
 
-                        MainWindow._controller.EseguiQueryGenerica(sql);
+                        MainWindow._controller.Seleziona(sql, Convert.ToInt32(idCriterio), Convert.ToInt32(tGruppoCriterio.Text), Convert.ToInt32(dtgruppicriteri.Rows[i][0].ToString()), Convert.ToInt32(dtgruppicriteri.Rows[i][2].ToString() == "" ? "0" : dtgruppicriteri.Rows[i][2].ToString()), Convert.ToInt32(dtgruppicriteri.Rows[i][3].ToString() == "" ? tNumeroComponenti.Text : dtgruppicriteri.Rows[i][3].ToString()));
                         string[] s = dtgruppicriteri.Rows[i][1].ToString().Split('|');
                         for (int c = 0; c < s.Length - 1; c++)
                         {
                             string[] q;
                             q = s[c].Split(';');
-                            sql = "insert into gestgaredb.criteri_catqua_righe values (" + idCriterio + " , " + tGruppoCriterio.Text + " , '" + q[0] + "', '" + q[1] + "', " + dtgruppicriteri.Rows[i][0].ToString() + ")";
-                            MainWindow._controller.EseguiQueryGenerica(sql);
+                            sql = "insert into gestgaredb.criteri_catqua_righe values (@p0 , @p1 , @p2, @p3, @p4)";
+                            MainWindow._controller.Seleziona(sql, Convert.ToInt32(idCriterio), Convert.ToInt32(tGruppoCriterio.Text), q[0], q[1], Convert.ToInt32(dtgruppicriteri.Rows[i][0].ToString()));
                         }
                     }
                 }
