@@ -44,6 +44,8 @@ namespace GestGare.Tests
             controller.scrivi_conf("10.0.0.5", percorso + ".ini");
             var ini = new GestGareC_Model.IniFile(percorso + ".ini");
             Assert.Equal("10.0.0.5/gestgare", UserController.AES_Decrypt(ini.Read("IP", "Generale"), "AES_KEY_PLACEHOLDER") + "/" + UserController.AES_Decrypt(ini.Read("Utente", "Generale"), "AES_KEY_PLACEHOLDER"));
+            // the client sends the support mail with the same account
+            Assert.Equal("sender@mail.example", UserController.AES_Decrypt(ini.Read("Utente", "PostaAssistenza"), "AES_KEY_PLACEHOLDER"));
             foreach (string creato in Directory.GetFiles(Path.GetTempPath(), Path.GetFileName(percorso) + ".*")) File.Delete(creato);
         }
 
