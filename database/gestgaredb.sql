@@ -64,7 +64,7 @@ CREATE TABLE apposorteggio (
 
 CREATE TABLE batterie (
   ID int NOT NULL AUTO_INCREMENT,
-  idgara int DEFAULT NULL,
+  IdGara int DEFAULT NULL,
   Anno int DEFAULT 0,
   Gara int DEFAULT NULL,
   giorno int DEFAULT 0,
@@ -95,7 +95,7 @@ CREATE TABLE batterie (
 
 CREATE TABLE batterie_posizione (
   ID int NOT NULL AUTO_INCREMENT,
-  idBatteria int DEFAULT NULL,
+  IdBatteria int DEFAULT NULL,
   Posizione int DEFAULT 0,
   Progressivo int DEFAULT 0,
   reiscrizione int DEFAULT 0,
@@ -346,7 +346,7 @@ CREATE TABLE criteri_catqua_gruppi (
 
 -- positional insert of 5 values (ImportaIscrittiDaGestGare.xaml.cs)
 CREATE TABLE criteri_catqua_righe (
-  IdCriterio int DEFAULT 0,
+  IDCriterio int DEFAULT 0,
   IDCriterioTestata int DEFAULT NULL,
   Categoria varchar(10) DEFAULT NULL,
   Qualifica varchar(10) DEFAULT NULL,
@@ -363,7 +363,7 @@ CREATE TABLE criteri_catqua_testata (
 
 -- the flags are written as TRUE/FALSE and read back with Convert.ToBoolean (Programma.ScriviGara.cs, Programma.LeggiGara.cs)
 CREATE TABLE criterisquadre (
-  id int NOT NULL AUTO_INCREMENT,
+  Id int NOT NULL AUTO_INCREMENT,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
   N_Componenti int DEFAULT NULL,
@@ -374,18 +374,18 @@ CREATE TABLE criterisquadre (
   AccettaNumeroInferiore tinyint(1) DEFAULT 0,
   SoloQualifiche tinyint(1) DEFAULT 0,
   Descrizione varchar(100) DEFAULT NULL,
-  PRIMARY KEY (id)
+  PRIMARY KEY (Id)
 );
 
 CREATE TABLE criterisquadreprefissate (
-  id int NOT NULL AUTO_INCREMENT,
+  ID int NOT NULL AUTO_INCREMENT,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
   IDCriterio int DEFAULT NULL,
   N_Componenti int DEFAULT NULL,
   AccettaCategorieInferiori int DEFAULT NULL,
   Descrizione varchar(100) DEFAULT NULL,
-  PRIMARY KEY (id)
+  PRIMARY KEY (ID)
 );
 
 -- positional insert of 5 values (Programma.cs)
@@ -464,7 +464,7 @@ CREATE TABLE gruppi (
 );
 
 CREATE TABLE gruppi_catqua (
-  idgruppi int DEFAULT NULL,
+  IdGruppi int DEFAULT NULL,
   Categoria varchar(20) DEFAULT NULL,
   Qualifica varchar(20) DEFAULT NULL
 );
@@ -480,8 +480,8 @@ CREATE TABLE gruppi_id_fitav (
 CREATE TABLE gruppisquadre (
   id int NOT NULL AUTO_INCREMENT,
   idgara int DEFAULT NULL,
-  anno int DEFAULT NULL,
-  gara int DEFAULT NULL,
+  Anno int DEFAULT NULL,
+  Gara int DEFAULT NULL,
   pettorale_iniziale int DEFAULT NULL,
   gruppo int DEFAULT 0,
   squadra_iniziale int DEFAULT 0,
@@ -498,13 +498,13 @@ CREATE TABLE gruppisquadre_catqua (
 );
 
 CREATE TABLE gruppisquadre_dett (
-  IDGRUPPISQUADRE int DEFAULT NULL,
+  idGruppisquadre int DEFAULT NULL,
   N_Componenti int DEFAULT 0,
   N_SQUADRE int DEFAULT 0
 );
 
 CREATE TABLE gruppisquadre_giorni (
-  idgruppisquadre int DEFAULT NULL,
+  idGruppiSquadre int DEFAULT NULL,
   Giorno int DEFAULT NULL,
   Numero_Serie int DEFAULT NULL
 );
@@ -634,14 +634,14 @@ CREATE TABLE iscrizioni_cognome_nome (
 );
 
 CREATE TABLE iscrizioni_giorni (
-  Id int NOT NULL AUTO_INCREMENT,
+  id int NOT NULL AUTO_INCREMENT,
   idIscrizioni int DEFAULT NULL,
   Giorno int DEFAULT 0,
   N_Squadra int DEFAULT 0,
   N_Posizione int DEFAULT 0,
   Pettorale int DEFAULT 0,
   Specifica char(1) DEFAULT NULL,
-  PRIMARY KEY (Id)
+  PRIMARY KEY (id)
 );
 
 CREATE TABLE licenzaiol (
@@ -696,7 +696,7 @@ CREATE TABLE ordinetiro_squadre (
 );
 
 CREATE TABLE premi (
-  id int NOT NULL AUTO_INCREMENT,
+  Id int NOT NULL AUTO_INCREMENT,
   IdGara int DEFAULT NULL,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
@@ -717,7 +717,7 @@ CREATE TABLE premi (
   Giorno char(1) DEFAULT NULL,
   TipoFinale varchar(20) DEFAULT NULL,
   ClaSpe varchar(50) DEFAULT NULL,
-  PRIMARY KEY (id)
+  PRIMARY KEY (Id)
 );
 
 CREATE TABLE premi_catqua (
@@ -745,14 +745,14 @@ CREATE TABLE premi_serie (
 );
 
 CREATE TABLE priorita_campi (
-  IDGARA int DEFAULT NULL,
+  idGara int DEFAULT NULL,
   GRUPPO int DEFAULT NULL,
   SEQUENZA int DEFAULT NULL,
   Priorita int DEFAULT 0
 );
 
 CREATE TABLE programma (
-  id int NOT NULL AUTO_INCREMENT,
+  Id int NOT NULL AUTO_INCREMENT,
   Anno int DEFAULT 0,
   Gara int DEFAULT 0,
   GaraOK int DEFAULT 0,
@@ -864,7 +864,7 @@ CREATE TABLE programma (
   MakeaBreak int DEFAULT 0,
   Data_Ultimo_Agg date DEFAULT NULL,
   Ora_Ultimo_Agg varchar(8) DEFAULT NULL,
-  PRIMARY KEY (id)
+  PRIMARY KEY (Id)
 ) ENGINE=MyISAM;
 
 -- Programma.IscrizioniOnline saves the online set-up with on duplicate key: one row a competition
@@ -890,7 +890,7 @@ CREATE TABLE programma2 (
 );
 
 CREATE TABLE programma_campi (
-  idprogramma int DEFAULT NULL,
+  IdProgramma int DEFAULT NULL,
   Sequenza int DEFAULT NULL,
   Campo int DEFAULT 0,
   Priorita int DEFAULT NULL
@@ -907,7 +907,7 @@ CREATE TABLE programma_campi_orari (
 );
 
 CREATE TABLE programma_categorie (
-  idProgramma int DEFAULT NULL,
+  IdProgramma int DEFAULT NULL,
   Categoria varchar(20) DEFAULT NULL
 );
 
@@ -934,7 +934,7 @@ CREATE TABLE programma_giorni (
 );
 
 CREATE TABLE programma_qualifiche (
-  idprogramma int DEFAULT NULL,
+  IdProgramma int DEFAULT NULL,
   Qualifica varchar(20) DEFAULT NULL
 );
 
@@ -1039,13 +1039,13 @@ CREATE TABLE schemipedane (
 );
 
 CREATE TABLE seqimpostata (
-  id int NOT NULL AUTO_INCREMENT,
-  IdGara int DEFAULT NULL,
+  Id int NOT NULL AUTO_INCREMENT,
+  Idgara int DEFAULT NULL,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
   SequenzaCampiClass int DEFAULT 0,
   GruppiCampi int DEFAULT NULL,
-  PRIMARY KEY (id)
+  PRIMARY KEY (Id)
 );
 
 CREATE TABLE seqimpostata_sequenza (
@@ -1056,18 +1056,18 @@ CREATE TABLE seqimpostata_sequenza (
 );
 
 CREATE TABLE sequenzacampi (
-  id int NOT NULL AUTO_INCREMENT,
+  Id int NOT NULL AUTO_INCREMENT,
   Anno int DEFAULT NULL,
   Gara int DEFAULT NULL,
   N_Serie int DEFAULT NULL,
   Giorno int DEFAULT NULL,
   idGara int DEFAULT NULL,
   MatPom char(1) DEFAULT NULL,
-  PRIMARY KEY (id)
+  PRIMARY KEY (Id)
 );
 
 CREATE TABLE sequenzacampi_dett (
-  id_sequenzacampi int DEFAULT NULL,
+  Id_SequenzaCampi int DEFAULT NULL,
   Progressivo int DEFAULT NULL,
   Campo int DEFAULT NULL
 );
@@ -1174,9 +1174,9 @@ CREATE TABLE to_microplus (
 );
 
 CREATE TABLE tracking (
-  ANNO int DEFAULT NULL,
-  GARA int DEFAULT NULL,
-  IDGARA int DEFAULT NULL,
+  Anno int DEFAULT NULL,
+  Gara int DEFAULT NULL,
+  idGara int DEFAULT NULL,
   GIORNO int DEFAULT 0,
   COMPOSIZIONE_SQUADRE int DEFAULT 0,
   SORTEGGIO int DEFAULT 0,
