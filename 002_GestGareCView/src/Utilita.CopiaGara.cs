@@ -260,9 +260,7 @@ namespace GestGareC_View
                 ScriviTabellaXml(writer, dTable, "tracking", 2);
 
                 dTable = MainWindow._controller.EseguiQuery("Select * from gestgaredb.priorita_campi where idgara in (select id from programma where Anno = " + tAnno.Text + " and Gara = " + tGara.Text + ")");
-                // The element name given for priorita_campi is "gestgaredb", so the data appears
-                // under that name in the file.
-                ScriviTabellaXml(writer, dTable, "gestgaredb", 2);
+                ScriviTabellaXml(writer, dTable, "priorita_campi", 2);
                 writer.WriteEndElement();
 
 
