@@ -1194,7 +1194,7 @@ namespace GestGareC_View {
 								row1 = (DataRowView)odt.Items[cellaOrigineRow - Convert.ToInt32(rr) - 1];
 								var hh = row1.Row.ItemArray[cellaOrigineCol].ToString().Trim();
 
-								MainWindow.glo.gloS1 = (hh.Split(' '))[1];
+								MainWindow.glo.gloS1 = hh.Replace("Sq.", "").Trim();
 								MainWindow.glo.gloS2 = rr;
 								Close();
 								return;
