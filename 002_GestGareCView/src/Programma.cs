@@ -371,6 +371,17 @@ namespace GestGareC_View
                 System.Windows.MessageBox.Show("Descrizione obbligatoria!");
                 return false;
             }
+            // The numbers typed for the criterion and its groups go to the SQL as the ints their columns take: one that is not a whole number stops the save
+            bool numeriErrati = (tIdCriterioPrefissate.Text != "" && !int.TryParse(tIdCriterioPrefissate.Text, out _)) || (tGruppoCriterioPrefissate.Text != "" && !int.TryParse(tGruppoCriterioPrefissate.Text, out _));
+            for (int t = 0; t < dtgruppicriteriprefissate.Rows.Count; t++)
+            {
+                if ((dtgruppicriteriprefissate.Rows[t][2].ToString() != "" && !int.TryParse(dtgruppicriteriprefissate.Rows[t][2].ToString(), out _)) || (dtgruppicriteriprefissate.Rows[t][3].ToString() != "" && !int.TryParse(dtgruppicriteriprefissate.Rows[t][3].ToString(), out _))) numeriErrati = true;
+            }
+            if (numeriErrati)
+            {
+                System.Windows.MessageBox.Show("Valore numerico errato!");
+                return false;
+            }
 
             if (tGruppoCriterioPrefissate.Text == "") // Aggiungendo il gruppo    
             {
@@ -382,32 +393,31 @@ namespace GestGareC_View
                     if (tIdCriterioPrefissate.Text != "")
                     {
                         szIDCriterioPrefissato = tIdCriterioPrefissate.Text;
-                        szQuery = "update gestgaredb.criterisquadreprefissate set N_Componenti = " + tNumeroComponentiPrefissate.Text + ", AccettaCategorieInferiori = " +
-                            (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", Descrizione = '" +
-                            MainWindow._controller.Safe(tDescrizioneGruppoCriterioPrefissate.Text) + "' where Anno = " + Anno +
-                            " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text;
+                        szQuery = "update gestgaredb.criterisquadreprefissate set N_Componenti = @p0, AccettaCategorieInferiori = " +
+                            (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", Descrizione = @p1 where Anno = @p2" +
+                            " and Gara = @p3 and IDCriterio = @p4";
 
-                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+                        MainWindow._controller.Seleziona(szQuery, iNumComponenti, tDescrizioneGruppoCriterioPrefissate.Text, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text));
 
-                        szQuery = "select ID from gestgaredb.criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara +
-                             " and IDCriterio = " + tIdCriterioPrefissate.Text;
-                        szIDCriterioPrefissato = MainWindow._controller.EseguiQuery(szQuery).Rows[0]["ID"].ToString().Trim();
+                        szQuery = "select ID from gestgaredb.criterisquadreprefissate where  Anno = @p0 and Gara = @p1" +
+                             " and IDCriterio = @p2";
+                        szIDCriterioPrefissato = MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text)).Rows[0]["ID"].ToString().Trim();
 
                     }
                     else
                     {
                         szIDCriterioPrefissato = "0";
-                        szQuery = "Select IDCriterio from criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara + " order by IDCriterio desc limit 0,1";
-                        DataTable dtn = MainWindow._controller.EseguiQuery(szQuery);
+                        szQuery = "Select IDCriterio from criterisquadreprefissate where  Anno = @p0 and Gara = @p1 order by IDCriterio desc limit 0,1";
+                        DataTable dtn = MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara));
                         if (dtn.Rows.Count > 0)
                         {
                             szIDCriterioPrefissato = (Convert.ToInt32(dtn.Rows[0][0].ToString().Trim()) + 1).ToString().Trim();
                         }
 
                         szQuery = "insert into gestgaredb.criterisquadreprefissate (Anno, Gara, IDCriterio,N_Componenti, AccettaCategorieInferiori, Descrizione) values (" +
-                            Anno + " , " + Gara + " , " + szIDCriterioPrefissato + ", " + tNumeroComponentiPrefissate.Text +
-                            ", " + (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", '" + MainWindow._controller.Safe(tDescrizioneGruppoCriterioPrefissate.Text) + "' )";
-                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+                            "@p0 , @p1 , @p2, @p3" +
+                            ", " + (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", @p4 )";
+                        MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(szIDCriterioPrefissato), iNumComponenti, tDescrizioneGruppoCriterioPrefissate.Text);
 
                         DataTable dtgetidcriterio = MainWindow._controller.EseguiQuery("select id from gestgaredb.criterisquadreprefissate order by id desc limit 0,1;");
                         tIdCriterioPrefissate.Text = szIDCriterioPrefissato;
@@ -418,10 +428,10 @@ namespace GestGareC_View
                     if (tDescrizioneCriterioSquadraPrefissate.Text.Trim() != "")
                     {
                         szQuery = "select * from gestgaredb.criterisquadreprefissate_testata where IdCriterio = (Select ID from gestgaredb.criterisquadreprefissate " +
-                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
+                            " where Anno = @p0 and Gara = @p1 and IDCriterio = @p2" +
                             ") order by IDTestata DESC limit 0,1";
 
-                        DataTable dtTestata = MainWindow._controller.EseguiQuery(szQuery);
+                        DataTable dtTestata = MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text));
 
                         string IdTestata = "0";
 
@@ -431,18 +441,16 @@ namespace GestGareC_View
                         }
 
                         szQuery = "insert into gestgaredb.criterisquadreprefissate_testata values ( (Select ID from gestgaredb.criterisquadreprefissate " +
-                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text + ")  , " + IdTestata +
-                             " ,  '" + MainWindow._controller.Safe(tDescrizioneCriterioSquadraPrefissate.Text) + "')";
-                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+                            " where Anno = @p0 and Gara = @p1 and IDCriterio = @p2)  , @p3 ,  @p4)";
+                        MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text), Convert.ToInt32(IdTestata), tDescrizioneCriterioSquadraPrefissate.Text);
 
                         // Scrive le righe dei gruppi e dei gruppi categorie qualifiche con IDTestata = idtestata
                         for (int i = 0; i < dtgruppicriteriprefissate.Rows.Count; i++)
                         {
                             szQuery = "insert into gestgaredb.criterisquadreprefissate_gruppi values " +
-                            "((Select ID from gestgaredb.criterisquadreprefissate  where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
-                            ") , " + IdTestata + " ," + dtgruppicriteriprefissate.Rows[i][0].ToString() + ", " + (dtgruppicriteriprefissate.Rows[i][2].ToString() =="" ? "0" : dtgruppicriteriprefissate.Rows[i][2].ToString()) + 
-                            ", " + (dtgruppicriteriprefissate.Rows[i][3].ToString() == "" ? tNumeroComponentiPrefissate.Text : dtgruppicriteriprefissate.Rows[i][3].ToString()) + ")";
-                                MainWindow._controller.EseguiQueryGenerica(szQuery);
+                            "((Select ID from gestgaredb.criterisquadreprefissate  where Anno = @p0 and Gara = @p1 and IDCriterio = @p2" +
+                            ") , @p3 ,@p4, @p5, @p6)";
+                                MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text), Convert.ToInt32(IdTestata), Convert.ToInt32(dtgruppicriteriprefissate.Rows[i][0].ToString()), Convert.ToInt32(dtgruppicriteriprefissate.Rows[i][2].ToString() =="" ? "0" : dtgruppicriteriprefissate.Rows[i][2].ToString()), Convert.ToInt32(dtgruppicriteriprefissate.Rows[i][3].ToString() == "" ? tNumeroComponentiPrefissate.Text : dtgruppicriteriprefissate.Rows[i][3].ToString()));
 
 
                             string[] arrcq = dtgruppicriteriprefissate.Rows[i][1].ToString().Split('|');
@@ -451,9 +459,9 @@ namespace GestGareC_View
                             {
                                 string[] arrcq2 = arrcq[k].Split(';');
                                 szQuery = "insert into gestgaredb.criterisquadreprefissate_catqua values " +
-                                "((Select ID from gestgaredb.criterisquadreprefissate  where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
-                                    ") , " + IdTestata + ", " + dtgruppicriteriprefissate.Rows[i][0].ToString() + " , '" + MainWindow._controller.Safe(arrcq2[0]) + "', '" + MainWindow._controller.Safe(arrcq2[1]) + "')";
-                                MainWindow._controller.EseguiQueryGenerica(szQuery);
+                                "((Select ID from gestgaredb.criterisquadreprefissate  where Anno = @p0 and Gara = @p1 and IDCriterio = @p2" +
+                                    ") , @p3, @p4 , @p5, @p6)";
+                                MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text), Convert.ToInt32(IdTestata), Convert.ToInt32(dtgruppicriteriprefissate.Rows[i][0].ToString()), arrcq2[0], arrcq2[1]);
 
                             }
                         }
@@ -481,32 +489,31 @@ namespace GestGareC_View
                     if (tIdCriterioPrefissate.Text != "")
                     {
                         idIDCriterioPrefissato = tIdCriterioPrefissate.Text;
-                        szQuery = "update gestgaredb.criterisquadreprefissate set N_Componenti = " + tNumeroComponentiPrefissate.Text + "  , AccettaCategorieInferiori = " +
-                            (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", Descrizione = '" +
-                            MainWindow._controller.Safe(tDescrizioneGruppoCriterioPrefissate.Text) + "'  where Anno = " + Anno +
-                            " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text;
+                        szQuery = "update gestgaredb.criterisquadreprefissate set N_Componenti = @p0  , AccettaCategorieInferiori = " +
+                            (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + ", Descrizione = @p1  where Anno = @p2" +
+                            " and Gara = @p3 and IDCriterio = @p4";
 
-                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+                        MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(tNumeroComponentiPrefissate.Text), tDescrizioneGruppoCriterioPrefissate.Text, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text));
 
-                        szQuery = "select ID from gestgaredb.criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara +
-                             " and IDCriterio = " + tIdCriterioPrefissate.Text;
-                        idIDCriterioPrefissato = MainWindow._controller.EseguiQuery(szQuery).Rows[0]["ID"].ToString().Trim();
+                        szQuery = "select ID from gestgaredb.criterisquadreprefissate where  Anno = @p0 and Gara = @p1" +
+                             " and IDCriterio = @p2";
+                        idIDCriterioPrefissato = MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text)).Rows[0]["ID"].ToString().Trim();
 
                     }
                     else
                     {
 
                         string szIDCriterio = "0";
-                        DataTable dtn = MainWindow._controller.EseguiQuery("Select IDCriterio from gestgaredb.criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara + " order by IDCriterio desc limit 0,1");
+                        DataTable dtn = MainWindow._controller.Seleziona("Select IDCriterio from gestgaredb.criterisquadreprefissate where  Anno = @p0 and Gara = @p1 order by IDCriterio desc limit 0,1", Convert.ToInt32(Anno), Convert.ToInt32(Gara));
                         if (dtn.Rows.Count > 0) szIDCriterio = (Convert.ToInt32(dtn.Rows[0][0].ToString().Trim()) + 1).ToString().Trim();
 
                         szQuery = "insert into gestgaredb.criterisquadreprefissate (Anno, Gara, IDCriterio,N_Componenti, AccettaCategorieInferiori) values (" +
-                            Anno + " , " + Gara + " , " + szIDCriterio + ", " + tNumeroComponentiPrefissate.Text +
+                            "@p0 , @p1 , @p2, @p3" +
                             ", " + (cbAccettaCategorieInferioriPrefissate.IsChecked == true ? "1" : "0") + " )";
-                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+                        MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(szIDCriterio), Convert.ToInt32(tNumeroComponentiPrefissate.Text));
 
                         // Ritorno l'idcriterio appena inserito
-                        DataTable dtgetidcriterio = MainWindow._controller.EseguiQuery("select ID from gestgaredb.criterisquadreprefissate where  Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + szIDCriterio);
+                        DataTable dtgetidcriterio = MainWindow._controller.Seleziona("select ID from gestgaredb.criterisquadreprefissate where  Anno = @p0 and Gara = @p1 and IDCriterio = @p2", Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(szIDCriterio));
                         idIDCriterioPrefissato = dtgetidcriterio.Rows[0][0].ToString().Trim();
 
                         tIdCriterioPrefissate.Text = szIDCriterio;
@@ -515,38 +522,34 @@ namespace GestGareC_View
                     // Scrive la testata per testata in criterisquadreprefissate_testata
                     if (tGruppoCriterioPrefissate.Text != "") // devo modificare
                     {
-                        szQuery = "update gestgaredb.criterisquadreprefissate_testata set   Descrizione = '" +
-                            MainWindow._controller.Safe(tDescrizioneCriterioSquadraPrefissate.Text) +
-                            "' where IDCriterio = (Select ID from gestgaredb.criterisquadreprefissate " +
-                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
-                            ") and IDTestata = " + tGruppoCriterioPrefissate.Text;
+                        szQuery = "update gestgaredb.criterisquadreprefissate_testata set   Descrizione = @p0" +
+                            " where IDCriterio = (Select ID from gestgaredb.criterisquadreprefissate " +
+                            " where Anno = @p1 and Gara = @p2 and IDCriterio = @p3" +
+                            ") and IDTestata = @p4";
                             
-                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+                        MainWindow._controller.Seleziona(szQuery, tDescrizioneCriterioSquadraPrefissate.Text, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text), Convert.ToInt32(tGruppoCriterioPrefissate.Text));
 
 
                         szQuery = "delete from gestgaredb.criterisquadreprefissate_gruppi where IdCriterio =(Select ID from gestgaredb.criterisquadreprefissate " +
-                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
-                            ") and IDTestata =  " + tGruppoCriterioPrefissate.Text;
+                            " where Anno = @p0 and Gara = @p1 and IDCriterio = @p2" +
+                            ") and IDTestata =  @p3";
 
-                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+                        MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text), Convert.ToInt32(tGruppoCriterioPrefissate.Text));
 
 
                         szQuery = "delete from gestgaredb.criterisquadreprefissate_catqua where IdCriterio = (Select ID from gestgaredb.criterisquadreprefissate " +
-                            " where Anno = " + Anno + " and Gara = " + Gara + " and IDCriterio = " + tIdCriterioPrefissate.Text +
-                            ") and IDTestata =  " + tGruppoCriterioPrefissate.Text;
+                            " where Anno = @p0 and Gara = @p1 and IDCriterio = @p2" +
+                            ") and IDTestata =  @p3";
 
-                        MainWindow._controller.EseguiQueryGenerica(szQuery);
+                        MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(Anno), Convert.ToInt32(Gara), Convert.ToInt32(tIdCriterioPrefissate.Text), Convert.ToInt32(tGruppoCriterioPrefissate.Text));
 
 
                         // Scrive le righe dei gruppi e dei gruppi categorie qualifiche con IDTestata = idtestata
                         for (int i = 0; i < dtgruppicriteriprefissate.Rows.Count; i++)
                         {
                             szQuery = "insert into gestgaredb.criterisquadreprefissate_gruppi values " +
-                            "(" + idIDCriterioPrefissato + " , " + tGruppoCriterioPrefissate.Text +
-                            " ," + dtgruppicriteriprefissate.Rows[i][0].ToString() + 
-                            ", " + (dtgruppicriteriprefissate.Rows[i][2].ToString() == "" ? "0" : dtgruppicriteriprefissate.Rows[i][2].ToString()) +
-                            ", " + (dtgruppicriteriprefissate.Rows[i][3].ToString() == "" ? tNumeroComponentiPrefissate.Text : dtgruppicriteriprefissate.Rows[i][3].ToString()) + ")";
-                            MainWindow._controller.EseguiQueryGenerica(szQuery);
+                            "(@p0 , @p1 ,@p2, @p3, @p4)";
+                            MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(idIDCriterioPrefissato), Convert.ToInt32(tGruppoCriterioPrefissate.Text), Convert.ToInt32(dtgruppicriteriprefissate.Rows[i][0].ToString()), Convert.ToInt32(dtgruppicriteriprefissate.Rows[i][2].ToString() == "" ? "0" : dtgruppicriteriprefissate.Rows[i][2].ToString()), Convert.ToInt32(dtgruppicriteriprefissate.Rows[i][3].ToString() == "" ? tNumeroComponentiPrefissate.Text : dtgruppicriteriprefissate.Rows[i][3].ToString()));
 
 
                             string[] arrcq = dtgruppicriteriprefissate.Rows[i][1].ToString().Split('|');
@@ -555,9 +558,8 @@ namespace GestGareC_View
                             {
                                 string[] arrcq2 = arrcq[k].Split(';');
                                 szQuery = "insert into gestgaredb.criterisquadreprefissate_catqua values " +
-                                 "(" + idIDCriterioPrefissato + " , " + tGruppoCriterioPrefissate.Text + 
-                                 ", " + dtgruppicriteriprefissate.Rows[i][0].ToString() + " , '" + MainWindow._controller.Safe(arrcq2[0]) + "', '" + MainWindow._controller.Safe(arrcq2[1]) + "')";
-                                MainWindow._controller.EseguiQueryGenerica(szQuery);
+                                 "(@p0 , @p1, @p2 , @p3, @p4)";
+                                MainWindow._controller.Seleziona(szQuery, Convert.ToInt32(idIDCriterioPrefissato), Convert.ToInt32(tGruppoCriterioPrefissate.Text), Convert.ToInt32(dtgruppicriteriprefissate.Rows[i][0].ToString()), arrcq2[0], arrcq2[1]);
 
                             }
                         }
