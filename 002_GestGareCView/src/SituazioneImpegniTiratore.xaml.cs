@@ -133,7 +133,7 @@ namespace GestGareC_View
                 // The stored day number (0-based) is the date's place among the dates of cGiorno
                 // (see leggigiorni), while iscrizioni_giorni.Giorno is 1-based, hence the
                 // (giornoisc + 1) = Giorno join.
-                string query = "Select * from gestgaredb.gruppisquadre where Isc2Giorno = " + Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + " and Anno = " + MainWindow.glo.anno + " and Gara = " + MainWindow.glo.gara + " order by squadra_iniziale";
+                string query = "Select * from gestgaredb.gruppisquadre where Isc2Giorno = " + GiornoSelezionato() + " and Anno = " + MainWindow.glo.anno + " and Gara = " + MainWindow.glo.gara + " order by squadra_iniziale";
                 DataTable dt = MainWindow._controller.EseguiQuery(query);
                 if (dt.Rows.Count == 0) return;
                 // Squads for the day are numbered consecutively starting from the first group's
@@ -221,7 +221,7 @@ namespace GestGareC_View
                 double nGruppi = (double)(idsquadra - Convert.ToInt32(dt.Rows[0]["squadra_iniziale"].ToString().Trim())) / (double)dt_campi.Rows.Count;
                 int gruppisquadre = (int)Math.Ceiling(nGruppi);
                 int sq = Convert.ToInt32(dt.Rows[0]["squadra_iniziale"].ToString().Trim());
-                sql = "SELECT Progressivo, Reiscrizione, Cognome_Nome 'Nominativo', Tessera,Categoria, Qualifica, N_Squadra 'Sq',N_Posizione 'Pos',Pettorale 'Pet' \r\n                FROM gestgaredb.iscrizioni a, gestgaredb.iscrizioni_giorni b where anno = " + MainWindow.glo.anno + " and gara =  " + MainWindow.glo.gara + " and a.id = b.idIscrizioni and a.impegnoManuale = 1 and GiornoIsc = " + Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + " and (giornoisc + 1) = Giorno ";
+                sql = "SELECT Progressivo, Reiscrizione, Cognome_Nome 'Nominativo', Tessera,Categoria, Qualifica, N_Squadra 'Sq',N_Posizione 'Pos',Pettorale 'Pet' \r\n                FROM gestgaredb.iscrizioni a, gestgaredb.iscrizioni_giorni b where anno = " + MainWindow.glo.anno + " and gara =  " + MainWindow.glo.gara + " and a.id = b.idIscrizioni and a.impegnoManuale = 1 and GiornoIsc = " + GiornoSelezionato() + " and (giornoisc + 1) = Giorno ";
                 DataTable dt_iscrizioni = MainWindow._controller.EseguiQuery(sql);
 
                 // Crea i gruppi di righe e vi dispone le squadre per campo
@@ -261,7 +261,7 @@ namespace GestGareC_View
                         griglia.Rows[giomro][6 * i + 2] = "C/Q";
                         griglia.Rows[giomro][6 * i + 3] = "Pett";
                         griglia.Rows[giomro][6 * i + 4] = MatPom;
-                        griglia.Rows[giomro][6 * i + 5] = "G." + (Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + 1).ToString().Trim();
+                        griglia.Rows[giomro][6 * i + 5] = "G." + (GiornoSelezionato() + 1).ToString().Trim();
 
                         // Aggiorna componenti
                         int newcomponenti = 0;
@@ -311,10 +311,16 @@ namespace GestGareC_View
             }
         }
 
+        // The selected date's day (0-based): with scorrere 1 the first entry is "Tutti i giorni", which reads as the first day.
+        private int GiornoSelezionato()
+        {
+            return Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0);
+        }
+
         private void popolatiratori()
         {
             cbTiratori.Items.Clear();
-            string sql = "SELECT Progressivo, Reiscrizione, Cognome_Nome 'Nominativo', Tessera,Categoria, Qualifica, N_Squadra 'Sq',N_Posizione 'Pos',Pettorale 'Pet' \r\n            FROM gestgaredb.iscrizioni a, gestgaredb.iscrizioni_giorni b where anno = " + MainWindow.glo.anno + " and gara =  " + MainWindow.glo.gara + " and a.id = b.idIscrizioni and a.impegnoManuale = 0  and GiornoIsc = " + Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + " and (giornoisc + 1) = Giorno order by Cognome_Nome";
+            string sql = "SELECT Progressivo, Reiscrizione, Cognome_Nome 'Nominativo', Tessera,Categoria, Qualifica, N_Squadra 'Sq',N_Posizione 'Pos',Pettorale 'Pet' \r\n            FROM gestgaredb.iscrizioni a, gestgaredb.iscrizioni_giorni b where anno = " + MainWindow.glo.anno + " and gara =  " + MainWindow.glo.gara + " and a.id = b.idIscrizioni and a.impegnoManuale = 0  and GiornoIsc = " + GiornoSelezionato() + " and (giornoisc + 1) = Giorno order by Cognome_Nome";
             DataTable dt_iscrizioni = MainWindow._controller.EseguiQuery(sql);
             for (int z = 0; z < dt_iscrizioni.Rows.Count; z++)
             {
@@ -344,8 +350,7 @@ namespace GestGareC_View
             if (tbgiorni.Rows.Count > 0)
             {
                 // When scorrere is 1 an extra first entry "Tutti i giorni" is added, shifting
-                // every date one index. The grid queries take SelectedIndex less scorrere as the
-                // day, and the all-days entry reads as the first day.
+                // every date one index; the grid queries take the day from GiornoSelezionato().
                 if (MainWindow.glo.scorrere == 1)
                 {
                     this.cGiorno.Items.Add("Tutti i giorni");
@@ -526,7 +531,7 @@ namespace GestGareC_View
                             // squad: squad 3, position 2 gives (3-1)*6+2 = 14. The same formula is
                             // used when moving a shooter, so the two must stay in step.
                             int newpet = (Convert.ToInt32(squadra) - 1) * 6 + posint;
-                            sql1 = $"update gestgaredb.iscrizioni_giorni set N_Squadra = {squadra}, N_Posizione = {posint.ToString()} , Pettorale = {newpet.ToString()}  where IdIscrizioni = {iscrizioni.Rows[0][0].ToString().Trim()} and Giorno = {(Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + 1).ToString()}";
+                            sql1 = $"update gestgaredb.iscrizioni_giorni set N_Squadra = {squadra}, N_Posizione = {posint.ToString()} , Pettorale = {newpet.ToString()}  where IdIscrizioni = {iscrizioni.Rows[0][0].ToString().Trim()} and Giorno = {(GiornoSelezionato() + 1).ToString()}";
                             MainWindow._controller.EseguiQueryGenerica(sql1);
 
                             // Marking the entry as manually placed moves it from the combo list
@@ -587,14 +592,14 @@ namespace GestGareC_View
                         // The moving shooter is found again by squad and position from
                         // tiratoreselezionato, not by id, so the grid must not have changed since
                         // the selection. The lookup is limited to the selected day.
-                        string sql1 = $@"select id from gestgaredb.iscrizioni a where anno = {MainWindow.glo.anno} and Gara = {MainWindow.glo.gara} and  id in (select idiscrizioni from gestgaredb.iscrizioni_giorni b where N_Squadra = {parts[0]} and N_Posizione = {parts[1]} and b.Giorno = {(Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + 1).ToString()} and a.id = b.idiscrizioni)";
+                        string sql1 = $@"select id from gestgaredb.iscrizioni a where anno = {MainWindow.glo.anno} and Gara = {MainWindow.glo.gara} and  id in (select idiscrizioni from gestgaredb.iscrizioni_giorni b where N_Squadra = {parts[0]} and N_Posizione = {parts[1]} and b.Giorno = {(GiornoSelezionato() + 1).ToString()} and a.id = b.idiscrizioni)";
                         DataTable iscrizioni = MainWindow._controller.EseguiQuery(sql1);
                         if (iscrizioni.Rows.Count > 0)
                         {
                             // Same six-per-squad bib formula as the placement branch: squad 1,
                             // position 4 gives bib 4.
                             int newpet = (Convert.ToInt32(squadra) - 1) * 6 + posint;
-                            sql1 = $"update gestgaredb.iscrizioni_giorni set N_Squadra = {squadra}, N_Posizione = {posint.ToString()} , Pettorale = {newpet.ToString()} where IdIscrizioni = {iscrizioni.Rows[0][0].ToString().Trim()} and Giorno = {(Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + 1).ToString()}";
+                            sql1 = $"update gestgaredb.iscrizioni_giorni set N_Squadra = {squadra}, N_Posizione = {posint.ToString()} , Pettorale = {newpet.ToString()} where IdIscrizioni = {iscrizioni.Rows[0][0].ToString().Trim()} and Giorno = {(GiornoSelezionato() + 1).ToString()}";
                             MainWindow._controller.EseguiQueryGenerica(sql1);
                             sql1 = $"update gestgaredb.iscrizioni set ImpegnoManuale = 1 where Id = {iscrizioni.Rows[0][0].ToString().Trim()}";
                             MainWindow._controller.EseguiQueryGenerica(sql1);
@@ -698,13 +703,13 @@ namespace GestGareC_View
             string[] parts = this.tiratoreselezionato.Split('-');
             MessageBoxResult res = MessageBox.Show("Confermi l'annullamento dell'impegno del " + this.tStatus.Text +"?", "Conferma", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (res == MessageBoxResult.No) return;
-            string sql1 = $@"select id from gestgaredb.iscrizioni a where anno = {MainWindow.glo.anno} and Gara = {MainWindow.glo.gara} and  id in (select idiscrizioni from gestgaredb.iscrizioni_giorni b where N_Squadra = {parts[0]} and N_Posizione = {parts[1]} and b.Giorno = {(Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + 1).ToString()} and a.id = b.idiscrizioni)";
+            string sql1 = $@"select id from gestgaredb.iscrizioni a where anno = {MainWindow.glo.anno} and Gara = {MainWindow.glo.gara} and  id in (select idiscrizioni from gestgaredb.iscrizioni_giorni b where N_Squadra = {parts[0]} and N_Posizione = {parts[1]} and b.Giorno = {(GiornoSelezionato() + 1).ToString()} and a.id = b.idiscrizioni)";
             DataTable iscrizioni = MainWindow._controller.EseguiQuery(sql1);
             if (iscrizioni.Rows.Count > 0)
             {
                 // Unassigning zeroes squad, position and bib for this day only, then clears the
                 // manual flag so the shooter goes back into the combo list.
-                sql1 = $"update gestgaredb.iscrizioni_giorni set N_Squadra = 0, N_Posizione = 0 , Pettorale = 0 where IdIscrizioni = {iscrizioni.Rows[0][0].ToString().Trim()} and Giorno = {(Math.Max(this.cGiorno.SelectedIndex - MainWindow.glo.scorrere, 0) + 1).ToString()}";
+                sql1 = $"update gestgaredb.iscrizioni_giorni set N_Squadra = 0, N_Posizione = 0 , Pettorale = 0 where IdIscrizioni = {iscrizioni.Rows[0][0].ToString().Trim()} and Giorno = {(GiornoSelezionato() + 1).ToString()}";
                 MainWindow._controller.EseguiQueryGenerica(sql1);
                 sql1 = $"update gestgaredb.iscrizioni set ImpegnoManuale = 0 where Id = {iscrizioni.Rows[0][0].ToString().Trim()}";
                 MainWindow._controller.EseguiQueryGenerica(sql1);
