@@ -481,6 +481,11 @@ namespace GestGareC_View
 
             sql = @"Select CompetitionCode from gestgaredb.programma2 where Anno = " + MainWindow.glo.anno + " and Gara = " + MainWindow.glo.gara + " ";
             DataTable datiGara2 = MainWindow._controller.EseguiQuery(sql);
+            if (datiGara2.Rows.Count == 0)
+            {
+                System.Windows.MessageBox.Show("Codice gara non inserito");
+                return;
+            }
 
             Root classifiche = new Root
             {
