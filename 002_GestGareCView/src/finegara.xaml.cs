@@ -667,8 +667,17 @@ namespace GestGareC_View
                     {
                         client1.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", modelliSerie.Token);
                         var contentCla = new StringContent(payload, Encoding.UTF8, "application/json");
-                        HttpResponseMessage response1 = await client1.PostAsync(url, contentCla);
-                        string result1 = await response1.Content.ReadAsStringAsync();
+                        string result1 = "";
+                        try
+                        {
+                            HttpResponseMessage response1 = await client1.PostAsync(url, contentCla);
+                            result1 = await response1.Content.ReadAsStringAsync();
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Windows.MessageBox.Show(ex.Message);
+                            return;
+                        }
                         MainWindow._controller.WriteToFile(result1);
                     }
 
