@@ -926,7 +926,8 @@ namespace GestGareC_View
                     }
                     catch (Exception ex)
                     {
-                        Console.Write(ex.Message);
+                        System.Windows.MessageBox.Show(ex.Message);
+                        return;
                     }
 
                     System.Windows.MessageBox.Show("Elaborazione completata");
