@@ -409,7 +409,7 @@ namespace GestGareC_View
         }
         private void CercaPremiPagati()
         {
-            string query = "select a.Anno, a.Progressivo,a.Tipo, a.Cognome, a.Nome, a.Tessera, c.Imponibile, c.Imposta, c.Reintegro,c.Importo, c.Annullato, date_format(b.DataPagamento, '%d/%m/%Y') 'Data Pagamento'\r\n                from gestgaredb.ricevutepremi a, gestpremi.premi b, gestpremi.movimenti c where\r\n                a.Anno = b.Anno and a.Progressivo = b.Progressivo and a.Tipo = a.Tipo and\r\n                c.Anno = b.Anno and c.Progressivo = b.Progressivo and c.Tipo = a.Tipo ";
+            string query = "select a.Anno, a.Progressivo,a.Tipo, a.Cognome, a.Nome, a.Tessera, c.Imponibile, c.Imposta, c.Reintegro,c.Importo, c.Annullato, date_format(b.DataPagamento, '%d/%m/%Y') 'Data Pagamento'\r\n                from gestgaredb.ricevutepremi a, gestpremi.premi b, gestpremi.movimenti c where\r\n                a.Anno = b.Anno and a.Progressivo = b.Progressivo and a.Tipo = b.Tipo and\r\n                c.Anno = b.Anno and c.Progressivo = b.Progressivo and c.Tipo = a.Tipo ";
             if (DalPagamento.Text != "")
             {
                 DateTime data = DalPagamento.SelectedDate.Value;
@@ -428,7 +428,7 @@ namespace GestGareC_View
             dgPremiPagati.ItemsSource = database.DefaultView;
 
             //calcolo il totale
-            query = "select sum(c.Importo)\r\n                from gestgaredb.ricevutepremi a, gestpremi.premi b, gestpremi.movimenti c where\r\n                a.Anno = b.Anno and a.Progressivo = b.Progressivo and a.Tipo = a.Tipo and\r\n                c.Anno = b.Anno and c.Progressivo = b.Progressivo and c.Tipo = a.Tipo ";
+            query = "select sum(c.Importo)\r\n                from gestgaredb.ricevutepremi a, gestpremi.premi b, gestpremi.movimenti c where\r\n                a.Anno = b.Anno and a.Progressivo = b.Progressivo and a.Tipo = b.Tipo and\r\n                c.Anno = b.Anno and c.Progressivo = b.Progressivo and c.Tipo = a.Tipo ";
             if (DalPagamento.Text != "")
             {
                 DateTime data = DalPagamento.SelectedDate.Value;
@@ -544,7 +544,7 @@ namespace GestGareC_View
         private void bStampaPremiPagati_Click(object sender, RoutedEventArgs e)
         {
             string tipoStampa = MainWindow.glo.tipoStampa;
-            string query = "select a.Anno, a.Gara,a.Progressivo, CONCAT(a.Cognome, ' ', a.Nome), c.Imponibile, \r\n                c.Imposta, c.Reintegro,c.Importo, date_format(b.DataPagamento, '%d/%m/%Y') 'Data Pagamento'\r\n                from gestgaredb.ricevutepremi a, gestpremi.premi b, gestpremi.movimenti c where\r\n                a.Anno = b.Anno and a.Progressivo = b.Progressivo and a.Tipo = a.Tipo and\r\n                c.Anno = b.Anno and c.Progressivo = b.Progressivo and c.Tipo = a.Tipo and c.Annullato = 'N' ";
+            string query = "select a.Anno, a.Gara,a.Progressivo, CONCAT(a.Cognome, ' ', a.Nome), c.Imponibile, \r\n                c.Imposta, c.Reintegro,c.Importo, date_format(b.DataPagamento, '%d/%m/%Y') 'Data Pagamento'\r\n                from gestgaredb.ricevutepremi a, gestpremi.premi b, gestpremi.movimenti c where\r\n                a.Anno = b.Anno and a.Progressivo = b.Progressivo and a.Tipo = b.Tipo and\r\n                c.Anno = b.Anno and c.Progressivo = b.Progressivo and c.Tipo = a.Tipo and c.Annullato = 'N' ";
             if (DalPagamento.Text != "")
             {
                 DateTime dal = DalPagamento.SelectedDate.Value;
