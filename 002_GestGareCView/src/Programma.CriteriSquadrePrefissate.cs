@@ -572,10 +572,10 @@ namespace GestGareC_View
             DataTable dt = MainWindow._controller.EseguiQuery(query);
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                query = "Select Orario from gestgaredb.batterieonline where DataCorr = '" + dt.Rows[i]["Data"].ToString().Trim() + "' and Gruppo = " + dt.Rows[i]["Gruppo"].ToString().Trim() + " order by Orario DESC limit 0,1";
-                DataTable dt1 = MainWindow._controller.EseguiQuery(query);
-                query = "Select Orario from gestgaredb.batterieonline where DataCorr = '" + dt.Rows[i]["Data"].ToString().Trim() + "' and Gruppo = " + dt.Rows[i]["Gruppo"].ToString().Trim() + " order by Orario limit 0,1";
-                DataTable dt2 = MainWindow._controller.EseguiQuery(query);
+                query = "Select Orario from gestgaredb.batterieonline where anno = @p0 and Gara = @p1 and DataCorr = '" + dt.Rows[i]["Data"].ToString().Trim() + "' and Gruppo = " + dt.Rows[i]["Gruppo"].ToString().Trim() + " order by Orario DESC limit 0,1";
+                DataTable dt1 = MainWindow._controller.Seleziona(query, MainWindow.glo.anno, MainWindow.glo.gara);
+                query = "Select Orario from gestgaredb.batterieonline where anno = @p0 and Gara = @p1 and DataCorr = '" + dt.Rows[i]["Data"].ToString().Trim() + "' and Gruppo = " + dt.Rows[i]["Gruppo"].ToString().Trim() + " order by Orario limit 0,1";
+                DataTable dt2 = MainWindow._controller.Seleziona(query, MainWindow.glo.anno, MainWindow.glo.gara);
 
                 DataRow row1 = dtSequenzeIOL.NewRow();
                 for (int i1 = 0; i1 < dt.Columns.Count; i1++)
@@ -611,10 +611,10 @@ namespace GestGareC_View
                 }
                 dtSviluppoIOL.Rows.Add(row2);
             }
-            query = "Select Orario from gestgaredb.batterieonline where DataCorr = '" + cGiorno.Items[cGiorno.SelectedIndex]?.ToString() + "'  order by Orario DESC limit 0,1";
-            DataTable dt4 = MainWindow._controller.EseguiQuery(query);
-            query = "Select Orario from gestgaredb.batterieonline where DataCorr = '" + cGiorno.Items[cGiorno.SelectedIndex]?.ToString() + "'  order by Orario limit 0,1";
-            DataTable dt5 = MainWindow._controller.EseguiQuery(query);
+            query = "Select Orario from gestgaredb.batterieonline where anno = @p0 and Gara = @p1 and DataCorr = '" + cGiorno.Items[cGiorno.SelectedIndex]?.ToString() + "'  order by Orario DESC limit 0,1";
+            DataTable dt4 = MainWindow._controller.Seleziona(query, MainWindow.glo.anno, MainWindow.glo.gara);
+            query = "Select Orario from gestgaredb.batterieonline where anno = @p0 and Gara = @p1 and DataCorr = '" + cGiorno.Items[cGiorno.SelectedIndex]?.ToString() + "'  order by Orario limit 0,1";
+            DataTable dt5 = MainWindow._controller.Seleziona(query, MainWindow.glo.anno, MainWindow.glo.gara);
             if (dt4.Rows.Count > 0) cbDaOraGara.Text = dt5.Rows[0][0].ToString().Trim();
             if (dt5.Rows.Count > 0) cbAOraGara.Text = dt4.Rows[0][0].ToString().Trim();
 
