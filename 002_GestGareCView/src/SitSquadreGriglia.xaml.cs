@@ -1684,7 +1684,7 @@ namespace GestGareC_View {
 														if (batterieNprSquadreDaMemorizzarezzz.Rows.Count < 6) {
 															for (int i = 0; i < batterieNprSquadreDaMemorizzarezzz.Rows.Count; i++) {
 																sql = "update gestgaredb.batterie_posizione set Posizione = " + (i + 1).ToString() + ", Pettorale = " +
-																((Convert.ToInt32(sqDste) * 6 + (i + 1))).ToString() +
+																((Convert.ToInt32(sqDste) * 6 - 6 + (i + 1))).ToString() +
 																" where id = " +batterieNprSquadreDaMemorizzarezzz.Rows[i]["ID"].ToString().Trim();
 																gg = MainWindow._controller.EseguiQueryGenerica(sql);
 															}
