@@ -1999,6 +1999,10 @@ namespace GestGareC_View {
 					System.Windows.MessageBox.Show("Seleziona una squadra per il cambio");
 					return;
 				}
+				if (tStatus.Text == "" || !isSq) {
+					System.Windows.MessageBox.Show("Seleziona una squadra per il cambio");
+					return;
+				}
 				DataRowView row1 = (DataRowView)odt.Items[cellaOrigineRow + 1];
 				var sqBatOrig = row1.Row.ItemArray[cellaOrigineCol + 1].ToString().Trim();
 				sqBatOrig = (sqBatOrig.Split('.'))[1];
