@@ -1044,18 +1044,18 @@ namespace GestGareC_View {
 
 											sql = "select * from gestgaredb.batterie where Anno =" + MainWindow.glo.anno.ToString() +
 												" and Gara = " + MainWindow.glo.gara.ToString() +
-												" and  Data = '" + giorno + "' " +
+												(giorno != "Tutti i giorni" ? " and date_format(Data, '%d-%m-%Y') = '" + giorno + "' " : "") +
 												" and Squadra = " + (dstsqhor) +
 												" and Serie = '" + tabellaSerie.Rows[i]["Serie"].ToString().Trim() + "'";
 											DataTable tabbattindest = MainWindow._controller.EseguiQuery(sql);
 
-											sql = "select Progressivo, Reiscrizione from gestgaredb.batterie_posizione where IDBatteria = " + tabellaSerie.Rows[i][0].ToString().Trim() + " and Posizione = " + dstbat;
+											sql = "select Progressivo, Reiscrizione from gestgaredb.batterie_posizione where IDBatteria = " + tabbattindest.Rows[0][0].ToString().Trim() + " and Posizione = " + dstbat;
 											DataTable posSeriePresNuova = MainWindow._controller.EseguiQuery(sql);
 											if (posSeriePresNuova.Rows.Count > 0) {
 												// Aggiornamento Batteria precedente
-												sql = "update gestgaredb.batterie_posizione set Progressivo = " + tabbattindest.Rows[0][0].ToString().Trim() +
-														", Reiscrizione = " + nn1.Rows[0][1].ToString().Trim() +
-														" where  IDBatteria = " + tabbattindest.Rows[i][0].ToString().Trim() +
+												sql = "update gestgaredb.batterie_posizione set Progressivo = " + posSeriePresNuova.Rows[0][0].ToString().Trim() +
+														", Reiscrizione = " + posSeriePresNuova.Rows[0][1].ToString().Trim() +
+														" where  IDBatteria = " + tabellaSerie.Rows[i][0].ToString().Trim() +
 														" and Posizione = " + srcbat;
 
 												gg = MainWindow._controller.EseguiQueryGenerica(sql);
@@ -1063,7 +1063,7 @@ namespace GestGareC_View {
 												sql = "update gestgaredb.batterie_posizione set " +
 													" Progressivo = " + posSeriePresPrec.Rows[0][0].ToString().Trim() +
 													", Reiscrizione = " + posSeriePresPrec.Rows[0][1].ToString().Trim() +
-													" where IDBatteria = " + posSeriePresPrec.Rows[0][0].ToString().Trim() +
+													" where IDBatteria = " + tabbattindest.Rows[0][0].ToString().Trim() +
 													" and Posizione = " + dstbat;
 												gg = MainWindow._controller.EseguiQueryGenerica(sql);
 											}
