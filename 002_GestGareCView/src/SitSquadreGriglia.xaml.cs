@@ -1030,14 +1030,16 @@ namespace GestGareC_View {
 														"  and Squadra = " + (srcsqhor) +
 														" and Serie <> '" + srcserie + "'";
 										DataTable tabellaSerie = MainWindow._controller.EseguiQuery(sql);
+										string srcbatScambio = srcbat;
+										string dstbatScambio = dstbat;
 										for (int i = 0; i < tabellaSerie.Rows.Count; i++) {
 											if ((parametri.Rows[0][0].ToString().Trim() != "0") && (parametri.Rows[0][1].ToString().Trim() == "1")
 												&& (parametri.Rows[0][0].ToString().Trim() != "")) {
 												int offset = Convert.ToInt32(parametri.Rows[0][0]);
 												int multiplier = Convert.ToInt32(tabellaSerie.Rows[i]["Serie"]);
 												int add = offset * (multiplier - 1);
-												srcbat = (((Convert.ToInt32(srcbat) - 1 + add) % 6 + 6) % 6 + 1).ToString().Trim();
-												dstbat = (((Convert.ToInt32(dstbat) - 1 + add) % 6 + 6) % 6 + 1).ToString();
+												srcbat = (((Convert.ToInt32(srcbatScambio) - 1 + add) % 6 + 6) % 6 + 1).ToString().Trim();
+												dstbat = (((Convert.ToInt32(dstbatScambio) - 1 + add) % 6 + 6) % 6 + 1).ToString();
 											}
 											sql = "select Progressivo, Reiscrizione from gestgaredb.batterie_posizione where IDBatteria = " + tabellaSerie.Rows[i][0].ToString().Trim() + " and Posizione = " + srcbat;
 											DataTable posSeriePresPrec = MainWindow._controller.EseguiQuery(sql);
