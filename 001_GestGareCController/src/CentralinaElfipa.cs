@@ -623,11 +623,11 @@ namespace GestGareC_Controller
             if (seriale.IsOpen)
             {
                 // This blanks rows 1 to 7 of the field. Each line is the field code, the row as
-                // raw code i (1 to 7, not a digit) and 64 spaces. The method returns true even
-                // when the port could not be opened.
+                // a digit (1 to 7, as in InviaBatterieElfipa) and 64 spaces. The method returns
+                // true even when the port could not be opened.
                 for (int i = 1; i <= 7; i++)
                 {
-                    seriale.Write(((char)campo).ToString() + (char)i + glo.Space(64));
+                    seriale.Write(((char)campo).ToString() + i + glo.Space(64));
                 }
             }
             return true;

@@ -92,6 +92,7 @@ namespace GestGare.Tests
         const int Campo2 = 15;
         const int Campo3 = 16;
         const int CampoEP = 13;
+        const int CampoVuoto = 11;
 
         // --- Elfipa: serial line on a pty pair (socat), the test plays the unit on the other end ---
 
@@ -216,6 +217,27 @@ namespace GestGare.Tests
                     unita.Scrivi(riga.Substring(0, 40));
                     unita.Scrivi(riga.Substring(40));
                     GaraDiOggi.Attendi(() => GaraDiOggi.Posizione(9515, 921, 1)["buoni"].ToString() == "2", 5, "riga divisa registrata");
+                }
+                finally { FermaElfipa(el); }
+            }
+        }
+
+        [Fact]
+        public void Elfipa_svuota_le_righe_del_campo_con_il_numero_di_riga_in_cifra()
+        {
+            using (var unita = new Unita())
+            {
+                var el = AvviaElfipa(unita);
+                try
+                {
+                    bool inviata = false;
+                    GaraDiOggi.SuDispatcher(() => inviata = el.InviaBatteriaVuotaElfipa(CampoVuoto));
+                    Assert.True(inviata);
+                    for (int riga = 1; riga <= 7; riga++)
+                    {
+                        string vuota = ((char)CampoVuoto).ToString() + (char)('0' + riga) + new string(' ', 64);
+                        GaraDiOggi.Attendi(() => unita.Contiene(vuota), 5, "riga " + riga + " svuotata");
+                    }
                 }
                 finally { FermaElfipa(el); }
             }
