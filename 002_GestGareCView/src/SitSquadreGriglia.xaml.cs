@@ -1997,11 +1997,7 @@ namespace GestGareC_View {
 				DataRowView dr1 = (DataRowView)odt.Items[cellaDestinazioneRow];
 				u = dr1.Row.ItemArray[cellaDestinazioneCol].ToString().Trim();
 				if (u.Length <3) return;
-				if (u.Substring(0, 3) != "Sq.") {
-					System.Windows.MessageBox.Show("Seleziona una squadra per il cambio");
-					return;
-				}
-				if (tStatus.Text == "" || !isSq) {
+				if (u.Substring(0, 3) != "Sq." || tStatus.Text == "" || !isSq) {
 					System.Windows.MessageBox.Show("Seleziona una squadra per il cambio");
 					return;
 				}
